@@ -1,0 +1,6 @@
+/// <summary>
+/// A concrete subclass of the Cyterix base that Unity can attach to scene objects.
+/// </summary>
+public class ErrorMessageItem : Cyterix.ErrorMessageItem
+{
+}

@@ -1,0 +1,7 @@
+//=============================================================
+//FightData
+//=============================================================
+public class FightData{
+public BattlePetComp[] targets;
+public AtkData[][] atkValues;
+}

@@ -1,0 +1,17 @@
+/// <summary>
+/// none is 0, so a default RewardInfo.type reads as none.
+/// </summary>
+public enum ItemType
+{
+    none,
+    equip,
+    train,
+    tame,
+    fighting,
+    gashapon,
+    pet,
+    resource,
+    coin,
+    m_chase,
+    mb_tame
+}

@@ -1,0 +1,9 @@
+public enum MissionEventType
+{
+    Battle,
+    BossBattle,
+    Dialog,
+    Chase,
+    Tame,
+    Teach
+}

@@ -1,0 +1,6 @@
+public enum MissionLimitType
+{
+    Limit,
+    Every_Day_Limit,
+    No_Limit
+}

@@ -1,0 +1,6 @@
+public enum MissionRewardType
+{
+    stage_reward,
+    bonus_reward,
+    star_reward
+}

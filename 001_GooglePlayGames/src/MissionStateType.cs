@@ -1,0 +1,6 @@
+public enum MissionStateType
+{
+    InProgress,
+    Finish,
+    NotYetStart
+}

@@ -1,0 +1,8 @@
+public enum MissionType
+{
+    MAIN,
+    EVENT,
+    STORY,
+    FREE,
+    ELITE
+}

@@ -1,0 +1,5 @@
+public enum ModelType
+{
+    fly_big,
+    fly
+}

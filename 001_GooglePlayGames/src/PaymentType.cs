@@ -1,0 +1,7 @@
+public enum PaymentType
+{
+    none,
+    google,
+    apple,
+    suntech
+}

@@ -1,0 +1,6 @@
+public enum PetAscription
+{
+    self,
+    arena,
+    other
+}

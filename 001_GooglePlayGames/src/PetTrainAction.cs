@@ -1,0 +1,6 @@
+public enum PetTrainAction
+{
+    none,
+    reinforce,
+    exceed
+}

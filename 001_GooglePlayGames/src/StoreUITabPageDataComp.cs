@@ -1,0 +1,9 @@
+using Cyterix;
+
+/// <summary>
+/// Empty component kept for the store tab page.
+/// </summary>
+public class  StoreUITabPageDataComp : CyterixComponent
+{
+   
+}

@@ -1,0 +1,11 @@
+namespace AstarClasses
+{
+		/// <summary>
+		/// Edge is 0 and is therefore the default.
+		/// </summary>
+		public enum MeshNodePosition
+		{
+			Edge,
+			Center
+		}
+}

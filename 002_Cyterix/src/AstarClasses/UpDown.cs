@@ -1,0 +1,11 @@
+namespace AstarClasses
+{
+		/// <summary>
+		/// Up is 0 and is therefore the default.
+		/// </summary>
+		public enum UpDown 
+		{
+			Up,
+			Down
+		}
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Cyterix
+{
+  public class CharacterElementHolder : ScriptableObject
+  {
+    public List<CharacterElement> content;
+  }
+}

@@ -1,0 +1,7 @@
+namespace Cyterix
+{
+    public class DebugConfig
+    {
+        public static bool DebugMode = true;
+    }
+}

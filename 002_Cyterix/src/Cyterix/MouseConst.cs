@@ -1,0 +1,26 @@
+namespace Cyterix
+{
+    /// <summary>
+    /// Values follow the usual Unity mouse button indices: 0 is left, 1 is right and 2 is middle.
+    /// </summary>
+    public enum Mouse
+    {
+        L_Button = 0,
+        R_Button,
+        M_Button,
+    }
+}
+
+namespace Cyterix
+{
+    /// <summary>
+    /// None is 0, so the default state means no button activity.
+    /// </summary>
+    public enum MouseState
+    {
+        None,
+        MouseDown,
+        MousePress,
+        MouseRelease,
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Cyterix
+{
+  public class StringHolder : ScriptableObject
+  {
+    public string[] content;
+  }
+}

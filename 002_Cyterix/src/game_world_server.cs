@@ -1,0 +1,34 @@
+using System;
+using System.Timers;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using Cyterix.TableService;
+
+public class game_world_server : Table
+{
+  public class row : TableRow
+  {
+    public int id;
+    public string ip;
+    public int port;
+    public int state;
+    public int max_user;
+    public int _current_user;
+    public string title;
+    public override object GetKey()
+    {
+      return id;
+    }
+
+  }
+
+  public override TableRow CreateTableRow()
+  {
+    return new row();
+  }
+
+  protected override int GetBatchLimit()
+  {
+    return 1;
+  }
+}
