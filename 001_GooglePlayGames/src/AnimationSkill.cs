@@ -1,6 +1,5 @@
 using UnityEngine;
 using Cyterix;
-using CyterixConfig;
 
 public class AnimationSkill : SkillCommand
 {

@@ -1,7 +1,5 @@
 using CyterixSTL;
 using Cyterix;
-using Cyterix.UI;
-using Cyterix.Net.ProtocolUDP;
 
 
 /// <summary>

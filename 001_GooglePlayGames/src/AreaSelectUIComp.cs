@@ -1,8 +1,6 @@
 using System;
 using Cyterix;
-using Cyterix.UI;
 using CyterixSTL;
-using Cyterix.Net.ProtocolUDP;
 using ResultCode = Cyterix.Net.ProtocolUDP.ResultCode;
 
 /// <summary>

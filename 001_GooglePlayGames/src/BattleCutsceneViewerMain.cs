@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Cyterix.UI;
 using Cyterix;
 
 class BattleCutsceneViewerMain : CyterixService

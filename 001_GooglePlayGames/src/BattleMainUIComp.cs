@@ -1,9 +1,7 @@
 using UnityEngine;
 using Cyterix;
-using CyterixUtils;
 using System;
 using CyterixSTL;
-using DataTable;
 using Aperture;
 
 /// <summary>

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using Cyterix;
 using CyterixSTL;
-using CyterixUtils;
 
 public class BattlePetEffectComp : AdvanceComponent, ICutsceneActionData
 {

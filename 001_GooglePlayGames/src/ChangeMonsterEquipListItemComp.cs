@@ -1,6 +1,5 @@
 using UnityEngine;
 using Cyterix;
-using Department_Own_Sword;
 using CyterixSTL;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using Cyterix;
-using Cyterix.UI;
 
 /// <summary>
 /// Sets how many repeat runs to make, limited by raid tickets, action points and, for limited

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Cyterix;
-using CyterixConfig;
 
 /// <summary>
 /// 播放CG的技能

@@ -1,4 +1,4 @@
-using iap;
+using static iap;
 using Cyterix;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using pet;
 using UnityEngine;
 using Cyterix;
 

@@ -1,5 +1,4 @@
 using Cyterix;
-using Cyterix.Service;
 using UnityEngine;
 
 public class EquipItemMachine : Singleton<EquipItemMachine>, IItemMachine

@@ -1,6 +1,4 @@
 using Cyterix;
-using Cyterix.DAL;
-using Cyterix.Service;
 using UnityEngine;
 
 public class FoodTrainItemMachine : Singleton<FoodTrainItemMachine>, IItemMachine

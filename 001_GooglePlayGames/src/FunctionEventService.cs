@@ -1,5 +1,4 @@
 using UnityEngine;
-using CyterixGame.GameData;
 
 public class FunctionEventService : Cyterix.InstanceService<FunctionEventService>
 {

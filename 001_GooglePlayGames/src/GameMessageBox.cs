@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using CyterixGame.GameData;
 using Cyterix;
 
 /// <summary>

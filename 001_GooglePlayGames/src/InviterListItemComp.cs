@@ -1,6 +1,5 @@
 using UnityEngine;
 using Cyterix;
-using Cyterix.GUI;
 
 /// <summary>
 /// One row of the incoming friend-invite list; the row data is the inviter's basic info.

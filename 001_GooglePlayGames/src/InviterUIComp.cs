@@ -1,6 +1,5 @@
 using UnityEngine;
 using Cyterix;
-using Cyterix.GUI;
 using CyterixSTL;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using Cyterix;
-using Cyterix.DAL;
 
 public class ItemData
 {

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Cyterix;
-using Cyterix.DAL;
 
 public class MaxHpBuff : BaseBattleBuff
 {

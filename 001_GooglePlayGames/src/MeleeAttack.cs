@@ -1,6 +1,5 @@
 using UnityEngine;
 using Cyterix;
-using CyterixConfig;
 
 /// <summary>
 /// 普通物理近战攻击

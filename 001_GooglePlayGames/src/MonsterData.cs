@@ -1,4 +1,3 @@
-using Cyterix.Part;
 using Cyterix;
 
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using Cyterix;
 using System.Collections.Generic;
-using engine;
 
 /// <summary>
 /// Builds enemy pet lineups from battle table rows; the rows for each group id are sorted and

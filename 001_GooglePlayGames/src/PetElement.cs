@@ -1,6 +1,4 @@
 using Cyterix;
-using CyterixConfig;
-using CyterixData;
 
 
 /// <summary>

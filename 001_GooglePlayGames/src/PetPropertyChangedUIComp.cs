@@ -1,5 +1,4 @@
 using Cyterix;
-using Cyterix.GUI;
 using CyterixSTL;
 
 /// <summary>

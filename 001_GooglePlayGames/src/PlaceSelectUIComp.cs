@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 
 using Cyterix;
-using Cyterix.Util;
 using CyterixSTL;
 
 using System.Linq;

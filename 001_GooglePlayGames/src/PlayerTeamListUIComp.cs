@@ -1,6 +1,5 @@
 using UnityEngine;
 using Cyterix;
-using Cyterix.GUI;
 
 /// <summary>
 /// Team picker with six teams that wrap around, showing the members of the selected team and a tip

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CyterixConfig;
 using Cyterix;
 /// <summary>
 /// Base state machine for a skill: NONE, then SING, then SKILL, then FINISH, with INTERRUPTED

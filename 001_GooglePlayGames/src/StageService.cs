@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using CyterixSTL;
 using Cyterix;
-using Cyterix.Utility;
 
 /// <summary>
 /// Singleton service that caches the player's missions per place and per area. It talks to the

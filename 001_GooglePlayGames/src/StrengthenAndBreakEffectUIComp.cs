@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 using Cyterix;
 
-using skill;
 
 #endregion Header
 

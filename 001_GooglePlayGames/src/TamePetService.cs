@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using ItemInfomation;
 using Cyterix;
 using CyterixSTL;
 

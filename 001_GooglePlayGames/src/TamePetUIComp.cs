@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Cyterix;
-using Cyterix.Part;
 
 /// <summary>
 /// Taming screen: the player fills up to mMaxUsedItemCount slots with owned items, and each item

@@ -2,7 +2,6 @@ using UnityEngine;
 using Cyterix;
 using Aperture;
 using CyterixSTL;
-using CyterixData;
 using System;
 
 /// <summary>

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using Cyterix;
-using Cyterix.TableService;
+using static Cyterix.TableService;
 
 /// <summary>
 /// Plain data for one shop slot. AfterParse passes each entry to

@@ -1,6 +1,6 @@
 using UnityEngine;
 using Cyterix;
-using Cyterix.TableService;
+using static Cyterix.TableService;
 
 public class item_tame : Table
 {

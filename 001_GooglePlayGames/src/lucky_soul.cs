@@ -1,5 +1,5 @@
 using Cyterix;
-using Cyterix.TableService;
+using static Cyterix.TableService;
 
 /// <summary>
 /// Lucky soul bonus rows, grouped by group_id through the sub key.

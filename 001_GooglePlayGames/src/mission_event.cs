@@ -1,5 +1,5 @@
 using Cyterix;
-using Cyterix.TableService;
+using static Cyterix.TableService;
 
 /// <summary>
 /// mission_event 任务事件定义

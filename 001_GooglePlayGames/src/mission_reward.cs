@@ -1,6 +1,6 @@
 using UnityEngine;
 using Cyterix;
-using Cyterix.TableService;
+using static Cyterix.TableService;
 
 
 /// <summary>

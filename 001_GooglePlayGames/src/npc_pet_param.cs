@@ -1,5 +1,5 @@
 using Cyterix;
-using Cyterix.TableService;
+using static Cyterix.TableService;
 
 // npc宠物信息
 public class npc_pet_param : Table

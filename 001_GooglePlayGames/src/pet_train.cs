@@ -1,5 +1,5 @@
 using Cyterix;
-using Cyterix.TableService;
+using static Cyterix.TableService;
 
 public class pet_train : Table
 {

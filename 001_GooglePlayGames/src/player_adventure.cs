@@ -1,5 +1,5 @@
 using Cyterix;
-using Cyterix.TableService;
+using static Cyterix.TableService;
 
 
 /// <summary>

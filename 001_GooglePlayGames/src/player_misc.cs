@@ -1,4 +1,3 @@
-using CyterixUnity;
 using static Cyterix.TableService;
 
 

@@ -1,6 +1,5 @@
 using System;
 using Cyterix;
-using CyterixUnity;
 using static Cyterix.TableService;
 
 /// <summary>

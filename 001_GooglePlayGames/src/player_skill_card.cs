@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using Cyterix.TableService;
+using static Cyterix.TableService;
 
 /// <summary>
 /// Skill cards a player owns, with their star level and attack and defence equip values.

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 using Cyterix;
-using Cyterix.TableService;
+using static Cyterix.TableService;
 
 /// <summary>
 /// Reinforcement steps by stage and level, with the experience each step needs.

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 using Cyterix;
-using Cyterix.TableService;
+using static Cyterix.TableService;
 
 /// <summary>
 /// Reinforcement experience per race, with one value for each grade.

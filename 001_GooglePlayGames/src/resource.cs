@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 
 using Cyterix;
-using Cyterix.TableService;
+using static Cyterix.TableService;
 
 /// <summary>
 /// Resource definitions, such as a cap and a restore timer, exposed as items through IItem.

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using Cyterix.TableService;
+using static Cyterix.TableService;
 
 /// <summary>
 /// Maps a scene id to its trace and battle indexes.

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using Cyterix.TableService;
+using static Cyterix.TableService;
 
 /// <summary>
 /// Weighted bonus values per group. probability gives each row's weight.

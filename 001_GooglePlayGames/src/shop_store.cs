@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 
 using Cyterix;
-using Cyterix.TableService;
+using static Cyterix.TableService;
 
 /// <summary>
 /// Shop store definitions: reset cost, open level, random selection and up to three daily refresh

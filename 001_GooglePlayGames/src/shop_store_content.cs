@@ -1,7 +1,7 @@
 using UnityEngine;
 
 using Cyterix;
-using Cyterix.TableService;
+using static Cyterix.TableService;
 
 /// <summary>
 /// Links each store to its item groups and how many items it shows from each.

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 
 using Cyterix;
-using Cyterix.TableService;
+using static Cyterix.TableService;
 
 public class teach : Table
 {

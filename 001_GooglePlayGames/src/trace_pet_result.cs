@@ -1,7 +1,7 @@
 using UnityEngine;
 
 using Cyterix;
-using Cyterix.TableService;
+using static Cyterix.TableService;
 
 /// <summary>
 /// Result table for pet trace. Taming succeeds when the roll is at least tame_percent.

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 using Cyterix;
-using Cyterix.TableService;
+using static Cyterix.TableService;
 
 /// <summary>
 /// VIP perks by type and level, with a gem cost and two reference values.

@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 using Cyterix;
-using Cyterix.UI;
 
 /// <summary>
 /// Holds the connection result; error is only meaningful when success is false.

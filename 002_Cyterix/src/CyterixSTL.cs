@@ -10,7 +10,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-    public class CyterixSTL
+    namespace CyterixSTL
     {
 
         /// <summary>

@@ -1,9 +1,4 @@
 using Cyterix;
-using Cyterix.Data;
-using Cyterix.Net;
-using Cyterix.UI;
-using Cyterix.Graphics;
-using Cyterix.SDK;
 
 /// <summary>
 /// A public chat line; roomId stays -1 when the event has none.

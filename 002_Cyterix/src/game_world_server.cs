@@ -2,7 +2,7 @@ using System;
 using System.Timers;
 using UnityEngine;
 using Object = UnityEngine.Object;
-using Cyterix.TableService;
+using static Cyterix.TableService;
 
 public class game_world_server : Table
 {

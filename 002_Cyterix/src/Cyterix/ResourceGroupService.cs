@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System;
-using LinqTools;
 using System.Security;
 using Mono.Xml;
 using CyterixJson;

@@ -1,6 +1,5 @@
 using Cyterix;
 using UnityEngine;
-using Cyterix.UI;
 
 namespace Cyterix
 {

@@ -1,4 +1,4 @@
-using CyterixNetwork;
+using static CyterixNetwork;
 using CyterixSTL;
 namespace Cyterix
 {
