@@ -157,7 +157,7 @@ public class AdvSystemService : InstanceService<AdvSystemService>
         }
     }
 
-    public void PlayTransitions(AdvTransitionsType type, AdvSystemTransitionsUIComp.OnTransitionsFinishFunPtr callback)
+    public void PlayTransitions(AdvTransitionsType type, AdvSystemTransitionsUIComp.OnTransitionsFinishFunPtr callback = null)
     {
         if (mTransitionsComp == null)
         {

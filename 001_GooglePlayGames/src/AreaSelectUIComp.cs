@@ -1,7 +1,6 @@
 using System;
 using Cyterix;
 using CyterixSTL;
-using ResultCode = Cyterix.Net.ProtocolUDP.ResultCode;
 
 /// <summary>
 /// 章節選擇UI控制

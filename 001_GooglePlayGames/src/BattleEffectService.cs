@@ -1,5 +1,4 @@
 using UnityEngine;
-using Aperture;
 using Cyterix;
 using System.Collections.Generic;
 

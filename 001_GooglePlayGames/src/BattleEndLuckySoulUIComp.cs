@@ -69,7 +69,7 @@ public class BattleEndLuckySoulUIComp : AdvanceComponent {
         }
         OnAnimationFinishFunction = functionPtr;
         // Levels other than these three play no level animation.
-        if( lv == lucky_soul.LuckySoulEffectLV.common ){
+        if( lv == lucky_soul.LuckySoulEffectLV.general ){
             baseUI.PlayEffectAnimation(GuiState.ShowMeasurementCommonLL);
         }else if( lv == lucky_soul.LuckySoulEffectLV.advanced ){
             baseUI.PlayEffectAnimation(GuiState.ShowMeasurementCommonL);

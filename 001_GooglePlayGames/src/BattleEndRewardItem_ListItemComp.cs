@@ -85,7 +85,7 @@ public class BattleEndRewardItem_ListItemComp : AdvanceComponent
 
         //得到物品数据
         mRewardItem = (RewardInfo)userData;
-        if (mRewardItem.type != RewardType.None)
+        if (mRewardItem.type != ItemType.none)
         {
             IItem item = InstanceService<RewardService>.Instance.GetRewardInfo(mRewardItem.type, mRewardItem.ref_id);
             if (item == null)
@@ -122,7 +122,7 @@ public class BattleEndRewardItem_ListItemComp : AdvanceComponent
     private void SetReward(DragItemState state)
     {
         // Empty slots do not respond to press or release.
-        if (mRewardItem.type != RewardType.None)
+        if (mRewardItem.type != ItemType.none)
         {
             ItemListItemData data = new ItemListItemData(mListBoxItem.Index, mRewardItem);
             data.itemState = state;

@@ -93,7 +93,7 @@ public class BattleEndRewardPet_ListItemComp : AdvanceComponent
 
         //得到物品数据
         RewardInfo rwd = (RewardInfo)userData;
-        if (rwd.type != RewardType.None)
+        if (rwd.type != ItemType.none)
         {
             var path = string.Empty;
             mUI.TriggerGuiEvent(mUI.name + "_Bonus_Image_Event", rwd.is_extra_reward ? 1 : 2, true);

@@ -974,7 +974,7 @@ public class BattleEndRewardSecondUIComp : AdvanceComponent
                     break;
                 case ItemType.resource:
 
-                    if (mMissionEndData.rewardinfo[i].ref_id == (int)ResourceType.Money)
+                    if (mMissionEndData.rewardinfo[i].ref_id == (int)ResourceType.coin)
                     {
                         if (mCoinValueSetting == null)
                         {
@@ -988,7 +988,7 @@ public class BattleEndRewardSecondUIComp : AdvanceComponent
                         mMoney += mMissionEndData.rewardinfo[i].count;
                         
                     }
-                    else if (mMissionEndData.rewardinfo[i].ref_id == (int)ResourceType.Gem)
+                    else if (mMissionEndData.rewardinfo[i].ref_id == (int)ResourceType.gem)
                     {
 
                         if (mGemValueSetting == null)

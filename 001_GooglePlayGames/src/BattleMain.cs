@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using Cyterix;
-using Aperture;
 using CyterixSTL;
 
 /// <summary>

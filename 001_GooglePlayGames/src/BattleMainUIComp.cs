@@ -2,7 +2,6 @@ using UnityEngine;
 using Cyterix;
 using System;
 using CyterixSTL;
-using Aperture;
 
 /// <summary>
 /// 戰鬥主UI元件
@@ -480,7 +479,7 @@ public class BattleMainUIComp : AdvanceComponent
             for (int i = 0; i < MAX_BATTLE_MEMBER_NUM; ++i)
                 mShowRpMaxEffectUI[i].IsVisible = false;
         }
-        else if (type == LargeEffectType.FirstWaveStart || type == LargeEffectType.StartNotFirstWave)
+        else if (type == LargeEffectType.Start || type == LargeEffectType.StartNotFirstWave)
         {
             // Wave-start effects go through OnBattleStartShowFinish, which shows the opponent
             // HP/AP bars before the caller's callback runs.

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Aperture;
 
 public class BattlePetComp : Cyterix.AdvanceComponent
 {
@@ -2219,7 +2218,7 @@ public class BattlePetComp : Cyterix.AdvanceComponent
     /// </summary>
     /// <param name="buffRow"></param>
     /// <param name="from">指定buff技能触发人和范围(自身传递buff时null)</param>
-    public void AddBuff(buff_group.row buff_group_row, buff.row buffRow, BattlePetComp from, BaseBattleBuff.TriggerType triggerType, int atkValue, player_pet.BuffLevelBonus buffLevelBonus)
+    public void AddBuff(buff_group.row buff_group_row, buff.row buffRow, BattlePetComp from, BaseBattleBuff.TriggerType triggerType, int atkValue, player_pet.BuffLevelBonus buffLevelBonus = null)
     {
         int player_pet_id = from != null ? from.PetData != null ? from.PetData.PlayerPetID : 0 : 0;
         // The callback runs when the buff actually lands, which may be later than this call.

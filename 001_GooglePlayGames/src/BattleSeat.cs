@@ -93,7 +93,7 @@ public class BattleSeat
 	public BattleBuffList BattleBuffList { get { return mBattleBuffList; } }
 
 	public void AddBuff(buff_group.row buff_group_row, buff.row buffRow, BaseBattleBuff.TriggerType triggerType,
-		BattlePetComp fromComp, int custom_id, player_pet.BuffLevelBonus buffLevelBonus)
+		BattlePetComp fromComp = null, int custom_id = -1, player_pet.BuffLevelBonus buffLevelBonus = null)
 	{
 		// Added effects always go to the seated pet. OnAddBuff is read when the callback runs, so
 		// a handler attached later still fires.

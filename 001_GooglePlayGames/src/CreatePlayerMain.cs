@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using CyterixSTL;
 using Cyterix;
-using Aperture;
 
 [AddComponentMenu("Main/GameFlowMain")]
 public class CreatePlayerMain : CyterixService {

@@ -236,7 +236,7 @@ public class CutsceneService : InstanceService<CutsceneService>
 		}
 	}
 
-	public void LoadCutscene(string playName, OnLoadFinishFunPtr finishCallback, string fileName, string[] fxList)
+	public void LoadCutscene(string playName, OnLoadFinishFunPtr finishCallback, string fileName, string[] fxList = null)
 	{
 		LoadCutscene( playName, finishCallback, new string[]{fileName}, fxList);
 	}
@@ -370,7 +370,7 @@ public class CutsceneService : InstanceService<CutsceneService>
 			PlayCutscene(playName, cutsceneActionData, finishCallback);
 		}, fileNameList, fxList);
 	}
-	public CutsceneData PlayCutscene(string playName, ICutsceneActionData cutsceneActionData, OnPlayFinishFunPtr finishCallback)
+	public CutsceneData PlayCutscene(string playName, ICutsceneActionData cutsceneActionData = null, OnPlayFinishFunPtr finishCallback = null)
 	{
 		if( mLoadDataList.ContainsKey(playName) == false )
 		{
@@ -425,7 +425,7 @@ public class CutsceneService : InstanceService<CutsceneService>
 		}
 	}
 
-	public void ChangeConnectObject(string playName, string cutsceneObjectName, string[] objectNames)
+	public void ChangeConnectObject(string playName, string cutsceneObjectName, params string[] objectNames)
 	{
 		if( mLoadDataList.ContainsKey(playName) == true )
 		{

@@ -44,7 +44,7 @@ public class DailyRewardService : InstanceService<DailyRewardService>
 
 		// These three codes still count as a claim: the count goes up and the result window is
 		// prepared. Only OK actually grants the item here; the others set the flags used on close.
-		if( response.error_code == ErrorCode.OK
+		if( response.error_code == (int)ErrorType.None
 		||  response.error_code == 60104
 		||  response.error_code == 60032
 		||  response.error_code == 60103
@@ -58,7 +58,7 @@ public class DailyRewardService : InstanceService<DailyRewardService>
 			InstanceService<PlayerDataService>.Instance.SelfPlayerData.CanGetDailyReward = 0;
 
 			RewardInfo info = response.reward_info;
-			if( response.error_code == ErrorCode.OK )
+			if( response.error_code == (int)ErrorType.None )
 			{
 				InstanceService<RewardService>.Instance.GiveItem(response.reward_info);
 			}

@@ -1,4 +1,3 @@
-using Aperture;
 using System;
 using Cyterix;
 

@@ -31,7 +31,7 @@ public class FunctionEventService : Cyterix.InstanceService<FunctionEventService
   /// </summary>
   void SetPedestalActive (string[] param)
   {
-    bool isActive = Cyterix.CyterixConvert.ToBool (param[0]);
+    bool isActive = CyterixConvert.ToBool (param[0]);
     GameObject pedestalObj = null;
     pedestalObj.SetActive (isActive);
     pedestalObj.GetComponent<AnimationPlayer>().PlayAnimation("standbye_001", 1.0f, WrapMode.Default);

@@ -2,6 +2,8 @@ using UnityEngine;
 using System;
 using Cyterix;
 
+// AudioMusicType and AudioEffectType are built from GameDataEnum.cs (indexed values, with Lose); this older copy stays in its own namespace.
+namespace GameAudioServiceEnums {
 public enum AudioMusicType
 {
   Title,//标题界面
@@ -27,6 +29,7 @@ public enum AudioEffectType
   SlotOK,//转盘OK
   GoodGashapon,//扫蛋
   Exp,//加经验
+}
 }
 public class GameAudioService : InstanceService<GameAudioService>
 {
@@ -86,7 +89,7 @@ public class GameAudioService : InstanceService<GameAudioService>
   protected override void OnInit ()
   {
     // The saved music option becomes the starting track volume, 1 when on and 0 when off.
-    InstanceService<Cyterix.AudioService>.Instance.InitBackgroundMusicTrack(1* Cyterix.CyterixConvert.ToInt(IsPlayBackgroundMusic),true);
+    InstanceService<Cyterix.AudioService>.Instance.InitBackgroundMusicTrack(1* CyterixConvert.ToInt(IsPlayBackgroundMusic),true);
     if (!InstanceService<GameSettingComp>.IsNull ()) {
       InstanceService<Cyterix.AudioService>.Instance.IsMusicOn = InstanceService<GameSettingComp>.Instance._IsUseAudio;
       // Effects stay on only when both the game setting and the player's sound option allow them.

@@ -25,6 +25,7 @@ public enum AchievementCustom
 	/// themselves.
 	/// </summary>
 	none = 0,
+	None = none,
 	x4  = 1,
 	x5  = 2,
 	x100 = 3,
@@ -413,6 +414,7 @@ public enum BodySize
     middle = 1,
     large = 2,
     boss = 3,
+    none = -1,
 }
 
 // 工寶屬性

@@ -125,7 +125,7 @@ public class GameMessageBox : InstanceService<GameMessageBox>
     }
     
   }
-  public void Show (GameMessage msg, Type type, float delayTime = 0)
+  public void Show (GameMessage msg, Type type = Type.none, float delayTime = 0)
   {
     Show (msg, type, SkinType.none, null, null, null, delayTime);
   }
@@ -192,7 +192,7 @@ public class GameMessageBox : InstanceService<GameMessageBox>
     }
   }
 
-  public void Show (string msg, Type type)
+  public void Show (string msg, Type type = Type.ok)
   {
     Show (msg, type, SkinType.none, null, null, null);
   }
@@ -202,12 +202,12 @@ public class GameMessageBox : InstanceService<GameMessageBox>
     Show (msg, type, skinType, null, null, null);
   }
   
-  public void Show (string msg, Type type, OnGameMessageBoxButtonClickFunPtr onOkButtonClick, OnGameMessageBoxButtonClickFunPtr onCancelButtonClick)
+  public void Show (string msg, Type type, OnGameMessageBoxButtonClickFunPtr onOkButtonClick, OnGameMessageBoxButtonClickFunPtr onCancelButtonClick = null)
   {
     Show (msg, type, SkinType.none, onOkButtonClick, onCancelButtonClick, null);
   }
   
-  public void Show (string msg, Type type, SkinType skinType, OnGameMessageBoxButtonClickFunPtr onOkButtonClick, OnGameMessageBoxButtonClickFunPtr onCancelButtonClick)
+  public void Show (string msg, Type type, SkinType skinType, OnGameMessageBoxButtonClickFunPtr onOkButtonClick, OnGameMessageBoxButtonClickFunPtr onCancelButtonClick = null)
   {
     Show (msg, type, skinType, onOkButtonClick, onCancelButtonClick, null);
   }

@@ -1,4 +1,3 @@
-using Aperture;
 using Facebook.Unity;
 using System.Collections;
 using System.Collections.Generic;

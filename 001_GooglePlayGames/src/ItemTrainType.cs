@@ -4,6 +4,7 @@
 /// </summary>
 public enum ItemTrainType
 {
+    None = 0,
     food_medium = 1,
     food = 2,
     exp_book = 5,

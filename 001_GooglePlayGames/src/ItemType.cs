@@ -13,5 +13,7 @@ public enum ItemType
     resource,
     coin,
     m_chase,
-    mb_tame
+    mb_tame,
+    text,           // a letter reward that is a text id (ItemTextType)
+    invalid = -1,   // an invite reward row without an item
 }

@@ -10,5 +10,6 @@ public enum JumperUIType
     Dot,
     Buff,
     SkillLevelUp,
-    Immunity
+    Immunity,
+    ImmediatelyDamage
 }

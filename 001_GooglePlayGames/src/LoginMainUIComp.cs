@@ -140,7 +140,7 @@ internal class LoginMainUIComp : CyterixComponent
         InstanceService<LoginService>.Instance.SetCurrentGameSVLoginType();
         // With no saved login type the login type panel is shown; otherwise login starts directly.
         // Either way the background is disabled until a callback or return reenables it.
-        if (InstanceService<LoginService>.Instance.LoginType == LoginType.unknow)
+        if (InstanceService<LoginService>.Instance.LoginType == LoginType.none)
         {
             mUi.PlayEffectAnimation(GuiState.Press);
         }

@@ -924,7 +924,7 @@ public class LoginService : InstanceService<LoginService>
         mWaitLoginTimer.Restart();
         if (!Cyterix.InstanceService<GameMessageBox>.IsNull())
         {
-            Cyterix.InstanceService<GameMessageBox>.Instance.Show(GameMessage.Waiting, GameMessageBox.Type.none, 0);
+            Cyterix.InstanceService<GameMessageBox>.Instance.Show(GameMessage.Waiting, GameMessageBox.Type.none, 0f);
         }
 
         if (isConnectToGameServer)

@@ -1,4 +1,3 @@
-using Aperture;
 using UnityEngine;
 using CyterixSTL;
 

@@ -5,5 +5,6 @@ public enum MissionEventType
     Dialog,
     Chase,
     Tame,
-    Teach
+    Teach,
+    PET
 }

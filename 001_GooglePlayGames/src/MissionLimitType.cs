@@ -2,5 +2,6 @@ public enum MissionLimitType
 {
     Limit,
     Every_Day_Limit,
-    No_Limit
+    No_Limit,
+    Progress
 }

@@ -1,5 +1,6 @@
 public enum ModelType
 {
     fly_big,
-    fly
+    fly,
+    none = -1
 }

@@ -289,7 +289,7 @@ public class MonsterTrainInfoSkillUpgradeItemComp : CyterixComponent
 
     private void SetPrice()
     {
-        mPriceText.Text = NameConvention.GetResourceValue((int)ResourceType._coin, (int)ResourceValueNameType.SkillLevelUp, mPetData.GetAddSkillLevelRequireCost(mSkillType));
+        mPriceText.Text = NameConvention.GetResourceValue((int)ResourceType.coin, (int)ResourceValueNameType.SkillLevelUp, mPetData.GetAddSkillLevelRequireCost(mSkillType));
     }
 
     /// <summary>

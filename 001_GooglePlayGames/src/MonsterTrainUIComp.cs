@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Aperture;
 using Cyterix;
 using CyterixSTL;
 
@@ -31,7 +30,7 @@ public class MonsterTrainUIComp : CyterixComponent
     /// Static, so one handler per type is shared by every instance; OnCompDestroy destroys them all
     /// and clears the cache.
     /// </summary>
-    private static Dictionary<TrainType, IMonsterTrainListItem> mMonsterTrainListItems;
+    private static CyterixSTL.Dictionary<TrainType, IMonsterTrainListItem> mMonsterTrainListItems;
  
     private BaseUI mBaseUI;
     private ListBox mPetListBox;
@@ -56,7 +55,7 @@ public class MonsterTrainUIComp : CyterixComponent
     {
         if (mMonsterTrainListItems == null)
         {
-            mMonsterTrainListItems = new Dictionary<TrainType, IMonsterTrainListItem>();
+            mMonsterTrainListItems = new CyterixSTL.Dictionary<TrainType, IMonsterTrainListItem>();
         }
 
         // Food items share the None handler, so food rows show the food slots just as the plain

@@ -515,7 +515,7 @@ public class NameConvention
     /// missing, and args are ignored. Otherwise the id itself is the text key, and args are applied
     /// only when the array is not null.
     /// </summary>
-    public static string GetMessageStr(int id, bool isErrorCode, params object[] args)
+    public static string GetMessageStr(int id, bool isErrorCode = false, params object[] args)
     {
         if (isErrorCode)
         {
@@ -553,8 +553,8 @@ public class NameConvention
             resourceId == (int)ResourceType.LuckySouls ||
             resourceId == (int)ResourceType.SilverCoin ||
             resourceId == (int)ResourceType.Food ||
-            resourceId == (int)ResourceType.Gold ||
-            resourceId == (int)ResourceType.FriendshipPoint ||
+            resourceId == (int)ResourceType.coin ||
+            resourceId == (int)ResourceType.friend_point ||
             resourceId == (int)ResourceType.Exp || 
             resourceId == (int)ResourceType.RankingPoint ||
             resourceId == (int)ResourceType.Candy

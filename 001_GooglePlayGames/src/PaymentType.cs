@@ -3,5 +3,6 @@ public enum PaymentType
     none,
     google,
     apple,
-    suntech
+    suntech,
+    test_money_api
 }

@@ -64,7 +64,7 @@ public class PetReinforceProgressBarComp : CyterixComponent
     /// </summary>
     public void SetupData(PetData petData, PetTrainAction action, ReinforceType type, bool breakThis, int preLevel, int preBreakStage, int preExp)
     {
-        if (petData == null || action == PetTrainAction.None)
+        if (petData == null || action == PetTrainAction.none)
         {
             CyterixDebug.Log(CyterixDebug.Type.GUI, CyterixDebug.Level.Warning, "PetReinforceProgressBarComp : SetData => Setting Error, petData = " + petData + "  action  =" + action);
             return;

@@ -319,7 +319,7 @@ public class PetService : InstanceService<PetService>
                 personality.row row = (personality.row)it;
 
                 // Only personalities whose include_rule is not None count as changeable.
-                if (row.include_rule != PersonalityRuleType.None)
+                if (row.include_rule != personality.row.IncludeRule.none)
                     mCanChangePersonalityRows.Add(row);
             }
         }

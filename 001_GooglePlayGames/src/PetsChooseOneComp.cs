@@ -78,7 +78,7 @@ public class PetsChooseOneComp : CyterixComponent
 		while (mission_event_id>0) {
 			var pet_mission_row = Singleton<MissionEventService>.Instance.GetMissionEventRow (mission_event_id);
 			if (pet_mission_row != null) {
-				if (pet_mission_row.type == mission_event.MissionType.PET) {
+				if (pet_mission_row.type == MissionEventType.PET) {
 					var monsterList = InstanceService<NpcPetService>.Instance.GetNpcPetDatas (pet_mission_row);
 					for (int i = 0, n = monsterList.Count; i < n; ++i) {
 						if (monsterList [i] != null) {

@@ -1,6 +1,5 @@
 using Cyterix;
 using CyterixSTL;
-using Aperture;
 
 /// <summary>
 /// 包含玩家的所有信息(包括背包里面的装备,道具,同伴信息,好友信息)

@@ -239,7 +239,7 @@ public class PlayerItemService : InstanceService<PlayerItemService>
             int error_code = index < len ? petUseItemResult.errors[index] : PlayerItemService.UnEquipmentItem;
             if (petData != null && itemMachine != null)
             {
-                if (error_code == (int)ErrorType.OK)
+                if (error_code == (int)ErrorType.None)
                 {
                     itemMachine.execute(petUseItem[index], petData);
                     continue;
@@ -271,7 +271,7 @@ public class PlayerItemService : InstanceService<PlayerItemService>
         //升星
         if (petUseItemResult.is_upgrade_star)
         {
-            if (petUseItemResult.upgrade_star_error == (int)ErrorType.OK)
+            if (petUseItemResult.upgrade_star_error == (int)ErrorType.None)
             {
                 if (petData != null)
                 {

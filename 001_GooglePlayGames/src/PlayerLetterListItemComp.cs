@@ -68,7 +68,7 @@ public class PlayerLetterListItemComp : CyterixComponent
             string itemName = string.Empty;
             // The reward is looked up only for letters that carry one; itemName stays empty
             // otherwise, which makes GetLetttleKeynote return an empty string.
-            if (playLetter.reward_type != (int)ItemType.None)
+            if (playLetter.reward_type != (int)ItemType.none)
             {
                 rewardItem = InstanceService<RewardService>.Instance.GetRewardInfo((ItemType)mPlayerLetterRow.reward_type, mPlayerLetterRow.reward_id);
                 if (rewardItem != null)
@@ -225,12 +225,12 @@ public class PlayerLetterListItemComp : CyterixComponent
     private void SetRewardIcon()
     {
         IItem rewardInfo = InstanceService<RewardService>.Instance.GetRewardInfo((ItemType)mPlayerLetterRow.reward_type, mPlayerLetterRow.reward_id);
-        if (mPlayerLetterRow.reward_type == (int)ItemType.None)
+        if (mPlayerLetterRow.reward_type == (int)ItemType.none)
         {
             mLettleRewardItemUI.TriggerGuiEvent("LettleReward_GM_Icon_Event", 1, true);
             mIconManage.CloseIcon();
         }
-        else if (mPlayerLetterRow.reward_type == (int)ItemType.Pet)
+        else if (mPlayerLetterRow.reward_type == (int)ItemType.pet)
         {
             // Icon setup errors are logged and swallowed so one bad reward row cannot break the
             // list refresh.
@@ -287,13 +287,13 @@ public class PlayerLetterListItemComp : CyterixComponent
                 default:
                     // A reward letter is refused before the claim request when the pet list or the
                     // target resource is already at its limit.
-                    if (mPlayerLetterRow.reward_type == (int)ItemType.Pet && InstanceService<PlayerPetService>.Instance.IsPlayerPetLimit())
+                    if (mPlayerLetterRow.reward_type == (int)ItemType.pet && InstanceService<PlayerPetService>.Instance.IsPlayerPetLimit())
                     {
                         InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50201), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
                         return;
                     }
 
-                    if (mPlayerLetterRow.reward_type == (int)ItemType.Resource && InstanceService<ResourceService>.Instance.IsResourceReachMax((ResourceType)mPlayerLetterRow.reward_id, mPlayerLetterRow.reward_count))
+                    if (mPlayerLetterRow.reward_type == (int)ItemType.resource && InstanceService<ResourceService>.Instance.IsResourceReachMax((ResourceType)mPlayerLetterRow.reward_id, mPlayerLetterRow.reward_count))
                     {
                         resource.row resourceRow = InstanceService<ResourceService>.Instance.GetResource(mPlayerLetterRow.reward_id);
                         InstanceService<GameMessageBox>.Instance.Show(string.Format(Singleton<TextService>.Instance.GetText(TextConfig.ReachLimit), resourceRow.Text),
@@ -303,7 +303,7 @@ public class PlayerLetterListItemComp : CyterixComponent
 
                     switch ((ItemType)mPlayerLetterRow.reward_type)
                     {
-                        case ItemType.Pet:
+                        case ItemType.pet:
                             if (InstanceService<PlayerPetService>.Instance.IsPlayerPetLimit())
                             {
                                 InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50201),
@@ -312,7 +312,7 @@ public class PlayerLetterListItemComp : CyterixComponent
                             }
 
                             break;
-                        case ItemType.Resource:
+                        case ItemType.resource:
                             if (InstanceService<ResourceService>.Instance.IsResourceReachMax((ResourceType)mPlayerLetterRow.reward_id, mPlayerLetterRow.reward_count))
                             {
                                 resource.row resourceRow = InstanceService<ResourceService>.Instance.GetResource(mPlayerLetterRow.reward_id);

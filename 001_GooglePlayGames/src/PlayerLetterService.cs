@@ -3,7 +3,6 @@ using System;
 using System.Linq;
 using Cyterix;
 using CyterixSTL;
-using CyterixConvert = CyterixUnity.CyterixConvert;
 
 public class PlayerLetterService : InstanceService<PlayerLetterService>
 {

@@ -91,7 +91,7 @@ public class PlayerLetterUIComp : CyterixComponent
         {
             if (letterList[i].letter_type != player_letter.row.LetterType.announce)
             {
-                if (letterList[i].reward_type == (int)ItemType.Pet)
+                if (letterList[i].reward_type == (int)ItemType.pet)
                 {
                     if ((InstanceService<PlayerPetService>.Instance.IsPlayerPetLimit()) == false)
                     {

@@ -1055,7 +1055,7 @@ public class PlayerPetService : InstanceService<PlayerPetService>
             return;
         }
         ErrorType errorType = srcPet.IsCanResetReinforce();
-        if (errorType != ErrorType.Null)
+        if (errorType != ErrorType.None)
         {
             InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr((int)errorType), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
             return;

@@ -9,5 +9,6 @@ public enum ReinforceType
     matk,
     def,
     spd,
-    all
+    all,
+    artifact
 }

@@ -30,12 +30,12 @@ class ResourceService : Cyterix.InstanceService<ResourceService>
 		if (count >= maxCount)
 		{			
 			status = 0;
-			text.Text = NameConvention.GetResourceValue(ItemType.resource, (int)type, maxCount);
+			text.Text = NameConvention.GetResourceValue((int)ItemType.resource, (int)type, maxCount);
 		}
 		else
 		{
 			status = 1;
-			text.Text = NameConvention.GetResourceValue(ItemType.resource, (int)type, count);
+			text.Text = NameConvention.GetResourceValue((int)ItemType.resource, (int)type, count);
 		}
 		text.PlayEffectAnimation((GuiState)(12 + status));
 	}

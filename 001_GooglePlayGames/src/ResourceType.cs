@@ -17,5 +17,12 @@ public enum ResourceType
     gashapon_ticket,
     normal_free_gashapon,
     advance_free_gashapon,
-    skill_point
+    skill_point,
+    // Resources named by NameConvention.GetResourceValue that this game has no column for.
+    LuckySouls,
+    SilverCoin,
+    Food,
+    Exp,
+    RankingPoint,
+    Candy
 }

@@ -3,6 +3,8 @@ using UnityEngine;
 
 public class SmartFoxService : Cyterix.SmartFoxService
 {
+    public const int MINUTE_SECOND = 60;
+
     public static Type GetType( string type )
     {
         return Type.GetType( type );

@@ -191,6 +191,8 @@ public class SortButtonComp : CyterixComponent
     }
 }
 
+// The same six comparers stand in PetComparer.cs, which callers use; this set (current stats, Rare) stays in its own namespace.
+namespace SortButtonComparers {
 public class AtkComparer : PetComparer
 {
     public static readonly AtkComparer Instance = new AtkComparer();
@@ -298,6 +300,7 @@ public class RankComparer : PetComparer
 
     public RankComparer()
     { }
+}
 }
 
 public class StarComparer : PetComparer

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using CyterixSTL;
 using Cyterix;
+using static Cyterix.TableService;
 
 /// <summary>
 /// Singleton service that caches the player's missions per place and per area. It talks to the
@@ -743,7 +744,7 @@ public class StageService : InstanceService<StageService>
 
         if (!MissionEventService.Instance.IsNeedChangeScene(mCurrentPlayerMission.MissionRow) && isTeachMission)
         {
-            GameMessageBox.Instance.Show(GameMessage.TeachWaiting, GameMessageBox.Type.none, 0);
+            GameMessageBox.Instance.Show(GameMessage.TeachWaiting, GameMessageBox.Type.none, 0f);
         }
 
         var request = new StartMissionRequest();

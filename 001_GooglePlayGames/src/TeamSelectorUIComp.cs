@@ -1054,7 +1054,7 @@ public class TeamSelectorUIComp : AdvanceComponent
         // opens are immediate.
         if (mMonsterListPanel == null)
         {
-            InstanceService<GameMessageBox>.Instance.Show(GameMessage.Waiting, GameMessageBox.Type.none, 0);
+            InstanceService<GameMessageBox>.Instance.Show(GameMessage.Waiting, GameMessageBox.Type.none, 0f);
             DelayMethod(_OpenMonsterList, 0.1f);
         }
         else

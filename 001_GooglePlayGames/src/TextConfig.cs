@@ -253,4 +253,21 @@ public class TextConfig
     public const int Acc_Lock = 70001;
     public const int Connection_ReLogining = 70002;
     public const int Connection_Try_ReLogin = 70003;
+    // Prompts of VipService, PlayerPetService and the skill upgrade: the same text as the
+    // constant named beside it where one exists, else the free id next to its neighbours.
+    public const int BuyActionPoint = CostGemGainAp;
+    public const int BuyArenaTicket = CostGemGainAt;
+    public const int GemNotEnough = GemNotEnoughAndGoGemStore;
+    public const int Not_enough_Gem_for_Pet_Reinforce = GemNotEnoughAndGoGemStore;
+    public const int Not_Enough_Gold_For_No_Transform_Stage_3 = CoinNotEnough;
+    public const int CanNotUpSkillNoCoin = CoinNotEnough;
+    public const int ReachLimitWarning = 50202;
+    public const int ReachMaxiumPurchasedChallengeTimes = ReachedEliteMaximumNumberOfPurchases;
+    public const int ReachMaxiumPurchasedChallengeTimesByNoVip = NoneVIP_ReachedMaximumNumberOfPurchases;
+    public const int CanNotOpenFunctionAndShowLevel = 50102;
+    public const int ResetChallengeNumber = 50461;
+    public const int BuyEliteTrialChallengeNumber = 50462;
+    public const int ReachMaxiumPurchasedChallengeTimesByVip = 50466;
+    public const int ContinuityRaidsBuyRight = 50467;
+    public const int ReachLimitWarningAndNoVip = 50562;
 }

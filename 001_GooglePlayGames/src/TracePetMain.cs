@@ -1,5 +1,4 @@
 using System.Collections;
-using Aperture;
 using Cyterix;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Cyterix;
-using Aperture;
 using CyterixSTL;
 using System;
 

@@ -1,6 +1,14 @@
 using System;
 
 public class iap : Cyterix.TableService.Table {
+    /// <summary>
+    /// What row.function makes a purchase do besides the currency.
+    /// </summary>
+    public enum FunctionType {
+        None = 0,
+        MonthlyCard = 1,
+    }
+
     public class row : Cyterix.TableService.TableRow, ISaleItem {
 
         public int id = EmptyIndex;

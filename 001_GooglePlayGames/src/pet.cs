@@ -27,7 +27,7 @@ public class pet : Table
 		public int comment = 0;						//怪物介紹
 		public int skill_group_id = 0;
 		public Element element;						//屬性 
-		public Race race = Race.unknown;						//種族
+		public Race race = Race.none;						//種族
 		public int atk_skill_id = 0;
 		public int magic_skill_id = 0;
 		public int buff_skill_id = 0;

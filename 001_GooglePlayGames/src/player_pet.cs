@@ -8,6 +8,11 @@ using static Cyterix.TableService;
 /// </summary>
 public class player_pet : Table
 {
+    public override TableRow CreateTableRow()
+    {
+        return new row();
+    }
+
     public class row : TableRow
     {
         public int id = -1;

@@ -33,7 +33,11 @@ public class shop_store : Table
         LimitA,
         LimitB,
         Coin,
-        Ap
+        Ap,
+        // The world map's shops: the item shop, and the two limited-time stores.
+        black_magic_item_store = Normal,
+        SecondHandStore = LimitA,
+        BlackMarket = LimitB,
     }
 
     //===============================

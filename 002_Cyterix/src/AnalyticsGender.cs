@@ -8,5 +8,6 @@ public enum AnalyticsGender
     /// <summary>
     /// The fallback used when a player's gender is not known.
     /// </summary>
-    Unknow
+    Unknow,
+    male = Male
 }

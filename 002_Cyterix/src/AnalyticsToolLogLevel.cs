@@ -7,4 +7,5 @@ public enum AnalyticsToolLogLevel
     Normal,
     Warning,
     Error,
+    Info = Normal,
 }

@@ -21,18 +21,131 @@ public class CyterixDebug {
 		Login,					// Login
 		LoginDuplicate,			// LoginDuplicate
 		PlayerLocked,			// PlayerLocked
+		// Labels the game's callers use; Log only prints the name.
+		All,
+		Always,
+		Animation,
+		BATTLE,
+		BATTLE_PET_COMP,
+		BUFF,
+		Base,
+		Battle,
+		BattleSceneSystem,
+		CYTERIX,
+		Combat,
+		Common,
+		Comp,
+		Custom,
+		Cutscene,
+		Cutscne_Action,
+		Cyterix,
+		CyterixComponent,
+		DEAL_MSG,
+		DEFAULT,
+		ERROR,
+		ETC,
+		EXCEPTION,
+		EntireStage,
+		GAME_LOGIC,
+		GUI,
+		GameLogic,
+		GooglePlay,
+		HREF_OLD_WARNING,
+		INVITE,
+		ITEM,
+		Logic,
+		LogicSystem,
+		MenuService,
+		Miscellaneous,
+		NETWORK,
+		NetworkService,
+		NpcPetService,
+		OTHER,
+		Other,
+		PROCEDURE,
+		PVE_Battle,
+		PetLogic,
+		Player,
+		ResourceGroup,
+		STL,
+		Script,
+		Service,
+		Sound,
+		Stage,
+		TAB_TEST_REWARD,
+		TAB_TEST_USE_ITEM,
+		TYPE_SYSTEM,
+		TeachService,
+		Test,
+		USER_INTERFACE,
+		Update,
+		_Default,
+		all,
+		client_feedback,
+		error,
+		scripts,
+		warning,
+		UNITY,
+		GAME,
 	}
 
 	public enum Level
 	{
 		Normal,
 		Warning,
-		Error
+		Error,
+
+		// Other names the callers use, each one of the three levels above.
+		Info = Normal,
+		INFO = Normal,
+		info = Normal,
+		Information = Normal,
+		INFORMATION = Normal,
+		Log = Normal,
+		LOG = Normal,
+		log = Normal,
+		DEBUG = Normal,
+		Debug = Normal,
+		MESSAGE = Normal,
+		normal = Normal,
+		L0 = Normal,
+		Low = Normal,
+		Less = Normal,
+		Light = Normal,
+		Min = Normal,
+		T = Normal,
+		AUTO = Normal,
+		Assist = Normal,
+		Release = Normal,
+		CertainOne = Normal,
+		Warn = Warning,
+		Warring = Warning,
+		WARNING = Warning,
+		warning = Warning,
+		High = Warning,
+		HIGH = Warning,
+		Important = Warning,
+		Assert = Warning,
+		ERROR = Error,
+		error = Error,
+		Critical = Error,
+		Fatal = Error,
+		Exception = Error,
+		Fail = Error,
+		Highest = Error,
 	}
 
 	public static void Log(CyterixDebug.Type type,CyterixDebug.Level level, object message,string logToFileType=null,
 	                       bool logToServer=true,bool focePrint=false ){
 		Log (type.ToString(), level, message, logToFileType,logToServer,focePrint);
+	}
+
+	public static void Log(object message){
+		Log (Type.Info, Level.Normal, message);
+	}
+
+	public static void Log(CyterixDebug.Type type, object message){
+		Log (type, Level.Normal, message);
 	}
 
 	public static void Log(string type,CyterixDebug.Level level, object message,string logToFileType=null,

@@ -417,7 +417,7 @@ using System.Linq;
             /// <summary>
             /// return all keys
             /// </summary>
-            public IEnumerable Keys
+            public System.Collections.Generic.IEnumerable<TKey> Keys
             {
                 get
                 {

@@ -2,6 +2,8 @@ using System;
 using System.Collections;
 using UnityEngine;
 using CyterixSTL;
+using Hashtable = System.Collections.Hashtable;
+using ArrayList = System.Collections.ArrayList;
 using CyterixJson;
 
 /// <summary>
@@ -62,7 +64,8 @@ public class MobileSdkPlugin
 
     public enum SocialType
     {
-        None, FaceBook, Sina, Twitter, Google
+        None, FaceBook, Sina, Twitter, Google,
+        Facebook = FaceBook
     };
 
     public static OnAdActionResultFunPtr OnTapjoyActionResultHandle;
@@ -559,7 +562,9 @@ public class MobileSdkPlugin
         SKPaymentTransactionStatePurchasing,
         SKPaymentTransactionStatePurchased,
         SKPaymentTransactionStateFailed,
-        SKPaymentTransactionStateRestored
+        SKPaymentTransactionStateRestored,
+        // No result from the market yet.
+        SKPaymentTransactionStateUnKnow
     }
 
     private static string mAndroidJavaClassName = "com.unity3d.player.UnityPlayer";

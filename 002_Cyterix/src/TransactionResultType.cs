@@ -5,5 +5,9 @@ public enum TransactionResultType
 {
     none = 0,
     success,
-    fail
+    fail,
+    // Other names the callers use for success.
+    SUCCESS = success,
+    Success = success,
+    Trans_Successed = success
 }

@@ -6,6 +6,15 @@ using static Cyterix.TableService;
 
 public class game_world_server : Table
 {
+  /// <summary>
+  /// A server row's state: open to players, or down for maintenance.
+  /// </summary>
+  public enum State
+  {
+    Normal = 0,
+    Maintain = 1,
+  }
+
   public class row : TableRow
   {
     public int id;

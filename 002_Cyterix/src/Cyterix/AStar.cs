@@ -4,6 +4,7 @@ namespace Cyterix
 {
     using System.Collections;
 	using CyterixSTL;
+	using Hashtable = System.Collections.Hashtable;
 
 	public class AStar
 	{

@@ -8,5 +8,16 @@ namespace Cyterix
         InitGame,
         Login,
         Dynamic,
+
+        // Bundles the game names directly; appended, so the values above keep their numbers.
+        none,
+        Common,
+        Game,
+        Resource,
+        PET,
+        AssetBundle,
+        base_asset_bundle,
+        Temp,
+        DefaultAssetBundle,
     }
 }

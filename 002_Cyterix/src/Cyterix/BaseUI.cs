@@ -1005,6 +1005,18 @@ namespace Cyterix
             guiEvent.SetParentUI(this);
             mGuiEvents.Add(guiEvent.Name, guiEvent);
         }
+        /// <summary>
+        /// Trigger ids of a UI's visible event: 1 opens it, 2 closes it.
+        /// </summary>
+        public enum ButtonEffect
+        {
+            OpenUI = 1,
+            CloseUI = 2,
+        }
+        public BaseUI TriggerGuiEvent(string eventName, GuiState state, bool isUseComponent = true)
+        {
+            return TriggerGuiEvent(eventName, (int)state, isUseComponent);
+        }
         public BaseUI TriggerGuiEvent(string eventName , int idx, bool isUseComponent = true )
         {
             GuiEvent guiEvent = GetGuiEvent(eventName);

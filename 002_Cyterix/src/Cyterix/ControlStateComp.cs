@@ -14,6 +14,16 @@ namespace Cyterix
 		}
 
 		/// <summary>
+		/// The state indexes a viewer switches between with ChangeActionType.
+		/// </summary>
+		public enum ActionType : int
+		{
+			Idle,
+			Standby,
+			Active
+		}
+
+		/// <summary>
 		/// 狀態名稱,對應動畫、特效與轉變
 		/// </summary>
 		/// <example>private enum State:int{ idle, active, attack, ...}</example>

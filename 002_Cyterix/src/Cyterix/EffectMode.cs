@@ -10,5 +10,7 @@ namespace Cyterix
         frameAnim,
         uvAnim,
         audio,
+        // Sets the properties when the state starts: a transform animation of no duration.
+        Start = transAnim,
     }
 }

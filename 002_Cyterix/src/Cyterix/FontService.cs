@@ -12,6 +12,7 @@ namespace Cyterix
             jp,//日文
             ko,//韩文
             th,//泰文
+            English = en,
         }
 
         /// <summary>

@@ -21,6 +21,11 @@ namespace Cyterix
 
         }
 
+        public GameObject CreateFx( string fxName, string prefabName )
+        {
+            return this.CreateFx( fxName, prefabName, Vector3.zero );
+        }
+
         public GameObject CreateFx( string fxName, string prefabName, Vector3 pos )
         {
             return this.CreateFx( fxName, prefabName, null, pos, Vector3.forward, 0.0f, 0.0f );

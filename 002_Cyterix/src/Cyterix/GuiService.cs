@@ -832,7 +832,12 @@ namespace Cyterix
             }
             mGuiEvents.Add(guiEvent.Name, guiEvent);
         }
-        public BaseUI TriggerGuiEvent(string eventName, int idx, bool isUseComponent = true)
+        public BaseUI TriggerGuiEvent(string eventName, GuiState state, bool isUseComponent = true)
+        {
+            return TriggerGuiEvent(eventName, (int)state, isUseComponent);
+        }
+
+        public BaseUI TriggerGuiEvent(string eventName, int idx = 0, bool isUseComponent = true)
         {
             GuiEvent findEvent = GetGuiEvent(eventName);
             if (findEvent != null)

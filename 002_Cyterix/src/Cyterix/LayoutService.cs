@@ -27,18 +27,23 @@ namespace Cyterix
             LoadLayout(filename, null, null, true, useComponent, GuiLayer.InGame);
         }
 
-        public void LoadLayout(string filename)
+        public BaseUI LoadLayout(string filename)
         {
-            LoadLayout(filename, null);
+            return LoadLayout(filename, null);
         }
 
-        public void LoadLayout(string filename, BaseUI parent)
+        public BaseUI LoadLayout(string filename, BaseUI parent)
+        {
+            return LoadLayout(filename, parent, null);
+        }
+
+        public BaseUI LoadLayout(string filename, BaseUI parent, string rootName)
         {
             GuiLayer layer = GuiLayer.InGame;
             if (parent != null)
                 layer = parent.GuiLayer;
 
-            LoadLayout(filename, parent, null, layer);
+            return LoadLayout(filename, parent, rootName, layer);
         }
 
         public BaseUI LoadLayout(string filename, BaseUI parent, string rootName, GuiLayer layer)

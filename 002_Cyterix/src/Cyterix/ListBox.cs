@@ -137,15 +137,15 @@ namespace Cyterix
         /// <summary>
         /// 每个面板在列表中的坐标
         /// </summary>
-        List<Vector2> mPanelPositions = new List<Vector2>();
+        CyterixSTL.List<Vector2> mPanelPositions = new CyterixSTL.List<Vector2>();
         /// <summary>
         /// 每个面板在列表中的缩放
         /// </summary>
-        List<Vector2> mPanelScales = new List<Vector2>();
+        CyterixSTL.List<Vector2> mPanelScales = new CyterixSTL.List<Vector2>();
         /// <summary>
         /// 每个面板在列表中是否可见
         /// </summary>
-        List<bool> mPanelIsVisibles = new List<bool>();
+        CyterixSTL.List<bool> mPanelIsVisibles = new CyterixSTL.List<bool>();
         /// <summary>
         /// 是否即将与初始面板对齐
         /// </summary>
@@ -406,6 +406,8 @@ namespace Cyterix
             None = -1,
             Previous,
             Next,
+            // Past the last button: no button of its own.
+            Max,
         }
 
         /// <summary>
@@ -652,6 +654,13 @@ namespace Cyterix
         {
             get { return mItemLayoutFile; }
             set { mItemLayoutFile = value; }
+        }
+        /// <summary>
+        /// True while the list is dragged past the press or still sliding after a drag.
+        /// </summary>
+        public bool IsMovingNow
+        {
+            get { return mIsMove || mSlideForceRate != 0; }
         }
         /// <summary>
 		/// 是否是可聚焦列表

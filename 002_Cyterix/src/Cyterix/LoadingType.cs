@@ -33,5 +33,71 @@ namespace Cyterix
         Wait,
 
         #endregion
+
+        #region Game
+
+        // The loading screens the game shows, each described by its own name.
+
+        [CyterixConvert.Description("TopProgress")]
+        TopProgress,
+
+        [CyterixConvert.Description("Progress")]
+        Progress,
+
+        [CyterixConvert.Description("Loading")]
+        Loading,
+
+        [CyterixConvert.Description("Circle")]
+        Circle,
+
+        [CyterixConvert.Description("Self")]
+        Self,
+
+        [CyterixConvert.Description("MsgBox")]
+        MsgBox,
+
+        [CyterixConvert.Description("Screen")]
+        Screen,
+
+        [CyterixConvert.Description("InOrOutAnimation")]
+        InOrOutAnimation,
+
+        [CyterixConvert.Description("level_scene")]
+        level_scene,
+
+        [CyterixConvert.Description("PUBLIC")]
+        PUBLIC,
+
+        [CyterixConvert.Description("Image")]
+        Image,
+
+        [CyterixConvert.Description("BlackLoading")]
+        BlackLoading,
+
+        [CyterixConvert.Description("Normal")]
+        Normal,
+
+        [CyterixConvert.Description("Long")]
+        Long,
+
+        [CyterixConvert.Description("Short")]
+        Short,
+
+        [CyterixConvert.Description("BackgroundAndCircle")]
+        BackgroundAndCircle,
+
+        [CyterixConvert.Description("FullScreen")]
+        FullScreen,
+
+        [CyterixConvert.Description("Mini")]
+        Mini,
+
+        [CyterixConvert.Description("Dot")]
+        Dot,
+
+        [CyterixConvert.Description("Battle")]
+        Battle,
+
+        #endregion
     }
 }

@@ -150,5 +150,22 @@ namespace Cyterix
         /// This is the last member; append new message types after it to keep existing numbers.
         /// </summary>
         EVENT_LOG_TO_SERVER,
+
+        /// <summary>
+        /// Other names the game's handlers use for the events above; each equals the event its
+        /// handler receives, so no new number is taken.
+        /// </summary>
+        NULL = NONE,
+        LOGIN = EVENT_LOGIN,
+        AccountLogin = EVENT_LOGIN,
+        LOGIN_END = EVENT_LOGIN_END,
+        PlynetAccountLogin = EVENT_LOGIN_END,
+        EVENT_LOGIN_SERVER_END = EVENT_LOGIN_END,
+        CONNECTION = EVENT_ON_CONNECTION,
+        CONNECTION_LOST = EVENT_ON_CONNECTION_LOST,
+        OnDisconnection = EVENT_ON_CONNECTION_LOST,
+        ACCESS_ERROR = EVENT_ACCESS_ERROR,
+        SELECT_SERVER_RESPONSE = EVENT_PLAYER_SELECT_GAME_SERVER,
+        FORCE_LOGOUT = EVENT_ON_FORCE_LOGOUT,
     }
 }

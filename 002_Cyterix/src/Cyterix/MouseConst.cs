@@ -8,6 +8,8 @@ namespace Cyterix
         L_Button = 0,
         R_Button,
         M_Button,
+        Left = L_Button,
+        LeftButton = L_Button,
     }
 }
 
@@ -22,5 +24,9 @@ namespace Cyterix
         MouseDown,
         MousePress,
         MouseRelease,
+        Down = MouseDown,
+        Hold = MousePress,
+        Release = MouseRelease,
+        Up = MouseRelease,
     }
 }

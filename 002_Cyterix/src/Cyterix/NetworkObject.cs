@@ -166,7 +166,7 @@ namespace Cyterix
             }
             else if ( mJoObject != null )
             {
-                return mJoObject.Keys;
+                return ((IDictionary)mJoObject).Keys;
             }
             return null;
         }

@@ -7,6 +7,8 @@ using CyterixJson;
 using System.Security.Cryptography;
 using System.IO;
 using CyterixSTL;
+using Hashtable = System.Collections.Hashtable;
+using ArrayList = System.Collections.ArrayList;
 
 namespace Cyterix
 {
@@ -119,6 +121,31 @@ namespace Cyterix
             Text,
             Layout,
             Fx,
+            // The groups the game's resource configs name.
+            Scene,
+            SCENE,
+            common,
+            Package,
+            ANIM,
+            GameCommon,
+            StorySceneTable,
+            Gui,
+            GuiSharedResource,
+            GENERAL_AVATAR_TEXTURE,
+            PetTextures,
+            FIXED_BG,
+            GameUpdate,
+            RE_Prefab,
+            bgm,
+            Gug_Common,
+            None,
+            AudioFile,
+            Other,
+            NONE,
+            UIPet,
+            pet,
+            CardAsset,
+            Fx_Card_Reward,
         }
 
         public enum ResourceType
@@ -1329,6 +1356,46 @@ namespace Cyterix
             {
                 return mIsDestroyed;
             }
+        }
+
+        /// <summary>
+        /// As above, for an asset kept in a bundle of another name: that bundle is fetched first
+        /// when the asset is not loaded yet.
+        /// </summary>
+        public IEnumerator LoadResourceFromUrl(string assetBundleType, ResourceGroup group, string file, string version, OnLoadResourceFromUrlFunPtr callback, string assetBundleName)
+        {
+            if (!string.IsNullOrEmpty(assetBundleName) && !string.IsNullOrEmpty(file) && LoadResource(group, file, assetBundleType, false) == null)
+                yield return StartCoroutine(LoadAssetBundle(assetBundleType, group, string.Format("{0}.unity3d", assetBundleName), version));
+            yield return StartCoroutine(LoadResourceFromUrl(assetBundleType, group, file, version, callback));
+        }
+
+        /// <summary>
+        /// The asset if it is already at hand (in Resources or a loaded bundle), without a
+        /// download; null otherwise.
+        /// </summary>
+        public UnityEngine.Object GetLoadedResource(ResourceGroup group, string file, string assetBundleType = null)
+        {
+            return LoadResource(group, file, assetBundleType, false);
+        }
+
+        /// <summary>
+        /// Looks the asset up on the next frame and hands the result, null when it is not at hand,
+        /// to the callback with the group and file. With isAnyGroup, a miss in the group is looked
+        /// up in the bundle named assetBundleName.
+        /// </summary>
+        public void LoadResourceAsync(ResourceGroup group, string file, OnLoadResourceFromUrlFunPtr callback, string assetBundleType, string assetBundleName, bool isAnyGroup)
+        {
+            StartCoroutine(WaitLoadResourceAsync(group, file, callback, assetBundleType, assetBundleName, isAnyGroup));
+        }
+
+        private IEnumerator WaitLoadResourceAsync(ResourceGroup group, string file, OnLoadResourceFromUrlFunPtr callback, string assetBundleType, string assetBundleName, bool isAnyGroup)
+        {
+            yield return null;
+            UnityEngine.Object res = LoadResource(group, file, assetBundleType, false);
+            if (res == null && isAnyGroup && !string.IsNullOrEmpty(assetBundleName))
+                res = LoadResourceByAssetBundleStatus(group, assetBundleName, file, assetBundleType);
+            if (callback != null)
+                callback(res, group, file);
         }
 
         public UnityEngine.Object LoadResource(ResourceGroup group, string file, string assetBundleType = null, bool showLog = true)

@@ -66,7 +66,10 @@ namespace Cyterix
         /// <summary>
         /// Value 12; placed in the lobby region but carries a logout state.
         /// </summary>
-        ON_FORCE_LOGOUT
+        ON_FORCE_LOGOUT,
         #endregion
+
+        // Disconnected because the client must be updated first.
+        APP_UPDATE
     }
 }

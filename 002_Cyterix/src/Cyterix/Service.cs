@@ -17,6 +17,12 @@ namespace Cyterix {
         private static int[] mStartIndex = { 0, 0, 0, 0 };
         private int mCurrentIndex = 0;
 
+        /// <summary>
+        /// The running service of each concrete type, so that InstanceService of a game subclass
+        /// (which never wakes as itself) serves the object its base woke with.
+        /// </summary>
+        protected static System.Collections.Generic.Dictionary<Type, object> mRunning = new System.Collections.Generic.Dictionary<Type, object>();
+
         public static bool IsStartEnd {
             get {
                 bool result = true;
@@ -235,6 +241,8 @@ namespace Cyterix {
         private static T mInstance;
         public static T Instance {
             get {
+                if (mInstance == null && mRunning.ContainsKey(typeof(T)))
+                    return (T)mRunning[typeof(T)];
                 if (mInstance == null)
                     CyterixDebug.Log(CyterixDebug.Type.System, CyterixDebug.Level.Error, typeof(T) + "'s Instance is NULL");
 
@@ -248,11 +256,16 @@ namespace Cyterix {
 
             // The most recent Awake always takes the instance, even when a duplicate was reported.
             mInstance = (T)(object)this;
+            mRunning[GetType()] = this;
             base.Awake();
         }
 
+        public static T GetInstance() {
+            return Instance;
+        }
+
         public static bool IsNull() {
-            return mInstance == null;
+            return mInstance == null && !mRunning.ContainsKey(typeof(T));
         }
 
         protected override void _OnDestroy() {
@@ -260,10 +273,12 @@ namespace Cyterix {
             // Clears the static instance, so Instance stays null until another service of this
             // type wakes.
             mInstance = null;
+            mRunning.Remove(GetType());
         }
 
         protected void CleanInstance() {
             mInstance = null;
+            mRunning.Remove(GetType());
         }
 
         public new void BackendInit() {
@@ -271,6 +286,7 @@ namespace Cyterix {
                 CyterixDebug.Log(CyterixDebug.Type.System, CyterixDebug.Level.Error, this.GetType() + " is exist.");
 
             mInstance = (T)(object)this;
+            mRunning[GetType()] = this;
             base.BackendInit();
         }
     }

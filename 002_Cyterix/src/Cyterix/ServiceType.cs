@@ -14,5 +14,21 @@ namespace Cyterix
 		Service_02,
 		//메인(오브젝트 수동 등록전까지는 이 서비스를 변경시키면 안됩니다.)
 		Service_Main,
+
+		// Other names for the four categories: the tag is read back with ToEnum, so each name
+		// lands in the category of the value it equals. Only System (= Singleton) persists.
+		System = Singleton,
+		GLOBAL = Singleton,
+		AlwaysExist = Singleton,
+		PROJECT_PUBLIC = Service_01,
+		PROJECT_GAME = Service_01,
+		PROJECT_SCENE = Service_02,
+		Publish = Service_Main,
+		ChildrenSceneRoot = Service_Main,
+		Layout = Service_Main,
+		Action = Service_Main,
+		Behavier = Service_Main,
+		Scene = Service_Main,
+		MainService = Service_Main,
 	}
 }

@@ -90,7 +90,8 @@ namespace Cyterix
         public float _DelaySendSecond = -1;
 
 
-        public enum MessageFormatType{ XML, JSON }
+        public enum MessageFormatType{ XML, JSON, AMF }
+        public const int MINUTE_SECOND = 60;
         public static MessageFormatType MessageFormat {
             get{ return MessageFormatType.JSON;}
         }

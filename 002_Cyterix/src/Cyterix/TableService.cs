@@ -714,13 +714,21 @@ namespace Cyterix
                 none = 0,
                 auto = 1,
                 half_auto = 2,
-                dynamic = 3
+                dynamic = 3,
+                // Static tables are read by LoadTables at login; player tables get their rows
+                // from the login data; the others are loaded when they are needed.
+                REALTIME_GET_CLIENT = auto,
+                SET_DATA_WHEN_LOGIN = half_auto,
+                REALTIME_GET_SERVER = dynamic
             }
 
             public enum AssetType
             {
                 NetworkObject = 0,
-                TextAsset = 1
+                TextAsset = 1,
+                USE_TABLE_FILE_NAME = NetworkObject,
+                USE_UNITY_ASSETS = TextAsset,
+                Url
             }
 
             private AssetType mAssetType;

@@ -387,7 +387,7 @@ namespace Cyterix
 			}
 		}
 		
-		public void BackgroundMusicChangeClip(string soundName, bool isUrlSound)
+		public void BackgroundMusicChangeClip(string soundName, bool isUrlSound = false)
 		{
 			if(mBackgroundMusic != null)
 			{
@@ -427,7 +427,7 @@ namespace Cyterix
 			}
 		}
 		
-		public void PlayOnce(string soundName, bool isUrlSound)
+		public void PlayOnce(string soundName, bool isUrlSound = false)
 		{	
 			PlayOnce(soundName, isUrlSound, 1.0f);
 		}
@@ -450,7 +450,7 @@ namespace Cyterix
 			}
 		}
 		
-		public IEnumerator PlayDelaySound(string soundName, float delayTime, bool isUrlSound)
+		public IEnumerator PlayDelaySound(string soundName, float delayTime, bool isUrlSound = false)
 		{	
 			if(mIsSoundOn)
 			{
@@ -484,7 +484,7 @@ namespace Cyterix
 			}
 		}
 		
-		public int PlayLoop(string name, string soundName, bool isUrlSound, float delayTime = 0f)
+		public int PlayLoop(string name, string soundName, bool isUrlSound = false, float delayTime = 0f)
 		{
 			// -1 means nothing was started because sound is off.
 			if(!mIsSoundOn) return -1;

@@ -41,5 +41,8 @@ namespace Cyterix
         /// Loading is index 23, still within Unity's 32-layer limit.
         /// </summary>
         Loading,
+        // Layers the game adds after Loading.
+        PetUIDisplay,
+        FirstBattleMesh,
     }
 }

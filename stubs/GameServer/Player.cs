@@ -1,0 +1,16 @@
+// Stands in for the game server's player database: one account's per-player tables, kept in memory.
+using System.Collections.Generic;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+    public class Player
+    {
+        public int AccountId;
+        public string Nick;
+        /// <summary>Set by SelectGameServer: the next zone login of this nick is the game server login.</summary>
+        public bool SelectedGameServer;
+        /// <summary>Table name to rows, each row its plain column values.</summary>
+        public Dictionary<string, List<JsonObject>> Tables = new Dictionary<string, List<JsonObject>>();
+    }
+}

@@ -1,0 +1,5 @@
+// Stand-in for UnityEngine.FontStyle (font styles).
+namespace UnityEngine
+{
+	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+}

@@ -1,0 +1,5 @@
+// Stand-in for UnityEngine.SendMessageOptions.
+namespace UnityEngine
+{
+	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+}

@@ -1,0 +1,5 @@
+// Stand-in for UnityEngine.WaitForEndOfFrame: a coroutine resumes at the end of the current frame.
+namespace UnityEngine
+{
+	public sealed class WaitForEndOfFrame : YieldInstruction { }
+}

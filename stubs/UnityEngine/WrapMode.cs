@@ -1,0 +1,5 @@
+// Stand-in for UnityEngine.WrapMode (how an animation behaves at its end).
+namespace UnityEngine
+{
+	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+}
