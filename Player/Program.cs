@@ -8,14 +8,14 @@ using UnityEngine;
 
 public static class Program
 {
-	// Each scene's objects: (object name, component type names). The scene files are not in the tree;
-	// these are the objects that the scenes' own code looks up.
+	// Each scene's objects: (object name, component type names, "Type.field=value" inspector settings).
+	// The scene files are not in the tree; these are the objects that the scenes' own code looks up.
 	static readonly Dictionary<string, string[][]> sScenes = new Dictionary<string, string[][]>
 	{
 		{ "Title", new[] {
 			new[] { "Main Camera", "Camera" },
 			new[] { "GameSettingComp", "GameSettingComp" },
-			new[] { "SingletonService", "SingletonService" },
+			new[] { "SingletonService", "SingletonService", "SingletonService._Language=en" },
 			new[] { "EssentialService", "EssentialService" },
 			new[] { "GameSingleton", "GameSingleton" },
 			new[] { "GameEssential", "GameEssential" },
@@ -64,12 +64,19 @@ public static class Program
 		{
 			GameObject go = new GameObject(o[0]);
 			if (o[0] == "Main Camera") go.tag = "MainCamera";
+			// Inactive while its components are added, so the inspector settings are in place before Awake.
+			go.SetActive(false);
 			for (int i = 1; i < o.Length; i++)
 			{
-				Type type = Type.GetType("UnityEngine." + o[i] + ", UnityEngine") ?? Type.GetType(o[i] + ", Game");
-				if (type == null) { Debug.LogError("Player: no component type " + o[i]); continue; }
-				go.AddComponent(type);
+				string[] setting = o[i].Split('=');
+				string typeName = setting[0].Split('.')[0];
+				Type type = Type.GetType("UnityEngine." + typeName + ", UnityEngine") ?? Type.GetType(typeName + ", Game");
+				if (type == null) { Debug.LogError("Player: no component type " + typeName); continue; }
+				if (setting.Length == 1) { go.AddComponent(type); continue; }
+				System.Reflection.FieldInfo field = type.GetField(setting[0].Substring(typeName.Length + 1));
+				field.SetValue(go.GetComponent(type), field.FieldType.IsEnum ? Enum.Parse(field.FieldType, setting[1]) : Convert.ChangeType(setting[1], field.FieldType));
 			}
+			go.SetActive(true);
 		}
 	}
 

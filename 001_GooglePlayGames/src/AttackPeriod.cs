@@ -31,9 +31,9 @@ public class AttackPeriod : BaseBattlePeriod
 
     void Fight()
     {
-        // Only attacks if still marked attacking and on the Self seat; otherwise it cancels.
+        // Only attacks if still marked attacking and on a front seat; otherwise it cancels.
         if (mFromPetComp.GetBattlePetEffectComp().IsAtking
-            && mFromPetComp.Seat == BattleSeat.Self)
+            && mFromPetComp.Seat == BattleSeat.Type.Front)
         {
             AtkData[][] atkData = mFromPetComp.OnFight(mTargetPetComps);
             InstanceService<BattleService>.Instance.AfterFight(mFromPetComp, mTargetPetComps, atkData);

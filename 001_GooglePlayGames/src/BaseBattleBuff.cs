@@ -15,7 +15,8 @@ public class BaseBattleBuff
         SpecialSkill,
         Equipment,
         ArenaOpponent,
-        ArenaWin
+        ArenaWin,
+        Cover
     }
     protected buff.row mBuffRow = null;
     protected buff_group.row mBuffGroupRow = null;
@@ -216,11 +217,11 @@ public class BaseBattleBuff
             return;
         }
         float argvDt = dt;
-        if (mBuffRow.TriggerType == buff.ActionType.time)
+        if (mBuffRow.TriggerType == buff.ActionType.update)
         {
             // Ticks for opponents wherever they stand, but for own fighters only in front, unless
             // a subclass always updates.
-            if (IsAlwaysUpdate() || (mBattlePetComp.Side == BattleSide.Self && mBattlePetComp.Seat == BattleSeat.Type.Fore) || (mBattlePetComp.Side == BattleSide.Opponent))
+            if (IsAlwaysUpdate() || (mBattlePetComp.Side == BattleSide.Self && mBattlePetComp.Seat == BattleSeat.Type.Front) || (mBattlePetComp.Side == BattleSide.Opponent))
             {
                 mTriggerTimer += dt;
                 // Fires once the tick timer reaches trigger_time plus any level bonus, then the
@@ -272,7 +273,7 @@ public class BaseBattleBuff
                     return mDestoryTime + (mBattleBuffCustomInfo.level_bonus == null ? 0 : mBattleBuffCustomInfo.level_bonus.destory_time);
                 }
             }
-            else if (mDurationTime > 0 && mBattlePetComp.Seat == BattleSeat.Type.Fore)
+            else if (mDurationTime > 0 && mBattlePetComp.Seat == BattleSeat.Type.Front)
             {
                 return mDurationTime + (mBattleBuffCustomInfo.level_bonus == null ? 0 : mBattleBuffCustomInfo.level_bonus.duration_time);
             }
@@ -285,7 +286,7 @@ public class BaseBattleBuff
             {
                 return mDestoryTime + (mBattleBuffCustomInfo.level_bonus == null ? 0 : mBattleBuffCustomInfo.level_bonus.destory_time);
             }
-            if (mDurationTime > 0 && mBattlePetComp.Seat == BattleSeat.Type.Fore)
+            if (mDurationTime > 0 && mBattlePetComp.Seat == BattleSeat.Type.Front)
             {
                 return mDurationTime + (mBattleBuffCustomInfo.level_bonus == null ? 0 : mBattleBuffCustomInfo.level_bonus.duration_time);
             }
@@ -305,7 +306,7 @@ public class BaseBattleBuff
         }
         if (mBuffRow.TriggerType == buff.ActionType.action)
         {
-            if ((mBattlePetComp.Side == BattleSide.Self && mBattlePetComp.Seat == BattleSeat.Type.Fore) || (mBattlePetComp.Side == BattleSide.Opponent))
+            if ((mBattlePetComp.Side == BattleSide.Self && mBattlePetComp.Seat == BattleSeat.Type.Front) || (mBattlePetComp.Side == BattleSide.Opponent))
             {
                 ActionExecute();
             }

@@ -291,7 +291,7 @@ public class BattleBuffList
         // be destroyed; every other case removes it.
         bool skipRemove = true;
 
-        if (BattleSide.Player == side && seatType == BattleSeat.Type.Back)
+        if (BattleSide.Self == side && seatType == BattleSeat.Type.Back)
         {
             if (null != mMostTimeDeBuff && false == mMostTimeDeBuff.IsReadyToDestory)
                 skipRemove = false;

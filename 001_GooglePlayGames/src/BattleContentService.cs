@@ -11,7 +11,7 @@ public class BattleContentService : InstanceService<BattleContentService>
     public delegate void OnStartBattleFunPtr(int battle_friend_id);
     public OnStartBattleFunPtr OnStartBattle;//要開始戰鬥的表現回傳
 
-    RegionalLevel mRegional = null;
+    RegionalLevel mRegional;
     float[] mAcceleratedRates;
     int mMaxAcceleratedIndex;
 

@@ -18,6 +18,6 @@ public class BattleConvert
     {
         // Self and Friend both map to the first cutscene player. Every other side maps to the
         // second.
-        return side == BattleSide.Self || side == BattleSide.Friend ? Action_ConnectObject.Player.First : Action_ConnectObject.Player.Second;
+        return side == BattleSide.Self || side == BattleSide.Friend ? Action_ConnectObject.Player.Self : Action_ConnectObject.Player.Enemy;
     }
 }

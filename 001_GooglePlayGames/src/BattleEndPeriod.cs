@@ -91,7 +91,7 @@ public class BattleEndPeriod : BaseBattlePeriod
             BattlePetEffectComp pet_EffectComp = pet.GetComponent<BattlePetEffectComp>();
             // The cutscene waits until no pet is playing its own cutscene and every pet is back at
             // its original UI seat.
-            if (pet_EffectComp.IsCutscenePlaying || pet_EffectComp.UISeat != BattlePetEffectComp.BattlePetUISeat.Origin)
+            if (pet_EffectComp.IsCutscenePlaying || pet_EffectComp.UISeat != BattleSeat.Type.Front)
             {
                 return;
             }

@@ -8,6 +8,8 @@ using CyterixSTL;
 /// </summary>
 public class BattleMainUIComp : AdvanceComponent
 {
+    // Event_SetUIVisible trigger indexes: All shows the whole battle UI, HeadBlood only the HP bars.
+    public enum ControlType { All = 1, HeadBlood = 3 }
     public delegate void OnBattleEndShowFinishFunPtr();
     public OnBattleEndShowFinishFunPtr OnBattleEndShowFinishHandle;
 
@@ -310,7 +312,7 @@ public class BattleMainUIComp : AdvanceComponent
     {
         // Opponents come through this event too and are filtered out here; only our side fills the
         // drag list.
-        if (petComp.Side == BattleSide.Our)
+        if (petComp.Side == BattleSide.Self)
             mListBoxDragController.UpdateData(petComp, ConvertSeatIdxToDragIdx(petComp.SeatIdx));
     }
 

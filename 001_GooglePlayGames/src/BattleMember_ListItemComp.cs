@@ -272,7 +272,7 @@ public class BattleMember_ListItemComp : AdvanceComponent
 
             // A pending click selection with no drag in progress is passed on to the list again
             // after the refresh.
-            if ((mDragData.isSelected) && (mDragData.itemState == DragItemState.none))
+            if ((mDragData.isSelected) && (mDragData.itemState == DragItemState.normal))
             {
                 ItemExecute();                
             }

@@ -1055,7 +1055,7 @@ public class BattlePetComp : Cyterix.AdvanceComponent
                 return new AtkData();
             }
 
-            if ((int)mAttackSkill.skill_row.atk_type == (int)skill.AtkType.physical)
+            if ((int)mAttackSkill.skill_row.atk_type == (int)skill.SkillATKType.normal)
             {
                 return GetDamage(enemyPetComp);
             }
@@ -2776,7 +2776,7 @@ public class BattlePetComp : Cyterix.AdvanceComponent
     private BattlePetComp[] GetCoopSkillTarget(skill.row coopSkill)
     {
         BattlePetComp[] enemyPetComps;
-        if ((int)coopSkill.atk_type == (int)skill.AtkType.physical)
+        if ((int)coopSkill.atk_type == (int)skill.SkillATKType.normal)
         {
             CyterixSTL.List<BattlePetComp> enemyPetList = Cyterix.InstanceService<BattleService>.Instance.OpponentBattlePetList;
             BattlePetComp enemy = null;

@@ -104,7 +104,7 @@ public class BattleSeat
 			}, 0, custom_id, buffLevelBonus);
 	}
 
-	public void RemoveBuffImmediate(buff.row buffRow, BaseBattleBuff.TriggerType trigger_type, int source_id)
+	public void RemoveBuffImmediate(buff.row buffRow, BaseBattleBuff.TriggerType trigger_type, int source_id = 0)
 	{
 		mBattleBuffList.RemoveBuffImmediate(buffRow, trigger_type, source_id);
 	}

@@ -272,7 +272,7 @@ public class BattleService : InstanceService<BattleService>
 				mCurrentPeriod.PeriodType != BattlePeriodType.BattleEnd &&
 				mCurrentPeriod.PeriodType != BattlePeriodType.EnterBattle &&
 				mCurrentPeriod.PeriodType != BattlePeriodType.BattleClosing &&
-				mCurrentPeriod.PeriodType != BattlePeriodType.Setup &&
+				mCurrentPeriod.PeriodType != BattlePeriodType.PrepareBattle &&
 				mCurrentPeriod.PeriodType != BattlePeriodType.CreatePet;
 		}
 	}
@@ -468,7 +468,7 @@ public class BattleService : InstanceService<BattleService>
 				{
 					switch ( direction )
 					{
-					case skill.Direction.balance :
+					case skill.Direction.owner :
 						BattleSeat oriBS = null;
 						if ( currentSide == BattleSide.Friend )
 						{
@@ -507,7 +507,7 @@ public class BattleService : InstanceService<BattleService>
 			#region /* target == all */
 			if ( targetType == skill.Target.all )
 			{
-				if ( direction == skill.Direction.balance )
+				if ( direction == skill.Direction.owner )
 				{
 					int count		= 0;
 					// Five slots: the three self front seats and the three opponent front seats,
@@ -561,7 +561,7 @@ public class BattleService : InstanceService<BattleService>
 				switch ( direction )
 				{
 				#region /* dir == balance */
-				case skill.Direction.balance :
+				case skill.Direction.owner :
 					if ( targetSide == BattleSide.Self )
 					{
 						seatList		= mSelfBattleSeats;
@@ -592,7 +592,7 @@ public class BattleService : InstanceService<BattleService>
 		return seatList;
 	}
 
-	public BattlePetComp[] GetPetList ( BattlePetComp owner, skill.Target targetType , skill.Direction direction , skill.Range range , bool isALive )
+	public BattlePetComp[] GetPetList ( BattlePetComp owner, skill.Target targetType , skill.Direction direction , skill.Range range , bool isALive = true )
 	{
 		BattleSeat[]	seats		= GetSeatList ( owner.Side , targetType , direction , range , owner.SeatIdx );
 		

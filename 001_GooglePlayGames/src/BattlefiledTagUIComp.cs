@@ -252,12 +252,12 @@ public class BattlefiledTagUIComp : CyterixComponent
                 // HP-linked buffs: a debuff shows as Damage or ImmediatelyDamage depending on
                 // IsUIDamageBuff, and anything else shows as Heal.
                 var uiType = battleBuff.BuffRow.IsDeBuff ? (battleBuff.BuffRow.IsUIDamageBuff ? JumperUIType.Damage : JumperUIType.ImmediatelyDamage) : JumperUIType.Heal;
-                if (mPetComp.Seat == BattleSeat.Battle)
+                if (mPetComp.Seat == BattleSeat.Type.Front)
                 {
-                    // Friend fighters share the Member number slots. The location name is the side
-                    // plus the seat, for example "Member2", and it must be a JumperNumberLocation
+                    // Friend fighters share the Self number slots. The location name is the side
+                    // plus the seat, for example "Self2", and it must be a JumperNumberLocation
                     // member or Enum.Parse throws.
-                    var battleSide = mPetComp.Side == BattleSide.Friend ? BattleSide.Member : mPetComp.Side;
+                    var battleSide = mPetComp.Side == BattleSide.Friend ? BattleSide.Self : mPetComp.Side;
                     var uiLocation = (JumperNumberLocation)System.Enum.Parse(typeof(JumperNumberLocation), battleSide.ToString() + mPetComp.SeatIdx.ToString());
                     var uiValue = ((int)battleBuff.ActivityValue).ToString();
 
@@ -269,7 +269,7 @@ public class BattlefiledTagUIComp : CyterixComponent
 
                 // The value is negated because UIHit takes damage as positive. Buff heals and
                 // damage are still applied to the effect component when the fighter is not in the
-                // Battle seat.
+                // front row.
                 mPetEffectComp.UIHit((int)-battleBuff.ActivityValue, false);
             }
         }
@@ -281,7 +281,7 @@ public class BattlefiledTagUIComp : CyterixComponent
             if (mPetComp.SeatIdx <= 3)
             {
                 var uiType = hp > 0 ? JumperUIType.Heal : JumperUIType.Damage;
-                var battleSide = mPetComp.Side == BattleSide.Friend ? BattleSide.Member : mPetComp.Side;
+                var battleSide = mPetComp.Side == BattleSide.Friend ? BattleSide.Self : mPetComp.Side;
                 var uiLocation = (JumperNumberLocation)System.Enum.Parse(typeof(JumperNumberLocation), battleSide.ToString() + mPetComp.SeatIdx.ToString());
                 if (!InstanceService<JumperNumberUIService>.IsNull())
                 {
@@ -378,7 +378,7 @@ public class BattlefiledTagUIComp : CyterixComponent
             }
             else
             {
-                if (skillRow.target == skill.Target.friend)
+                if (skillRow.target == skill.Target.self)
                 {
                     return JumperUIType.Heal;
                 }
@@ -760,7 +760,7 @@ public class BattlefiledTagUIComp : CyterixComponent
     public void AddData(BattlePetComp petComp)
     {
         var seatInt = ConverterSeatIdxToIndex(petComp.SeatIdx);
-        if (petComp.Side == BattleSide.Member)
+        if (petComp.Side == BattleSide.Self)
         {
             mBattleMembers.Add(petComp);
         }

@@ -31,9 +31,9 @@ public class ChangeMonsterEquipUIComp : CyterixComponent
 			// and both texts are cleared.
 			if(item_equip_row != null)
 			{
-                ItemComp.SetItemIcon(item_equip_row.Type, item_equip_row.ID);
-				ItemTitleText.Text = item_equip_row.Text;
-                ItemInfoText.Text = item_equip_row.Comment(ShowCommonType.OnlyValue);
+                ItemComp.SetItemIcon(((IItem)item_equip_row).Type, ((IItem)item_equip_row).ID);
+				ItemTitleText.Text = ((IItem)item_equip_row).Text;
+                ItemInfoText.Text = ((IItem)item_equip_row).Comment(ShowCommonType.OnlyValue);
 			}
 			else
 			{
@@ -183,7 +183,7 @@ public class ChangeMonsterEquipUIComp : CyterixComponent
 		// 如果有怪物培訓
 		if (mMonsterTrainInfoBasicTrainUIComp == null)
 		{
-			Widget widget = InstanceService<GuiService>.Instance.GetWidget("MonsterTrainInfoBasicTrainUI_Panel");
+			BaseUI widget = InstanceService<GuiService>.Instance.GetWidget("MonsterTrainInfoBasicTrainUI_Panel");
 			Panel panel = widget as Panel;
 			mMonsterTrainInfoBasicTrainUIComp = panel.GetComponent<MonsterTrainInfoBasicTrainUIComp>();
 		}

@@ -78,7 +78,7 @@ public class CountDownTimer
         }
     }
     //取出時間百分比
-    public float GetPercent(bool isReverse)
+    public float GetPercent(bool isReverse = false)
     {
         if(isReverse)
         {

@@ -367,10 +367,10 @@ public class CutsceneViewerMain : CyterixService
 		{
 			// The attacking side is bound as Player1 and the target as Player2; with isReverse the
 			// enemy becomes the attacker.
-			Action_ConnectObject.Player connectPlayer = type == EffectTargetType.self ? Action_ConnectObject.Player.Player1 : Action_ConnectObject.Player.Player2;
+			Action_ConnectObject.Player connectPlayer = type == EffectTargetType.self ? Action_ConnectObject.Player.Self : Action_ConnectObject.Player.Enemy;
 
-			string srcObj = connectPlayer == Action_ConnectObject.Player.Player1 ? "SelfPlayer" : "EnemyPlayer";
-			string[] dstObj = connectPlayer == Action_ConnectObject.Player.Player1 ? new string[] { "EnemyPlayer" } : new string[] { "SelfPlayer" };
+			string srcObj = connectPlayer == Action_ConnectObject.Player.Self ? "SelfPlayer" : "EnemyPlayer";
+			string[] dstObj = connectPlayer == Action_ConnectObject.Player.Self ? new string[] { "EnemyPlayer" } : new string[] { "SelfPlayer" };
 			InstanceService<CutsceneService>.Instance.ChangeConnectObject(playCutsceneName, connectPlayer, srcObj, dstObj);
 		}
 	}
@@ -466,7 +466,7 @@ public class CutsceneViewerMain : CyterixService
 
 	private void LoadElementPedestal(GameObject parent, Element element, OnLoadElementPedestalCompleteFunPtr callBack)
 	{
-		string fileName = element.GetPedestalFileName();
+		string fileName = NameConvention.GetPedestalFileName(element);
 
 		Singleton<GameResourceGroupService>.Instance.LoadResourceFromUrl(CustomAssetBundleType.Battle.ConvertCustomEnum<AssetBundleType>(),
 																		ResourceGroupService.ResourceGroup.ANIM, fileName,
@@ -520,7 +520,7 @@ public class CutsceneViewerMain : CyterixService
 		if (!string.IsNullOrEmpty(fxName))
 		{
 			DummyLocation dummy = DummyLocation.World;
-			string attachDummyName = dummy.GetDummyObjectName();
+			string attachDummyName = NameConvention.GetDummyObjectName(dummy);
 			int num = 0;
 
 			EffectTargetType attackSelfOrEnemy = GetFxEffectTargetName(mCurrentCutsceneData.isReverse ? EffectTargetType.enemy : EffectTargetType.self, isAtk, dummy);

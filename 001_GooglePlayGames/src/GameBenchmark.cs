@@ -22,7 +22,7 @@ class GameBenchmark : BenchmarkClient {
 		mSBSmartfoxService.UseRandomKey = false;
 
 		mSBSmartfoxService.RegisterMessageHandler (CyterixConvert.ConvertCustomEnum<MessageType>(CustomMessageType.EVENT_BENCHMARK), OnBenchmarkResponse);
-		mSBSmartfoxService.RegisterMessageHandler ((MessageType)CustomMessageType.LOGIN, OnLoginResponse);
+		mSBSmartfoxService.RegisterMessageHandler (MessageType.LOGIN, OnLoginResponse);
 	}
 
 
@@ -43,7 +43,7 @@ class GameBenchmark : BenchmarkClient {
 		
 		// mIsSucceed is reused for the BenchmarkRequest round trip, so the subclass's
 		// OnStartBenchmark sees this result, not the login result.
-		if (mIsSucceed == Result.Succeed && mStartBenchmarkType != BenchmarkRequest.Type.NONE) {
+		if (mIsSucceed == Result.Succeed && mStartBenchmarkType != BenchmarkRequest.Type.none) {
 			
 			mIsSucceed = Result.None;
 			BenchmarkRequest request = new BenchmarkRequest();

@@ -554,6 +554,10 @@ public enum CoopSkillType
     Magic = 1,
     Cure = 2,
     NotCoopSkill = -1,
+    Same = 3,
+    NormalCoopSkill = Physical,
+    MagicAtkCoopSkill = Magic,
+    MagicPowerUpSkill = Cure,
 }
 
 /// <summary>

@@ -359,9 +359,9 @@ class GashaponResultUIComp : AdvanceComponent
                 mOneItemCount_Text.Text = string.Empty;
                 if(GashaponMainUIComp.Instance.IsSkip)
                 {
-                    Cyterix.InstanceService<Cyterix.GameAudioService>.Instance.StopEffectAudio("ui_act_062");
-                    Cyterix.InstanceService<Cyterix.GameAudioService>.Instance.StopEffectAudio("ui_act_061");
-                    Cyterix.InstanceService<Cyterix.GameAudioService>.Instance.StopEffectAudio("ui_act_060");
+                    Cyterix.InstanceService<GameAudioService>.Instance.StopEffectAudio("ui_act_062");
+                    Cyterix.InstanceService<GameAudioService>.Instance.StopEffectAudio("ui_act_061");
+                    Cyterix.InstanceService<GameAudioService>.Instance.StopEffectAudio("ui_act_060");
                     if (InstanceService<PlayerPetService>.Instance.IsNewPet(gashaponReward.ref_id))
                     {
                         FxNewVisible(true);
@@ -375,9 +375,9 @@ class GashaponResultUIComp : AdvanceComponent
                         }
                         else
                         {
-                            Cyterix.InstanceService<Cyterix.GameAudioService>.Instance.StopEffectAudio("ui_act_062");
-                            Cyterix.InstanceService<Cyterix.GameAudioService>.Instance.StopEffectAudio("ui_act_061");
-                            Cyterix.InstanceService<Cyterix.GameAudioService>.Instance.StopEffectAudio("ui_act_060");
+                            Cyterix.InstanceService<GameAudioService>.Instance.StopEffectAudio("ui_act_062");
+                            Cyterix.InstanceService<GameAudioService>.Instance.StopEffectAudio("ui_act_061");
+                            Cyterix.InstanceService<GameAudioService>.Instance.StopEffectAudio("ui_act_060");
                             mResultPanelList[index].PlayEffectAnimation(GuiState.Effect_Change_13);
                         }
                     }
@@ -424,9 +424,9 @@ class GashaponResultUIComp : AdvanceComponent
             {
                 if (GashaponMainUIComp.Instance.IsSkip)
                 {
-                    InstanceService<Cyterix.GameAudioService>.Instance.StopEffectAudio("ui_act_062");
-                    InstanceService<Cyterix.GameAudioService>.Instance.StopEffectAudio("ui_act_061");
-                    InstanceService<Cyterix.GameAudioService>.Instance.StopEffectAudio("ui_act_060");
+                    InstanceService<GameAudioService>.Instance.StopEffectAudio("ui_act_062");
+                    InstanceService<GameAudioService>.Instance.StopEffectAudio("ui_act_061");
+                    InstanceService<GameAudioService>.Instance.StopEffectAudio("ui_act_060");
                     if (mHasTreasure[0])
                     {
                         mHasTreasure[0] = false;
@@ -883,7 +883,7 @@ class GashaponResultUIComp : AdvanceComponent
         MenuMainUIComp.Instance.ChangePageWithEffect(
             MenuMainUIComp.PageType.GashaponMainUIVisible,
             MenuMainUIComp.MainUIEffectState.FadeIn, MenuMainUIComp.MainUIEffectState.FadeOutAndOpenNormalityUI,
-            isFadeSwitch: false);
+            isForce: false);
     }
 
     /// <summary>

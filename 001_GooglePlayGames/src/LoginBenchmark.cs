@@ -27,7 +27,7 @@ internal class LoginBenchmark : BenchmarkClient {
 	protected override void OnInit()
 	{
 		mSBSmartfoxService.UseRandomKey = false;
-		mSBSmartfoxService.RegisterMessageHandler ((MessageType)CustomMessageType.LOGIN, OnLoginResponse);
+		mSBSmartfoxService.RegisterMessageHandler (MessageType.LOGIN, OnLoginResponse);
 		// mResult is set only here. BeforeStartBenchmark resets mIsSucceed but leaves mResult as
 		// it was.
 		mResult = GameBenchmark.Result.None;

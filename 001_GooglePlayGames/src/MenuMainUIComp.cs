@@ -251,7 +251,7 @@ public class MenuMainUIComp : AdvanceComponent
     /// Switches pages with no effect. Event index 2 hides and 1 shows by default. A forced change
     /// first closes every open sub-page.
     /// </summary>
-    public void ChangePage(PageType pageType, bool isForce, int hideEventIndex = 2, int showEventIndex = 1)
+    public void ChangePage(PageType pageType, bool isForce = false, int hideEventIndex = 2, int showEventIndex = 1)
     {
         if (isForce == true)
         {
@@ -348,7 +348,7 @@ public class MenuMainUIComp : AdvanceComponent
     /// Starts a transition only when none is running. Otherwise the request is queued, unless it
     /// repeats the running target with an empty queue or repeats the last queued target.
     /// </summary>
-    public void ChangePageWithEffect(PageType pageType, MainUIEffectState startState, MainUIEffectState endState, bool isForce = true, OnChangePageWithEffectFinishedFunPtr callback = null,
+    public void ChangePageWithEffect(PageType pageType, MainUIEffectState startState = MainUIEffectState.None, MainUIEffectState endState = MainUIEffectState.None, bool isForce = true, OnChangePageWithEffectFinishedFunPtr callback = null,
         int hideEventIndex = 2, int showEventIndex = 1)
     {
         if (!mIsUieffectRunning)

@@ -251,7 +251,7 @@ public class NameConvention
         }
 
         // 物種攻擊，無傷害 為 Debuff
-        if (skillRow.atk_type == skill.SkillATKType.physical && skillRow.atk_base == 0)
+        if (skillRow.atk_type == skill.SkillATKType.normal && skillRow.atk_base == 0)
             return "UltraSkill_Debuff";
         // 物種不克制 、魔攻 為 Buff or Debuff
         if (skillRow.atk_type == skill.SkillATKType.magic && skillRow.element == Element.None)
@@ -260,7 +260,7 @@ public class NameConvention
                      : "UltraSkill_Buff";
 
         // 其他的 看是物功還是魔攻
-        return (skillRow.atk_type == skill.SkillATKType.physical)
+        return (skillRow.atk_type == skill.SkillATKType.normal)
                     ? "UltraSkill_Normal"
                     : "UltraSkill_Magic_" + skillRow.element.ToString();        
     }
@@ -322,7 +322,7 @@ public class NameConvention
 
     public static string GetPetSkillTextureFrameName(CoopSkillType type)
     {
-        return (((type == CoopSkillType.Attack) ? "linkskill_01" : (type == CoopSkillType.Magic) ? "linkskill_02" : "linkskill_03") + ".png");
+        return (((type == CoopSkillType.Physical) ? "linkskill_01" : (type == CoopSkillType.Magic) ? "linkskill_02" : "linkskill_03") + ".png");
     }
     #endregion
 

@@ -146,7 +146,7 @@ public partial class NetworkService : INetworkService
                 mMessageObjList.Clear();
 
 				if( mNeedCheckMo == null )	StartCoroutine("CloseGameMessageBox");                
-                // Only queued messages are resent here; the parked mNeedCheckMo is not sent again.
+                // Queued messages are resent here; the parked mNeedCheckMo is resent by OnTimeUp.
                 OnTimeUp();
             }
         }

@@ -94,6 +94,10 @@ public class OptionService : Cyterix.Singleton<OptionService> {
 		}
 	}
 
+	public void SetOption<T>(string option, T value) { SetOption<T>(option, (object)value); }
+
+	public void SetOption<T>(string userAccount, Option opt, T value) { SetOption<T>(userAccount, opt, (object)value); }
+
 	public void SetOption<T>(Option opt, object value)
 	{
 		string option = opt.ToString();

@@ -128,7 +128,7 @@ public class PetService : InstanceService<PetService>
 
     #endregion
 
-    public void CreatePetImage(Image petImage, int modelId, bool IsUseAllBody)
+    public void CreatePetImage(Image petImage, int modelId, bool IsUseAllBody = false)
     {
         // Tags the image with this model so the load callback can tell whether the image was
         // reused for another model meanwhile.

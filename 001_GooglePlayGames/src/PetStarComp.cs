@@ -25,7 +25,7 @@ public class PetStarComp : CyterixComponent
 	/// Splits the count into big stars (5 each) and remaining small stars, e.g. 12 gives 2 big and
 	/// 2 small; the GuiState offsets assume each quotient and remainder maps to a defined state.
 	/// </summary>
-	public void SetStar(int star, float scale)
+	public void SetStar(int star, float scale = 1f)
 	{
 		int Bigstar = star / mMaxStarCount;
 		int littlestar = star % mMaxStarCount;

@@ -402,7 +402,7 @@ internal class PlayerGashaponService : InstanceService<PlayerGashaponService>
                 yield return this.StartCoroutine(this.LoadRewardAsset(response.reward_infos));
                 if (this.OnAfterBuyGashaponCheck != null)
                     this.OnAfterBuyGashaponCheck();
-                InstanceService<StageService>.Instance.TriggerNewMissions(response.missionsTriggered, (Action<int>)null);
+                InstanceService<StageService>.Instance.TriggerNewMissions(response.missionsTriggered, null);
             }
             else if (response.error_code == 60057)
                 InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr((int)response.error_code, true), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, new GameMessageBox.OnGameMessageBoxButtonClickFunPtr(this.OnReloadGashaponStore), (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)null);

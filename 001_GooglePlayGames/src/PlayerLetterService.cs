@@ -555,7 +555,7 @@ public class PlayerLetterService : InstanceService<PlayerLetterService>
         return null;
     }
 
-    public player_letter.row GetFirstOrLastLoadLetter(player_letter.row.DownloadLetterType type, bool isLoadCenterLetter)
+    public player_letter.row GetFirstOrLastLoadLetter(player_letter.row.DownloadLetterType type, bool isLoadCenterLetter = false)
     {
         switch (type)
         {

@@ -271,7 +271,7 @@ public class PlayerPetService : InstanceService<PlayerPetService>
     /// Send Player Pet Team Data //
     /// </summary>
     /// <param name="account_id"></param>
-    public void GetPlayerPetTeamData(int account_id)
+    public void GetPlayerPetTeamData(int account_id = 0)
     {
         var data = new GetPlayerPetTeamDataRequest();
         data.IsWaitForResponse = true;

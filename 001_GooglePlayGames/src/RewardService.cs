@@ -96,7 +96,7 @@ public class RewardService : InstanceService<RewardService>
 	}
 	
 	// 發獎勵
-	public void GiveItem(RewardInfo[] reward_infos)
+	public void GiveItem(params RewardInfo[] reward_infos)
 	{
 		for (int i = 0; i < reward_infos.Length; i++)
 		{

@@ -4,7 +4,7 @@ using Cyterix;
 /// Base state machine for a skill: NONE, then SING, then SKILL, then FINISH, with INTERRUPTED
 /// possible from any state.
 /// </summary>
-public abstract class SkillCommand
+public class SkillCommand
 {
     protected enum SkillState
     {
@@ -66,7 +66,7 @@ public abstract class SkillCommand
     {
         get { return mSkillData; }
     }
-    protected SkillCommand()
+    public SkillCommand()
     {
     }
 
@@ -150,7 +150,16 @@ public abstract class SkillCommand
     /// 更新技能
     /// </summary>
     /// <returns></returns>
-    protected abstract bool UpdateSkill();
+    protected virtual bool UpdateSkill()
+    {
+        // A plain command has no stages of its own: it finishes once the skill time has passed.
+        if (mTimer >= mSkillTime)
+        {
+            OnSkillFinish();
+            return false;
+        }
+        return true;
+    }
 
 
     protected void AutoAggression(skill.row skill, SkillComponent srcHarmComp, GameObject trgObj)

@@ -4,7 +4,7 @@ using Cyterix;
 /// <summary>
 /// Tracks the last use of one skill.
 /// </summary>
-public class SkillContent
+public class SkillContent : SkillCommand
 {
     /// <summary>
     /// 上次使用时间

@@ -414,7 +414,7 @@ public class SkillService : Cyterix.InstanceService<SkillService>
 		}
 		else
 		{
-			if (skill_row.atk_type == skill.AttackType.physical)
+			if (skill_row.atk_type == skill.SkillATKType.normal)
 			{
 				return "atk";
 			}

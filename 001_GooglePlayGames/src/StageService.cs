@@ -839,7 +839,7 @@ public class StageService : InstanceService<StageService>
     /// Raids reuse the mission-end flow: the result arrives as a mission-end response, which is why
     /// IsWaitMissionEndResponse is set here.
     /// </summary>
-    public void SendRaidsRequest(int continuityRaidsNumber)
+    public void SendRaidsRequest(int continuityRaidsNumber = 1)
     {
         var request = new RaidsRequest();
         request.mission_id = mCurrentPlayerMission.mission_id;

@@ -12,7 +12,7 @@ public class UIStack
     private GuiLayer mLayer;
     private List<UIPlayFinishComp> mFreeUIList = new List<UIPlayFinishComp>();
 
-    public UIStack(string layoutName, GuiLayer layer)
+    public UIStack(string layoutName, GuiLayer layer = default(GuiLayer))
     {
         mLayoutName = layoutName;
         mLayer = layer;

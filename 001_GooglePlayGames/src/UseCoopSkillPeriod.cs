@@ -103,7 +103,7 @@ public class UseCoopSkillPeriod : BaseBattlePeriod
     private void OnCoopSkillTimesUp()
     {
         BattleMainUIComp.Instance.UnLockPetGrids();
-        if (mCoopSkill.CoopSkillType == skill.SkillType.POSITIVE)
+        if (mCoopSkill.CoopSkillType == CoopSkillType.MagicPowerUpSkill)
             BattleMainUIComp.Instance.PlayLargeEffect(LargeEffectType.CoopSkillPassShowFinish, mFromPetComp, mTargetPetComps, OnCoopSkillPassFinish);
         else
             OnCoopSkillPassFinish();
@@ -116,7 +116,7 @@ public class UseCoopSkillPeriod : BaseBattlePeriod
         // after.
         InstanceService<BattleService>.Instance.AfterFight(mFromPetComp, mTargetPetComps, mAtkValues);
         InstanceService<BattleService>.Instance.SetNextPeriod(BattlePeriodType.Battle);
-        if (mCoopSkill.CoopSkillType == skill.SkillType.POSITIVE)
+        if (mCoopSkill.CoopSkillType == CoopSkillType.MagicPowerUpSkill)
             InstanceService<BattleEffectService>.Instance.CoopSkillResetTarget(mFromPetComp, mTargetPetComps, OnCoopSkillLookResetFinish, mAtkValues);
         else
             InstanceService<BattleEffectService>.Instance.CoopSkillResetTarget(mFromPetComp, mTargetPetComps, OnCoopSkillLookResetFinish, mAtkValues);

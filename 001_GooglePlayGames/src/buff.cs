@@ -234,6 +234,8 @@ public class buff : Cyterix.TableService.Table {
         BuffHit = 37,//buff命中率
         [CyterixConvert.Description("MaxHpBuff")]
         MaxHp = 38,//最大生命
+        SpecialSkill = 39,//special skill marker, no buff class
+        cost_bonus = 40,//explode cost bonus read by ExplodeBuff, no buff class
     }
 
     public enum ExclusiveType {

@@ -24,7 +24,21 @@ namespace GameServer
             mHandlers["TABLE_DOWNLOAD"] = TableDownload;
             mHandlers["TABLE_ACTION"] = TableAction;
             mHandlers["EVENT_LOG_TO_SERVER"] = LogToServer;
+            RegisterScreens();
+            RegisterBattle();
+            RegisterGoods();
+            RegisterSocial();
+            RegisterOutside();
+            RegisterTools();
         }
+
+        // Each job area answers its own commands in Handlers.<Area>.cs.
+        partial void RegisterScreens();
+        partial void RegisterBattle();
+        partial void RegisterGoods();
+        partial void RegisterSocial();
+        partial void RegisterOutside();
+        partial void RegisterTools();
 
         #region Players
         private Player GetOrCreatePlayer(string nick)

@@ -20,14 +20,9 @@ namespace UnityEngine
 		#region Levels
 		public static string loadedLevelName { get { return sLoadedLevelName; } }
 		public static int loadedLevel { get { return sLoadedLevel; } }
-		public static bool isLoadingLevel { get { return false; } }
 		public static void LoadLevel(string name) { Host.QueueLevel(name, false); }
-		public static void LoadLevel(int index) { LoadLevel(index < sLevels.Count ? sLevels[index] : index.ToString()); }
 		public static void LoadLevelAdditive(string name) { Host.QueueLevel(name, true); }
-		public static AsyncOperation LoadLevelAsync(string name) { LoadLevel(name); return new AsyncOperation(); }
-		public static AsyncOperation LoadLevelAdditiveAsync(string name) { LoadLevelAdditive(name); return new AsyncOperation(); }
 		public static float GetStreamProgressForLevel(string levelName) { return 1f; }
-		public static bool CanStreamedLevelBeLoaded(string levelName) { return true; }
 
 		// Levels are numbered in the order they are first loaded ("Title" is 0).
 		internal static int LevelIndex(string name)

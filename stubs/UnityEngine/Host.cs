@@ -26,7 +26,7 @@ namespace UnityEngine
 		static readonly List<KeyValuePair<Object, float>> sDestroyQueue = new List<KeyValuePair<Object, float>>();
 		static readonly List<KeyValuePair<string, bool>> sPendingLevels = new List<KeyValuePair<string, bool>>();
 		static readonly Dictionary<(Type, string), MethodInfo[]> sMessageCache = new Dictionary<(Type, string), MethodInfo[]>();
-		static float sFixedTime;
+		static double sFixedTime;
 
 		/// <summary>Called when a LoadLevel takes effect, with the level's name, so the host creates that scene's objects.</summary>
 		public static Action<string> SceneLoader;
@@ -155,7 +155,7 @@ namespace UnityEngine
 			sInvokes.Clear();
 			sDestroyQueue.Clear();
 			sPendingLevels.Clear();
-			sFixedTime = 0f;
+			sFixedTime = 0;
 			Time.Reset();
 			Input.Reset();
 			PlayerPrefs.DeleteAll();

@@ -23,10 +23,8 @@ namespace UnityEngine
 		public static bool GetKeyDown(string name) { return GetKeyDown(ParseKey(name)); }
 		public static bool GetKeyUp(string name) { return GetKeyUp(ParseKey(name)); }
 		public static bool anyKey { get { return sKeysHeld.Count > 0; } }
-		public static bool anyKeyDown { get { return sKeysDown.Count > 0; } }
 
 		public static bool touchSupported { get { return false; } }
-		public static bool multiTouchEnabled { get; set; }
 		public static int touchCount { get { return 0; } }
 		public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
 

@@ -9,7 +9,6 @@ namespace UnityEngine
 		float mX, mY, mWidth, mHeight;
 
 		public Rect(float x, float y, float width, float height) { mX = x; mY = y; mWidth = width; mHeight = height; }
-		public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
 
 		public float x { get { return mX; } set { mX = value; } }
 		public float y { get { return mY; } set { mY = value; } }
@@ -19,13 +18,8 @@ namespace UnityEngine
 		public float yMin { get { return mY; } set { float ym = yMax; mY = value; mHeight = ym - mY; } }
 		public float xMax { get { return mX + mWidth; } set { mWidth = value - mX; } }
 		public float yMax { get { return mY + mHeight; } set { mHeight = value - mY; } }
-		public Vector2 position { get { return new Vector2(mX, mY); } set { mX = value.x; mY = value.y; } }
-		public Vector2 size { get { return new Vector2(mWidth, mHeight); } set { mWidth = value.x; mHeight = value.y; } }
-		public Vector2 center { get { return new Vector2(mX + mWidth / 2f, mY + mHeight / 2f); } set { mX = value.x - mWidth / 2f; mY = value.y - mHeight / 2f; } }
 
 		public bool Contains(Vector2 point) { return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax; }
-		public bool Contains(Vector3 point) { return Contains((Vector2)point); }
-		public bool Overlaps(Rect other) { return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax; }
 
 		public static bool operator ==(Rect a, Rect b) { return a.mX == b.mX && a.mY == b.mY && a.mWidth == b.mWidth && a.mHeight == b.mHeight; }
 		public static bool operator !=(Rect a, Rect b) { return !(a == b); }

@@ -5,8 +5,6 @@ namespace UnityEngine
 	{
 		public static int width { get; set; } = 1280;
 		public static int height { get; set; } = 720;
-		public static float dpi { get { return 96f; } }
 		public static int sleepTimeout { get; set; }
-		public static bool fullScreen { get; set; }
 	}
 }

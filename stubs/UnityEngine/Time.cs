@@ -4,13 +4,13 @@ namespace UnityEngine
 	public static class Time
 	{
 		static float sTimeScale = 1f;
+		static double sTime, sUnscaledTime;
 
-		public static float time { get; private set; }
+		public static float time { get { return (float)sTime; } }
 		public static float deltaTime { get; private set; }
-		public static float unscaledTime { get; private set; }
+		public static float unscaledTime { get { return (float)sUnscaledTime; } }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get { return unscaledTime; } }
-		public static float timeSinceLevelLoad { get { return time; } }
 		public static int frameCount { get; private set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float timeScale { get { return sTimeScale; } set { sTimeScale = value < 0f ? 0f : value; } }
@@ -19,14 +19,15 @@ namespace UnityEngine
 		{
 			frameCount++;
 			unscaledDeltaTime = step;
-			unscaledTime += step;
+			sUnscaledTime += step;
 			deltaTime = step * sTimeScale;
-			time += deltaTime;
+			sTime += (double)step * sTimeScale;
 		}
 
 		internal static void Reset()
 		{
-			time = deltaTime = unscaledTime = unscaledDeltaTime = 0f;
+			sTime = sUnscaledTime = 0;
+			deltaTime = unscaledDeltaTime = 0f;
 			frameCount = 0;
 			sTimeScale = 1f;
 			fixedDeltaTime = 0.02f;
