@@ -17,18 +17,17 @@ public static class Program
 			new[] { "GameSettingComp", "GameSettingComp" },
 			new[] { "SingletonService", "SingletonService", "SingletonService._Language=en" },
 			new[] { "EssentialService", "EssentialService" },
-			new[] { "GameSingleton", "GameSingleton" },
-			new[] { "GameEssential", "GameEssential" },
 			new[] { "LoadingSetup", "LoadingSetup" },
 			new[] { "TitleMain", "TitleMain" } } },
-		{ "GameFlow", Main("GameFlowMain") },
+		// GameFlow registers the tables (GameFlowMain's Awake) before the game services start.
+		{ "GameFlow", new[] { new[] { "GameSingleton", "GameSingleton" }, new[] { "GameFlowMain", "GameFlowMain", "GameFlowMain.IsTestMode=false" } } },
 		{ "Intro", Main("IntroMain") },
-		{ "Login", Main("LoginMain") },
-		{ "CreatePlayerData", Main("CreatePlayerMain") },
-		{ "Menu", Main("MenuMain") },
-		{ "Battle", Main("BattleMain") },
-		{ "Arena", Main("ArenaMain") },
-		{ "TracePet", Main("TracePetMain") },
+		{ "Login", Game("LoginMain") },
+		{ "CreatePlayerData", Game("CreatePlayerMain") },
+		{ "Menu", Game("MenuMain") },
+		{ "Battle", Game("BattleMain") },
+		{ "Arena", Game("ArenaMain") },
+		{ "TracePet", Game("TracePetMain") },
 		{ "TeamSelector", Main("TeamSelectorMain") },
 		{ "Store", Main("StoreMain") },
 		{ "Prototype", Main("PrototypeMain") },
@@ -49,6 +48,12 @@ public static class Program
 	static string[][] Main(string type)
 	{
 		return new[] { new[] { "Main Camera", "Camera" }, new[] { type, type } };
+	}
+
+	// A scene of the game's flow also holds its scene services (GameEssential).
+	static string[][] Game(string type)
+	{
+		return new[] { new[] { "Main Camera", "Camera" }, new[] { "GameEssential", "GameEssential" }, new[] { type, type } };
 	}
 
 	/// <summary>Creates the objects of the scene NAME; an unknown scene holds nothing.</summary>

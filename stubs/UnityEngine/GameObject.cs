@@ -64,6 +64,7 @@ namespace UnityEngine
 			var c = (Component)Activator.CreateInstance(componentType, true);
 			c.mGameObject = this;
 			mComponents.Add(c);
+			if (c is MonoBehaviour) Serialized(c);
 			if (c is MonoBehaviour mb && !mIsAsset)
 			{
 				Host.sBehaviours.Add(mb);
@@ -72,6 +73,22 @@ namespace UnityEngine
 			return c;
 		}
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+
+		// Like Unity's serializer, a script's serialized fields (public or [SerializeField]) are never null:
+		// strings are empty, arrays and lists empty, [Serializable] classes constructed.
+		static void Serialized(object script)
+		{
+			for (Type t = script.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+				{
+					if ((!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) || f.IsInitOnly || f.GetValue(script) != null) continue;
+					Type ft = f.FieldType;
+					if (ft == typeof(string)) f.SetValue(script, "");
+					else if (ft.IsArray && ft.GetArrayRank() == 1) f.SetValue(script, Array.CreateInstance(ft.GetElementType(), 0));
+					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>)) f.SetValue(script, Activator.CreateInstance(ft));
+					else if (ft.IsClass && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null) f.SetValue(script, Activator.CreateInstance(ft));
+				}
+		}
 
 		public Component GetComponent(Type type)
 		{

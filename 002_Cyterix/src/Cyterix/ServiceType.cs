@@ -16,12 +16,13 @@ namespace Cyterix
 		Service_Main,
 
 		// Other names for the four categories: the tag is read back with ToEnum, so each name
-		// lands in the category of the value it equals. Only System (= Singleton) persists.
+		// lands in the category of the value it equals. Only System (= Singleton) persists, and
+		// the project's public and game services (player data, GUI) live across scenes.
 		System = Singleton,
 		GLOBAL = Singleton,
 		AlwaysExist = Singleton,
-		PROJECT_PUBLIC = Service_01,
-		PROJECT_GAME = Service_01,
+		PROJECT_PUBLIC = Singleton,
+		PROJECT_GAME = Singleton,
 		PROJECT_SCENE = Service_02,
 		Publish = Service_Main,
 		ChildrenSceneRoot = Service_Main,
