@@ -10,7 +10,7 @@ public static class Program
 {
 	// Each scene's objects: (object name, component type names, "Type.field=value" inspector settings).
 	// The scene files are not in the tree; these are the objects that the scenes' own code looks up.
-	static readonly Dictionary<string, string[][]> sScenes = new Dictionary<string, string[][]>
+	public static readonly Dictionary<string, string[][]> Scenes = new Dictionary<string, string[][]>
 	{
 		{ "Title", new[] {
 			new[] { "Main Camera", "Camera" },
@@ -21,31 +21,31 @@ public static class Program
 			new[] { "TitleMain", "TitleMain" } } },
 		// GameFlow registers the tables (GameFlowMain's Awake) before the game services start.
 		{ "GameFlow", new[] { new[] { "GameSingleton", "GameSingleton" }, new[] { "GameFlowMain", "GameFlowMain", "GameFlowMain.IsTestMode=false" } } },
-		{ "Intro", Main("IntroMain") },
+		{ "Intro", Scene("IntroMain") },
 		{ "Login", Game("LoginMain") },
 		{ "CreatePlayerData", Game("CreatePlayerMain") },
 		{ "Menu", Game("MenuMain") },
 		{ "Battle", Game("BattleMain") },
 		{ "Arena", Game("ArenaMain") },
 		{ "TracePet", Game("TracePetMain") },
-		{ "TeamSelector", Main("TeamSelectorMain") },
-		{ "Store", Main("StoreMain") },
-		{ "Prototype", Main("PrototypeMain") },
-		{ "Adventure", Main("AdventureMain") },
-		{ "test", Main("TestMain") },
-		{ "TestLayoutScene", Main("TestMain") },
-		{ "TestListbox", Main("TestMain") },
-		{ "testADV", Main("TestAdvMain") },
-		{ "CutsceneViewer", Main("CutsceneViewerMain") },
+		{ "TeamSelector", Scene("TeamSelectorMain") },
+		{ "Store", Scene("StoreMain") },
+		{ "Prototype", Scene("PrototypeMain") },
+		{ "Adventure", Scene("AdventureMain") },
+		{ "test", Scene("TestMain") },
+		{ "TestLayoutScene", Scene("TestMain") },
+		{ "TestListbox", Scene("TestMain") },
+		{ "testADV", Scene("TestAdvMain") },
+		{ "CutsceneViewer", Scene("CutsceneViewerMain") },
 		{ "AvatarViewer", new[] { new[] { "Main Camera", "Camera" }, new[] { "Avatar", "Animation" }, new[] { "AvatarViewerMain", "AvatarViewerMain" } } },
 		{ "BattleCutsceneViewer", new[] { new[] { "Main Camera", "Camera" }, new[] { "BattleCutsceneViewerSingleton", "BattleCutsceneViewerSingleton" }, new[] { "BattleCutsceneViewerMain", "BattleCutsceneViewerMain" } } },
-		{ "Benchmark", Main("BenchmarkMain") },
-		{ "UIEditor", Main("UIEditorMain") },
-		{ "ViewerFx", Main("ViewerFxMain") },
-		{ "ViewerUI", Main("ViewerUIMain") },
+		{ "Benchmark", Scene("BenchmarkMain") },
+		{ "UIEditor", Scene("UIEditorMain") },
+		{ "ViewerFx", Scene("ViewerFxMain") },
+		{ "ViewerUI", Scene("ViewerUIMain") },
 	};
 
-	static string[][] Main(string type)
+	static string[][] Scene(string type)
 	{
 		return new[] { new[] { "Main Camera", "Camera" }, new[] { type, type } };
 	}
@@ -60,7 +60,7 @@ public static class Program
 	public static void LoadScene(string name)
 	{
 		string[][] objects;
-		if (!sScenes.TryGetValue(name, out objects))
+		if (!Scenes.TryGetValue(name, out objects))
 		{
 			Debug.LogWarning("Player: scene '" + name + "' has no objects here");
 			return;
