@@ -8,6 +8,12 @@ using UnityEngine;
 
 public static class Program
 {
+	// The cheat console (CheatService's object, with its inspector list of commands; Type 1 is Limit, a fixed number of parameters).
+	static readonly string[] Cheat = { "CheatService", "tag=Service_01", "CheatService", "CheatService.mInfo=" + Cheats };
+	const string Cheats = "[{\"ButtonName\":\"Add Resource\",\"FunctionName\":\"AddResource\",\"Type\":1,\"Active\":true,\"Params\":["
+		+ "{\"comment\":\"gem\",\"value\":\"100\"},{\"comment\":\"coin\",\"value\":\"1000\"},{\"comment\":\"action_point\",\"value\":\"10\"},{\"comment\":\"friend_point\",\"value\":\"10\"}]},"
+		+ "{\"ButtonName\":\"Add Pet\",\"FunctionName\":\"AddPet\",\"Type\":1,\"Active\":true,\"Params\":[{\"comment\":\"pet_id\",\"value\":\"1002\"}]}]";
+
 	// Each scene's objects: (object name, component type names, "Type.field=value" inspector settings).
 	// The scene files are not in the tree; these are the objects that the scenes' own code looks up.
 	public static readonly Dictionary<string, string[][]> Scenes = new Dictionary<string, string[][]>
@@ -15,7 +21,7 @@ public static class Program
 		{ "Title", new[] {
 			new[] { "Main Camera", "Camera" },
 			new[] { "GameSettingComp", "GameSettingComp" },
-			new[] { "SingletonService", "SingletonService", "SingletonService._Language=en" },
+			new[] { "SingletonService", "SingletonService", "SingletonService._Language=en", "SingletonService._UseDownload=true", "SingletonService._IsUseTableAssets=true" },
 			new[] { "EssentialService", "EssentialService" },
 			new[] { "LoadingSetup", "LoadingSetup" },
 			new[] { "TitleMain", "TitleMain" } } },
@@ -24,41 +30,126 @@ public static class Program
 		{ "Intro", Scene("IntroMain") },
 		{ "Login", Game("LoginMain") },
 		{ "CreatePlayerData", Game("CreatePlayerMain") },
-		{ "Menu", Game("MenuMain") },
+		{ "Menu", Game("MenuMain", Cheat) },
 		{ "Battle", Game("BattleMain") },
+		// BattleMain's additive arena (battle_scene_NNN, scene.battle_idx): the camera, team effect roots, seat anchors and the lucky-soul curves.
+		{ "battle_scene_001", BattleScene() },
 		{ "Arena", Game("ArenaMain") },
 		{ "TracePet", Game("TracePetMain") },
 		{ "TeamSelector", Scene("TeamSelectorMain") },
 		{ "Store", Scene("StoreMain") },
-		{ "Prototype", Scene("PrototypeMain") },
 		{ "Adventure", Scene("AdventureMain") },
-		{ "test", Scene("TestMain") },
-		{ "TestLayoutScene", Scene("TestMain") },
-		{ "TestListbox", Scene("TestMain") },
-		{ "testADV", Scene("TestAdvMain") },
-		{ "CutsceneViewer", Scene("CutsceneViewerMain") },
-		{ "AvatarViewer", new[] { new[] { "Main Camera", "Camera" }, new[] { "Avatar", "Animation" }, new[] { "AvatarViewerMain", "AvatarViewerMain" } } },
-		{ "BattleCutsceneViewer", new[] { new[] { "Main Camera", "Camera" }, new[] { "BattleCutsceneViewerSingleton", "BattleCutsceneViewerSingleton" }, new[] { "BattleCutsceneViewerMain", "BattleCutsceneViewerMain" } } },
-		{ "Benchmark", Scene("BenchmarkMain") },
-		{ "UIEditor", Scene("UIEditorMain") },
-		{ "ViewerFx", Scene("ViewerFxMain") },
-		{ "ViewerUI", Scene("ViewerUIMain") },
+		// The test build's GameFlow (--scene GameFlowTest): its scene buttons lead to the tool scenes below.
+		{ "GameFlowTest", new[] { new[] { "GameSingleton", "GameSingleton" }, new[] { "GameFlowMain", "GameFlowMain", "GameFlowMain.IsTestMode=true" } } },
+		{ "Prototype", Tool(new[] { "GameEssential", "GameEssential" }, new[] { "PrototypeMain", "PrototypeMain" }) },
+		{ "test", TestScene() },
+		{ "TestLayoutScene", TestScene(new[] { "GameEssential", "GameEssential" }, Cheat) },
+		{ "TestListbox", TestScene() },
+		{ "testADV", Tool(new[] { "TestAdvMain", "TestAdvMain" }) },
+		{ "CutsceneViewer", Tool(new[] { "LoadingImage", "GUITexture" }, new[] { "CutsceneViewerMain", "CutsceneViewerMain", "CutsceneViewerMain._CutsceneFileName=cutscene_viewer", "CutsceneViewerMain._NextCutsceneDataList=[]" }) },
+		{ "AvatarViewer", Tool(new[] { "Avatar", "Animation", "AnimationPlayer" }, new[] { "AvatarViewerMain", "AvatarViewerMain", "AvatarViewerMain._AnimName=idle_01" }) },
+		{ "BattleCutsceneViewer", Tool(new[] { "BattleCutsceneViewerSingleton", "BattleCutsceneViewerSingleton" }, new[] { "BattleCutsceneViewerMain", "BattleCutsceneViewerMain" }) },
+		{ "Benchmark", Tool(new[] { "BenchmarkMain", "BenchmarkMain" }) },
+		{ "UIEditor", Tool(new[] { "UIEditorMain", "UIEditorMain" }) },
+		{ "ViewerFx", Tool(new[] { "ViewerFxMain", "ViewerFxMain" }) },
+		{ "ViewerUI", Tool(new[] { "ViewerUIMain", "ViewerUIMain", "ViewerUIMain.LayoutFiles=TestUI" }) },
 	};
+
+	// A tool scene opened on its own also holds the services Title starts; when it is reached from the test
+	// build's GameFlow, LoadScene leaves out the ones already kept from Title.
+	static string[][] Tool(params string[][] objects)
+	{
+		List<string[]> list = new List<string[]> { new[] { "Main Camera", "Camera" }, new[] { "GameSettingComp", "GameSettingComp" }, new[] { "SingletonService", "SingletonService", "SingletonService._Language=en" }, new[] { "EssentialService", "EssentialService" } };
+		list.AddRange(objects);
+		return list.ToArray();
+	}
+
+	// A test scene: TestMain shows its layouts and drags the ListBox object's list (ListBoxComp) with the mouse.
+	static string[][] TestScene(params string[][] more)
+	{
+		List<string[]> list = new List<string[]> { new[] { "Text", "GUIText" }, new[] { "Item1" }, new[] { "Item2" }, new[] { "ListBox", "ListBoxComp", "ListBoxComp.objects=Item1,Item2", "ListBoxComp.MinPos=-100", "ListBoxComp.MaxPos=100",
+			"ListBoxComp.mPositionText=Text", "ListBoxComp.mFunctionText=Text", "ListBoxComp.mDistanceText=Text", "ListBoxComp.mIsFirstFingerText=Text", "ListBoxComp.mVText=Text", "ListBoxComp.mTText=Text", "ListBoxComp.mSText=Text" },
+			new[] { "TestMain", "TestMain", "Cyterix.TouchService", "TestMain.LayoutFiles=TestUI", "TestMain.mObject=ListBox" } };
+		list.AddRange(more);
+		return Tool(list.ToArray());
+	}
+
+	/// <summary>The test build: Title, then GameFlow in test mode, with SingletonService's log upload button.</summary>
+	public static void UseTestBuild()
+	{
+		Scenes["GameFlow"] = Scenes["GameFlowTest"];
+		Scenes["Title"] = Array.ConvertAll(Scenes["Title"], o => o[0] != "SingletonService" ? o : new List<string>(o) { "SingletonService._IsTestModel=true" }.ToArray());
+	}
 
 	static string[][] Scene(string type)
 	{
 		return new[] { new[] { "Main Camera", "Camera" }, new[] { type, type } };
 	}
 
-	// A scene of the game's flow also holds its scene services (GameEssential).
-	static string[][] Game(string type)
+	static string[][] BattleScene()
 	{
-		return new[] { new[] { "Main Camera", "Camera" }, new[] { "GameEssential", "GameEssential" }, new[] { type, type } };
+		List<string[]> list = new List<string[]> { new[] { "Camera_01", "Camera" }, new[] { "Self_TeamFx" }, new[] { "Opponent_TeamFx" }, new[] { "fx_w_000" },
+			new[] { "LuckySoul_Curve", "Curve" }, new[] { "LuckySoul_Curve/Point_0" }, new[] { "Root_LuckySoul_Curve" } };
+		for (int i = 1; i <= 3; i++)
+			foreach (string side in new[] { "Self_Pos_", "Opponent_Pos_" })
+				list.AddRange(new[] { new[] { side + i }, new[] { side + i + "/Camera_Front_fx" } });
+		return list.ToArray();
+	}
+
+	// A scene of the game's flow also holds its scene services (GameEssential).
+	static string[][] Game(string type, params string[][] more)
+	{
+		List<string[]> list = new List<string[]> { new[] { "Main Camera", "Camera" }, new[] { "GameEssential", "GameEssential" }, new[] { type, type } };
+		list.AddRange(more);
+		return list.ToArray();
+	}
+
+
+	// The prefabs the code instantiates from Resources and then reads components of: the text mesh of
+	// an EditText (one per anchor) and the quad batch of the GUI images. Blank otherwise.
+	static void Prefabs()
+	{
+		if (Host.Assets.ContainsKey("prefab/GUIQuadMgr")) return;
+		foreach (TextAnchor anchor in Enum.GetValues(typeof(TextAnchor)))
+		{
+			GameObject text = Host.NewPrefab("3D_Text_" + anchor);
+			text.AddComponent<MeshRenderer>();
+			TextMesh mesh = text.AddComponent<TextMesh>();
+			mesh.anchor = anchor;
+			mesh.font = new Font();
+			Host.Assets["prefab/3D_Text_" + anchor] = text;
+		}
+		GameObject quads = Host.NewPrefab("GUIQuadMgr");
+		quads.AddComponent<MeshFilter>();
+		quads.AddComponent<MeshRenderer>();
+		quads.AddComponent(Type.GetType("Cyterix.GUIQuadMgr, Game"));
+		Host.Assets["prefab/GUIQuadMgr"] = quads;
+		// The battle's cutscene prefabs (Package group): blank but for the MirrorPointComp that CutsceneService reaches into.
+		foreach (string name in ("atk_01 atk_ultra atk_ultra_hurt skill_01 hurt_01 die revive clear clean_enemy open open_boss open_not_first_wave open_without_enemy win_wait_time"
+			+ " reset_all_state reset_state_enemy reset_state_self ultra_skill_look_Self ultra_skill_look_Opponent boss_fly boss_fly_big lazy_Opponent lazy_Self_1 lazy_Self_2 lazy_Self_3"
+			+ " combo_buff combo_buff_no_effect combo_hit combo_hit_no_effect combo_hurt combo_hurt_no_effect combo_recovery combo_recovery_no_effect"
+			+ " turn_round_Self_1 turn_round_Self_2 turn_round_Self_3 turn_round_back_Self_1 turn_round_back_Self_2 turn_round_back_Self_3"
+			+ " change_seat_inside_1 change_seat_inside_2 change_seat_inside_3 change_seat_outside_1 change_seat_outside_2 change_seat_outside_3"
+			+ " coop_skill_look_Opponent_1 coop_skill_look_Opponent_2 coop_skill_look_Opponent_3 coop_skill_look_reset_Opponent_1 coop_skill_look_reset_Opponent_2 coop_skill_look_reset_Opponent_3").Split(' '))
+		{
+			GameObject cutscene = Host.NewPrefab("p_c_" + name);
+			cutscene.AddComponent(Type.GetType("MirrorPointComp, Game"));
+			Host.Assets["Package/p_c_" + name] = cutscene;
+		}
+		// Each battle pet's root (p_SelfPlayer, p_OpponentPlayer, p_FriendPlayer), holding the effect dummies BattlePetEffectComp looks up.
+		foreach (string side in new[] { "Self", "Opponent", "Friend" })
+		{
+			GameObject root = Host.NewPrefab("p_" + side + "Player");
+			foreach (string dummy in new[] { "fx_s_t", "fx_s_m", "fx_s_d", "fx_camera_f_down", "fx_camera_f", "fx_camera_f_body", "camera_fx" })
+				Host.NewPrefab(dummy).transform.parent = root.transform;
+			Host.Assets["Scene/p_" + side + "Player"] = Host.Assets["common/p_" + side + "Player"] = root;
+		}
 	}
 
 	/// <summary>Creates the objects of the scene NAME; an unknown scene holds nothing.</summary>
 	public static void LoadScene(string name)
 	{
+		Prefabs();
 		string[][] objects;
 		if (!Scenes.TryGetValue(name, out objects))
 		{
@@ -67,22 +158,37 @@ public static class Program
 		}
 		foreach (string[] o in objects)
 		{
-			GameObject go = new GameObject(o[0]);
+			if (GameObject.Find(o[0]) != null) continue;
+			// "Parent/Child" is a child of an object made before it.
+			int slash = o[0].LastIndexOf('/');
+			GameObject go = new GameObject(o[0].Substring(slash + 1));
+			if (slash >= 0) go.transform.parent = GameObject.Find(o[0].Substring(0, slash)).transform;
 			if (o[0] == "Main Camera") go.tag = "MainCamera";
 			// Inactive while its components are added, so the inspector settings are in place before Awake.
 			go.SetActive(false);
 			for (int i = 1; i < o.Length; i++)
 			{
-				string[] setting = o[i].Split('=');
-				string typeName = setting[0].Split('.')[0];
+				if (o[i].StartsWith("tag=")) { go.tag = o[i].Substring(4); continue; }
+				string[] setting = o[i].Split('=', 2);
+				string typeName = setting.Length == 1 ? setting[0] : setting[0].Substring(0, setting[0].LastIndexOf('.'));
 				Type type = Type.GetType("UnityEngine." + typeName + ", UnityEngine") ?? Type.GetType(typeName + ", Game");
 				if (type == null) { Debug.LogError("Player: no component type " + typeName); continue; }
 				if (setting.Length == 1) { go.AddComponent(type); continue; }
 				System.Reflection.FieldInfo field = type.GetField(setting[0].Substring(typeName.Length + 1));
-				field.SetValue(go.GetComponent(type), field.FieldType.IsEnum ? Enum.Parse(field.FieldType, setting[1]) : Convert.ChangeType(setting[1], field.FieldType));
+				field.SetValue(go.GetComponent(type), Value(field.FieldType, setting[1]));
 			}
 			go.SetActive(true);
 		}
+	}
+
+	// An inspector value: a scene object by name (or its component), JSON for a list of records, comma-separated items for an array.
+	static object Value(Type t, string v)
+	{
+		if (t == typeof(GameObject)) return GameObject.Find(v);
+		if (typeof(Component).IsAssignableFrom(t)) return GameObject.Find(v).GetComponent(t);
+		if (v.StartsWith("[") || v.StartsWith("{")) return LitJson.JsonMapper.ToObject(v, t);
+		if (t.IsArray) { string[] items = v.Split(','); Array a = Array.CreateInstance(t.GetElementType(), items.Length); for (int i = 0; i < items.Length; i++) a.SetValue(Value(t.GetElementType(), items[i]), i); return a; }
+		return t.IsEnum ? Enum.Parse(t, v) : Convert.ChangeType(v, t);
 	}
 
 	public static int Main(string[] args)
@@ -92,6 +198,7 @@ public static class Program
 		for (int i = 0; i + 1 < args.Length; i++)
 		{
 			if (args[i] == "--scene") scene = args[++i];
+			if (scene == "GameFlowTest") { UseTestBuild(); scene = "Title"; }
 			else if (args[i] == "--frames") frames = int.Parse(args[++i]);
 		}
 

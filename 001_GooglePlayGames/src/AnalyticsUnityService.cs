@@ -156,7 +156,7 @@ public class AnalyticsUnityService : Cyterix.InstanceService<AnalyticsUnityServi
     /// </summary>
     public void AnalyticsTransaction (TransactionVerifyResponse response, TransactionVerifyService.TransactionInfo info)
     {
-        if (!AnalyticsInit () || response.result_type != TransactionResultType.Trans_Successed)
+        if (!AnalyticsInit () || response.result_type != TransactionResultType.success)
         {
             return;
         }

@@ -1,11 +1,11 @@
 using Cyterix;
 
 /// <summary>
-/// The type is always LoadPlayerData, because nothing here sets it.
+/// The type is the cheat's own (the server sends it), so the reply reaches CheatService's handler.
 /// </summary>
 public class CheatResponse : CyterixMessageObject
 {
-    private CustomMessageType mCustomMessageType = CustomMessageType.LoadPlayerData;
+    public CustomMessageType mCustomMessageType = CustomMessageType.LoadPlayerData;
 
 	//Response
     public int result;

@@ -126,7 +126,7 @@ public class DepositUIComp : CyterixComponent
     private void OnShowTransactionInfo(TransactionVerifyResponse response, int errorCode)
     {
         // Any non-success result, including an error code, shows the failure message.
-        if (response.result_type == TransactionResultType.Success)
+        if (response.result_type == TransactionResultType.success)
         {
             InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50702), GameMessageBox.Type.ok, GameMessageBox.SkinType.none, OnTransactionSuccess, null, response.item_id);
         }

@@ -363,6 +363,8 @@ public class MenuMainUIComp : AdvanceComponent
             mCurrentChangeInfo.mShowEventIndex = showEventIndex;
             mCurrentChangeInfo.mHideEventIndex = hideEventIndex;
             mCurrentChangeInfo.mCallback = callback;
+            if (mCurrentChangeInfo.mWaitState == GuiState.None)
+                OnAnimationFinishChangePage(GuiState.None);
         }
         else
         {

@@ -100,7 +100,7 @@ public class TransactionService : InstanceService<TransactionService>
             AnalyticsUnityService.Instance.AnalyticsTransaction(response, info);
         }
         
-        if (response.result_type == TransactionResultType.SUCCESS)
+        if (response.result_type == TransactionResultType.success)
         {
             PlayerDataService.Instance.AddSelfResource(
                 PlayerDataService.Instance.GetResourceType((int)ResourceType.gem), response.count, false);
@@ -166,7 +166,7 @@ public class TransactionService : InstanceService<TransactionService>
                 if (paymentType == PaymentType.test_money_api)
                 {
                     TransactionVerifyService.Instance.BuyProductForTest(cash, product_id,
-                        this.mOrderId, TransactionResultType.SUCCESS);
+                        this.mOrderId, TransactionResultType.success);
                 }
                 else
                 {

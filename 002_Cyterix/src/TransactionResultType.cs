@@ -5,9 +5,5 @@ public enum TransactionResultType
 {
     none = 0,
     success,
-    fail,
-    // Other names the callers use for success.
-    SUCCESS = success,
-    Success = success,
-    Trans_Successed = success
+    fail
 }

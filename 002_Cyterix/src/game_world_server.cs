@@ -7,12 +7,13 @@ using static Cyterix.TableService;
 public class game_world_server : Table
 {
   /// <summary>
-  /// A server row's state: open to players, or down for maintenance.
+  /// A server row's state: open to players, or down for maintenance. A state of 0 or less is a
+  /// server the login list leaves out (LoginMainUIComp lists rows with state above 0).
   /// </summary>
   public enum State
   {
-    Normal = 0,
-    Maintain = 1,
+    Normal = 1,
+    Maintain = 2,
   }
 
   public class row : TableRow

@@ -55,7 +55,8 @@ namespace GameServer
                 else if (value != null && value.GetValueKind() == System.Text.Json.JsonValueKind.String)
                 {
                     string s = value.GetValue<string>();
-                    result[key] = plain ? s : Transform(s, false);
+                    // An index key is sent plain, but its text value is encrypted like any other.
+                    result[key] = plain && !char.IsDigit(pair.Key[0]) ? s : Transform(s, false);
                 }
                 else
                 {

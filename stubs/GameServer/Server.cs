@@ -157,6 +157,12 @@ namespace GameServer
                 string line;
                 while ((line = reader.ReadLine()) != null)
                 {
+                    // The same port answers the client's downloads by URL (Files.cs).
+                    if (line.StartsWith("GET "))
+                    {
+                        ServeFile(reader, stream, line);
+                        break;
+                    }
                     JsonObject request = (JsonObject)JsonNode.Parse(line);
                     lock (mLock)
                     {

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.AndroidJavaObject: there is no Java VM here; calls are recorded in CallLog and answer default values.
+// Stand-in for UnityEngine.AndroidJavaObject: there is no Java VM here; calls are recorded in CallLog and answer default values,
+// except UnityPlayer.currentActivity, which is the activity stand-in (UnityPlayerActivity).
 using System;
 using System.Collections.Generic;
 
@@ -22,10 +23,16 @@ namespace UnityEngine
 			CallLog.Add(mClassName + "." + method + "(" + string.Join(", ", args ?? new object[0]) + ")");
 		}
 
-		public void Call(string methodName, params object[] args) { Record(methodName, args); }
-		public T Call<T>(string methodName, params object[] args) { Record(methodName, args); return default(T); }
+		public virtual void Call(string methodName, params object[] args) { Record(methodName, args); }
+		public virtual T Call<T>(string methodName, params object[] args) { Record(methodName, args); return default(T); }
 		public T CallStatic<T>(string methodName, params object[] args) { Record(methodName, args); return default(T); }
-		public T GetStatic<T>(string fieldName) { Record(fieldName, null); return default(T); }
+		public T GetStatic<T>(string fieldName)
+		{
+			Record(fieldName, null);
+			if (mClassName == UnityPlayerActivity.PlayerClassName && fieldName == "currentActivity" && typeof(T) == typeof(AndroidJavaObject))
+				return (T)(object)UnityPlayerActivity.Current;
+			return default(T);
+		}
 		public IntPtr GetRawObject() { return IntPtr.Zero; }
 		public IntPtr GetRawClass() { return IntPtr.Zero; }
 		public void Dispose() { }

@@ -9,6 +9,7 @@ namespace UnityEngine
 
 		public TextAsset() : this(new byte[0]) { }
 		internal TextAsset(byte[] bytes) { mBytes = bytes; }
+		public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text)) { }
 
 		public string text
 		{

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.WWW: a real download (file:// read from disk, http:// and https:// through HttpClient) running in
+// Stand-in for UnityEngine.WWW: a real download (file:// read from disk, http:// and https:// on loopback only, through HttpClient) running in
 // the background. Yielding a WWW in a coroutine waits until it is done: it is an IEnumerator whose MoveNext is true while loading.
 using System;
 using System.Collections;
@@ -52,6 +52,9 @@ namespace UnityEngine
 				var uri = new Uri(url);
 				if (uri.IsFile)
 					r.Bytes = await File.ReadAllBytesAsync(uri.LocalPath).ConfigureAwait(false);
+				// Only loopback is reached: an outside host (Google's token exchange, Facebook's graph) answers as unreachable.
+				else if (!uri.IsLoopback)
+					r.Error = "Cannot resolve destination host (" + uri.Host + ")";
 				else
 				{
 					var request = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, uri);

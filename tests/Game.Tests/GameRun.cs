@@ -20,6 +20,7 @@ namespace Game.Tests
 		public GameRun(bool withServer = true, string scene = "Title")
 		{
 			Host.Reset();
+			ResetSingletons();
 			// Debug.Log and the server's log lines are kept for the test to read.
 			Console.SetOut(System.IO.TextWriter.Synchronized(mLog));
 			mTitle = Program.Scenes["Title"];
@@ -31,10 +32,21 @@ namespace Game.Tests
 				List<string[]> title = new List<string[]>(mTitle);
 				title[title.FindIndex(o => o[0] == "GameSettingComp")] = new[] { "GameSettingComp", "GameSettingComp", "GameSettingComp._ServerIP=127.0.0.1", "GameSettingComp._ServerPort=" + port };
 				Program.Scenes["Title"] = title.ToArray();
+				// The config's download address (the server stand-in serves the downloads on its port) points at this run's server.
+				string config = System.IO.File.ReadAllText(System.IO.Path.Combine(Host.RootFolder, "Resources", "Config", "config.xml"));
+				Host.Assets["Config/config"] = new TextAsset(config.Replace("9339", port.ToString()));
 			}
 			Host.SceneLoader = Program.LoadScene;
 			if (scene == "Title") Program.LoadScene(scene);
 			else Application.LoadLevel(scene);
+		}
+
+		// The framework's plain singletons (Singleton<T>: options, texts, URLs ...) start afresh as in a new process.
+		static void ResetSingletons()
+		{
+			foreach (Type t in typeof(PlayerDataService).Assembly.GetTypes())
+				if (t.IsClass && !t.ContainsGenericParameters)
+					typeof(Cyterix.Singleton<>).MakeGenericType(t).GetField("mInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		}
 
 		/// <summary>Runs frames until the condition holds (true) or maxFrames pass (false); frames keep real-time pace for the server's replies.</summary>
@@ -49,6 +61,64 @@ namespace Game.Tests
 			return condition();
 		}
 
+		/// <summary>The button's own click event, as a press and release on it raises it.</summary>
+		public static void Press(string path)
+		{
+			string[] parts = path.Split(new[] { '/' }, 2);
+			Cyterix.BaseUI ui = Cyterix.InstanceService<Cyterix.GuiService>.Instance.GetWidget(parts[0]);
+			if (parts.Length > 1) ui = ui.GetChild(parts[1]);
+			Cyterix.Button button = (Cyterix.Button)ui;
+			button.OnMouseClick(button);
+		}
+
+		/// <summary>
+		/// From a fresh run (or after a logout): the Login screen's own buttons log in (a demo login;
+		/// on the first run the download question is answered OK) and the player data loads. True once
+		/// the code has moved on to Menu or, for a new player, to CreatePlayerData.
+		/// </summary>
+		public bool Login()
+		{
+			// The screen takes input once the version check passed and the server list is loaded.
+			if (!Until(() => Application.loadedLevelName == "Login" && Cyterix.InstanceService<Cyterix.GuiService>.Instance.GetWidget("LoginMainUI") != null
+				&& !Cyterix.InstanceService<VersionService>.IsNull() && Cyterix.InstanceService<VersionService>.Instance.IsGameVersionRun
+				&& CyterixNetwork.TableAssetManifest != null, 600)) return false;
+			Until(() => false, 5);
+			Press("LoginMainUI");
+			if (Cyterix.InstanceService<LoginService>.Instance.LoginType == LoginType.none)
+			{
+				Press("LoginMainUI/LoginType/DemoLogin_Button");
+				if (Cyterix.InstanceService<GameMessageBox>.Instance.IsVisible) Press("GameMessageBox/GameMessageBoxSkin/Ok_Button");
+			}
+			return Until(() => Application.loadedLevelName == "Menu" || Application.loadedLevelName == "CreatePlayerData", 1500);
+		}
+
+		/// <summary>
+		/// Login(), then on a first run the create screen gives the name (the server adds the starting
+		/// pets) and its "created" message is confirmed. True once Menu is loaded with the player's data.
+		/// </summary>
+		public bool LoginToMenu(string name = "Tester")
+		{
+			if (!Login()) return false;
+			if (Application.loadedLevelName == "CreatePlayerData")
+			{
+				if (!Until(() => Cyterix.InstanceService<Cyterix.GuiService>.Instance.GetWidget("CreatePlayerUI") != null, 300)) return false;
+				CreatePlayer(name);
+				// The code's own "created" message, then its OK leads to Menu.
+				if (!Until(() => PlayerDataService.Instance.SelfName == name && Cyterix.InstanceService<GameMessageBox>.Instance.IsVisible, 600)) return false;
+				Press("GameMessageBox/GameMessageBoxSkin/Ok_Button");
+				if (!Until(() => Application.loadedLevelName == "Menu", 1500)) return false;
+			}
+			return Until(() => PlayerDataService.Instance.SelfPlayerData != null && !string.IsNullOrEmpty(PlayerDataService.Instance.SelfName), 300);
+		}
+
+		/// <summary>The create screen: the name typed into its name box, then its create button.</summary>
+		public static void CreatePlayer(string name)
+		{
+			Cyterix.BaseUI ui = Cyterix.InstanceService<Cyterix.GuiService>.Instance.GetWidget("CreatePlayerUI");
+			((Cyterix.EditText)ui.GetChild("PlayerName_Panel/NameBg_Image/InputName_Text")).Text = name;
+			Press("CreatePlayerUI/PlayerName_Panel/OK_Button");
+		}
+
 		public string Log { get { lock (mLog) return mLog.ToString(); } }
 
 		public bool Logged(string text) { return Log.Contains(text); }
@@ -56,6 +126,7 @@ namespace Game.Tests
 		public void Dispose()
 		{
 			Program.Scenes["Title"] = mTitle;
+			Host.Assets.Remove("Config/config");
 			Host.Reset();
 			Console.SetOut(mConsole);
 			if (Server != null) Server.Stop();

@@ -9,6 +9,7 @@ namespace Game.Tests
 		[Fact]
 		public void TitleStartsTheServicesInCategoryOrderThenLoadsGameFlowAndLogin()
 		{
+			if (Fresh.Run()) return;
 			using (GameRun run = new GameRun(withServer: false))
 			{
 				Assert.True(run.Until(() => Application.loadedLevelName == "Login", 300), run.Log);

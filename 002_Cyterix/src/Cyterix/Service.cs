@@ -271,9 +271,20 @@ namespace Cyterix {
         protected override void _OnDestroy() {
             base._OnDestroy();
             // Clears the static instance, so Instance stays null until another service of this
-            // type wakes.
+            // type wakes. A duplicate going away leaves the running instance, and the instance
+            // going away hands over to a duplicate that stays (TitleMain and EssentialService
+            // both register FontService; the Title scene's copy goes with the scene).
+            if (mInstance != (T)(object)this)
+                return;
             mInstance = null;
             mRunning.Remove(GetType());
+            foreach (UnityEngine.Object other in UnityEngine.Object.FindObjectsOfType(GetType()))
+                if (other != this && other)
+                {
+                    mInstance = (T)(object)other;
+                    mRunning[GetType()] = other;
+                    break;
+                }
         }
 
         protected void CleanInstance() {

@@ -1,0 +1,1239 @@
+// Stands in for the game server's goods extensions (PlayerGashaponService, TransactionService, PlayerItemService, PlayerPetService, MixerService, VipService): draws, shop, items, pet strengthening, teams and VIP purchases.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+    public partial class Server
+    {
+        // ErrorType values the client's handlers read.
+        private const int ResourceNotEnough = 60001;
+        private const int PlayerPetDoesNotExist = 60007;
+        private const int GemNotEnoughError = 60050;
+        private const int CoinNotEnoughError = 60051;
+        private const int ItemIsNotExist = 60063;
+        private const int NotFindShopStore = 60073;
+        private const int ShopItemSoldOut = 60079;
+        private const int NotHaveEnoughCountToSell = 60083;
+        private const int ReachPetReinforceExceedMaxCount = 60105;
+
+        private readonly Dictionary<string, List<JsonObject>> mStaticTables = new Dictionary<string, List<JsonObject>>();
+        private readonly Random mDrawRandom = new Random(1);
+
+        partial void RegisterGoods()
+        {
+            mHandlers["EVENT_LOAD_GASHAPON_STORE"] = LoadGashaponStore;
+            mHandlers["EVENT_BUY_GASHAPON"] = BuyGashapon;
+            mHandlers["EVENT_REFRESH_STORE_ITEM"] = RefreshStoreItem;
+            mHandlers["EVENT_BUY_STORE_ITEM"] = BuyStoreItem;
+            mHandlers["EVENT_SELL_PLAYER_ITEM"] = SellPlayerItem;
+            mHandlers["EVENT_USE_ITEM"] = UseItem;
+            mHandlers["EVENT_LOAD_PLAYER_ITEM"] = LoadPlayerItem;
+            mHandlers["EVENT_REINFORCE_PLAYER_PET"] = ReinforcePlayerPet;
+            mHandlers["EVENT_EXCEED_PLAYER_PET"] = ExceedPlayerPet;
+            mHandlers["EVENT_RESET_EXCEED_PLAYER_PET"] = ResetExceedPlayerPet;
+            mHandlers["EVENT_ADD_PLAYER_PET_SKILL_LEVEL"] = AddPlayerPetSkill;
+            mHandlers["EVENT_LOCK_PLAYER_PET"] = LockPlayerPet;
+            mHandlers["EVENT_MIXER"] = MixerMessage;
+            mHandlers["EVENT_SAVE_PLAYER_PET_ITEM_DATA"] = SavePlayerPetTeamData;
+            if (!mHandlers.ContainsKey("EVENT_GET_PLAYER_PET_TEAM_DATA"))
+            {
+                mHandlers["EVENT_GET_PLAYER_PET_TEAM_DATA"] = GetPlayerPetTeamData;
+            }
+            mHandlers["EVENT_PET_EXPANSION"] = BuyPetExpansion;
+            mHandlers["EVENT_BUY_ACTION_POINT"] = BuyActionPoint;
+            mHandlers["EVENT_BUY_ELITE_TRIAL_CHALLENGE_NUMBER"] = BuyEliteTrialChallengeNumber;
+            mHandlers["EVENT_BUY_ARENA_TICKET"] = BuyArenaTicket;
+        }
+
+        #region Goods data
+        /// <summary>
+        /// The client's static table NAME (Resources/Text/NAME.txt, copied beside the server as
+        /// GameServerData/static/NAME.txt): its rows with plain column names.
+        /// </summary>
+        private List<JsonObject> Static(string name)
+        {
+            List<JsonObject> rows;
+            if (mStaticTables.TryGetValue(name, out rows))
+            {
+                return rows;
+            }
+            rows = new List<JsonObject>();
+            string path = Path.Combine(mDataDir, "static", name + ".txt");
+            if (File.Exists(path))
+            {
+                JsonObject file = (JsonObject)JsonNode.Parse(File.ReadAllText(path));
+                JsonArray columns = (JsonArray)file["Column"];
+                foreach (JsonNode values in (JsonArray)file["Value"])
+                {
+                    JsonObject row = new JsonObject();
+                    for (int i = 0; i < columns.Count; i++)
+                    {
+                        row[(string)columns[i]] = values[i] == null ? null : values[i].DeepClone();
+                    }
+                    rows.Add(row);
+                }
+            }
+            mStaticTables[name] = rows;
+            return rows;
+        }
+
+        private JsonObject StaticRow(string name, string column, int value)
+        {
+            return FindRow(Static(name), column, value.ToString());
+        }
+
+        private static int Int(JsonNode node)
+        {
+            int value;
+            return int.TryParse(MessageCodec.ToText(node), out value) ? value : 0;
+        }
+
+        /// <summary>The entries of a request array (an index-keyed object) in index order.</summary>
+        private static List<JsonNode> Items(JsonNode node)
+        {
+            List<JsonNode> items = new List<JsonNode>();
+            if (node is JsonArray array)
+            {
+                items.AddRange(array);
+            }
+            else if (node is JsonObject obj)
+            {
+                for (int i = 0; obj.ContainsKey(i.ToString()); i++)
+                {
+                    items.Add(obj[i.ToString()]);
+                }
+            }
+            return items;
+        }
+
+        private static JsonArray IntArray(IEnumerable<int> values)
+        {
+            JsonArray array = new JsonArray();
+            foreach (int value in values)
+            {
+                array.Add(value);
+            }
+            return array;
+        }
+
+        private static JsonObject Misc(Player player)
+        {
+            return player.Tables["player_misc"][0];
+        }
+
+        /// <summary>The player_misc column of a ResourceType value, null for none.</summary>
+        private static string ResourceColumn(int resourceType)
+        {
+            switch (resourceType)
+            {
+                case 1: return "gem";
+                case 2: return "coin";
+                case 3: return "action_point";
+                case 4: return "arena_coin";
+                case 6: return "friend_point";
+                case 7: return "arena_ticket";
+                case 10: return "raids_ticket";
+                case 11: return "gashapon_ticket";
+                case 12: return "normal_free_gashapon";
+                case 13: return "_advanced_free_gashapon";
+                case 14: return "skill_point";
+                default: return null;
+            }
+        }
+
+        private static int GetResource(Player player, int resourceType)
+        {
+            string column = ResourceColumn(resourceType);
+            return column == null ? 0 : Int(Misc(player)[column]);
+        }
+
+        /// <summary>Adds amount (negative to spend); coin and action points are kept in player_content too.</summary>
+        private static void AddResource(Player player, int resourceType, int amount)
+        {
+            string column = ResourceColumn(resourceType);
+            if (column == null)
+            {
+                return;
+            }
+            Misc(player)[column] = Int(Misc(player)[column]) + amount;
+            JsonObject content = player.Tables["player_content"][0];
+            if (content.ContainsKey(column))
+            {
+                content[column] = Int(content[column]) + amount;
+            }
+        }
+
+        /// <summary>0 when the player can pay, else the error code for that currency.</summary>
+        private static int CheckPrice(Player player, int resourceType, int value)
+        {
+            if (GetResource(player, resourceType) >= value)
+            {
+                return 0;
+            }
+            return resourceType == 1 ? GemNotEnoughError : resourceType == 2 ? CoinNotEnoughError : ResourceNotEnough;
+        }
+
+        private JsonObject FindPet(Player player, int playerPetId)
+        {
+            return FindRow(player.Tables["player_pet"], "id", playerPetId.ToString());
+        }
+
+        private JsonObject AddPet(Player player, int petId)
+        {
+            JsonObject template = (JsonObject)((JsonArray)mPlayerData["StarterPets"])[0].DeepClone();
+            template["pet_id"] = petId;
+            JsonObject pet = NewRow(player, "player_pet", template);
+            player.Tables["player_pet"].Add(pet);
+            return pet;
+        }
+
+        /// <summary>Adds count of an item: the player's row for (type, id) grows, or a new row is made.</summary>
+        private JsonObject AddItem(Player player, string itemType, int itemId, int count)
+        {
+            List<JsonObject> items = player.Tables["player_item"];
+            foreach (JsonObject item in items)
+            {
+                if ((string)item["item_type"] == itemType && Int(item["item_id"]) == itemId)
+                {
+                    item["count"] = Int(item["count"]) + count;
+                    return item;
+                }
+            }
+            JsonObject row = NewRow(player, "player_item", new JsonObject { ["item_id"] = itemId, ["count"] = count, ["using_count"] = 0, ["item_type"] = itemType, ["level"] = 0 });
+            items.Add(row);
+            return row;
+        }
+
+        private static string ItemTable(string itemType)
+        {
+            switch (itemType)
+            {
+                case "equip": return "item_equip";
+                case "train": return "item_train";
+                case "tame": return "item_tame";
+                case "fighting": return "item_fighting";
+                default: return null;
+            }
+        }
+
+        private static JsonObject RewardInfo(string type, int refId, int count, string tableName, JsonObject row)
+        {
+            JsonArray rows = new JsonArray();
+            if (row != null)
+            {
+                rows.Add(row.DeepClone());
+            }
+            return new JsonObject
+            {
+                ["type"] = type,
+                ["ref_id"] = refId,
+                ["count"] = count,
+                ["batch_count"] = "",
+                ["table_info"] = new JsonObject { ["table_name"] = tableName, ["table_class"] = "", ["table_row_list"] = rows },
+                ["is_extra_reward"] = false,
+            };
+        }
+
+        private JsonObject MiscRow(int id)
+        {
+            return StaticRow("miscellaneous", "id", id);
+        }
+
+        private int MiscValue(int id)
+        {
+            return Int(MiscRow(id) == null ? null : MiscRow(id)["my_value"]);
+        }
+
+        /// <summary>The vip row of a purchase kind for its first purchase (ref_value1 1), as VipService looks it up.</summary>
+        private JsonObject VipRow(string type, int refValue1)
+        {
+            foreach (JsonObject row in Static("vip"))
+            {
+                if ((string)row["type"] == type && Int(row["ref_value1"]) == refValue1)
+                {
+                    return row;
+                }
+            }
+            return null;
+        }
+        #endregion
+
+        #region Gashapon
+        /// <summary>
+        /// LoadGashaponStoreRequest: LoadGashaponStoreResponse with the stores and capsules of
+        /// player.json "Gashapon", the free draws the player has and a reload after an hour.
+        /// </summary>
+        private void LoadGashaponStore(Session s, JsonObject request)
+        {
+            if (!IsLoggedIn(s, "LoadGashaponStore"))
+            {
+                return;
+            }
+            JsonObject gashapon = (JsonObject)mPlayerData["Gashapon"];
+            Reply(s, request, new JsonObject
+            {
+                ["_class"] = "LoadGashaponStoreResponse",
+                ["error_code"] = 0,
+                ["gashapon_store_rows"] = gashapon["gashapon_store"].DeepClone(),
+                ["gashapon_rows"] = gashapon["gashapon"].DeepClone(),
+                ["reload_countdown"] = 3600,
+                ["normal_free_resource_value"] = GetResource(s.Player, 12),
+                ["advance_free_resource_value"] = GetResource(s.Player, 13),
+                ["next_normal_free_reset_time"] = 0,
+                ["next_normal_free_restore_time"] = 0,
+                ["next_advance_free_restore_time"] = 0,
+            });
+        }
+
+        /// <summary>
+        /// BuyGashaponRequest{gashapon_idx, gashapon_store_id, free_gashapon_type}: the price (the
+        /// free draw when free_gashapon_type is set) is taken and one of the store's show_pets
+        /// joins the player, sent back as a pet reward.
+        /// </summary>
+        private void BuyGashapon(Session s, JsonObject request)
+        {
+            if (!IsLoggedIn(s, "BuyGashapon"))
+            {
+                return;
+            }
+            int storeId = Int(request["gashapon_store_id"]);
+            int idx = Int(request["gashapon_idx"]);
+            int freeType = Int(request["free_gashapon_type"]);
+            JsonObject response = new JsonObject
+            {
+                ["_class"] = "BuyGashaponResponse",
+                ["gashapon_idx"] = idx,
+                ["gashapon_store_id"] = storeId,
+                ["free_gashapon_type"] = freeType,
+                ["error_code"] = 0,
+                ["reward_infos"] = new JsonArray(),
+                ["missionsTriggered"] = new JsonArray(),
+            };
+            JsonObject gashapon = (JsonObject)mPlayerData["Gashapon"];
+            JsonObject store = FindRow(new List<JsonObject>(ObjectRows(gashapon["gashapon_store"])), "id", storeId.ToString());
+            JsonObject row = store == null ? null : FindRow(new List<JsonObject>(ObjectRows(gashapon["gashapon"])), "id", MessageCodec.ToText(store["gashapon" + idx]));
+            if (row == null)
+            {
+                response["error_code"] = 60052;
+                Reply(s, request, response);
+                return;
+            }
+            int resourceType = freeType > 0 ? Int(row["priority_type"]) : Int(row["currency_type"]);
+            int price = freeType > 0 ? Int(row["priority_value"]) : Int(row["currency_value"]);
+            int error = CheckPrice(s.Player, resourceType, price);
+            if (error != 0)
+            {
+                response["error_code"] = error;
+                Reply(s, request, response);
+                return;
+            }
+            AddResource(s.Player, resourceType, -price);
+            string[] pets = ((string)store["show_pets"] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries);
+            int petId = int.Parse(pets[mDrawRandom.Next(pets.Length)].Trim());
+            JsonObject pet = AddPet(s.Player, petId);
+            ((JsonArray)response["reward_infos"]).Add(RewardInfo("pet", petId, 1, "player_pet", pet));
+            Log("GameServer: gashapon draw gives pet " + petId + " (player pet " + pet["id"] + ")");
+            Reply(s, request, response);
+        }
+
+        private static IEnumerable<JsonObject> ObjectRows(JsonNode node)
+        {
+            foreach (JsonNode row in (JsonArray)node)
+            {
+                yield return (JsonObject)row;
+            }
+        }
+        #endregion
+
+        #region Shop
+        /// <summary>
+        /// RefreshStoreItemRequest{shop_store_id, is_refresh_manually}: a new stock from the
+        /// store's shop_store_content groups (a manual refresh pays r_currency first), answered
+        /// as RefreshStoreItemResponse with the player_shop_store row.
+        /// </summary>
+        private void RefreshStoreItem(Session s, JsonObject request)
+        {
+            if (!IsLoggedIn(s, "RefreshStoreItem"))
+            {
+                return;
+            }
+            int storeId = Int(request["shop_store_id"]);
+            bool manually = MessageCodec.ToText(request["is_refresh_manually"]) == "True";
+            JsonObject response = new JsonObject
+            {
+                ["_class"] = "RefreshStoreItemResponse",
+                ["error_code"] = 0,
+                ["shop_store_id"] = storeId,
+                ["is_refresh_manually"] = manually,
+            };
+            JsonObject store = StaticRow("shop_store", "id", storeId);
+            int error = store == null ? NotFindShopStore : 0;
+            if (error == 0 && manually)
+            {
+                error = CheckPrice(s.Player, Int(store["r_currency_type"]), Int(store["r_currency_value"]));
+                if (error == 0)
+                {
+                    AddResource(s.Player, Int(store["r_currency_type"]), -Int(store["r_currency_value"]));
+                }
+            }
+            if (error != 0)
+            {
+                response["error_code"] = error;
+                Reply(s, request, response);
+                return;
+            }
+            List<string> itemIds = new List<string>();
+            foreach (JsonObject content in Static("shop_store_content"))
+            {
+                if (Int(content["shop_store_id"]) != storeId)
+                {
+                    continue;
+                }
+                int count = Int(content["count"]);
+                foreach (JsonObject item in Static("shop_item"))
+                {
+                    if (count > 0 && Int(item["group_id"]) == Int(content["shop_item_group_id"]))
+                    {
+                        itemIds.Add(MessageCodec.ToText(item["id"]));
+                        count--;
+                    }
+                }
+            }
+            List<JsonObject> stores = StoreRows(s.Player);
+            JsonObject playerStore = FindRow(stores, "shop_store_id", storeId.ToString());
+            if (playerStore == null)
+            {
+                playerStore = NewRow(s.Player, "player_shop_store", new JsonObject { ["shop_store_id"] = storeId });
+                stores.Add(playerStore);
+            }
+            playerStore["shop_item_ids"] = string.Join(",", itemIds);
+            playerStore["sale_out_items"] = "";
+            playerStore["refresh_time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            playerStore["active"] = 1;
+            playerStore["_reload_countdown"] = 3600;
+            response["player_shop_store_row"] = playerStore.DeepClone();
+            Reply(s, request, response);
+        }
+
+        private static List<JsonObject> StoreRows(Player player)
+        {
+            List<JsonObject> rows;
+            if (!player.Tables.TryGetValue("player_shop_store", out rows))
+            {
+                rows = new List<JsonObject>();
+                player.Tables["player_shop_store"] = rows;
+            }
+            return rows;
+        }
+
+        /// <summary>
+        /// BuyStoreItemRequest{shop_store_id, shop_item_id}: an item of the store's stock, not sold
+        /// out, paid with its currency, goes to the player (items, pets, coin or resources) and is
+        /// sent back as BuyStoreItemResponse.reward_info.
+        /// </summary>
+        private void BuyStoreItem(Session s, JsonObject request)
+        {
+            if (!IsLoggedIn(s, "BuyStoreItem"))
+            {
+                return;
+            }
+            int storeId = Int(request["shop_store_id"]);
+            int shopItemId = Int(request["shop_item_id"]);
+            JsonObject response = new JsonObject
+            {
+                ["_class"] = "BuyStoreItemResponse",
+                ["error_code"] = "0",
+                ["shop_store_id"] = storeId,
+                ["shop_item_id"] = shopItemId,
+            };
+            JsonObject playerStore = FindRow(StoreRows(s.Player), "shop_store_id", storeId.ToString());
+            JsonObject item = StaticRow("shop_item", "id", shopItemId);
+            int error = 0;
+            if (playerStore == null)
+            {
+                error = NotFindShopStore;
+            }
+            else if (item == null || Array.IndexOf(((string)playerStore["shop_item_ids"]).Split(','), shopItemId.ToString()) < 0)
+            {
+                error = ItemIsNotExist;
+            }
+            else if (Array.IndexOf(((string)playerStore["sale_out_items"]).Split(','), shopItemId.ToString()) >= 0)
+            {
+                error = ShopItemSoldOut;
+            }
+            else
+            {
+                error = CheckPrice(s.Player, Int(item["currency_type"]), Int(item["currency_value"]));
+            }
+            if (error != 0)
+            {
+                response["error_code"] = error.ToString();
+                Reply(s, request, response);
+                return;
+            }
+            AddResource(s.Player, Int(item["currency_type"]), -Int(item["currency_value"]));
+            string saleOut = (string)playerStore["sale_out_items"];
+            playerStore["sale_out_items"] = saleOut == "" ? shopItemId.ToString() : saleOut + "," + shopItemId;
+            string type = (string)item["item_type"];
+            int refId = Int(item["ref_id"]);
+            int count = Int(item["count"]);
+            switch (type)
+            {
+                case "pet":
+                    response["reward_info"] = RewardInfo(type, refId, count, "player_pet", AddPet(s.Player, refId));
+                    break;
+                case "coin":
+                    AddResource(s.Player, 2, count);
+                    response["reward_info"] = RewardInfo(type, refId, count, "", null);
+                    break;
+                case "resource":
+                    AddResource(s.Player, refId, count);
+                    response["reward_info"] = RewardInfo(type, refId, count, "", null);
+                    break;
+                default:
+                    response["reward_info"] = RewardInfo(type, refId, count, "player_item", AddItem(s.Player, type, refId, count));
+                    break;
+            }
+            Reply(s, request, response);
+        }
+
+        /// <summary>
+        /// SellPlayerItemRequest{item_ref_id (the item id), item_type, sell_count}: the count leaves
+        /// the player's row and the item table's sell price times the count is paid.
+        /// </summary>
+        private void SellPlayerItem(Session s, JsonObject request)
+        {
+            if (!IsLoggedIn(s, "SellPlayerItem"))
+            {
+                return;
+            }
+            string type = MessageCodec.ToText(request["item_type"]);
+            int itemId = Int(request["item_ref_id"]);
+            int sellCount = Int(request["sell_count"]);
+            JsonObject response = new JsonObject
+            {
+                ["_class"] = "SellPlayerItemResponse",
+                ["error_code"] = "0",
+                ["item_type"] = type,
+                ["item_ref_id"] = itemId,
+                ["sell_count"] = sellCount,
+                ["return_currency_type"] = 0,
+                ["return_currency_value"] = 0,
+            };
+            JsonObject owned = null;
+            foreach (JsonObject row in s.Player.Tables["player_item"])
+            {
+                if ((string)row["item_type"] == type && Int(row["item_id"]) == itemId)
+                {
+                    owned = row;
+                }
+            }
+            string table = ItemTable(type);
+            JsonObject itemRow = table == null ? null : StaticRow(table, "id", itemId);
+            if (owned == null || itemRow == null)
+            {
+                response["error_code"] = ItemIsNotExist + ",0";
+            }
+            else if (Int(owned["count"]) < sellCount || sellCount <= 0)
+            {
+                response["error_code"] = NotHaveEnoughCountToSell + "," + Int(owned["count"]);
+            }
+            else
+            {
+                owned["count"] = Int(owned["count"]) - sellCount;
+                int currency = Int(itemRow["sell_currency_type"]);
+                int value = Int(itemRow["sell_currency_value"]) * sellCount;
+                AddResource(s.Player, currency, value);
+                response["return_currency_type"] = currency;
+                response["return_currency_value"] = value;
+            }
+            Reply(s, request, response);
+        }
+        #endregion
+
+        #region Items
+        /// <summary>
+        /// LoadPlayerItemRequest{item_type, start_index, count (0 or less: all)}: that slice of the
+        /// player's items of the type, is_allLoaded when it reaches the end.
+        /// </summary>
+        private void LoadPlayerItem(Session s, JsonObject request)
+        {
+            if (!IsLoggedIn(s, "LoadPlayerItem"))
+            {
+                return;
+            }
+            string type = MessageCodec.ToText(request["item_type"]);
+            int start = Int(request["start_index"]);
+            int count = Int(request["count"]);
+            List<JsonObject> items = s.Player.Tables["player_item"].FindAll(row => (string)row["item_type"] == type);
+            int end = count <= 0 ? items.Count : Math.Min(items.Count, start + count);
+            List<JsonObject> slice = start < end ? items.GetRange(start, end - start) : new List<JsonObject>();
+            JsonObject info = TableInfo("player_item", slice);
+            info["table_class"] = "";
+            Reply(s, request, new JsonObject
+            {
+                ["_class"] = "LoadPlayerItemResponse",
+                ["item_type"] = type,
+                ["is_allLoaded"] = end >= items.Count,
+                ["player_items"] = info,
+            });
+        }
+
+        /// <summary>
+        /// UseItemRequest{pet_use_items[{player_pet_id, player_item_infos[{player_item_id, index,
+        /// use_count}], group_count[], is_upgrade_star}]}: each group's items are spent (an exp
+        /// book's exp goes to the pet, an equip is worn in its slot); a group with a missing item
+        /// fails with ItemIsNotExist. Answered with the infos grouped back.
+        /// </summary>
+        private void UseItem(Session s, JsonObject request)
+        {
+            if (!IsLoggedIn(s, "UseItem"))
+            {
+                return;
+            }
+            JsonArray results = new JsonArray();
+            foreach (JsonNode useNode in Items(request["pet_use_items"]))
+            {
+                JsonObject use = (JsonObject)useNode;
+                int petId = Int(use["player_pet_id"]);
+                JsonObject pet = FindPet(s.Player, petId);
+                List<JsonNode> infos = Items(use["player_item_infos"]);
+                List<JsonNode> groups = Items(use["group_count"]);
+                JsonArray errors = new JsonArray();
+                JsonArray grouped = new JsonArray();
+                int next = 0;
+                foreach (JsonNode groupNode in groups)
+                {
+                    int size = Int(groupNode);
+                    JsonArray group = new JsonArray();
+                    int error = pet == null ? PlayerPetDoesNotExist : 0;
+                    List<KeyValuePair<JsonObject, int>> spent = new List<KeyValuePair<JsonObject, int>>();
+                    for (int i = next; i < next + size && i < infos.Count; i++)
+                    {
+                        JsonObject info = (JsonObject)infos[i];
+                        group.Add(new JsonObject { ["player_item_id"] = Int(info["player_item_id"]), ["index"] = Int(info["index"]), ["use_count"] = Int(info["use_count"]) });
+                        int itemRowId = Int(info["player_item_id"]);
+                        if (itemRowId == -1)
+                        {
+                            continue;
+                        }
+                        JsonObject item = FindRow(s.Player.Tables["player_item"], "id", itemRowId.ToString());
+                        int useCount = Math.Max(1, Int(info["use_count"]));
+                        if (item == null || ((string)item["item_type"] != "equip" && Int(item["count"]) < useCount))
+                        {
+                            error = ItemIsNotExist;
+                        }
+                        else
+                        {
+                            spent.Add(new KeyValuePair<JsonObject, int>(item, useCount));
+                        }
+                    }
+                    next += size;
+                    if (error == 0)
+                    {
+                        foreach (KeyValuePair<JsonObject, int> item in spent)
+                        {
+                            ApplyItem(pet, item.Key, item.Value);
+                        }
+                    }
+                    errors.Add(error);
+                    grouped.Add(group);
+                }
+                results.Add(new JsonObject
+                {
+                    ["errors"] = errors,
+                    ["player_pet_id"] = petId,
+                    ["player_item_infos"] = grouped,
+                    ["group_count"] = IntArray(groups.ConvertAll(Int)),
+                    ["is_upgrade_star"] = MessageCodec.ToText(use["is_upgrade_star"]) == "True",
+                    ["upgrade_star_error"] = 0,
+                });
+            }
+            Reply(s, request, new JsonObject { ["_class"] = "UseItemResponse", ["pet_use_item_results"] = results });
+        }
+
+        /// <summary>count of an item used on a pet: train items are spent (exp books add their exp), equips are worn.</summary>
+        private void ApplyItem(JsonObject pet, JsonObject item, int count)
+        {
+            string type = (string)item["item_type"];
+            if (type == "equip")
+            {
+                for (int slot = 1; slot <= 3; slot++)
+                {
+                    if (Int(pet["equipment" + slot + "_id"]) == 0)
+                    {
+                        pet["equipment" + slot + "_id"] = item["id"].DeepClone();
+                        item["using_count"] = Int(item["using_count"]) + 1;
+                        return;
+                    }
+                }
+                return;
+            }
+            item["count"] = Int(item["count"]) - count;
+            JsonObject train = type == "train" ? StaticRow("item_train", "id", Int(item["item_id"])) : null;
+            if (train != null && (string)train["affect_type1"] == "exp")
+            {
+                int level = Int(pet["level"]);
+                int exp = Int(pet["exp"]) + Int(train["affect_value1"]) * count;
+                JsonObject need = StaticRow("pet_level", "pet_level", level);
+                while (need != null && Int(need["need_exp"]) > 0 && exp >= Int(need["need_exp"]))
+                {
+                    exp -= Int(need["need_exp"]);
+                    level++;
+                    need = StaticRow("pet_level", "pet_level", level);
+                }
+                pet["level"] = level;
+                pet["exp"] = need == null || Int(need["need_exp"]) <= 0 ? 0 : exp;
+            }
+        }
+        #endregion
+
+        #region Pet strengthening
+        private static readonly string[] ReinforceStats = { "hp", "atk", "matk", "def", "spd" };
+
+        /// <summary>The stats a ReinforceType name covers: one, or all five for "all".</summary>
+        private static string[] StatsOf(string reinforceType)
+        {
+            return reinforceType == "all" ? ReinforceStats : new[] { reinforceType };
+        }
+
+        /// <summary>Stage limit of a stat: 1 plus the times rein_limit names it (codes 1-5).</summary>
+        private static int MaxStage(JsonObject pet, string stat)
+        {
+            int code = Array.IndexOf(ReinforceStats, stat) + 1;
+            int stage = 1;
+            foreach (string part in ((string)pet["rein_limit"] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries))
+            {
+                if (part.Trim() == code.ToString())
+                {
+                    stage++;
+                }
+            }
+            return stage;
+        }
+
+        private JsonObject ReinforceLevelRow(string stat, int level)
+        {
+            foreach (JsonObject row in Static("reinforce_level"))
+            {
+                if ((string)row["type"] == stat && Int(row["level"]) == level)
+                {
+                    return row;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Feeds' exp (reinforce_pet_race of their race and grade) goes to each stat; the level
+        /// rises while the next reinforce_level row's need_exp is met, within the stat's stage.
+        /// </summary>
+        private void Reinforce(JsonObject pet, List<JsonObject> feeds, string[] stats, JsonArray levels, JsonArray exps)
+        {
+            foreach (string stat in stats)
+            {
+                int level = Int(pet["rein_" + stat + "_level"]);
+                int exp = Int(pet["rein_" + stat + "_exp"]);
+                foreach (JsonObject feed in feeds)
+                {
+                    JsonObject species = StaticRow("pet", "id", Int(feed["pet_id"]));
+                    JsonObject race = species == null ? null : FindRow(Static("reinforce_pet_race"), "race", (string)species["race"]);
+                    if (race != null)
+                    {
+                        exp += Int(race["grade_" + ((string)species["_grade"]).ToLowerInvariant() + "_exp"]);
+                    }
+                }
+                int stage = MaxStage(pet, stat);
+                JsonObject next = ReinforceLevelRow(stat, level + 1);
+                while (next != null && Int(next["stage"]) <= stage && exp >= Int(next["need_exp"]))
+                {
+                    exp -= Int(next["need_exp"]);
+                    level++;
+                    next = ReinforceLevelRow(stat, level + 1);
+                }
+                pet["rein_" + stat + "_level"] = level;
+                pet["rein_" + stat + "_exp"] = exp;
+                levels.Add(level);
+                exps.Add(exp);
+            }
+        }
+
+        /// <summary>Removes the fed pets; null (and nothing removed) when one is not the player's or is the pet itself.</summary>
+        private List<JsonObject> TakeFeeds(Player player, JsonObject pet, List<JsonNode> feedIds)
+        {
+            List<JsonObject> feeds = new List<JsonObject>();
+            foreach (JsonNode id in feedIds)
+            {
+                JsonObject feed = FindPet(player, Int(id));
+                if (feed == null || feed == pet)
+                {
+                    return null;
+                }
+                feeds.Add(feed);
+            }
+            foreach (JsonObject feed in feeds)
+            {
+                player.Tables["player_pet"].Remove(feed);
+            }
+            return feeds;
+        }
+
+        private int ReinforceCost(JsonObject pet, int feedCount, string[] stats)
+        {
+            int level = 0;
+            foreach (string stat in stats)
+            {
+                level += Int(pet["rein_" + stat + "_level"]);
+            }
+            JsonObject species = StaticRow("pet", "id", Int(pet["pet_id"]));
+            int multiply = 100;
+            int grade = species == null ? -1 : Array.IndexOf(new[] { "S", "A", "B", "C", "D", "E" }, (string)species["_grade"]);
+            if (grade >= 0 && MiscValue(222 + grade) > 0)
+            {
+                multiply = MiscValue(222 + grade);
+            }
+            return feedCount * (MiscValue(220) + MiscValue(221) * level) * multiply / 100;
+        }
+
+        /// <summary>
+        /// ReinforcePlayerPetRequest{src_player_pet_id, feed_player_pet_ids, reinforce_type}: the
+        /// coin cost (Pet_Reinforce_Feed_* costs) is paid, the feeds are removed and their exp
+        /// raises the stat(s); the new levels and exps are sent back.
+        /// </summary>
+        private void ReinforcePlayerPet(Session s, JsonObject request)
+        {
+            if (!IsLoggedIn(s, "ReinforcePlayerPet"))
+            {
+                return;
+            }
+            string type = MessageCodec.ToText(request["reinforce_type"]);
+            List<JsonNode> feedIds = Items(request["feed_player_pet_ids"]);
+            JsonObject response = new JsonObject
+            {
+                ["_class"] = "ReinforcePlayerPetResponse",
+                ["src_player_pet_id"] = Int(request["src_player_pet_id"]),
+                ["feed_player_pet_ids"] = IntArray(feedIds.ConvertAll(Int)),
+                ["reinforce_type"] = type,
+                ["reinforce_levels"] = new JsonArray(),
+                ["reinforce_exps"] = new JsonArray(),
+                ["error_code"] = "0",
+            };
+            JsonObject pet = FindPet(s.Player, Int(request["src_player_pet_id"]));
+            string[] stats = StatsOf(type);
+            int cost = pet == null ? 0 : ReinforceCost(pet, feedIds.Count, stats);
+            int error = pet == null ? PlayerPetDoesNotExist : CheckPrice(s.Player, 2, cost);
+            List<JsonObject> feeds = error == 0 ? TakeFeeds(s.Player, pet, feedIds) : null;
+            if (error == 0 && feeds == null)
+            {
+                error = PlayerPetDoesNotExist;
+            }
+            if (error != 0)
+            {
+                response["error_code"] = error.ToString();
+                Reply(s, request, response);
+                return;
+            }
+            AddResource(s.Player, 2, -cost);
+            Reinforce(pet, feeds, stats, (JsonArray)response["reinforce_levels"], (JsonArray)response["reinforce_exps"]);
+            Reply(s, request, response);
+        }
+
+        /// <summary>
+        /// ExceedPlayerPetRequest{src_player_pet_id, feed_player_pet_ids, exceed_type}: the stat's
+        /// stage limit rises by one (at most 4 times in all, stage 3 at most) for the
+        /// Exceed_Reinforce_Limit_N_Cost coin and the feed; the stat's levels are sent back.
+        /// </summary>
+        private void ExceedPlayerPet(Session s, JsonObject request)
+        {
+            if (!IsLoggedIn(s, "ExceedPlayerPet"))
+            {
+                return;
+            }
+            string type = MessageCodec.ToText(request["exceed_type"]);
+            List<JsonNode> feedIds = Items(request["feed_player_pet_ids"]);
+            JsonObject response = new JsonObject
+            {
+                ["_class"] = "ExceedPlayerPetResponse",
+                ["src_player_pet_id"] = Int(request["src_player_pet_id"]),
+                ["feed_player_pet_ids"] = IntArray(feedIds.ConvertAll(Int)),
+                ["exceed_type"] = type,
+                ["reinforce_type"] = type,
+                ["reinforce_levels"] = new JsonArray(),
+                ["reinforce_exps"] = new JsonArray(),
+                ["error_code"] = "0",
+            };
+            JsonObject pet = FindPet(s.Player, Int(request["src_player_pet_id"]));
+            int error = pet == null ? PlayerPetDoesNotExist : 0;
+            int total = 0;
+            if (pet != null)
+            {
+                foreach (string stat in ReinforceStats)
+                {
+                    total += MaxStage(pet, stat) - 1;
+                }
+                if (total >= 4 || MaxStage(pet, type) >= 3)
+                {
+                    error = ReachPetReinforceExceedMaxCount;
+                }
+            }
+            int cost = pet == null ? 0 : MaxStage(pet, type) == 1 ? MiscValue(234) : MaxStage(pet, type) == 2 ? MiscValue(235) : 0;
+            if (error == 0)
+            {
+                error = CheckPrice(s.Player, 2, cost);
+            }
+            List<JsonObject> feeds = error == 0 ? TakeFeeds(s.Player, pet, feedIds) : null;
+            if (error == 0 && feeds == null)
+            {
+                error = PlayerPetDoesNotExist;
+            }
+            if (error != 0)
+            {
+                response["error_code"] = error.ToString();
+                Reply(s, request, response);
+                return;
+            }
+            AddResource(s.Player, 2, -cost);
+            string limit = (string)pet["rein_limit"] ?? "";
+            pet["rein_limit"] = (limit == "" ? "" : limit + ",") + (Array.IndexOf(ReinforceStats, type) + 1);
+            Reinforce(pet, new List<JsonObject>(), new[] { type }, (JsonArray)response["reinforce_levels"], (JsonArray)response["reinforce_exps"]);
+            Reply(s, request, response);
+        }
+
+        /// <summary>
+        /// ResetExceedPlayerPetRequest{src_player_pet_id}: for the Reset_Exceed_Reinforce_Limit_Cost_Gem
+        /// gem the stage limits go back to 1 and each exceeded stat drops to its stage-1 cap with no exp.
+        /// </summary>
+        private void ResetExceedPlayerPet(Session s, JsonObject request)
+        {
+            if (!IsLoggedIn(s, "ResetExceedPlayerPet"))
+            {
+                return;
+            }
+            JsonObject response = new JsonObject
+            {
+                ["_class"] = "ResetExceedPlayerPetResponse",
+                ["src_player_pet_id"] = Int(request["src_player_pet_id"]),
+                ["error_code"] = "0",
+                ["reinforce_types"] = new JsonArray(),
+                ["reinforce_levels"] = new JsonArray(),
+            };
+            JsonObject pet = FindPet(s.Player, Int(request["src_player_pet_id"]));
+            int cost = MiscValue(236);
+            int error = pet == null ? PlayerPetDoesNotExist : CheckPrice(s.Player, 1, cost);
+            if (error != 0)
+            {
+                response["error_code"] = error.ToString();
+                Reply(s, request, response);
+                return;
+            }
+            AddResource(s.Player, 1, -cost);
+            foreach (string stat in ReinforceStats)
+            {
+                if (MaxStage(pet, stat) <= 1)
+                {
+                    continue;
+                }
+                int cap = 0;
+                foreach (JsonObject row in Static("reinforce_level"))
+                {
+                    if ((string)row["type"] == stat && Int(row["stage"]) == 1)
+                    {
+                        cap = Math.Max(cap, Int(row["level"]));
+                    }
+                }
+                int level = Math.Min(Int(pet["rein_" + stat + "_level"]), cap);
+                pet["rein_" + stat + "_level"] = level;
+                pet["rein_" + stat + "_exp"] = 0;
+                ((JsonArray)response["reinforce_types"]).Add(stat);
+                ((JsonArray)response["reinforce_levels"]).Add(level);
+            }
+            pet["rein_limit"] = "";
+            Reply(s, request, response);
+        }
+
+        /// <summary>
+        /// AddPlayerPetSkillRequest{player_pet_id, addSkills (PetSkillType values, one per level)}:
+        /// each raises that skill's level by one and spends a skill point.
+        /// </summary>
+        private void AddPlayerPetSkill(Session s, JsonObject request)
+        {
+            if (!IsLoggedIn(s, "AddPlayerPetSkill"))
+            {
+                return;
+            }
+            List<JsonNode> addSkills = Items(request["addSkills"]);
+            JsonObject response = new JsonObject
+            {
+                ["_class"] = "AddPlayerPetSkillResponse",
+                ["error_code"] = "0",
+                ["player_pet_id"] = Int(request["player_pet_id"]),
+                ["addSkills"] = IntArray(addSkills.ConvertAll(Int)),
+            };
+            JsonObject pet = FindPet(s.Player, Int(request["player_pet_id"]));
+            int points = 0;
+            foreach (JsonNode skill in addSkills)
+            {
+                points += Int(skill) > 0 ? 1 : 0;
+            }
+            if (pet == null)
+            {
+                response["error_code"] = PlayerPetDoesNotExist + "," + Int(request["player_pet_id"]);
+            }
+            else if (GetResource(s.Player, 14) < points)
+            {
+                response["error_code"] = "60091," + GetResource(s.Player, 14) + ",0";
+            }
+            else
+            {
+                string[] columns = { "atk_skill_level", "magic_skill_level", "buff_skill_level", "ultra_skill_level" };
+                foreach (JsonNode skill in addSkills)
+                {
+                    int index = Int(skill) - 1;
+                    if (index >= 0 && index < columns.Length)
+                    {
+                        pet[columns[index]] = Int(pet[columns[index]]) + 1;
+                    }
+                }
+                AddResource(s.Player, 14, -points);
+            }
+            Reply(s, request, response);
+        }
+
+        /// <summary>LockPlayerPetRequest{player_pet_ids}: each listed pet's is_lock flips.</summary>
+        private void LockPlayerPet(Session s, JsonObject request)
+        {
+            if (!IsLoggedIn(s, "LockPlayerPet"))
+            {
+                return;
+            }
+            List<JsonNode> ids = Items(request["player_pet_ids"]);
+            int error = 0;
+            foreach (JsonNode id in ids)
+            {
+                JsonObject pet = FindPet(s.Player, Int(id));
+                if (pet == null)
+                {
+                    error = PlayerPetDoesNotExist;
+                    continue;
+                }
+                pet["is_lock"] = Int(pet["is_lock"]) == 0 ? 1 : 0;
+            }
+            Reply(s, request, new JsonObject { ["_class"] = "LockPlayerPetResponse", ["player_pet_ids"] = IntArray(ids.ConvertAll(Int)), ["error_code"] = error });
+        }
+
+        /// <summary>
+        /// MixerMessageRequest{baseCardId, staffID, staffType, money}: the staff pets are used up,
+        /// the money is paid and the base pet's row comes back in MixerMessageResponse.row.
+        /// </summary>
+        private void MixerMessage(Session s, JsonObject request)
+        {
+            if (!IsLoggedIn(s, "MixerMessage"))
+            {
+                return;
+            }
+            List<JsonNode> staffIds = Items(request["staffID"]);
+            List<JsonNode> staffTypes = Items(request["staffType"]);
+            for (int i = 0; i < staffIds.Count && i < staffTypes.Count; i++)
+            {
+                JsonObject staff = MessageCodec.ToText(staffTypes[i]) == "pet" ? FindPet(s.Player, Int(staffIds[i])) : null;
+                if (staff != null)
+                {
+                    s.Player.Tables["player_pet"].Remove(staff);
+                }
+            }
+            AddResource(s.Player, 2, -Int(request["money"]));
+            JsonObject pet = FindPet(s.Player, Int(request["baseCardId"]));
+            JsonObject response = new JsonObject { ["_class"] = "MixerMessageResponse", ["levelUp"] = false };
+            if (pet != null)
+            {
+                response["row"] = pet.DeepClone();
+            }
+            Reply(s, request, response);
+        }
+        #endregion
+
+        #region Teams and box
+        /// <summary>
+        /// SavePlayerPetTeamDataRequest{team_id, pet_id_list}: the team's slots pet1_id.. take the
+        /// listed player pets (0 empty); refused when one is not the player's or appears twice.
+        /// </summary>
+        private void SavePlayerPetTeamData(Session s, JsonObject request)
+        {
+            if (!IsLoggedIn(s, "SavePlayerPetTeamData"))
+            {
+                return;
+            }
+            int teamId = Int(request["team_id"]);
+            List<JsonNode> petIds = Items(request["pet_id_list"]);
+            bool success = petIds.Count <= 6;
+            HashSet<int> seen = new HashSet<int>();
+            foreach (JsonNode id in petIds)
+            {
+                int petId = Int(id);
+                if (petId != 0 && (FindPet(s.Player, petId) == null || !seen.Add(petId)))
+                {
+                    success = false;
+                }
+            }
+            if (success)
+            {
+                List<JsonObject> teams = s.Player.Tables["player_pet_team"];
+                JsonObject team = FindRow(teams, "team_id", teamId.ToString());
+                if (team == null)
+                {
+                    team = NewRow(s.Player, "player_pet_team", new JsonObject { ["team_id"] = teamId });
+                    teams.Add(team);
+                }
+                for (int i = 0; i < 6; i++)
+                {
+                    team["pet" + (i + 1) + "_id"] = i < petIds.Count ? Int(petIds[i]) : 0;
+                }
+            }
+            Reply(s, request, new JsonObject { ["_class"] = "SavePlayerPetTeamDataResponse", ["isSuccess"] = success });
+        }
+
+        /// <summary>GetPlayerPetTeamDataRequest: GetPlayerPetTeamDataResponse{playerPetTeamRows}.</summary>
+        private void GetPlayerPetTeamData(Session s, JsonObject request)
+        {
+            if (!IsLoggedIn(s, "GetPlayerPetTeamData"))
+            {
+                return;
+            }
+            JsonArray rows = new JsonArray();
+            foreach (JsonObject team in s.Player.Tables["player_pet_team"])
+            {
+                rows.Add(team.DeepClone());
+            }
+            Reply(s, request, new JsonObject { ["_class"] = "GetPlayerPetTeamDataResponse", ["playerPetTeamRows"] = rows });
+        }
+
+        /// <summary>BuyPetExpansionRequest: the PetExpansion vip row's gem_cost buys ref_value2 more pet slots.</summary>
+        private void BuyPetExpansion(Session s, JsonObject request)
+        {
+            if (!IsLoggedIn(s, "BuyPetExpansion"))
+            {
+                return;
+            }
+            JsonObject response = new JsonObject { ["_class"] = "BuyPetExpansionResponse", ["add_pet_count"] = 0, ["cost_gem"] = 0, ["error_code"] = 0 };
+            JsonObject row = VipRow("PetExpansion", 1);
+            int error = row == null ? 60008 : CheckPrice(s.Player, 1, Int(row["gem_cost"]));
+            if (error == 0 && Int(Misc(s.Player)["pet_max_count"]) + Int(row["ref_value2"]) > MiscValue(254))
+            {
+                error = 60008;
+            }
+            if (error != 0)
+            {
+                response["error_code"] = error;
+                Reply(s, request, response);
+                return;
+            }
+            AddResource(s.Player, 1, -Int(row["gem_cost"]));
+            Misc(s.Player)["pet_max_count"] = Int(Misc(s.Player)["pet_max_count"]) + Int(row["ref_value2"]);
+            response["add_pet_count"] = Int(row["ref_value2"]);
+            response["cost_gem"] = Int(row["gem_cost"]);
+            Reply(s, request, response);
+        }
+        #endregion
+
+        #region VIP
+        /// <summary>
+        /// The vip row's purchase: gem_cost gem for ref_value2 of the resource; "error,gem" when
+        /// the gem is short, "60008,-1" without a row.
+        /// </summary>
+        private string VipPurchase(Player player, string vipType, int resourceType, out int gemChange)
+        {
+            gemChange = 0;
+            JsonObject row = VipRow(vipType, 1);
+            if (row == null)
+            {
+                return "60008,-1";
+            }
+            int gem = Int(row["gem_cost"]);
+            if (CheckPrice(player, 1, gem) != 0)
+            {
+                return GemNotEnoughError + "," + GetResource(player, 1);
+            }
+            AddResource(player, 1, -gem);
+            AddResource(player, resourceType, Int(row["ref_value2"]));
+            gemChange = -gem;
+            return "0";
+        }
+
+        /// <summary>BuyActionPointRequest: BuyActionPointResponse{action_point (new total), gem (the change), left_time, error_message}.</summary>
+        private void BuyActionPoint(Session s, JsonObject request)
+        {
+            if (!IsLoggedIn(s, "BuyActionPoint"))
+            {
+                return;
+            }
+            int gemChange;
+            string error = VipPurchase(s.Player, "ActionPoint", 3, out gemChange);
+            Reply(s, request, new JsonObject
+            {
+                ["_class"] = "BuyActionPointResponse",
+                ["action_point"] = GetResource(s.Player, 3),
+                ["gem"] = gemChange,
+                ["left_time"] = 0,
+                ["error_message"] = error,
+            });
+        }
+
+        /// <summary>BuyArenaTicketRequest: BuyArenaTicketResponse{arena_ticket (new total), gem (the change), left_time, error_code}.</summary>
+        private void BuyArenaTicket(Session s, JsonObject request)
+        {
+            if (!IsLoggedIn(s, "BuyArenaTicket"))
+            {
+                return;
+            }
+            int gemChange;
+            string error = VipPurchase(s.Player, "ArenaTicket", 7, out gemChange);
+            Reply(s, request, new JsonObject
+            {
+                ["_class"] = "BuyArenaTicketResponse",
+                ["arena_ticket"] = GetResource(s.Player, 7),
+                ["gem"] = gemChange,
+                ["left_time"] = 0,
+                ["error_code"] = error,
+            });
+        }
+
+        /// <summary>
+        /// BuyEliteTrialChallengeNumberRequest{mission_id}: the EliteTrial vip row for the mission's
+        /// next purchase; answered with the gem total and the mission's purchase count.
+        /// </summary>
+        private void BuyEliteTrialChallengeNumber(Session s, JsonObject request)
+        {
+            if (!IsLoggedIn(s, "BuyEliteTrialChallengeNumber"))
+            {
+                return;
+            }
+            string missionId = MessageCodec.ToText(request["mission_id"]);
+            List<JsonObject> missions;
+            s.Player.Tables.TryGetValue("player_mission", out missions);
+            JsonObject mission = missions == null ? null : FindRow(missions, "mission_id", missionId);
+            int bought = mission == null ? 0 : Int(mission["vip_elite_count"]);
+            JsonObject row = VipRow("EliteTrial", bought + 1);
+            int error = row == null ? 60008 : CheckPrice(s.Player, 1, Int(row["gem_cost"]));
+            if (error == 0)
+            {
+                AddResource(s.Player, 1, -Int(row["gem_cost"]));
+                bought++;
+                if (mission != null)
+                {
+                    mission["vip_elite_count"] = bought;
+                }
+            }
+            Reply(s, request, new JsonObject
+            {
+                ["_class"] = "BuyEliteTrialChallengeNumberResponse",
+                ["gem"] = GetResource(s.Player, 1),
+                ["error_message"] = error,
+                ["vip_elite_count"] = bought,
+            });
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,421 @@
+using System;
+using System.Collections.Generic;
+using Cyterix;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Issue 8: gashapon, shop, pet training and strengthening, teams, backpack and VIP purchases.
+	/// </summary>
+	public class GoodsTests
+	{
+		#region Rules (services and PetData on the shipped tables)
+		/// <summary>Runs the game to the Login scene (the game services are up) and loads these static tables from Resources.</summary>
+		static GameRun AtLogin(params Type[] tables)
+		{
+			GameRun run = new GameRun();
+			Assert.True(run.Until(() => Application.loadedLevelName == "Login", 600), run.Log);
+			foreach (Type table in tables)
+			{
+				// The Player's tables come from the server unless _IsUseTableAssets; these rules read the shipped files.
+				TableService.Table t = InstanceService<TableService>.Instance.GetTable(table);
+				t.TableAssetType = TableService.Table.AssetType.TextAsset;
+				t.Load();
+			}
+			return run;
+		}
+
+		static PetData Pet(int id, int petId, int level = 1, string reinLimit = "")
+		{
+			player_pet.row row = new player_pet.row();
+			row.id = id;
+			row.pet_id = petId;
+			row.level = level;
+			row.attitude_id = 1;
+			row.personality_id = 1;
+			row.star_level = 1;
+			row.rein_limit = reinLimit;
+			return new PetData(row);
+		}
+
+		[Fact]
+		public void PetExpWalksThePetLevelCurveAndStopsAtTheTop()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = AtLogin(typeof(pet), typeof(pet_level), typeof(level)))
+			{
+				int level, exp;
+				// need_exp is 100 at level 1, 200 at 2, ... 0 at 10 (the top).
+				PetData.GetLevel(1, 90, out level, out exp, 30);
+				Assert.Equal(new[] { 2, 20 }, new[] { level, exp });
+				PetData.GetLevel(1, 0, out level, out exp, 350);
+				Assert.Equal(new[] { 3, 50 }, new[] { level, exp });
+				PetData.GetLevel(9, 800, out level, out exp, 500);
+				Assert.Equal(new[] { 10, 0 }, new[] { level, exp });
+
+				PetData pet = Pet(1, 1001);
+				int levelChanges = 0;
+				pet.OnLevelChange += () => levelChanges++;
+				pet.AddExp(150);
+				Assert.Equal(2, pet.Level);
+				Assert.Equal(50, pet.Exp);
+				Assert.Equal(200, pet.MaxExp);
+				Assert.Equal(1, levelChanges);
+
+				// Exp may still be added below the top level, not at it.
+				Assert.True(PetData.IsCanAddExp(9, 0));
+				Assert.False(PetData.IsCanAddExp(10, 0));
+			}
+		}
+
+		[Fact]
+		public void ReinforceStopsAtTheStageCapAndExceedLimitsCountAndStage()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = AtLogin(typeof(pet), typeof(pet_level), typeof(reinforce_level), typeof(reinforce_pet_race), typeof(miscellaneous)))
+			{
+				// 1001 is a grade C beast: 30 reinforce exp per feed; each level needs 20, stage 1 ends at level 5.
+				PetData pet = Pet(1, 1001);
+				CyterixSTL.List<PetData> feeds = new CyterixSTL.List<PetData>();
+				for (int i = 0; i < 4; i++)
+				{
+					feeds.Add(Pet(10 + i, 1001));
+				}
+				int[] levels, exps;
+				pet.CalculateReinforce(out levels, out exps, new CyterixSTL.List<PetData> { feeds[0] }, ReinforceType.atk, false);
+				Assert.Equal(new[] { 1, 10 }, new[] { levels[0], exps[0] });
+				pet.CalculateReinforce(out levels, out exps, feeds, ReinforceType.atk, false);
+				Assert.Equal(new[] { 5, 20 }, new[] { levels[0], exps[0] });
+				// Breaking the limit opens stage 2 (up to level 10).
+				pet.CalculateReinforce(out levels, out exps, feeds, ReinforceType.atk, true);
+				Assert.Equal(new[] { 6, 0 }, new[] { levels[0], exps[0] });
+				pet.CalculateReinforce(out levels, out exps, feeds, ReinforceType.all, false);
+				Assert.Equal(5, levels.Length);
+
+				// Coin: per feed base 100 plus 10 per reinforce level already reached.
+				pet.SetReinforceElement(new[] { 0, 3, 0, 0, 0 }, new int[5]);
+				Assert.Equal(260, pet.GetReinforceNeedResource(2, ReinforceType.atk));
+				Assert.Equal(500, pet.GetExceedReinforceNeedResource(ReinforceType.atk, feeds));
+
+				// A stat's stage stops at 3 and a pet breaks its limits 4 times in all.
+				Assert.Equal(ErrorType.ReachPetReinforceExceedMaxStage, Pet(2, 1001, 1, "2,2").IsCanExceedReinforce(ReinforceType.atk, feeds[0]));
+				Assert.Equal(ErrorType.ReachPetReinforceExceedMaxCount, Pet(3, 1001, 1, "1,2,3,4").IsCanExceedReinforce(ReinforceType.spd, feeds[0]));
+				Assert.Equal(ErrorType.NoPetReinforceExceedBefore, pet.IsCanResetReinforce());
+				Assert.Equal(ErrorType.None, Pet(4, 1001, 1, "2").IsCanResetReinforce());
+			}
+		}
+
+		[Fact]
+		public void SortComparersOrderByTheirStatThenLevelThenId()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = AtLogin(typeof(pet), typeof(pet_level)))
+			{
+				// 1001 Fire beast C, 1002 Water fairy C, 1003 Wood demon C, 2001 Dark walkingdead D, 2002 Earth ghost B.
+				List<object> list = new List<object>();
+				int id = 1;
+				foreach (int[] p in new[] { new[] { 2001, 3 }, new[] { 1002, 1 }, new[] { 1001, 2 }, new[] { 1003, 5 }, new[] { 2002, 1 }, new[] { 1001, 4 } })
+				{
+					MonsterData data = new MonsterData();
+					data.petData = Pet(id++, p[0], p[1]);
+					list.Add(data);
+				}
+				Func<IComparer<object>, int[]> sorted = comparer =>
+				{
+					list.Sort(comparer);
+					return list.ConvertAll(o => ((MonsterData)o).petData.PlayerPetID).ToArray();
+				};
+				// Fire, Wood, Earth, Water, Dark; the two Fire pets by level, higher first.
+				Assert.Equal(new[] { 6, 3, 4, 5, 2, 1 }, sorted(ElementComparer.Instance));
+				// Level, higher first; equal levels by id.
+				Assert.Equal(new[] { 4, 6, 1, 3, 2, 5 }, sorted(LevelComparer.Instance));
+				// Grade, higher first: B, then the C pets by level, then D.
+				Assert.Equal(new[] { 5, 4, 6, 3, 2, 1 }, sorted(RankComparer.Instance));
+				Assert.Equal(0, LevelComparer.Instance.Compare(list[0], null));
+			}
+		}
+		#endregion
+
+		#region Jobs (from the menu, with the server stand-in)
+		static string ShownMessage()
+		{
+			BaseUI box = InstanceService<GuiService>.Instance.GetWidget("GameMessageBox");
+			BaseUI text = box == null ? null : box.GetChild("GameMessageBoxSkin/Message_Text");
+			return !InstanceService<GameMessageBox>.Instance.IsVisible || text == null ? null : ((EditText)text).Text;
+		}
+
+		static void Ok()
+		{
+			GameRun.Press("GameMessageBox/GameMessageBoxSkin/Ok_Button");
+		}
+
+		static int Resource(ResourceType type)
+		{
+			return Convert.ToInt32(InstanceService<PlayerDataService>.Instance.GetSelfResource(type));
+		}
+
+		static bool Shown(string widget)
+		{
+			BaseUI ui = InstanceService<GuiService>.Instance.GetWidget(widget);
+			return ui != null && ui.IsVisible;
+		}
+
+		static Component[] Comps(string type)
+		{
+			return Array.ConvertAll(UnityEngine.Object.FindObjectsOfType(typeof(PlayerPetService).Assembly.GetType(type)), o => (Component)o);
+		}
+
+		static void Click(BaseUI ui, string child)
+		{
+			Button button = (Button)(child == null ? ui : ui.GetChild(child));
+			button.OnMouseClick(button);
+		}
+
+		static player_item.row Item(ItemType type, int id)
+		{
+			return InstanceService<PlayerItemService>.Instance.GetPlayerItemFromClient(type, id);
+		}
+
+		static GameRun Menu()
+		{
+			GameRun run = new GameRun();
+			Assert.True(run.LoginToMenu(), run.Log);
+			// The menu's bottom bar is up once MenuMain has built its screen.
+			Assert.True(run.Until(() => Shown("MainFunctionUI_Panel"), 600), run.Log);
+			return run;
+		}
+
+		/// <summary>The summon button of the menu's bottom bar: the gashapon page loads its stores; the first store's entry.</summary>
+		static BaseUI OpenGashapon(GameRun run)
+		{
+			GameRun.Press("MainFunctionUI_Panel/Summon_Button");
+			ListBox stores = null;
+			Assert.True(run.Until(() => Comps("GashaponMainUIComp").Length > 0 && (stores = (ListBox)Comps("GashaponMainUIComp")[0].GetComponent<BaseUI>().GetChild("GashaponMainUI_Panel/GashaponAreaList_Listbox")).ItemCount > 0, 300), run.Log);
+			run.Until(() => false, 2);
+			return Array.Find(Comps("GashaponAreaListItemComp"), c => c.GetComponent<ListItem>().Index == 0).GetComponent<BaseUI>();
+		}
+
+		[Fact]
+		public void GashaponDrawAddsAPetAndShowsIt()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = Menu())
+			{
+				int pets = InstanceService<PlayerPetService>.Instance.PetDataList.Count;
+				// The first capsule of the store: today's free normal draw goes without asking.
+				Click(OpenGashapon(run), "Goods1_Button");
+				Assert.True(run.Until(() => InstanceService<PlayerPetService>.Instance.PetDataList.Count == pets + 1, 300), run.Log);
+				Assert.True(run.Logged("gashapon draw gives pet"), run.Log);
+				Assert.Equal(0, Resource(ResourceType.normal_free_gashapon));
+				// The show page follows the reward; a click on it skips to the result page.
+				Assert.True(run.Until(() => Comps("GashaponDynamicShowUIComp").Length > 0 && Comps("GashaponDynamicShowUIComp")[0].GetComponent<BaseUI>().IsVisible, 300), run.Log);
+				Click(Comps("GashaponDynamicShowUIComp")[0].GetComponent<BaseUI>(), null);
+				Assert.True(run.Until(() => Comps("GashaponResultUIComp").Length > 0 && Comps("GashaponResultUIComp")[0].GetComponent<BaseUI>().IsVisible, 300), run.Log);
+			}
+		}
+
+		/// <summary>Opens the item shop from the world map; its stock listed.</summary>
+		static void OpenShop(GameRun run)
+		{
+			Assert.True(run.Until(() => Comps("WorldMapUIComp").Length > 0, 120), run.Log);
+			Click(Comps("WorldMapUIComp")[0].GetComponent<BaseUI>(), "BlackMagicItemShop_Button");
+			Assert.True(run.Until(() => Comps("TransactionUIComp").Length > 0 && Stock().ItemCount == 2, 300), run.Log);
+		}
+
+		static ListBox Stock()
+		{
+			return (ListBox)Comps("TransactionUIComp")[0].GetComponent<BaseUI>().GetChild("TransactionItemList_Listbox");
+		}
+
+		/// <summary>The stock entry selling this shop item, clicked; the purchase box opens.</summary>
+		static void ChooseStock(GameRun run, int shopItemId)
+		{
+			foreach (Component item in Comps("TransactionItemListItemComp"))
+			{
+				ListItem listItem = item.GetComponent<ListItem>();
+				if (listItem.Index >= 0 && listItem.Index < Stock().ItemCount && ((shop_item.row)Stock().GetItem(listItem.Index)).id == shopItemId)
+					Click(item.GetComponent<BaseUI>(), null);
+			}
+			Assert.True(run.Until(() => Shown("TransactionPurchase_Panel"), 60), run.Log);
+			// The box shows how many the player owns once the backpack's items of that kind are loaded.
+			shop_item.row stock = (shop_item.row)InstanceService<TableService>.Instance.GetTable(typeof(shop_item)).Find(shopItemId);
+			EditText own = (EditText)InstanceService<GuiService>.Instance.GetWidget("TransactionPurchase_Panel").GetChild("Purchase/OwnNum_Text");
+			Assert.True(run.Until(() => own.Text == Item(stock.item_type, stock.ref_id).GetCount().ToString(), 300), run.Log);
+		}
+
+		[Fact]
+		public void ShopBuysAnItemForItsPriceAndTheBackpackSellsOne()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = Menu())
+			{
+				OpenShop(run);
+				// Shop item 1: one food (train 1) for 50 coin.
+				int coin = Resource(ResourceType.coin);
+				int food = Item(ItemType.train, 1).count;
+				ChooseStock(run, 1);
+				GameRun.Press("TransactionPurchase_Panel/Purchase/Purchase_Button");
+				Assert.True(run.Until(() => Item(ItemType.train, 1).count == food + 1, 300), run.Log);
+				Assert.Equal(coin - 50, Resource(ResourceType.coin));
+
+				// The backpack's food page: the food chosen and one sold for its 10 coin.
+				GameRun.Press("TransactionUI_Panel/BottomBg_Image/Return_Button");
+				GameRun.Press("MainFunctionUI_Panel/Backpack_Button");
+				Assert.True(run.Until(() => Shown("BackpackUI_Panel"), 120), run.Log);
+				GameRun.Press("BackpackUI_Panel/Bottom_Image/Train_Btn");
+				Component foodItem = null;
+				ListBox items = (ListBox)InstanceService<GuiService>.Instance.GetWidget("BackpackUI_Panel").GetChild("ItemList_ListBox");
+				Assert.True(run.Until(() => (foodItem = Array.Find(Comps("BackpackItemComp"), c => items.GetItem(c.GetComponent<ListItem>().Index) == Item(ItemType.train, 1))) != null, 300), run.Log);
+				Click(foodItem.GetComponent<BaseUI>(), null);
+				GameRun.Press("BackpackContentUI_Panel/Sell_Btn");
+				Assert.True(run.Until(() => Shown("SellItemUI_Panel"), 60), run.Log);
+				GameRun.Press("SellItemUI_Panel/Content_Panel/BackpackSell_Button");
+				Assert.True(run.Until(() => Resource(ResourceType.coin) == coin - 40, 300), run.Log);
+				Assert.Equal(food, Item(ItemType.train, 1).count);
+			}
+		}
+
+		[Fact]
+		public void NotEnoughCoinsOrGemsStopsThePurchaseWithTheGamesOwnMessage()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = Menu())
+			{
+				OpenShop(run);
+				InstanceService<PlayerDataService>.Instance.SetSelfResource(ResourceType.coin, 49);
+				ChooseStock(run, 1);
+				GameRun.Press("TransactionPurchase_Panel/Purchase/Purchase_Button");
+				Assert.Equal(Singleton<TextService>.Instance.GetText(50553), ShownMessage());
+				Assert.Equal(49, Resource(ResourceType.coin));
+				run.Until(() => false, 20);
+				Assert.False(run.Logged("EVENT_BUY_STORE_ITEM"), run.Log);
+
+				// Gems: the advanced capsule (30 gem, its free draw used up) with 29 gem.
+				Ok();
+				InstanceService<PlayerDataService>.Instance.SetSelfResource(ResourceType.gem, 29);
+				InstanceService<PlayerDataService>.Instance.SetSelfResource(ResourceType.advance_free_gashapon, 0);
+				Click(OpenGashapon(run), "Goods2_Button");
+				Assert.Equal(Singleton<TextService>.Instance.GetText(50552), ShownMessage());
+				Assert.False(run.Logged("EVENT_BUY_GASHAPON"), run.Log);
+			}
+		}
+
+		/// <summary>One gashapon draw from the summon page; the drawn pet.</summary>
+		static PetData DrawPet(GameRun run)
+		{
+			PlayerPetService pets = InstanceService<PlayerPetService>.Instance;
+			List<int> before = new List<int>(pets.PetDataList.Keys);
+			Click(OpenGashapon(run), "Goods1_Button");
+			Assert.True(run.Until(() => pets.PetDataList.Count == before.Count + 1, 300), run.Log);
+			foreach (PetData pet in pets.PetDataList.Values)
+				if (!before.Contains(pet.PlayerPetID)) return pet;
+			return null;
+		}
+
+		static PetData MainPet()
+		{
+			return InstanceService<PlayerPetService>.Instance.GetPetData(InstanceService<PlayerDataService>.Instance.SelfPlayerData.MainPetId);
+		}
+
+		[Fact]
+		public void PetIsFedLevelledReinforcedItsSkillRaisedAndLocked()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = Menu())
+			{
+				PlayerItemService items = InstanceService<PlayerItemService>.Instance;
+				PlayerPetService pets = InstanceService<PlayerPetService>.Instance;
+				PetData pet = MainPet();
+				PetData feed = DrawPet(run);
+
+				// Two exp books (100 exp each) as the training page gives them: level 1 needs 100, level 2 needs 200.
+				player_item.row book = Item(ItemType.train, 2);
+				int books = book.count;
+				for (int i = 0; i < 2; i++)
+				{
+					pet.UseExpBook(book);
+					items.UsePlayerItemFromClient(book);
+				}
+				items.UsePlayerItemFromServer(new[] { pet }, ItemType.train);
+				Assert.True(run.Until(() => pet.Level == 2, 300), run.Log);
+				Assert.Equal(100, pet.Exp);
+				Assert.Equal(books - 2, book.count);
+
+				// Reinforce atk with the drawn pet: 100 coin, the feed's 30 exp gives level 1 and 10 over.
+				int coin = Resource(ResourceType.coin);
+				pets.ReinforcePet(pet, new CyterixSTL.List<PetData> { feed }, ReinforceType.atk);
+				Assert.True(run.Until(() => pet.GetReinforceLevels()[1] == 1, 300), run.Log);
+				Assert.Equal(10, pet.GetReinforceExps()[1]);
+				Assert.Equal(coin - 100, Resource(ResourceType.coin));
+				Assert.Null(pets.GetPetData(feed.PlayerPetID));
+
+				// The attack skill one level up (the pet is level 2 now), kept on the server's answer.
+				Assert.True(pet.IsCanAddSkillLevel(PetData.PetSkillType.atk_skill));
+				pet.AddSkillLevel(PetData.PetSkillType.atk_skill, new CyterixSTL.Dictionary<SkillShowType, int>());
+				Assert.True(pets.SaveAddSkillLevel(pet));
+				Assert.True(run.Until(() => pet.AddSkillLevelPack.Count == 0, 300), run.Log);
+				Assert.Equal(2, pet.PlayerPetRow.atk_skill_level);
+
+				// Lock: the changed pets go to the server in one batch.
+				pets.AddChangePetLock(pet.PlayerPetID);
+				pets.ChangePlayerPetLock();
+				Assert.True(run.Until(() => run.Logged("EVENT_LOCK_PLAYER_PET"), 300), run.Log);
+				Assert.Empty(pets.PetChangedLockList);
+			}
+		}
+
+		[Fact]
+		public void TeamIsSavedAndABadTeamIsRefused()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = Menu())
+			{
+				PlayerPetService pets = InstanceService<PlayerPetService>.Instance;
+				PetData main = MainPet();
+				PetData second = DrawPet(run);
+				// The team page opens from the menu's bottom bar.
+				GameRun.Press("MainFunctionUI_Panel/SetParty_Button");
+				Assert.True(run.Until(() => Comps("TeamSelectorUIComp").Length > 0, 120), run.Log);
+
+				pets.SavePlayerPetTeamData(1, new[] { main.PlayerPetID, second.PlayerPetID });
+				Assert.True(run.Until(() => pets.GetPlayerTeam(1)[2] == second, 300), run.Log);
+				Assert.Same(main, pets.GetPlayerTeam(1)[1]);
+
+				// The same pet twice: the server refuses and the team stays as it was.
+				pets.SavePlayerPetTeamData(1, new[] { second.PlayerPetID, second.PlayerPetID });
+				run.Until(() => false, 60);
+				Assert.Same(main, pets.GetPlayerTeam(1)[1]);
+			}
+		}
+
+		[Fact]
+		public void VipBuysActionPointsAndBoxSpace()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = Menu())
+			{
+				VipService vip = InstanceService<VipService>.Instance;
+				int gem = Resource(ResourceType.gem);
+				int ap = Resource(ResourceType.action_point);
+				// The vip ActionPoint row: 30 points for 10 gem, asked first.
+				vip.BuyAPConfirm();
+				Assert.True(run.Until(() => ShownMessage() != null, 60), run.Log);
+				Ok();
+				Assert.True(run.Until(() => Resource(ResourceType.action_point) == ap + 30, 300), run.Log);
+				Assert.Equal(gem - 10, Resource(ResourceType.gem));
+
+				// The box: 5 more places for 10 gem.
+				Ok();
+				int box = InstanceService<PlayerDataService>.Instance.SelfPlayerData.PlayerMaxPetCount;
+				vip.BuyPetExpansionConfirm();
+				Assert.True(run.Until(() => ShownMessage() != null, 60), run.Log);
+				Ok();
+				Assert.True(run.Until(() => InstanceService<PlayerDataService>.Instance.SelfPlayerData.PlayerMaxPetCount == box + 5, 300), run.Log);
+				Assert.Equal(gem - 20, Resource(ResourceType.gem));
+			}
+		}
+		#endregion
+	}
+}

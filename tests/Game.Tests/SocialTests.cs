@@ -1,0 +1,312 @@
+// Friends, invite codes, letters, daily reward, ranking, contest, promotions, profile, arena and the
+// server-pushed messages (issue 9): each job through the game's own services and screens against the
+// server stand-in, whose made-up players are Rival (9001, invite code RIVAL0001, room for friends)
+// and Scout (9002, friend list full); both have invited every new player.
+using System;
+using System.Linq;
+using Cyterix;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class SocialTests
+	{
+		const int Rival = 9001;
+		const int Scout = 9002;
+
+		/// <summary>Logs a new player in and waits for the menu (GameRun.LoginToMenu, issue 4).</summary>
+		static GameRun Start()
+		{
+			GameRun run = new GameRun();
+			Assert.True(run.LoginToMenu(), run.Log);
+			// The menu's scene services (GameEssential) and its screen are up.
+			Assert.True(run.Until(() => !DailyRewardService.IsNull() && DailyRewardService.Instance.IsInited && MenuMainUIComp.Instance != null, 300), run.Log);
+			return run;
+		}
+
+		static PlayerFriendService Friends { get { return InstanceService<PlayerFriendService>.Instance; } }
+		static PlayerData Self { get { return InstanceService<PlayerDataService>.Instance.SelfPlayerData; } }
+
+		/// <summary>The text of the open message box, or null when none is open.</summary>
+		static string Message()
+		{
+			GameObject text = GameObject.Find("Message_Text");
+			if (text == null || !InstanceService<GameMessageBox>.Instance.IsVisible) return null;
+			return ((EditText)text.GetComponent<Widget>().BaseUI).Text;
+		}
+
+		static bool Says(string text) { return Message() != null && Message().Contains(text); }
+
+		static int Sent(GameRun run, string command)
+		{
+			return run.Log.Split('\n').Count(l => l.Contains("GameServer: ") && l.TrimEnd().EndsWith("/" + command));
+		}
+
+		static void Accept(GameRun run, int inviter)
+		{
+			Assert.True(run.Until(() => Friends.InviterBasicInfos.Any(i => i.account_id == inviter) || Friends.LoadSocialData(), 300), run.Log);
+			Assert.True(run.Until(() => Friends.InviterBasicInfos.Any(i => i.account_id == inviter), 300), run.Log);
+			Friends.AcceptInvite(inviter);
+		}
+
+		#region Rules
+		[Fact]
+		public void AFriendTakesOneGiftADayAndASecondGiftTakesTheRefusalPath()
+		{
+			using (GameRun run = Start())
+			{
+				Accept(run, Rival);
+				Assert.True(run.Until(() => Friends.FriendBasicInfos.Any(f => f.account_id == Rival && f.can_send_gift), 300), run.Log);
+				int ap = Self.PlayerMisc.action_point;
+
+				Friends.SendGiftToFriend(Rival);
+				Assert.True(run.Until(() => !Friends.FriendBasicInfos.First(f => f.account_id == Rival).can_send_gift, 300), run.Log);
+				Assert.Equal(ap + 1, Self.PlayerMisc.action_point);
+
+				InstanceService<GameMessageBox>.Instance.Hide();
+				Friends.SendGiftToFriend(Rival);
+				Assert.True(run.Until(() => Says("60016"), 300), run.Log);
+				Assert.Equal(ap + 1, Self.PlayerMisc.action_point);
+				Assert.Equal(1, Friends.TotalFriendCount);
+			}
+		}
+
+		[Fact]
+		public void APlayerWhoseFriendListIsFullCannotBeAcceptedNorInvited()
+		{
+			using (GameRun run = Start())
+			{
+				Accept(run, Scout);
+				Assert.True(run.Until(() => Says(Singleton<TextService>.Instance.GetText(50405)), 300), run.Log);
+				Assert.Empty(Friends.FriendBasicInfos);
+				Assert.Contains(Friends.InviterBasicInfos, i => i.account_id == Scout);
+
+				InstanceService<GameMessageBox>.Instance.Hide();
+				Friends.InviteToBecomeFriend(Scout);
+				Assert.True(run.Until(() => Says(Singleton<TextService>.Instance.GetText(50405)), 300), run.Log);
+				Assert.Equal(0, Friends.TotalFriendCount);
+			}
+		}
+
+		[Fact]
+		public void ALetterRewardIsTakenOnceThenAllTheRestTogether()
+		{
+			using (GameRun run = Start())
+			{
+				PlayerLetterService letters = InstanceService<PlayerLetterService>.Instance;
+				letters.LoadPlayerLetterFirstTime();
+				Assert.True(run.Until(() => letters.PlayerLetterRows.Count == 4, 300), run.Log);
+				Assert.Equal(4, letters.TotalLetterCount);
+				player_letter.row first = letters.PlayerLetterRows.First(l => l.reward_count > 0);
+				int coin = Self.PlayerMisc.coin, gem = Self.PlayerMisc.gem;
+
+				letters.GetPlayerLetterReward(first.id);
+				Assert.True(run.Until(() => letters.TotalLetterCount == 3, 300), run.Log);
+				Assert.DoesNotContain(first, letters.PlayerLetterRows);
+				Assert.True(Self.PlayerMisc.coin > coin || Self.PlayerMisc.gem > gem);
+
+				// The same letter again: already taken, the code's error path, nothing given.
+				int coinAfter = Self.PlayerMisc.coin;
+				letters.GetPlayerLetterReward(first.id);
+				Assert.True(run.Until(() => Says("60042"), 300), run.Log);
+				Assert.Equal(coinAfter, Self.PlayerMisc.coin);
+
+				InstanceService<GameMessageBox>.Instance.Hide();
+				letters.GetAllPlayerLetterReward();
+				Assert.True(run.Until(() => letters.TotalLetterCount == 1, 300), run.Log);
+				Assert.All(letters.PlayerLetterRows, l => Assert.Equal(0, l.reward_count));
+
+				// Nothing left to take: the server refuses and the list stays.
+				letters.GetAllPlayerLetterReward();
+				Assert.True(run.Until(() => Sent(run, "EVENT_GET_ALL_PLAYER_LETTER_REWARD") == 2, 300), run.Log);
+				run.Until(() => false, 20);
+				Assert.Equal(1, letters.TotalLetterCount);
+				Assert.Single(letters.PlayerLetterRows);
+			}
+		}
+
+		[Fact]
+		public void TheDailyRewardIsGivenOnceADay()
+		{
+			using (GameRun run = Start())
+			{
+				Assert.Equal(1, Self.CanGetDailyReward);
+				int coin = Self.PlayerMisc.coin;
+				InstanceService<DailyRewardService>.Instance.GetDailyReward();
+				Assert.True(run.Until(() => Self.CanGetDailyReward == 0, 300), run.Log);
+				Assert.Equal(coin + 100, Self.PlayerMisc.coin);
+				Assert.Equal(1, Self.PlayerMisc.get_daily_reward_count);
+
+				InstanceService<DailyRewardService>.Instance.GetDailyReward();
+				Assert.True(run.Until(() => Says(Singleton<TextService>.Instance.GetText(60034)), 300), run.Log);
+				Assert.Equal(coin + 100, Self.PlayerMisc.coin);
+				Assert.Equal(1, Self.PlayerMisc.get_daily_reward_count);
+			}
+		}
+
+		[Fact]
+		public void EmptySearchCodeAndEmptyNameSendNothing()
+		{
+			using (GameRun run = Start())
+			{
+				// A new player's own invite code is empty, so an empty code is "your own code".
+				InstanceService<InviteCodeService>.Instance.SearchPlayerByInviteCode("");
+				Assert.True(run.Until(() => Says(Singleton<TextService>.Instance.GetText(50409)), 60), run.Log);
+				Assert.False(InstanceService<PlayerDataService>.Instance.ChangePlayerInfoRequest("", 0));
+				run.Until(() => false, 20);
+				Assert.Equal(0, Sent(run, "EVENT_SEARCH_PLAYER_BY_INVITE_CODE"));
+				Assert.Equal(0, Sent(run, "EVENT_CHANGE_PLAYER_INFO"));
+			}
+		}
+		#endregion
+
+		#region Jobs
+		[Fact]
+		public void FriendsAreListedSearchedInvitedAcceptedRejectedDetailedAndDeleted()
+		{
+			using (GameRun run = Start())
+			{
+				PlayerFriendService.playerFriendBasicInfo found = null;
+				InstanceService<InviteCodeService>.Instance.OnSearchPlayerEnd = info => found = info;
+				InstanceService<InviteCodeService>.Instance.SearchPlayerByInviteCode("RIVAL0001");
+				Assert.True(run.Until(() => found != null, 300), run.Log);
+				Assert.Equal(Rival, found.account_id);
+
+				Friends.InviteToBecomeFriend(Rival);
+				Assert.True(run.Until(() => Says(Singleton<TextService>.Instance.GetText(50407)), 300), run.Log);
+				InstanceService<GameMessageBox>.Instance.Hide();
+
+				Accept(run, Rival);
+				Assert.True(run.Until(() => Friends.TotalFriendCount == 1 && Friends.FriendBasicInfos.Any(f => f.account_id == Rival), 300), run.Log);
+				Friends.RejectInvite(Scout);
+				Assert.True(run.Until(() => Friends.InviterBasicInfos.Count == 0, 300), run.Log);
+
+				PlayerFriendService.playerFriendBasicInfo detail = null;
+				Friends.OnReceiveFriendDetailInfoEnd += info => detail = info;
+				Friends.GetPlayerDetailInfo(Rival, CommunityUIComp.CommunityPageType.friend);
+				Assert.True(run.Until(() => detail != null, 300), run.Log);
+				Assert.Equal("RIVAL0001", detail.invite_code);
+
+				Friends.DeleteFriend(Rival);
+				Assert.True(run.Until(() => Friends.TotalFriendCount == 0 && Friends.FriendBasicInfos.Count == 0, 300), run.Log);
+			}
+		}
+
+		[Fact]
+		public void AnInviteCodeIsEnteredAndItsRewardTaken()
+		{
+			using (GameRun run = Start())
+			{
+				int gem = Self.PlayerMisc.gem;
+				InstanceService<InviteCodeService>.Instance.SendInviteCode("RIVAL0001");
+				Assert.True(run.Until(() => Self.PlayerMisc.inputted_invite_code == "RIVAL0001", 300), run.Log);
+				Assert.Equal(gem + 10, Self.PlayerMisc.gem);
+
+				InstanceService<InviteCodeService>.Instance.GetInviteReward(1);
+				Assert.True(run.Until(() => Self.PlayerMisc.receive_invite_reward == "1", 300), run.Log);
+			}
+		}
+
+		[Fact]
+		public void TheRankingShows()
+		{
+			using (GameRun run = Start())
+			{
+				RankingService ranking = InstanceService<RankingService>.Instance;
+				bool done = false;
+				ranking.OnRankingListFinish = () => done = true;
+				ranking.AskRankingList((RankingType)0, 0, 9, true);
+				Assert.True(run.Until(() => done, 300), run.Log);
+				Assert.Equal(3, ranking.GetSelfRank((RankingType)0));
+				Assert.Equal("Rival", ranking.Ranking[0, 0].game_id);
+			}
+		}
+
+		[Fact]
+		public void JoiningAContestLoadsTheBattle()
+		{
+			using (GameRun run = Start())
+			{
+				int ap = Self.PlayerMisc.action_point;
+				InstanceService<ContestService>.Instance.AskContestJoin(1);
+				Assert.True(run.Until(() => Application.loadedLevelName == "Battle", 300), run.Log);
+				Assert.Equal(Rival, InstanceService<PlayerDataService>.Instance.EnemyPlayerData.CurrentPlayerData.account_id);
+			}
+		}
+
+		[Fact]
+		public void PromotionsAreUpdatedFromTheServer()
+		{
+			using (GameRun run = Start())
+			{
+				ActiveAdService ads = InstanceService<ActiveAdService>.Instance;
+				ads.SetupNewestAdsActiveCountDown(0);
+				Assert.True(run.Until(() => ads.CanEnableActiveAds, 100), run.Log);
+				ads.ShowActiveAds();
+				Assert.True(run.Until(() => ads.RefreshAndGetShowingList().Count == 1, 300), run.Log);
+				Assert.Equal("Summer event", ads.RefreshAndGetShowingList()[0].title);
+			}
+		}
+
+		[Fact]
+		public void TheNameIsChangedAndTheMusicOptionKept()
+		{
+			using (GameRun run = Start())
+			{
+				Assert.True(InstanceService<PlayerDataService>.Instance.ChangePlayerInfoRequest("Newname", 0));
+				Assert.True(run.Until(() => InstanceService<PlayerDataService>.Instance.SelfName == "Newname", 300), run.Log);
+				Assert.True(run.Logged("now Newname"));
+
+				InstanceService<GameAudioService>.Instance.IsPlayBackgroundMusic = false;
+				Assert.False(InstanceService<GameAudioService>.Instance.IsPlayBackgroundMusic);
+			}
+		}
+
+		[Fact]
+		public void TheArenaShowsItsDataRankingAndOpponentsAndStartsAFight()
+		{
+			using (GameRun run = Start())
+			{
+				Application.LoadLevel("Arena");
+				Assert.True(run.Until(() => Application.loadedLevelName == "Arena" && !ArenaDataService.IsNull() && ArenaDataService.Instance.IsReady, 300), run.Log);
+				ArenaService arena = InstanceService<ArenaService>.Instance;
+				Assert.Equal(3, arena.SelfRank);
+				Assert.Equal(3, arena.TotalRank);
+				Assert.Equal(new[] { "Rival", "Scout" }, arena.OpponentPlayers.Where(o => o != null).Select(o => o.Nickname));
+				// Rank 3 of 3 is past both fixed tiers (1 and 2) and inside the 50% tier: floor(50% of 3) + 2 = 3.
+				Assert.Equal(3, ArenaDataService.Instance.GetRankReward().id);
+
+				System.Collections.ICollection ranked = null;
+				arena.OnGetRankData = list => ranked = list;
+				arena.GetAllRankData();
+				Assert.True(run.Until(() => ranked != null, 300), run.Log);
+				Assert.Equal(3, arena.TotalRankDataCount);
+
+				int tickets = Self.PlayerMisc.arena_ticket;
+				ArenaDataService.Instance.SelectedOpponent = arena.OpponentPlayers[0];
+				arena.SendBattleRequest(arena.OpponentPlayers[0], 1);
+				// A team of fewer than six asks first; OK goes on.
+				Assert.True(run.Until(() => InstanceService<GameMessageBox>.Instance.IsVisible, 60), run.Log);
+				Cyterix.Button ok = (Cyterix.Button)GameObject.Find("Ok_Button").GetComponent<Widget>().BaseUI;
+				ok.OnMouseClick(ok);
+				Assert.True(run.Until(() => Application.loadedLevelName == "Battle", 300), run.Log);
+				Assert.Equal(tickets - 1, Self.PlayerMisc.arena_ticket);
+			}
+		}
+
+		[Fact]
+		public void PushedTablesUpdateThePlayerAndAForcedLogoutIsShown()
+		{
+			using (GameRun run = Start())
+			{
+				run.Server.SyncPlayerTables(tables => tables["player_misc"][0]["coin"] = 4321, "player_misc");
+				Assert.True(run.Until(() => Self.PlayerMisc.coin == 4321, 300), run.Log);
+
+				run.Server.ForceLogout("force_logout");
+				Assert.True(run.Until(() => Says("force_logout"), 300), run.Log);
+			}
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using Cyterix;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class ToolsTests
+	{
+		/// <summary>The test build (Title, GameFlow in test mode), restoring the Player's scene table afterwards.</summary>
+		static GameRun TestBuild(Dictionary<string, string[][]> saved)
+		{
+			saved["Title"] = Program.Scenes["Title"];
+			saved["GameFlow"] = Program.Scenes["GameFlow"];
+			Program.UseTestBuild();
+			return new GameRun();
+		}
+
+		static void Restore(Dictionary<string, string[][]> saved)
+		{
+			foreach (var scene in saved) Program.Scenes[scene.Key] = scene.Value;
+		}
+
+		[Fact]
+		public void CheatConsoleSendsItsParametersToTheServer()
+		{
+			Dictionary<string, string[][]> saved = new Dictionary<string, string[][]>();
+			try
+			{
+				using (GameRun run = TestBuild(saved))
+				{
+					// GameFlow's test buttons: "LoadScene", then TestLayoutScene (the tenth scene button), which holds the cheat console.
+					Assert.True(run.Until(() => Application.loadedLevelName == "GameFlow" && GameObject.Find("GameFlowMain").GetComponent<GameFlowMain>().IsInited, 300), run.Log);
+					Host.Click(1005, 708);
+					run.Until(() => false, 3);
+					Host.Click(1005, 458);
+					Assert.True(run.Until(() => Application.loadedLevelName == "TestLayoutScene" && !CheatService.IsNull() && CheatService.Instance.IsInited, 300), run.Log);
+
+					SmartFoxService sfs = InstanceService<SmartFoxService>.Instance;
+					sfs.IP = "127.0.0.1";
+					sfs.Port = run.Server.Port;
+					sfs.ConnectToServer();
+					run.Until(() => false, 20);
+					sfs.LoginToServer("GameZone", "cheater", "pass", false);
+					Assert.True(run.Until(() => run.Logged("GameServer: login cheater"), 200), run.Log);
+					run.Until(() => false, 10);
+
+					// Three clicks on the cheat button open the console: Add Resource (first row) sends its four
+					// default amounts, Add Pet (second row) its pet id; OK runs the command and closes the console.
+					OpenCheatConsole(run);
+					Host.Click(440, 594);
+					run.Until(() => false, 5);
+					Host.Click(730, 110);
+					Assert.True(run.Until(() => run.Logged("GameServer: cheat add resource 100,1000,10,10"), 200), run.Log);
+					OpenCheatConsole(run);
+					Host.Click(440, 500);
+					run.Until(() => false, 5);
+					Host.Click(730, 110);
+					Assert.True(run.Until(() => run.Logged("GameServer: cheat add pet 1002"), 200), run.Log);
+					// The answers reach CheatService's handler, not LoadPlayerData's.
+					run.Until(() => false, 10);
+					Assert.DoesNotContain("Exception", run.Log);
+				}
+			}
+			finally { Restore(saved); }
+		}
+
+		static void OpenCheatConsole(GameRun run)
+		{
+			// Clicks slower than a double click (0.3 s), all three within 3 s.
+			for (int i = 0; i < 3; i++) { Host.Click(1230, 690); run.Until(() => false, 15); }
+			Assert.True(InstanceService<GuiService>.Instance.GetWidget("CheatUI").IsVisible, run.Log);
+		}
+
+		[Fact]
+		public void AStarFindsTheCheapestPathAroundAWall()
+		{
+			// 0 is open ground, 5 a wall; the wall in column 1 leaves a gap at the bottom row.
+			int[][] grid = { new[] { 0, 5, 0 }, new[] { 0, 5, 0 }, new[] { 0, 0, 0 } };
+			AStar search = new AStar(grid, AStar.Constants.getDefaultConstants(), new AStar.Location(0, 0), new AStar.Location(0, 2));
+			CyterixSTL.List<AStar.Node> path = search.AStarSearch(null);
+			Assert.NotNull(path);
+			string[] steps = Array.ConvertAll(path.ToArray(), n => n.location.x + "," + n.location.y);
+			Assert.Equal(new[] { "0,0", "1,0", "2,0", "2,1", "2,2", "1,2", "0,2" }, steps);
+		}
+	}
+}
