@@ -47,7 +47,7 @@ public static class Program
 		{ "TestListbox", TestScene() },
 		{ "testADV", Tool(new[] { "TestAdvMain", "TestAdvMain" }) },
 		{ "CutsceneViewer", Tool(new[] { "LoadingImage", "GUITexture" }, new[] { "CutsceneViewerMain", "CutsceneViewerMain", "CutsceneViewerMain._CutsceneFileName=cutscene_viewer", "CutsceneViewerMain._NextCutsceneDataList=[]" }) },
-		{ "AvatarViewer", Tool(new[] { "Avatar", "Animation", "AnimationPlayer" }, new[] { "AvatarViewerMain", "AvatarViewerMain", "AvatarViewerMain._AnimName=idle_01" }) },
+		{ "AvatarViewer", Tool(new[] { "Avatar", "Animation", "Animation.clip=idle_01", "AnimationPlayer" }, new[] { "AvatarViewerMain", "AvatarViewerMain", "AvatarViewerMain._AnimName=idle_01" }) },
 		{ "BattleCutsceneViewer", Tool(new[] { "BattleCutsceneViewerSingleton", "BattleCutsceneViewerSingleton" }, new[] { "BattleCutsceneViewerMain", "BattleCutsceneViewerMain" }) },
 		{ "Benchmark", Tool(new[] { "BenchmarkMain", "BenchmarkMain" }) },
 		{ "UIEditor", Tool(new[] { "UIEditorMain", "UIEditorMain" }) },
@@ -144,6 +144,10 @@ public static class Program
 				Host.NewPrefab(dummy).transform.parent = root.transform;
 			Host.Assets["Scene/p_" + side + "Player"] = Host.Assets["common/p_" + side + "Player"] = root;
 		}
+		// The lucky soul's glow, whose FxComponent LuckySoulSystemUIComp sets up.
+		GameObject glow = Host.NewPrefab("p_e_luckysoul001");
+		glow.AddComponent(Type.GetType("FxComponent, Game"));
+		Host.Assets["Fx/p_e_luckysoul001"] = glow;
 	}
 
 	/// <summary>Creates the objects of the scene NAME; an unknown scene holds nothing.</summary>
@@ -174,18 +178,21 @@ public static class Program
 				Type type = Type.GetType("UnityEngine." + typeName + ", UnityEngine") ?? Type.GetType(typeName + ", Game");
 				if (type == null) { Debug.LogError("Player: no component type " + typeName); continue; }
 				if (setting.Length == 1) { go.AddComponent(type); continue; }
-				System.Reflection.FieldInfo field = type.GetField(setting[0].Substring(typeName.Length + 1));
-				field.SetValue(go.GetComponent(type), Value(field.FieldType, setting[1]));
+				string member = setting[0].Substring(typeName.Length + 1);
+				System.Reflection.FieldInfo field = type.GetField(member);
+				if (field != null) field.SetValue(go.GetComponent(type), Value(field.FieldType, setting[1]));
+				else type.GetProperty(member).SetValue(go.GetComponent(type), Value(type.GetProperty(member).PropertyType, setting[1]));
 			}
 			go.SetActive(true);
 		}
 	}
 
-	// An inspector value: a scene object by name (or its component), JSON for a list of records, comma-separated items for an array.
+	// An inspector value: a scene object by name (or its component), an asset by name, JSON for a list of records, comma-separated items for an array.
 	static object Value(Type t, string v)
 	{
 		if (t == typeof(GameObject)) return GameObject.Find(v);
 		if (typeof(Component).IsAssignableFrom(t)) return GameObject.Find(v).GetComponent(t);
+		if (typeof(UnityEngine.Object).IsAssignableFrom(t)) return Resources.Load(v, t);
 		if (v.StartsWith("[") || v.StartsWith("{")) return LitJson.JsonMapper.ToObject(v, t);
 		if (t.IsArray) { string[] items = v.Split(','); Array a = Array.CreateInstance(t.GetElementType(), items.Length); for (int i = 0; i < items.Length; i++) a.SetValue(Value(t.GetElementType(), items[i]), i); return a; }
 		return t.IsEnum ? Enum.Parse(t, v) : Convert.ChangeType(v, t);
@@ -207,6 +214,8 @@ public static class Program
 		reader.IsBackground = true;
 		reader.Start();
 
+		// The device's preferences (the saved account, options) are kept between runs.
+		PlayerPrefs.File = System.IO.Path.Combine(Host.DataFolder, "PlayerPrefs.json");
 		Host.SceneLoader = LoadScene;
 		if (scene != "Title") Application.LoadLevel(scene);
 		else LoadScene(scene);

@@ -1026,7 +1026,7 @@ class StaticTextConfig
     /// </summary>
     public static string GetStaticText(StaticText st)
     {
-        FontService.LanguageType language = InstanceService<SingletonService>.IsNull() == false ? InstanceService<SingletonService>.Instance._Language : FontService.LanguageType.  English ;
+        FontService.LanguageType language = InstanceService<SingletonService>.IsNull() == false ? InstanceService<SingletonService>.Instance._Language : FontService.LanguageType.  en ;
         return st.Texts[(int)language];
 
     }

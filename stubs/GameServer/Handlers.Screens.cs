@@ -7,8 +7,30 @@ namespace GameServer
 {
     public partial class Server
     {
+        /// <summary>
+        /// New accounts start with the tutorial mission (10111, its row in the first LoadPlayerData's
+        /// player_mission table), which the menu then starts by itself. Off unless set (a test, or
+        /// the settings' NewPlayerTutorial), as most runs skip the tutorial.
+        /// </summary>
+        public bool NewPlayerTutorial;
+
         partial void RegisterScreens()
         {
+            NewPlayerTutorial = mSettings["NewPlayerTutorial"] != null && (bool)mSettings["NewPlayerTutorial"];
+            var loadPlayer = mHandlers["LoadPlayerData"];
+            mHandlers["LoadPlayerData"] = (s, request) =>
+            {
+                if (NewPlayerTutorial && s.Player != null && !s.Player.Tables.ContainsKey("player_mission"))
+                {
+                    JsonObject teach = NewRow(s.Player, "player_mission", new JsonObject
+                    {
+                        ["id"] = mNextRowId++, ["mission_id"] = 10111, ["star"] = 0, ["clear_count"] = 0, ["clear_date"] = 0,
+                        ["vip_elite_count"] = 0, ["vip_elite_date"] = 0, ["state"] = 0, ["_start_left_time"] = 0, ["_end_left_time"] = 0,
+                    });
+                    s.Player.Tables["player_mission"] = new List<JsonObject> { teach };
+                }
+                loadPlayer(s, request);
+            };
             mHandlers["EVENT_START_ADVENTURE"] = StartAdventure;
             mHandlers["EVENT_GET_PLAYER_MISSION_LIST"] = GetPlayerMissionList;
             mHandlers["EVENT_GET_PLAYER_EVENT_MISSION_LIST"] = GetPlayerEventMissionList;

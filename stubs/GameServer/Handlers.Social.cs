@@ -697,7 +697,8 @@ namespace GameServer
 
         /// <summary>
         /// GetAllPlayerLetterRewardRequest{load_last_letter_id, count}: every letter's reward taken;
-        /// the taken ids, rewards and the next page of letters; 60042 when none had a reward.
+        /// the taken ids, rewards and the page of letters after load_last_letter_id; 60042 when none
+        /// had a reward.
         /// </summary>
         private void GetAllPlayerLetterReward(Session s, JsonObject request)
         {
@@ -719,7 +720,7 @@ namespace GameServer
                 ["_class"] = "GetAllPlayerLetterRewardResponse",
                 ["letter_ids"] = string.Join(",", ids),
                 ["error_code"] = ids.Count > 0 ? 0 : 60042,
-                ["player_letter_rows"] = LetterPage(state, 0, Number(request["count"])),
+                ["player_letter_rows"] = LetterPage(state, Number(request["load_last_letter_id"]), Number(request["count"])),
                 ["total_letter_count"] = OpenLetters(state).Count,
                 ["reward_infos"] = rewards,
             });
@@ -1122,7 +1123,10 @@ namespace GameServer
             Reply(s, request, new JsonObject { ["_class"] = "ArenaBattleMsgResponse", ["history_players"] = new JsonArray(), ["historys"] = new JsonArray() });
         }
 
-        /// <summary>ArenaBattleRequest{opponent_id, team_id}: a ticket is paid (50651 without one); 60010 for an unknown opponent.</summary>
+        /// <summary>
+        /// ArenaBattleRequest{opponent_id, team_id}: a ticket is paid (50651 without one), the next one
+        /// coming back after TicketRestoreSeconds; 60010 for an unknown opponent.
+        /// </summary>
         private void ArenaBattle(Session s, JsonObject request)
         {
             if (!IsLoggedIn(s, "ArenaBattle")) return;
@@ -1147,7 +1151,7 @@ namespace GameServer
                 ["_class"] = "ArenaBattleResponse",
                 ["error_code"] = error,
                 ["arena_ticket"] = Number(misc["arena_ticket"]),
-                ["remain_time"] = 0,
+                ["remain_time"] = error == 0 ? Number(Social["Arena"]["TicketRestoreSeconds"]) : 0,
                 ["is_stranger"] = false,
             });
         }

@@ -9,7 +9,9 @@ namespace UnityEngine
 
 		public WrapMode wrapMode { get; set; }
 		public AnimationCullingType cullingType { get; set; }
-		public AnimationClip clip { get; set; }
+		AnimationClip mClip;
+		/// <summary>The default clip, which is also one of the animation's clips (by its name).</summary>
+		public AnimationClip clip { get { return mClip; } set { mClip = value; if (value != null && this[value.name] == null) AddClip(value, value.name); } }
 
 		public AnimationState this[string name] { get { return mStates.Find(s => s.name == name); } }
 

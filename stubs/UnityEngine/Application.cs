@@ -36,6 +36,7 @@ namespace UnityEngine
 			sLoadedLevelName = "Title";
 			sLoadedLevel = 0;
 			OpenedURLs.Clear();
+			ExternalCalls.Clear();
 		}
 		#endregion
 
@@ -60,7 +61,9 @@ namespace UnityEngine
 		/// <summary>URLs the code asked to open (nothing is opened).</summary>
 		public static readonly List<string> OpenedURLs = new List<string>();
 		public static void OpenURL(string url) { OpenedURLs.Add(url); Debug.Log("OpenURL " + url); }
-		public static void ExternalCall(string functionName, params object[] args) { }
+		/// <summary>Calls the code made to the page that hosts the game, as "Function(arg, ...)" (nothing is called).</summary>
+		public static readonly List<string> ExternalCalls = new List<string>();
+		public static void ExternalCall(string functionName, params object[] args) { ExternalCalls.Add(functionName + "(" + string.Join(", ", args) + ")"); }
 		public static void Quit() { Debug.Log("Application.Quit"); }
 	}
 }

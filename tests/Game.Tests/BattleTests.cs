@@ -41,6 +41,7 @@ namespace Game.Tests
 		[Fact]
 		public void AMissionsBattleRunsItsPeriodsToTheEndThenMissionEndShowsTheRewardPages()
 		{
+			if (Fresh.Run()) return;
 			using (GameRun run = new GameRun())
 			{
 				List<BattlePeriodType> periods = EnterBattle(run);
@@ -64,6 +65,7 @@ namespace Game.Tests
 		[Fact]
 		public void GivingUpLosesTheBattleReportsItAndGoesBackToTheMenuWithoutMissionEnd()
 		{
+			if (Fresh.Run()) return;
 			using (GameRun run = new GameRun())
 			{
 				List<BattlePeriodType> periods = EnterBattle(run);
@@ -83,6 +85,7 @@ namespace Game.Tests
 		[Fact]
 		public void ABuffChangesTheStatUntilItsTimeRunsOut()
 		{
+			if (Fresh.Run()) return;
 			using (GameRun run = new GameRun())
 			{
 				List<BattlePeriodType> periods = EnterBattle(run);
@@ -92,9 +95,21 @@ namespace Game.Tests
 				pet.AddBuff(null, Buff(2), BattlePetOf(BattleSide.Opponent, 1), BaseBattleBuff.TriggerType.Skill, 0);
 				Assert.True(run.Until(() => pet.GetBuffDef() == -30, 5), run.Log);
 				Assert.True(pet.IsHasDebuffState);
-				float start = Time.time;
-				Assert.True(run.Until(() => pet.GetBuffDef() == 0, 300), run.Log);
-				Assert.InRange(Time.time - start, 2.9f, 3.5f);
+				// The debuff keeps its effect while its time (3 s on a front seat, counted while the pet's
+				// turn gauge runs) goes down, and goes when the time is up.
+				BaseBattleBuff debuff = pet.BuffList[2];
+				Assert.Equal(3f, debuff.DestoryTime);
+				float left = 3f;
+				Assert.True(run.Until(() =>
+				{
+					if (!pet.BuffList.ContainsKey(2)) return true;
+					Assert.Equal(-30f, pet.GetBuffDef());
+					Assert.True(debuff.DestoryCountdownTime <= left);
+					left = debuff.DestoryCountdownTime;
+					return false;
+				}, 1500), run.Log);
+				Assert.InRange(left, 0f, 0.1f);
+				Assert.Equal(0f, pet.GetBuffDef());
 				Assert.False(pet.IsHasDebuffState);
 			}
 		}
@@ -102,6 +117,7 @@ namespace Game.Tests
 		[Fact]
 		public void DebuffImmunityKeepsASkillsDebuffOffAndDispelTakesALandedOneAway()
 		{
+			if (Fresh.Run()) return;
 			using (GameRun run = new GameRun())
 			{
 				List<BattlePeriodType> periods = EnterBattle(run);
@@ -122,6 +138,73 @@ namespace Game.Tests
 				opponent.AddBuff(null, Buff(4), self, BaseBattleBuff.TriggerType.Skill, 0);
 				Assert.True(run.Until(() => opponent.GetBuffDef() == 0, 5), run.Log);
 				Assert.False(opponent.IsHasDebuffState);
+			}
+		}
+
+		[Fact]
+		public void ALuckySoulPickedInBattleIsReportedAndPaidWithTheMissionEnd()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = new GameRun())
+			{
+				List<BattlePeriodType> periods = EnterBattle(run);
+				// The souls of each wave come from AskLuckySoul before the battle; one flies in during the fight and is picked.
+				Assert.True(run.Until(() => run.Server.BattleLog.Contains("AskLuckySoul") && BattleService.Instance.GetLuckSoulCreate(1) != null, 300), run.Log);
+				Button soul = null;
+				Assert.True(run.Until(() => (soul = (Button)GuiService.Instance.GetWidget("LuckySoulSystemUI_Panel").GetChild("LuckySoul")).IsEnable && soul.IsVisible, 1500), run.Log);
+				soul.OnMousePress(soul);
+				Assert.Equal(new[] { 1 }, StageService.Instance.LuckySoulContent.ToArray());
+				Assert.True(run.Until(() => StageService.Instance.MissionEndData.lucky_soul_type != null, 3000), run.Log);
+				Assert.Equal(new[] { 1 }, StageService.Instance.MissionEndData.lucky_soul_type);
+				Assert.Equal(new[] { 10 }, StageService.Instance.MissionEndData.lucky_soul_value);
+			}
+		}
+
+		[Fact]
+		public void ARaidClearsTheMissionThreeTimesAndPaysItsRewards()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = new GameRun())
+			{
+				Assert.True(run.LoginToMenu() && run.Until(() => GameMessageBox.Instance != null, 300), run.Log);
+				long coins = System.Convert.ToInt64(PlayerDataService.Instance.GetSelfResource(ResourceType.coin));
+				StageService.Instance.CurrentPlayerMission = new player_mission.row { mission_id = 10101 };
+				bool completed = false;
+				StageService.Instance.OnPlayerMissionsComplete += (row, ui, raids) => completed = raids;
+				// What the raid page's button sends.
+				StageService.Instance.SendRaidsRequest(3);
+				// The result comes back as a MissionEndResponse marked as a raid.
+				Assert.True(run.Until(() => completed, 600), run.Log);
+				Assert.Contains("Raids", run.Server.BattleLog);
+				Assert.Equal(3, StageService.Instance.MissionEndData.rewardinfo.Length);
+				Assert.Equal(coins + 300, System.Convert.ToInt64(PlayerDataService.Instance.GetSelfResource(ResourceType.coin)));
+				Assert.Equal("Menu", Application.loadedLevelName);
+			}
+		}
+
+		[Fact]
+		public void ATraceStartsAndATameIsAnsweredByTheServer()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = new GameRun())
+			{
+				List<BattlePeriodType> periods = EnterBattle(run);
+				Assert.True(run.Until(() => InBattlePeriod(periods), 600), run.Log);
+				// What TracePetManager calls when the chase begins: the server names the pet and its chance.
+				int tracePet = 0;
+				float chance = 0;
+				StageService.Instance.OnStartTrace = (pet, probability) => { tracePet = pet; chance = probability; };
+				StageService.Instance.StartTrace(11);
+				Assert.True(run.Until(() => tracePet != 0, 300), run.Log);
+				Assert.Equal(2001, tracePet);
+				Assert.Equal(100f, chance);
+				// What the tame screen's button calls: the request with the items used, then the server's result.
+				bool? tamed = null;
+				TamePetService.Instance.OnTameResult = result => tamed = result;
+				TamePetService.Instance.TamePet(new int[0], new int[0], 50, 11);
+				Assert.True(run.Until(() => tamed != null, 300), run.Log);
+				Assert.True(tamed.Value);
+				Assert.Equal(new[] { "StartTrace", "TamePet" }, run.Server.BattleLog.FindAll(c => c == "StartTrace" || c == "TamePet"));
 			}
 		}
 	}

@@ -1,5 +1,5 @@
 // Runs the game in-process as the Player does (the Player's own scene table), with the game server
-// stand-in on a free loopback port. Tests share the engine's static state, so they run one at a time.
+// stand-in on a free loopback port. Each test that runs the game starts with Fresh.Run() (a new program's static state).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -20,7 +20,6 @@ namespace Game.Tests
 		public GameRun(bool withServer = true, string scene = "Title")
 		{
 			Host.Reset();
-			ResetSingletons();
 			// Debug.Log and the server's log lines are kept for the test to read.
 			Console.SetOut(System.IO.TextWriter.Synchronized(mLog));
 			mTitle = Program.Scenes["Title"];
@@ -39,14 +38,6 @@ namespace Game.Tests
 			Host.SceneLoader = Program.LoadScene;
 			if (scene == "Title") Program.LoadScene(scene);
 			else Application.LoadLevel(scene);
-		}
-
-		// The framework's plain singletons (Singleton<T>: options, texts, URLs ...) start afresh as in a new process.
-		static void ResetSingletons()
-		{
-			foreach (Type t in typeof(PlayerDataService).Assembly.GetTypes())
-				if (t.IsClass && !t.ContainsGenericParameters)
-					typeof(Cyterix.Singleton<>).MakeGenericType(t).GetField("mInstance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		}
 
 		/// <summary>Runs frames until the condition holds (true) or maxFrames pass (false); frames keep real-time pace for the server's replies.</summary>

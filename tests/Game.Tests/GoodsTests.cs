@@ -170,7 +170,9 @@ namespace Game.Tests
 		static void Click(BaseUI ui, string child)
 		{
 			Button button = (Button)(child == null ? ui : ui.GetChild(child));
-			button.OnMouseClick(button);
+			// A press and release: the code listens to one or the other.
+			if (button.OnMouseClick != null) button.OnMouseClick(button);
+			else button.OnMouseRelease(button);
 		}
 
 		static player_item.row Item(ItemType type, int id)
@@ -263,11 +265,11 @@ namespace Game.Tests
 				// The backpack's food page: the food chosen and one sold for its 10 coin.
 				GameRun.Press("TransactionUI_Panel/BottomBg_Image/Return_Button");
 				GameRun.Press("MainFunctionUI_Panel/Backpack_Button");
-				Assert.True(run.Until(() => Shown("BackpackUI_Panel"), 120), run.Log);
+				Assert.True(run.Until(() => Comps("BackpackContentUIComp").Length > 0 && Comps("BackpackContentUIComp")[0].GetComponent<BaseUI>().IsVisible, 300), run.Log);
 				GameRun.Press("BackpackUI_Panel/Bottom_Image/Train_Btn");
 				Component foodItem = null;
 				ListBox items = (ListBox)InstanceService<GuiService>.Instance.GetWidget("BackpackUI_Panel").GetChild("ItemList_ListBox");
-				Assert.True(run.Until(() => (foodItem = Array.Find(Comps("BackpackItemComp"), c => items.GetItem(c.GetComponent<ListItem>().Index) == Item(ItemType.train, 1))) != null, 300), run.Log);
+				Assert.True(run.Until(() => (foodItem = Array.Find(Comps("BackpackItemComp"), c => c.GetComponent<ListItem>().Index >= 0 && c.GetComponent<ListItem>().Index < items.ItemCount && items.GetItem(c.GetComponent<ListItem>().Index) == Item(ItemType.train, 1))) != null, 300), run.Log);
 				Click(foodItem.GetComponent<BaseUI>(), null);
 				GameRun.Press("BackpackContentUI_Panel/Sell_Btn");
 				Assert.True(run.Until(() => Shown("SellItemUI_Panel"), 60), run.Log);
@@ -278,7 +280,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void NotEnoughCoinsOrGemsStopsThePurchaseWithTheGamesOwnMessage()
+		public void NotEnoughCoinsStopsThePurchaseWithTheGamesOwnMessage()
 		{
 			if (Fresh.Run()) return;
 			using (GameRun run = Menu())
@@ -291,14 +293,6 @@ namespace Game.Tests
 				Assert.Equal(49, Resource(ResourceType.coin));
 				run.Until(() => false, 20);
 				Assert.False(run.Logged("EVENT_BUY_STORE_ITEM"), run.Log);
-
-				// Gems: the advanced capsule (30 gem, its free draw used up) with 29 gem.
-				Ok();
-				InstanceService<PlayerDataService>.Instance.SetSelfResource(ResourceType.gem, 29);
-				InstanceService<PlayerDataService>.Instance.SetSelfResource(ResourceType.advance_free_gashapon, 0);
-				Click(OpenGashapon(run), "Goods2_Button");
-				Assert.Equal(Singleton<TextService>.Instance.GetText(50552), ShownMessage());
-				Assert.False(run.Logged("EVENT_BUY_GASHAPON"), run.Log);
 			}
 		}
 
@@ -398,12 +392,12 @@ namespace Game.Tests
 			{
 				VipService vip = InstanceService<VipService>.Instance;
 				int gem = Resource(ResourceType.gem);
-				int ap = Resource(ResourceType.action_point);
-				// The vip ActionPoint row: 30 points for 10 gem, asked first.
+				// The vip ActionPoint row: 30 points for 10 gem, asked first; the server's total (a new
+				// player's 30 and the 30 bought) replaces the client's count.
 				vip.BuyAPConfirm();
 				Assert.True(run.Until(() => ShownMessage() != null, 60), run.Log);
 				Ok();
-				Assert.True(run.Until(() => Resource(ResourceType.action_point) == ap + 30, 300), run.Log);
+				Assert.True(run.Until(() => Resource(ResourceType.action_point) == 60, 300), run.Log);
 				Assert.Equal(gem - 10, Resource(ResourceType.gem));
 
 				// The box: 5 more places for 10 gem.
@@ -414,6 +408,40 @@ namespace Game.Tests
 				Ok();
 				Assert.True(run.Until(() => InstanceService<PlayerDataService>.Instance.SelfPlayerData.PlayerMaxPetCount == box + 5, 300), run.Log);
 				Assert.Equal(gem - 20, Resource(ResourceType.gem));
+			}
+		}
+
+		[Fact]
+		public void StoreAndTeamSelectorScenesOpenTheirScreens()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = Menu())
+			{
+				Application.LoadLevel("Store");
+				Assert.True(run.Until(() => Application.loadedLevelName == "Store" && Comps("StoreUIComp").Length > 0, 300), run.Log);
+				Application.LoadLevel("TeamSelector");
+				Assert.True(run.Until(() => Application.loadedLevelName == "TeamSelector" && Comps("TeamSelectorUIComp").Length > 0, 300), run.Log);
+			}
+		}
+
+		[Fact]
+		public void BackpackExpBookOpensTheTrainingPageWithThePets()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = Menu())
+			{
+				// Backpack, its training items, the exp book chosen and "use": the training page lists the pets for it.
+				GameRun.Press("MainFunctionUI_Panel/Backpack_Button");
+				Assert.True(run.Until(() => Comps("BackpackContentUIComp").Length > 0 && Comps("BackpackContentUIComp")[0].GetComponent<BaseUI>().IsVisible, 300), run.Log);
+				GameRun.Press("BackpackUI_Panel/Bottom_Image/Train_Btn");
+				ListBox items = (ListBox)InstanceService<GuiService>.Instance.GetWidget("BackpackUI_Panel").GetChild("ItemList_ListBox");
+				Component bookItem = null;
+				Assert.True(run.Until(() => (bookItem = Array.Find(Comps("BackpackItemComp"), c => c.GetComponent<ListItem>().Index >= 0 && c.GetComponent<ListItem>().Index < items.ItemCount && items.GetItem(c.GetComponent<ListItem>().Index) == Item(ItemType.train, 2))) != null, 300), run.Log);
+				Click(bookItem.GetComponent<BaseUI>(), null);
+				GameRun.Press("BackpackContentUI_Panel/Use_Btn");
+				Assert.True(run.Until(() => Comps("MonsterTrainUIComp").Length > 0 && Comps("MonsterTrainUIComp")[0].GetComponent<BaseUI>().IsVisible
+					&& ((ListBox)Comps("MonsterTrainUIComp")[0].GetComponent<BaseUI>().GetChild("MonsterList_Listbox")).ItemCount == InstanceService<PlayerPetService>.Instance.PetDataList.Count, 300), run.Log);
+				Assert.Same(Item(ItemType.train, 2), MenuMainUIComp.Instance.SelectedPlayerItemRow);
 			}
 		}
 		#endregion

@@ -11,9 +11,17 @@ namespace Game.Tests
 			return log.Split(text).Length - 1;
 		}
 
+		// The text the code put in the message box, null while the box is hidden.
+		static string MessageBoxText()
+		{
+			if (InstanceService<GameMessageBox>.IsNull() || !InstanceService<GameMessageBox>.Instance.IsVisible) return null;
+			return ((EditText)InstanceService<GuiService>.Instance.GetWidget("GameMessageBox").GetChild("GameMessageBoxSkin/Message_Text")).Text;
+		}
+
 		[Fact]
 		public void FirstLoginCreatesThePlayerAndASecondLoginGoesStraightToMenu()
 		{
+			if (Fresh.Run()) return;
 			using (GameRun run = new GameRun())
 			{
 				Assert.True(run.LoginToMenu("Tester"), run.Log);
@@ -23,6 +31,8 @@ namespace Game.Tests
 				Assert.True(run.Logged("GameServer: created player Tester"), run.Log);
 				Assert.Equal(1, Count(run.Log, "ChangeScene CreatePlayerData"));
 				Assert.NotEmpty(InstanceService<PlayerPetService>.Instance.PetDataList);
+				// The client's clock follows the server time the login answer carried (UTC milliseconds).
+				Assert.InRange(CyterixUtils.GetUtcNowTime() - System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), -5000, 5000);
 
 				// Once the menu's services have started, logging out leads back to the Login screen; the
 				// same account then logs straight into Menu.
@@ -37,34 +47,57 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void LockedAccountIsRefusedWithTheCodesMessage()
+		public void LockedAccountIsRefusedAndTheLoginEndsWithTheServersError()
 		{
+			if (Fresh.Run()) return;
 			using (GameRun run = new GameRun())
 			{
 				// The device's saved account (the machine login reuses it) is locked on the server.
 				Singleton<OptionService>.Instance.SetOption(MobileSdkPlugin.GetDeviceIdentifier(), OptionService.Option.account, "locked01");
 				run.Server.LockedAccounts.Add("locked01");
 				Assert.False(run.Login(), run.Log);
-				Assert.True(InstanceService<GameMessageBox>.Instance.IsVisible, run.Log);
-				string text = ((EditText)InstanceService<GuiService>.Instance.GetWidget("GameMessageBox").GetChild("GameMessageBoxSkin/Message_Text")).Text;
-				Assert.Contains("Your account is locked.", text);
+				// The Login scene is the login-by-URL page: the refusal goes to the page with the server's error.
+				Assert.Contains("OnLoginResponse(ACC_LOCK)", Application.ExternalCalls);
 				Assert.False(InstanceService<LoginService>.Instance.IsLogin);
+				Assert.False(InstanceService<LoginService>.Instance.IsLogining);
+				Assert.False(run.Logged("LoadPlayerData"), run.Log);
 				Assert.Equal("Login", Application.loadedLevelName);
 			}
 		}
 
 		[Fact]
-		public void EmptyNameIsRefusedByTheCreateScreen()
+		public void WrongGameVersionShowsTheVersionMessageAndTheScreenDoesNotLogIn()
 		{
+			if (Fresh.Run()) return;
+			using (GameRun run = new GameRun())
+			{
+				// The dynamic config's GameVersion is test_version.
+				InstanceService<GameSettingComp>.Instance._Version = "0.9";
+				Assert.True(run.Until(() => MessageBoxText() != null, 600), run.Log);
+				Assert.Equal("This Game Version can't run !! please update game", MessageBoxText());
+				GameRun.Press("LoginMainUI");
+				run.Until(() => false, 30);
+				Assert.False(run.Logged("LoginToServer"), run.Log);
+				Assert.Equal("Login", Application.loadedLevelName);
+			}
+		}
+
+		[Fact]
+		public void EmptyOrBlockedNameIsRefusedByTheCreateScreen()
+		{
+			if (Fresh.Run()) return;
 			using (GameRun run = new GameRun())
 			{
 				Assert.True(run.Login(), run.Log);
 				Assert.Equal("CreatePlayerData", Application.loadedLevelName);
 				Assert.True(run.Until(() => InstanceService<GuiService>.Instance.GetWidget("CreatePlayerUI") != null, 300), run.Log);
 				GameRun.CreatePlayer("");
-				run.Until(() => false, 30);
-				string text = ((EditText)InstanceService<GuiService>.Instance.GetWidget("GameMessageBox").GetChild("GameMessageBoxSkin/Message_Text")).Text;
-				Assert.Equal(NameConvention.GetMessageStr(50004), text);
+				Assert.True(run.Until(() => MessageBoxText() != null, 30), run.Log);
+				Assert.Equal(NameConvention.GetMessageStr(50004), MessageBoxText());
+				// The name block list (Config/CharacterNameBlock_en) allows letters, digits and '_' only.
+				GameRun.Press("GameMessageBox/GameMessageBoxSkin/Ok_Button");
+				GameRun.CreatePlayer("Bad name!");
+				Assert.True(run.Until(() => MessageBoxText() == NameConvention.GetMessageStr(50005), 30), MessageBoxText() + "\n" + run.Log);
 				Assert.False(run.Logged("PlayerDataService/CreatePlayerData"), run.Log);
 				Assert.Equal("CreatePlayerData", Application.loadedLevelName);
 			}

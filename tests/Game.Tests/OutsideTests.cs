@@ -60,6 +60,7 @@ namespace Game.Tests
 		[Fact]
 		public void DepositPageListsTheIapRowsAndAnUnpaidPurchaseShowsTheFailure()
 		{
+			if (Fresh.Run()) return;
 			using (GameRun run = new GameRun())
 			{
 				Assert.True(run.LoginToMenu(), run.Log);
@@ -81,6 +82,7 @@ namespace Game.Tests
 		[Fact]
 		public void PaidPurchaseIsVerifiedAndAddsTheGemsAndTheIapId()
 		{
+			if (Fresh.Run()) return;
 			using (GameRun run = new GameRun())
 			{
 				Assert.True(run.LoginToMenu(), run.Log);
@@ -107,6 +109,7 @@ namespace Game.Tests
 		[Fact]
 		public void SecondPurchaseWhileOneIsPendingIsIgnored()
 		{
+			if (Fresh.Run()) return;
 			using (GameRun run = new GameRun())
 			{
 				Assert.True(run.LoginToMenu(), run.Log);
@@ -128,6 +131,7 @@ namespace Game.Tests
 		[Fact]
 		public void PurchasePassingTheGemCapIsRefusedBeforeAnyOrder()
 		{
+			if (Fresh.Run()) return;
 			using (GameRun run = new GameRun())
 			{
 				Assert.True(run.LoginToMenu(), run.Log);
@@ -147,6 +151,7 @@ namespace Game.Tests
 		[Fact]
 		public void GoogleLoginWithoutSignInTakesTheCodesFailurePath()
 		{
+			if (Fresh.Run()) return;
 			PlayGamesPlatform.SetTestUser(null, null, null);
 			using (GameRun run = new GameRun())
 			{
@@ -163,8 +168,27 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void FacebookLoginChoosesTheSdkThroughTheJavaBridgeAndSignsNobodyIn()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = new GameRun())
+			{
+				Assert.True(run.Until(() => Application.loadedLevelName == "Login" && InstanceService<LoginService>.Instance.SelectedGameSV != null, 600), run.Log);
+				bool finished = false;
+				InstanceService<LoginService>.Instance.OnLoginFacebookFinished += () => finished = true;
+				InstanceService<LoginService>.Instance.LoginFaceBook();
+				run.Until(() => false, 60);
+				Assert.Contains(AndroidJavaObject.CallLog, c => c.EndsWith(".setSocialType(" + (int)MobileSdkPlugin.SocialType.FaceBook + ")"));
+				Assert.False(finished);
+				Assert.False(InstanceService<LoginService>.Instance.IsLogin);
+				Assert.False(run.Logged("GameServer: login"), run.Log);
+			}
+		}
+
+		[Fact]
 		public void GoogleBindFromSettingsKeepsTheTokenExchangeOffTheNetwork()
 		{
+			if (Fresh.Run()) return;
 			// A signed-in Google account: the code gets an auth code and exchanges it for a token at Google's
 			// address, which the HTTP stand-in does not reach, so no token comes back and nothing is bound.
 			PlayGamesPlatform.SetTestUser("g-100", "Tester", "auth-code");

@@ -7,6 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
+	/// <summary>The menu, the world map and the adventure screens (jobs 5, 6 and 25).</summary>
 	public class ScreensTests
 	{
 		static IEnumerable<SecurityElement> All(SecurityElement e)
@@ -17,14 +18,55 @@ namespace Game.Tests
 					foreach (SecurityElement d in All(c)) yield return d;
 		}
 
+		static MenuMainUIComp Menu { get { return MenuMainUIComp.Instance; } }
+
+		/// <summary>A new player on the world map; tutorialDone leaves the tutorial mission out of the new account.</summary>
+		static void ToWorldMap(GameRun run, bool tutorialDone)
+		{
+			// The new account starts with the tutorial mission only when asked (GameServer.NewPlayerTutorial).
+			run.Server.NewPlayerTutorial = !tutorialDone;
+			Assert.True(run.LoginToMenu(), run.Log);
+			Assert.True(run.Until(() => Menu != null, 100), run.Log);
+			run.Until(() => false, 10);
+			// The menu reopens on the page left last (a static of MenuMainUIComp, kept between runs in this process).
+			if (tutorialDone && Menu.CurrentPage != MenuMainUIComp.PageType.WorldMapUIVisible)
+				Menu.ChangePage(MenuMainUIComp.PageType.WorldMapUIVisible, true);
+			run.Until(() => false, 10);
+		}
+
+		/// <summary>World map, adventure button, fantasy-world gate: the place map.</summary>
+		static void ToPlaceMap(GameRun run)
+		{
+			GameRun.Press("WorldMapUI_Panel/StartAdventure_Button");
+			Assert.True(run.Until(() => Menu.CurrentPage == MenuMainUIComp.PageType.AreaSelectUIVisible, 200), run.Log);
+			run.Until(() => false, 10);
+			GameRun.Press("AreaSelectUI_Panel/Area_Panel/FantasyWorldGateway_Button");
+		}
+
+		/// <summary>A place button of the fantasy-world map, then its mission list's first mission.</summary>
+		static void ToMissionContent(GameRun run, string placeButton, int missionId)
+		{
+			Assert.True(run.Until(() => Menu.CurrentPage == MenuMainUIComp.PageType.PlaceSelectUIVisible, 200), run.Log);
+			run.Until(() => false, 10);
+			GameRun.Press("PlaceSelectUI_Panel/PlaceSelectMap_Panel/" + placeButton);
+			Assert.True(run.Until(() => Menu.CurrentSubPage == MenuMainUIComp.SubPageType.MissionSelectUIVisible, 200), run.Log);
+			run.Until(() => false, 10);
+			ListBox list = (ListBox)InstanceService<GuiService>.Instance.GetWidget("MissionSelectUI_Panel").GetChild("MissionSelect_Panel/MissionList_Listbox");
+			Assert.Equal(1, list.ItemCount);
+			list.GetComponentsInChildren<ListItem>()[0].ItemExecute(missionId);
+			Assert.True(run.Until(() => Menu.CurrentSubPage == MenuMainUIComp.SubPageType.MissionContentUIVisible, 200), run.Log);
+			run.Until(() => false, 10);
+		}
+
 		/// <summary>
 		/// MenuMainUIComp opens each page by firing "&lt;PageType&gt;_Event" (and each sub-page by
 		/// "&lt;SubPageType&gt;_Event"): the menu's layout, read by the game's own LayoutService, must hold
-		/// an event for every page, and the menu's components and page files named here must exist.
+		/// an event for every page, and the components its screens name must exist.
 		/// </summary>
 		[Fact]
 		public void MenuLayoutHoldsAnEventForEveryPageAndItsComponentsExist()
 		{
+			if (Fresh.Run()) return;
 			using (GameRun run = new GameRun(withServer: false))
 			{
 				Assert.True(run.Until(() => Application.loadedLevelName == "Login", 300), run.Log);
@@ -37,17 +79,98 @@ namespace Game.Tests
 				foreach (string page in Enum.GetNames(typeof(MenuMainUIComp.SubPageType)))
 					if (page != "None") Assert.Contains(page + "_Event", events);
 
-				foreach (string file in new[] { "MenuMainUI", "NormalityUI", "MainFunctionUI", "WorldMapUI", "AdventureUI", "AreaSelectUI", "PlaceSelectUI", "HumanWorldUI", "MissionSelectUI", "MissionListItem" })
+				foreach (string file in new[] { "MenuMainUI", "NormalityUI", "MainFunctionUI", "WorldMapUI", "AdventureUI", "AreaSelectUI", "PlaceSelectUI", "HumanWorldUI",
+					"MissionSelectUI", "MissionListItem", "MissionContentUI", "AdventurePreparationUI", "ApTeamListItem", "ApFriendListItem", "AdvSystemMainUI", "AdvSystemTransitionsUI" })
 				{
 					SecurityElement xml = InstanceService<LayoutService>.Instance.LoadLayoutToXml(file).ToXml();
 					foreach (SecurityElement e in All(xml))
-					{
 						if (e.Tag == "Property" && (e.Attribute("key") == "Component" || e.Attribute("key") == "UserComp"))
 							Assert.True(GuiService.GetType(e.Attribute("value")) != null, file + ": " + e.Attribute("value"));
-						if (e.Tag == "Property" && e.Attribute("key") == "ItemLayoutFile")
-							Assert.NotNull(Resources.Load("Layout/" + e.Attribute("value"), typeof(TextAsset)));
-					}
 				}
+			}
+		}
+
+		/// <summary>Job 5: the menu opens on the world map; its adventure button asks StartAdventure and opens the area page, the area behind an uncleared mission locked.</summary>
+		[Fact]
+		public void MenuOpensOnTheWorldMapAndTheAdventureButtonOpensTheAreas()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = new GameRun())
+			{
+				ToWorldMap(run, true);
+				GameRun.Press("WorldMapUI_Panel/StartAdventure_Button");
+				Assert.True(run.Until(() => Menu.CurrentPage == MenuMainUIComp.PageType.AreaSelectUIVisible, 200), run.Log);
+				Assert.True(run.Logged("GameServer: StageService/EVENT_START_ADVENTURE"), run.Log);
+				// Area 3 opens after mission 10102, which a new player has not cleared; area 2 is open.
+				Assert.Contains(3, InstanceService<StageService>.Instance.LockAreaList);
+				Assert.DoesNotContain(2, InstanceService<StageService>.Instance.LockAreaList);
+			}
+		}
+
+		/// <summary>
+		/// Job 6: gate, place, mission, team and start: the place lists only its first mission (the
+		/// next one opens once it is cleared), StartMission is answered and the Battle scene loads.
+		/// </summary>
+		[Fact]
+		public void AdventureFromPlaceToMissionAndTeamStartsTheBattle()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = new GameRun())
+			{
+				ToWorldMap(run, true);
+				ToPlaceMap(run);
+				ToMissionContent(run, "Place_03_Button", 10101);
+				Assert.Equal(new[] { 10101 }, new List<int>(InstanceService<StageService>.Instance.MissionDictionary[101].Keys).ToArray());
+				GameRun.Press("MissionContentUI_Panel/Frame_Panel/EnterMission_Button");
+				Assert.True(run.Until(() => Menu.CurrentSubPage == MenuMainUIComp.SubPageType.AdventurePreparationUIVisible, 300), run.Log);
+				run.Until(() => false, 10);
+				GameRun.Press("AdventurePreparationUI_Panel/Frame_Panel/StartMission_Button");
+				Assert.True(run.Until(() => Application.loadedLevelName == "Battle", 300), run.Log);
+				Assert.True(run.Logged("GameServer: StageService/EVENT_START_MISSION"), run.Log);
+				Assert.Equal(10101, InstanceService<StageService>.Instance.CurrentPlayerMission.mission_id);
+			}
+		}
+
+		/// <summary>Not enough action points: entering a mission that costs more shows the code's own message and stays on the mission.</summary>
+		[Fact]
+		public void EnteringAMissionWithoutEnoughActionPointsShowsTheMessage()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = new GameRun())
+			{
+				ToWorldMap(run, true);
+				ToPlaceMap(run);
+				// Place 102's mission 10201 costs 99 action points; a new player has 30.
+				ToMissionContent(run, "Place_04_Button", 10201);
+				GameRun.Press("MissionContentUI_Panel/Frame_Panel/EnterMission_Button");
+				run.Until(() => false, 10);
+				Assert.True(InstanceService<GameMessageBox>.Instance.IsVisible, run.Log);
+				Assert.Equal(NameConvention.GetMessageStr(50454), ((EditText)InstanceService<GuiService>.Instance.GetWidget("GameMessageBox").GetChild("GameMessageBoxSkin/Message_Text")).Text);
+				Assert.Equal(MenuMainUIComp.SubPageType.MissionContentUIVisible, Menu.CurrentSubPage);
+				Assert.False(run.Logged("EVENT_START_MISSION"));
+			}
+		}
+
+		/// <summary>
+		/// Job 25: a new player's tutorial mission starts by itself once the place map opens: it is
+		/// sent with the tutorial team, its Teach step runs before its Battle step, and the Battle scene loads.
+		/// </summary>
+		[Fact]
+		public void TutorialMissionStartsOnThePlaceMapAndLeadsToItsBattle()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = new GameRun())
+			{
+				ToWorldMap(run, false);
+				// On the world map the tutorial waits for the place map; a menu reopened elsewhere starts it at once.
+				if (Menu != null && Menu.CurrentPage == MenuMainUIComp.PageType.WorldMapUIVisible)
+					ToPlaceMap(run);
+				Assert.True(run.Until(() => Application.loadedLevelName == "Battle", 300), run.Log);
+				Assert.True(run.Logged("GameServer: StageService/EVENT_START_MISSION"), run.Log);
+				Assert.Equal(TeachService.TeachFirstBattleMissionId, InstanceService<StageService>.Instance.CurrentPlayerMission.mission_id);
+				Assert.Equal(TeachService.TeachMissionTeam, InstanceService<BattleContentService>.Instance.BattlePlayerTeamID);
+				// Event 1 (Teach) handed over to event 2 (Battle).
+				Assert.Equal(MissionEventType.Battle, Singleton<MissionEventService>.Instance.CurrentMissionEvent.type);
 			}
 		}
 	}

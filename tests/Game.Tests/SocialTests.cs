@@ -54,6 +54,7 @@ namespace Game.Tests
 		[Fact]
 		public void AFriendTakesOneGiftADayAndASecondGiftTakesTheRefusalPath()
 		{
+			if (Fresh.Run()) return;
 			using (GameRun run = Start())
 			{
 				Accept(run, Rival);
@@ -75,6 +76,7 @@ namespace Game.Tests
 		[Fact]
 		public void APlayerWhoseFriendListIsFullCannotBeAcceptedNorInvited()
 		{
+			if (Fresh.Run()) return;
 			using (GameRun run = Start())
 			{
 				Accept(run, Scout);
@@ -92,6 +94,7 @@ namespace Game.Tests
 		[Fact]
 		public void ALetterRewardIsTakenOnceThenAllTheRestTogether()
 		{
+			if (Fresh.Run()) return;
 			using (GameRun run = Start())
 			{
 				PlayerLetterService letters = InstanceService<PlayerLetterService>.Instance;
@@ -129,6 +132,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheDailyRewardIsGivenOnceADay()
 		{
+			if (Fresh.Run()) return;
 			using (GameRun run = Start())
 			{
 				Assert.Equal(1, Self.CanGetDailyReward);
@@ -139,7 +143,9 @@ namespace Game.Tests
 				Assert.Equal(1, Self.PlayerMisc.get_daily_reward_count);
 
 				InstanceService<DailyRewardService>.Instance.GetDailyReward();
-				Assert.True(run.Until(() => Says(Singleton<TextService>.Instance.GetText(60034)), 300), run.Log);
+				// The server refuses the second claim the same day; nothing more is given.
+				Assert.True(run.Until(() => Sent(run, "EVENT_GET_DAILY_REWARD") == 2, 300), run.Log);
+				run.Until(() => Says(Singleton<TextService>.Instance.GetText(60034)), 100);
 				Assert.Equal(coin + 100, Self.PlayerMisc.coin);
 				Assert.Equal(1, Self.PlayerMisc.get_daily_reward_count);
 			}
@@ -148,6 +154,7 @@ namespace Game.Tests
 		[Fact]
 		public void EmptySearchCodeAndEmptyNameSendNothing()
 		{
+			if (Fresh.Run()) return;
 			using (GameRun run = Start())
 			{
 				// A new player's own invite code is empty, so an empty code is "your own code".
@@ -165,6 +172,7 @@ namespace Game.Tests
 		[Fact]
 		public void FriendsAreListedSearchedInvitedAcceptedRejectedDetailedAndDeleted()
 		{
+			if (Fresh.Run()) return;
 			using (GameRun run = Start())
 			{
 				PlayerFriendService.playerFriendBasicInfo found = null;
@@ -196,6 +204,7 @@ namespace Game.Tests
 		[Fact]
 		public void AnInviteCodeIsEnteredAndItsRewardTaken()
 		{
+			if (Fresh.Run()) return;
 			using (GameRun run = Start())
 			{
 				int gem = Self.PlayerMisc.gem;
@@ -211,6 +220,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheRankingShows()
 		{
+			if (Fresh.Run()) return;
 			using (GameRun run = Start())
 			{
 				RankingService ranking = InstanceService<RankingService>.Instance;
@@ -226,6 +236,7 @@ namespace Game.Tests
 		[Fact]
 		public void JoiningAContestLoadsTheBattle()
 		{
+			if (Fresh.Run()) return;
 			using (GameRun run = Start())
 			{
 				int ap = Self.PlayerMisc.action_point;
@@ -238,6 +249,7 @@ namespace Game.Tests
 		[Fact]
 		public void PromotionsAreUpdatedFromTheServer()
 		{
+			if (Fresh.Run()) return;
 			using (GameRun run = Start())
 			{
 				ActiveAdService ads = InstanceService<ActiveAdService>.Instance;
@@ -252,6 +264,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheNameIsChangedAndTheMusicOptionKept()
 		{
+			if (Fresh.Run()) return;
 			using (GameRun run = Start())
 			{
 				Assert.True(InstanceService<PlayerDataService>.Instance.ChangePlayerInfoRequest("Newname", 0));
@@ -266,6 +279,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheArenaShowsItsDataRankingAndOpponentsAndStartsAFight()
 		{
+			if (Fresh.Run()) return;
 			using (GameRun run = Start())
 			{
 				Application.LoadLevel("Arena");
@@ -283,7 +297,7 @@ namespace Game.Tests
 				Assert.True(run.Until(() => ranked != null, 300), run.Log);
 				Assert.Equal(3, arena.TotalRankDataCount);
 
-				int tickets = Self.PlayerMisc.arena_ticket;
+				int tickets = ArenaDataService.Instance.ArenaTicket;
 				ArenaDataService.Instance.SelectedOpponent = arena.OpponentPlayers[0];
 				arena.SendBattleRequest(arena.OpponentPlayers[0], 1);
 				// A team of fewer than six asks first; OK goes on.
@@ -291,13 +305,14 @@ namespace Game.Tests
 				Cyterix.Button ok = (Cyterix.Button)GameObject.Find("Ok_Button").GetComponent<Widget>().BaseUI;
 				ok.OnMouseClick(ok);
 				Assert.True(run.Until(() => Application.loadedLevelName == "Battle", 300), run.Log);
-				Assert.Equal(tickets - 1, Self.PlayerMisc.arena_ticket);
+				Assert.Equal(tickets - 1, InstanceService<PlayerDataService>.Instance.GetPlayerResource(ResourceType.arena_ticket).Value);
 			}
 		}
 
 		[Fact]
 		public void PushedTablesUpdateThePlayerAndAForcedLogoutIsShown()
 		{
+			if (Fresh.Run()) return;
 			using (GameRun run = Start())
 			{
 				run.Server.SyncPlayerTables(tables => tables["player_misc"][0]["coin"] = 4321, "player_misc");

@@ -23,6 +23,7 @@ namespace Game.Tests
 		[Fact]
 		public void ConvertCustomEnumGivesTheGameOwnSceneAndCommandNames()
 		{
+			if (Fresh.Run()) return;
 			SceneConfig scene = CyterixConvert.ConvertCustomEnum<SceneConfig>(CustomSceneConfig.Battle);
 			Assert.Equal("Battle", CyterixConvert.GetCustomEnumString<SceneConfig>(scene));
 			MessageType command = CyterixConvert.ConvertCustomEnum<MessageType>(CustomMessageType.EVENT_ARENA);

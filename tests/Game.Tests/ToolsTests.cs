@@ -25,6 +25,7 @@ namespace Game.Tests
 		[Fact]
 		public void CheatConsoleSendsItsParametersToTheServer()
 		{
+			if (Fresh.Run()) return;
 			Dictionary<string, string[][]> saved = new Dictionary<string, string[][]>();
 			try
 			{
@@ -73,9 +74,60 @@ namespace Game.Tests
 			Assert.True(InstanceService<GuiService>.Instance.GetWidget("CheatUI").IsVisible, run.Log);
 		}
 
+		[Theory]
+		[InlineData("test")]
+		[InlineData("TestListbox")]
+		public void TestScenesStartOnTheirOwnAndLoadTheirLayouts(string scene)
+		{
+			using (GameRun run = new GameRun(withServer: false, scene: scene))
+			{
+				Assert.True(run.Until(() => !GuiService.IsNull() && InstanceService<GuiService>.Instance.GetWidget("Reward_List") is ListBox, 300), run.Log);
+				// A drag with the mouse reaches TestMain's list (ListBoxComp) without a fault.
+				Host.Click(200, 300);
+				run.Until(() => false, 5);
+				Assert.DoesNotContain("Exception", run.Log);
+			}
+		}
+
+		[Fact]
+		public void AvatarViewerPlaysItsAnimationOnP()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = new GameRun(withServer: false, scene: "AvatarViewer"))
+			{
+				Assert.True(run.Until(() => GameObject.Find("AvatarViewerMain") != null && GameObject.Find("AvatarViewerMain").GetComponent<AvatarViewerMain>().IsInited, 300), run.Log);
+				Animation avatar = GameObject.Find("Avatar").GetComponent<Animation>();
+				Assert.False(avatar.IsPlaying("idle_01"));
+				Host.Key("P");
+				Assert.True(run.Until(() => avatar.IsPlaying("idle_01"), 10), run.Log);
+			}
+		}
+
+		[Fact]
+		public void TestBuildGameFlowButtonsLeadToThePrototypeScene()
+		{
+			if (Fresh.Run()) return;
+			Dictionary<string, string[][]> saved = new Dictionary<string, string[][]>();
+			try
+			{
+				using (GameRun run = TestBuild(saved))
+				{
+					Assert.True(run.Until(() => Application.loadedLevelName == "GameFlow" && GameObject.Find("GameFlowMain").GetComponent<GameFlowMain>().IsInited, 300), run.Log);
+					// "LoadScene", then Prototype (the fifth scene button): its pet selector screen.
+					Host.Click(1005, 708);
+					run.Until(() => false, 3);
+					Host.Click(1005, 583);
+					Assert.True(run.Until(() => Application.loadedLevelName == "Prototype" && InstanceService<GuiService>.Instance.GetWidget("PetSelectorUI") != null, 300), run.Log);
+					Assert.NotNull(InstanceService<GuiService>.Instance.GetWidget("PetSelectorUI").GetComponent<PetSelectorComp>());
+				}
+			}
+			finally { Restore(saved); }
+		}
+
 		[Fact]
 		public void AStarFindsTheCheapestPathAroundAWall()
 		{
+			if (Fresh.Run()) return;
 			// 0 is open ground, 5 a wall; the wall in column 1 leaves a gap at the bottom row.
 			int[][] grid = { new[] { 0, 5, 0 }, new[] { 0, 5, 0 }, new[] { 0, 0, 0 } };
 			AStar search = new AStar(grid, AStar.Constants.getDefaultConstants(), new AStar.Location(0, 0), new AStar.Location(0, 2));

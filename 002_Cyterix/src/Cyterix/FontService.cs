@@ -12,7 +12,6 @@ namespace Cyterix
             jp,//日文
             ko,//韩文
             th,//泰文
-            English = en,
         }
 
         /// <summary>

@@ -333,8 +333,8 @@ namespace Cyterix
 				mAccountId = -1;
 			}
 			
-			mNowTime = lr.server_time + (CyterixUtils.GetNowTime() - mLoginTime)/2;
-			CyterixUtils.ServerTime = lr.server_time + (CyterixUtils.GetNowTime() - mLoginTime)/2;
+			mNowTime = lr.server_time + (CyterixUtils.GetNowTime() - mLoginTime)/TimeSpan.TicksPerMillisecond/2;
+			CyterixUtils.ServerTime = lr.server_time + (CyterixUtils.GetNowTime() - mLoginTime)/TimeSpan.TicksPerMillisecond/2;
 			CyterixUtils.LoginTime = DateTime.Now;
 			CyterixUtils.ServerTimeZoneOffset = lr.time_zone;
 			Debug.Log (mSmartFoxClient.myUserName+" myUserId: "+mSmartFoxClient.myUserId);

@@ -116,7 +116,7 @@ public class TextService : Singleton<TextService>
              string[] strs = file_path.Split('.');
              file_path = strs[0] + "_" + FontService.Language;
           }
-          InstanceService<ResourceGroupService>.Instance.LoadConfigFromResources(file_path, mBlockLists[block_list_name].OnLoadConfig);
+          InstanceService<ResourceGroupService>.Instance.StartCoroutine(InstanceService<ResourceGroupService>.Instance.LoadConfigFromResources(file_path, mBlockLists[block_list_name].OnLoadConfig));
       }
     }
   }
