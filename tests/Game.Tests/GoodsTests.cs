@@ -13,7 +13,7 @@ namespace Game.Tests
 	{
 		#region Rules (services and PetData on the shipped tables)
 		/// <summary>Runs the game to the Login scene (the game services are up) and loads these static tables from Resources.</summary>
-		static GameRun AtLogin(params Type[] tables)
+		internal static GameRun AtLogin(params Type[] tables)
 		{
 			GameRun run = new GameRun();
 			Assert.True(run.Until(() => Application.loadedLevelName == "Login", 600), run.Log);
@@ -27,7 +27,7 @@ namespace Game.Tests
 			return run;
 		}
 
-		static PetData Pet(int id, int petId, int level = 1, string reinLimit = "")
+		internal static PetData Pet(int id, int petId, int level = 1, string reinLimit = "")
 		{
 			player_pet.row row = new player_pet.row();
 			row.id = id;
