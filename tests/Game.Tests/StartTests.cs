@@ -12,9 +12,17 @@ namespace Game.Tests
 			if (Fresh.Run()) return;
 			using (GameRun run = new GameRun(withServer: false))
 			{
-				Assert.True(run.Until(() => Application.loadedLevelName == "Login", 300), run.Log);
-				// System services start before the scene's main service, which loaded the config.
-				Assert.True(InstanceService<SingletonService>.Instance.IsInited);
+				// The scene's main service (category Service_Main) starts only after the persistent system services.
+				bool outOfOrder = false;
+				Assert.True(run.Until(() =>
+				{
+					TitleMain title = Object.FindObjectOfType<TitleMain>();
+					EssentialService essential = Object.FindObjectOfType<EssentialService>();
+					if (title != null && title.IsInited && (essential == null || !essential.IsInited || !InstanceService<SingletonService>.Instance.IsInited)) outOfOrder = true;
+					return Application.loadedLevelName == "Login";
+				}, 300), run.Log);
+				Assert.False(outOfOrder);
+				// TitleMain loaded the config (the server's address) and changed the scene to GameFlow, which went on to Login.
 				Assert.Equal("127.0.0.1", InstanceService<SmartFoxService>.Instance.IP);
 				Assert.True(run.Logged("ChangeScene GameFlow"));
 			}
