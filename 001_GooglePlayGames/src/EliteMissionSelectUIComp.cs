@@ -133,10 +133,10 @@ class EliteMissionSelectUIComp : CyterixComponent
     {
         // Rebuilt from scratch, so an absent elite entry leaves an empty list.
         mListBox.CleanItem();
-        if (!InstanceService<StageService>.Instance.MissionDictionary.ContainsKey((int)MissionType.ELITE))
+        if (!InstanceService<StageService>.Instance.MissionDictionary.ContainsKey(StageService.EliteMissionAreaAndPlaceId))
             return;
 
-        var mission_dictionay = InstanceService<StageService>.Instance.MissionDictionary[(int)MissionType.ELITE];
+        var mission_dictionay = InstanceService<StageService>.Instance.MissionDictionary[StageService.EliteMissionAreaAndPlaceId];
         foreach (var id in mission_dictionay.Keys)
         {
             mListBox.AddItem(mission_dictionay[id]);

@@ -1,4 +1,5 @@
 // Stands in for the game server's battle handlers: mission start and end, battle start, failure, lucky souls, raids, trace and tame.
+using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
 
@@ -18,6 +19,8 @@ namespace GameServer
         public readonly List<string> BattleLog = new List<string>();
         /// <summary>Each player's lucky souls (id, count) reported by BattleVictoryReport, paid out by MissionEnd.</summary>
         private readonly Dictionary<Player, List<int[]>> mLuckySouls = new Dictionary<Player, List<int[]>>();
+        /// <summary>Each player's mission started by StartMission, cleared by MissionEnd.</summary>
+        private readonly Dictionary<Player, int> mStartedMission = new Dictionary<Player, int>();
 
         partial void RegisterBattle()
         {
@@ -62,12 +65,19 @@ namespace GameServer
             return true;
         }
 
-        /// <summary>StartMissionRequest{team_id, mission_id, friend_id, is_friend}: StartMissionResponse{error_message 0, action_point, ap_left_time}.</summary>
+        /// <summary>StartMissionRequest{team_id, mission_id, friend_id, is_friend}: the mission's action points are spent; StartMissionResponse{error_message 0, action_point, ap_left_time}.</summary>
         private void StartMission(Session s, JsonObject request)
         {
             if (!BattleRequest(s, request, "StartMission"))
             {
                 return;
+            }
+            int missionId = Int(request["mission_id"]);
+            mStartedMission[s.Player] = missionId;
+            JsonObject mission = StaticRow("mission", "id", missionId);
+            if (mission != null)
+            {
+                AddResource(s.Player, 3, -Int(mission["action_point"]));
             }
             Reply(s, request, new JsonObject
             {
@@ -176,12 +186,19 @@ namespace GameServer
             };
         }
 
-        /// <summary>MissionEndRequest{battle_friend_id, battle_self_pet_die_count}: MissionEndResponse.</summary>
+        /// <summary>MissionEndRequest{battle_friend_id, battle_self_pet_die_count}: the started mission's player_mission row counts one more clear; MissionEndResponse.</summary>
         private void MissionEnd(Session s, JsonObject request)
         {
             if (!BattleRequest(s, request, "MissionEnd"))
             {
                 return;
+            }
+            int missionId;
+            JsonObject row = mStartedMission.TryGetValue(s.Player, out missionId) ? FindRow(PlayerMissions(s.Player), "mission_id", missionId.ToString()) : null;
+            if (row != null)
+            {
+                row["clear_count"] = Int(row["clear_count"]) + 1;
+                row["clear_date"] = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             }
             Reply(s, request, MissionEndResponse(s, 1, false));
         }

@@ -141,6 +141,70 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>
+		/// The damages a pet's attack with the skill deals to the target, from BattlePetComp's own formula
+		/// (OnFight; the effects that would play it are held back); misses are dropped.
+		/// </summary>
+		static HashSet<int> Damages(BattlePetComp attacker, BattlePetComp target, skill.row skillRow)
+		{
+			typeof(BattlePetComp).GetField("mAttackSkill", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+				.SetValue(attacker, new PetSkill { skill_row = skillRow });
+			BattlePetComp.OnFightFunPtr handle = attacker.OnFightHandle;
+			attacker.OnFightHandle = null;
+			HashSet<int> damages = new HashSet<int>();
+			for (int i = 0; i < 200; i++)
+			{
+				AtkData hit = attacker.OnFight(new[] { target })[0][0];
+				if (hit.isHit) damages.Add(hit.value);
+			}
+			attacker.OnFightHandle = handle;
+			return damages;
+		}
+
+		/// <summary>The values ceil(base * rand / 100) for the shipped random range 90..110 (miscellaneous 1029, 1030).</summary>
+		static HashSet<int> Spread(float baseDamage)
+		{
+			HashSet<int> values = new HashSet<int>();
+			for (int r = 90; r <= 110; r++) values.Add(Mathf.CeilToInt(baseDamage * (r / 100f)));
+			return values;
+		}
+
+		[Fact]
+		public void AMagicAttacksDamageFollowsTheStatsAndTheElementAdvantage()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = new GameRun())
+			{
+				List<BattlePeriodType> periods = EnterBattle(run);
+				Assert.True(run.Until(() => InBattlePeriod(periods), 600), run.Log);
+				// The opponent's front pet attacks the player's (pet 1001, Fire).
+				BattlePetComp attacker = BattlePetOf(BattleSide.Opponent, 1);
+				BattlePetComp target = BattlePetOf(BattleSide.Self, 1);
+				skill.row magic = SkillService.Instance.GetSkill(1002);
+				Assert.Equal(skill.SkillATKType.magic, magic.atk_type);
+				Assert.Equal(Element.None, magic.element);
+
+				// damage = ceil(MATK / (DEF * (defending ? 2 : 1)) * (atk_base + 1 * LV / 1) * ELM * rand%), from the
+				// miscellaneous rows 1024-1030: MagicAtk_Para 1 and 1, suppress 1.5, resist 0.75, defence 2, rand 90..110.
+				int matk = System.Math.Max(1, attacker.PetData.MAtk + (int)(attacker.PetData.MAtk * attacker.GetBuffMag() / 100f) + (int)attacker.GetBuffMagPoint());
+				int def = System.Math.Max(1, target.PetData.Def + (int)(target.PetData.Def * target.GetBuffDef() / 100f) + (int)target.GetBuffDefPoint());
+				float power = matk / (def * (target.IsDef ? 2f : 1f)) * (magic.atk_base + 1f * attacker.PetData.Level / 1);
+				HashSet<int> neutral = Damages(attacker, target, magic);
+				Assert.NotEmpty(neutral);
+				Assert.Subset(Spread(power * (1f + attacker.PetData.GetElementAtk(Element.None) - target.PetData.GetElementDef(Element.None))), neutral);
+
+				// The same skill in the element one step before the target's has the advantage: x1.5.
+				Element element = target.PetData.Element == Element.Fire ? Element.Water : (Element)((int)target.PetData.Element - 1);
+				Assert.True(element >= Element.Fire, target.PetData.Element.ToString());
+				skill.row advantaged = new skill.row { id = magic.id, target = magic.target, direction = magic.direction, range = magic.range, atk_base = magic.atk_base,
+					count = magic.count, hit = magic.hit, atk_type = magic.atk_type, type = magic.type, level = magic.level, element = element };
+				HashSet<int> strong = Damages(attacker, target, advantaged);
+				Assert.NotEmpty(strong);
+				Assert.Subset(Spread(power * (1.5f + attacker.PetData.GetElementAtk(element) - target.PetData.GetElementDef(element))), strong);
+				Assert.True(System.Linq.Enumerable.Min(strong) > System.Linq.Enumerable.Max(neutral));
+			}
+		}
+
 		[Fact]
 		public void ALuckySoulPickedInBattleIsReportedAndPaidWithTheMissionEnd()
 		{
@@ -166,7 +230,7 @@ namespace Game.Tests
 			if (Fresh.Run()) return;
 			using (GameRun run = new GameRun())
 			{
-				Assert.True(run.LoginToMenu() && run.Until(() => GameMessageBox.Instance != null, 300), run.Log);
+				Assert.True(run.LoginToMenu() && run.Until(() => GameMessageBox.Instance != null && MenuMainUIComp.Instance != null, 300), run.Log);
 				long coins = System.Convert.ToInt64(PlayerDataService.Instance.GetSelfResource(ResourceType.coin));
 				StageService.Instance.CurrentPlayerMission = new player_mission.row { mission_id = 10101 };
 				bool completed = false;
@@ -179,6 +243,11 @@ namespace Game.Tests
 				Assert.Equal(3, StageService.Instance.MissionEndData.rewardinfo.Length);
 				Assert.Equal(coins + 300, System.Convert.ToInt64(PlayerDataService.Instance.GetSelfResource(ResourceType.coin)));
 				Assert.Equal("Menu", Application.loadedLevelName);
+				// The menu switches to the reward page, which shows the raid's rewards.
+				Assert.Equal(MenuMainUIComp.PageType.BattleEndRewardSecondUIVisible, MenuMainUIComp.Instance.CurrentPage);
+				Assert.True(run.Until(() => GuiService.Instance.GetWidget("BattleEndRewardSecondUI_Panel") != null && GuiService.Instance.GetWidget("BattleEndRewardSecondUI_Panel").IsVisible, 300), run.Log);
+				EditText coin = (EditText)GuiService.Instance.GetWidget("BattleEndRewardSecondUI_Panel").GetChild("Content_Panel/Coin_Image/Coin_EditText");
+				Assert.True(run.Until(() => coin.Text == "+300", 600), coin.Text);
 			}
 		}
 

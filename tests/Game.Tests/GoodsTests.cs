@@ -442,6 +442,16 @@ namespace Game.Tests
 				Assert.True(run.Until(() => Comps("MonsterTrainUIComp").Length > 0 && Comps("MonsterTrainUIComp")[0].GetComponent<BaseUI>().IsVisible
 					&& ((ListBox)Comps("MonsterTrainUIComp")[0].GetComponent<BaseUI>().GetChild("MonsterList_Listbox")).ItemCount == InstanceService<PlayerPetService>.Instance.PetDataList.Count, 300), run.Log);
 				Assert.Same(Item(ItemType.train, 2), MenuMainUIComp.Instance.SelectedPlayerItemRow);
+				// A pet clicked on the page is fed the book (one spent, the exp bar runs over it); back sends the use and the server's answer raises its exp or level.
+				Component petItem = null;
+				Assert.True(run.Until(() => (petItem = Array.Find(Comps("MonsterTrainListItemComp"), c => ((MonsterTrainListItemComp)c).MonsterData != null && ((MonsterTrainListItemComp)c).MonsterData.petData.IsCanAddExp())) != null, 300), run.Log);
+				PetData pet = ((MonsterTrainListItemComp)petItem).MonsterData.petData;
+				int level = pet.Level, exp = pet.Exp, books = Item(ItemType.train, 2).GetCount();
+				Click(petItem.GetComponent<BaseUI>(), null);
+				Assert.Equal(books - 1, Item(ItemType.train, 2).GetCount());
+				Assert.True(run.Until(() => Comps("BarRunEffectComp").Length > 0, 30), run.Log);
+				GameRun.Press("MonsterTrainUI_Panel/Board_Image/Back_Btn");
+				Assert.True(run.Until(() => pet.Level > level || pet.Exp > exp, 300), run.Log);
 			}
 		}
 		#endregion

@@ -80,7 +80,7 @@ namespace Game.Tests
 					if (page != "None") Assert.Contains(page + "_Event", events);
 
 				foreach (string file in new[] { "MenuMainUI", "NormalityUI", "MainFunctionUI", "WorldMapUI", "AdventureUI", "AreaSelectUI", "PlaceSelectUI", "HumanWorldUI",
-					"MissionSelectUI", "MissionListItem", "MissionContentUI", "AdventurePreparationUI", "ApTeamListItem", "ApFriendListItem", "AdvSystemMainUI", "AdvSystemTransitionsUI" })
+					"MissionSelectUI", "MissionListItem", "EliteMissionSelectUI", "EliteMissionListItem", "MissionContentUI", "AdventurePreparationUI", "ApTeamListItem", "ApFriendListItem", "AdvSystemMainUI", "AdvSystemTransitionsUI", "SubMenuUI", "PlayerInformationUI" })
 				{
 					SecurityElement xml = InstanceService<LayoutService>.Instance.LoadLayoutToXml(file).ToXml();
 					foreach (SecurityElement e in All(xml))
@@ -98,6 +98,13 @@ namespace Game.Tests
 			using (GameRun run = new GameRun())
 			{
 				ToWorldMap(run, true);
+				// The player's icon opens the information window on the player's name.
+				GameRun.Press("WorldMapUI_Panel/PlayerInfo_Panel/PetIcon_Button");
+				run.Until(() => false, 10);
+				BaseUI info = InstanceService<GuiService>.Instance.GetWidget("PlayerInformationUI_Panel");
+				Assert.True(info.IsVisible, run.Log);
+				Assert.Equal(InstanceService<PlayerDataService>.Instance.SelfName, ((EditText)info.GetChild("Bg_Image/PlayerName_Text")).Text);
+				GameRun.Press("PlayerInformationUI_Panel/Bg_Image/Close_Button");
 				GameRun.Press("WorldMapUI_Panel/StartAdventure_Button");
 				Assert.True(run.Until(() => Menu.CurrentPage == MenuMainUIComp.PageType.AreaSelectUIVisible, 200), run.Log);
 				Assert.True(run.Logged("GameServer: StageService/EVENT_START_ADVENTURE"), run.Log);
@@ -147,6 +154,45 @@ namespace Game.Tests
 				Assert.True(InstanceService<GameMessageBox>.Instance.IsVisible, run.Log);
 				Assert.Equal(NameConvention.GetMessageStr(50454), ((EditText)InstanceService<GuiService>.Instance.GetWidget("GameMessageBox").GetChild("GameMessageBoxSkin/Message_Text")).Text);
 				Assert.Equal(MenuMainUIComp.SubPageType.MissionContentUIVisible, Menu.CurrentSubPage);
+				Assert.False(run.Logged("EVENT_START_MISSION"));
+			}
+		}
+
+		/// <summary>
+		/// Elite tries: the elite button lists elite mission 1001 (3 tries a day); its content shows
+		/// 3/3 to a new player, and once the day's three clears are used entering is refused with the
+		/// code's message and no StartMission.
+		/// </summary>
+		[Fact]
+		public void EliteMissionAllowsThreeTriesADay()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = new GameRun())
+			{
+				ToWorldMap(run, true);
+				ToPlaceMap(run);
+				Assert.True(run.Until(() => Menu.CurrentPage == MenuMainUIComp.PageType.PlaceSelectUIVisible, 200), run.Log);
+				run.Until(() => false, 10);
+				GameRun.Press("PlaceSelectUI_Panel/EliteTrial_Button");
+				Assert.True(run.Until(() => Menu.CurrentSubPage == MenuMainUIComp.SubPageType.EliteMissionSelectUIVisible, 200), run.Log);
+				run.Until(() => false, 10);
+				ListBox list = (ListBox)InstanceService<GuiService>.Instance.GetWidget("EliteMissionSelectUI_Panel").GetChild("EliteMissions_Panel/EliteMission_Listbox");
+				Assert.Equal(1, list.ItemCount);
+				list.GetComponentsInChildren<ListItem>()[0].ItemExecute(1001);
+				Assert.True(run.Until(() => Menu.CurrentSubPage == MenuMainUIComp.SubPageType.MissionContentUIVisible, 200), run.Log);
+				run.Until(() => false, 10);
+				BaseUI content = InstanceService<GuiService>.Instance.GetWidget("MissionContentUI_Panel");
+				Assert.Equal("3/3", ((EditText)content.GetChild("Frame_Panel/RemainingNumberImage/RemainingNumber_Text")).Text);
+
+				// Three clears today, as the server's MissionEnd counts them.
+				StageService stages = InstanceService<StageService>.Instance;
+				stages.GetMissionById(1001).clear_count = 3;
+				InstanceService<VipService>.Instance.OnRefreshChallengeNumber();
+				Assert.Equal("0/3", ((EditText)content.GetChild("Frame_Panel/RemainingNumberImage/RemainingNumber_Text")).Text);
+				GameRun.Press("MissionContentUI_Panel/Frame_Panel/EnterMission_Button");
+				run.Until(() => false, 10);
+				Assert.True(InstanceService<GameMessageBox>.Instance.IsVisible, run.Log);
+				Assert.Equal(NameConvention.GetMessageStr(50455), ((EditText)InstanceService<GuiService>.Instance.GetWidget("GameMessageBox").GetChild("GameMessageBoxSkin/Message_Text")).Text);
 				Assert.False(run.Logged("EVENT_START_MISSION"));
 			}
 		}

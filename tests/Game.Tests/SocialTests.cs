@@ -38,6 +38,9 @@ namespace Game.Tests
 
 		static bool Says(string text) { return Message() != null && Message().Contains(text); }
 
+		/// <summary>A widget of the menu's pages by its name.</summary>
+		static BaseUI Widget(string name) { return InstanceService<GuiService>.Instance.GetWidget(name); }
+
 		static int Sent(GameRun run, string command)
 		{
 			return run.Log.Split('\n').Count(l => l.Contains("GameServer: ") && l.TrimEnd().EndsWith("/" + command));
@@ -98,8 +101,10 @@ namespace Game.Tests
 			using (GameRun run = Start())
 			{
 				PlayerLetterService letters = InstanceService<PlayerLetterService>.Instance;
-				letters.LoadPlayerLetterFirstTime();
-				Assert.True(run.Until(() => letters.PlayerLetterRows.Count == 4, 300), run.Log);
+				// The world map's mail button opens the letter page, which loads and lists the letters.
+				Assert.True(run.Until(() => Widget("WorldMapUI_Panel") != null && Widget("WorldMapUI_Panel").IsVisible, 300), run.Log);
+				GameRun.Press("WorldMapUI_Panel/Mail_Button");
+				Assert.True(run.Until(() => Widget("PlayerLetterUI_Panel") != null && ((ListBox)Widget("PlayerLetterUI_Panel").GetChild("PlayerLetter_Listbox")).ItemCount == 4, 300), run.Log);
 				Assert.Equal(4, letters.TotalLetterCount);
 				player_letter.row first = letters.PlayerLetterRows.First(l => l.reward_count > 0);
 				int coin = Self.PlayerMisc.coin, gem = Self.PlayerMisc.gem;
@@ -116,7 +121,7 @@ namespace Game.Tests
 				Assert.Equal(coinAfter, Self.PlayerMisc.coin);
 
 				InstanceService<GameMessageBox>.Instance.Hide();
-				letters.GetAllPlayerLetterReward();
+				GameRun.Press("PlayerLetterUI_Panel/BottomBg_Image/GetAllButton");
 				Assert.True(run.Until(() => letters.TotalLetterCount == 1, 300), run.Log);
 				Assert.All(letters.PlayerLetterRows, l => Assert.Equal(0, l.reward_count));
 
@@ -137,7 +142,9 @@ namespace Game.Tests
 			{
 				Assert.Equal(1, Self.CanGetDailyReward);
 				int coin = Self.PlayerMisc.coin;
-				InstanceService<DailyRewardService>.Instance.GetDailyReward();
+				// The menu opens the daily reward window; its confirm button takes the reward.
+				Assert.True(run.Until(() => Widget("DailyRewardWindow_Panel") != null && Widget("DailyRewardWindow_Panel").IsVisible && ((ListBox)Widget("DailyRewardWindow_Panel").GetChild("RewardContent_Panel/Reward_List")).ItemCount > 0, 300), run.Log);
+				GameRun.Press("DailyRewardWindow_Panel/RewardContent_Panel/Confirm_Button");
 				Assert.True(run.Until(() => Self.CanGetDailyReward == 0, 300), run.Log);
 				Assert.Equal(coin + 100, Self.PlayerMisc.coin);
 				Assert.Equal(1, Self.PlayerMisc.get_daily_reward_count);
@@ -160,7 +167,12 @@ namespace Game.Tests
 				// A new player's own invite code is empty, so an empty code is "your own code".
 				InstanceService<InviteCodeService>.Instance.SearchPlayerByInviteCode("");
 				Assert.True(run.Until(() => Says(Singleton<TextService>.Instance.GetText(50409)), 60), run.Log);
-				Assert.False(InstanceService<PlayerDataService>.Instance.ChangePlayerInfoRequest("", 0));
+				InstanceService<GameMessageBox>.Instance.Hide();
+				// The change-name page's OK with no name typed: the length message, nothing sent.
+				MenuMainUIComp.Instance.RecordSubPageVisible(MenuMainUIComp.SubPageType.ChangePlayerNameVisible, true);
+				Assert.True(Widget("ChangePlayerNameUI_BgPanel").IsVisible);
+				GameRun.Press("ChangePlayerNameUI_BgPanel/Bg_Image1/OK_Button");
+				Assert.True(run.Until(() => Says(NameConvention.GetMessageStr((int)Language.UI.Lang_NickNameLengthError, false)), 60), run.Log);
 				run.Until(() => false, 20);
 				Assert.Equal(0, Sent(run, "EVENT_SEARCH_PLAYER_BY_INVITE_CODE"));
 				Assert.Equal(0, Sent(run, "EVENT_CHANGE_PLAYER_INFO"));
@@ -175,6 +187,13 @@ namespace Game.Tests
 			if (Fresh.Run()) return;
 			using (GameRun run = Start())
 			{
+				// The menu's community button, then the inviter tab: both made-up players have invited.
+				GameRun.Press("MainFunctionUI_Panel/Community_Button");
+				Assert.True(run.Until(() => Widget("CommunityUI_Panel") != null && Widget("CommunityUI_Panel").IsVisible, 100), run.Log);
+				GameRun.Press("CommunityUI_Panel/Bottom_Image/Inviter_Btn");
+				Assert.True(run.Until(() => Widget("InviterUI_Panel") != null && ((ListBox)Widget("InviterUI_Panel").GetChild("InviterListbox")).ItemCount == 2, 300), run.Log);
+				GameRun.Press("CommunityUI_Panel/Bottom_Image/Back_Btn");
+
 				PlayerFriendService.playerFriendBasicInfo found = null;
 				InstanceService<InviteCodeService>.Instance.OnSearchPlayerEnd = info => found = info;
 				InstanceService<InviteCodeService>.Instance.SearchPlayerByInviteCode("RIVAL0001");
@@ -258,6 +277,8 @@ namespace Game.Tests
 				ads.ShowActiveAds();
 				Assert.True(run.Until(() => ads.RefreshAndGetShowingList().Count == 1, 300), run.Log);
 				Assert.Equal("Summer event", ads.RefreshAndGetShowingList()[0].title);
+				// The menu's promotions window shows it.
+				Assert.True(run.Until(() => Widget("ActiveAdsUI_Panel") != null && Widget("ActiveAdsUI_Panel").IsVisible && ((ListBox)Widget("ActiveAdsUI_Panel").GetChild("ActiveAds_ListBox")).ItemCount == 1, 100), run.Log);
 			}
 		}
 
@@ -271,7 +292,10 @@ namespace Game.Tests
 				Assert.True(run.Until(() => InstanceService<PlayerDataService>.Instance.SelfName == "Newname", 300), run.Log);
 				Assert.True(run.Logged("now Newname"));
 
-				InstanceService<GameAudioService>.Instance.IsPlayBackgroundMusic = false;
+				// The settings page's music button turns the music off.
+				MenuMainUIComp.Instance.ChangePage(MenuMainUIComp.PageType.SystemSettingUIVisible);
+				Assert.True(Widget("SystemSettingUI_Panel").IsVisible);
+				GameRun.Press("SystemSettingUI_Panel/BackgroundMusicTitle_Image/BackgroundMusicOnOff_Button");
 				Assert.False(InstanceService<GameAudioService>.Instance.IsPlayBackgroundMusic);
 			}
 		}
