@@ -60,22 +60,7 @@ namespace GameServer
             {
                 return rows;
             }
-            rows = new List<JsonObject>();
-            string path = Path.Combine(mDataDir, "static", name + ".txt");
-            if (File.Exists(path))
-            {
-                JsonObject file = (JsonObject)JsonNode.Parse(File.ReadAllText(path));
-                JsonArray columns = (JsonArray)file["Column"];
-                foreach (JsonNode values in (JsonArray)file["Value"])
-                {
-                    JsonObject row = new JsonObject();
-                    for (int i = 0; i < columns.Count; i++)
-                    {
-                        row[(string)columns[i]] = values[i] == null ? null : values[i].DeepClone();
-                    }
-                    rows.Add(row);
-                }
-            }
+            rows = ReadTableFile(Path.Combine(mDataDir, "static", name + ".txt"));
             mStaticTables[name] = rows;
             return rows;
         }

@@ -278,8 +278,15 @@ namespace GameServer
 
         private List<JsonObject> LoadTableFile(string tableName)
         {
+            return ReadTableFile(Path.Combine(mDataDir, "tables", tableName + ".json"));
+        }
+
+        /// <summary>
+        /// A table file {"Column":[...],"Value":[[...]]} as rows with plain column names; none when the file is missing.
+        /// </summary>
+        private static List<JsonObject> ReadTableFile(string path)
+        {
             List<JsonObject> rows = new List<JsonObject>();
-            string path = Path.Combine(mDataDir, "tables", tableName + ".json");
             if (!File.Exists(path))
             {
                 return rows;

@@ -8,63 +8,51 @@ namespace Game.Tests
 {
 	public class ToolsTests
 	{
-		/// <summary>The test build (Title, GameFlow in test mode), restoring the Player's scene table afterwards.</summary>
-		static GameRun TestBuild(Dictionary<string, string[][]> saved)
+		/// <summary>The test build (Title, GameFlow in test mode).</summary>
+		static GameRun TestBuild()
 		{
-			saved["Title"] = Program.Scenes["Title"];
-			saved["GameFlow"] = Program.Scenes["GameFlow"];
 			Program.UseTestBuild();
 			return new GameRun();
-		}
-
-		static void Restore(Dictionary<string, string[][]> saved)
-		{
-			foreach (var scene in saved) Program.Scenes[scene.Key] = scene.Value;
 		}
 
 		[Fact]
 		public void CheatConsoleSendsItsParametersToTheServer()
 		{
 			if (Fresh.Run()) return;
-			Dictionary<string, string[][]> saved = new Dictionary<string, string[][]>();
-			try
+			using (GameRun run = TestBuild())
 			{
-				using (GameRun run = TestBuild(saved))
-				{
-					// GameFlow's test buttons: "LoadScene", then TestLayoutScene (the tenth scene button), which holds the cheat console.
-					Assert.True(run.Until(() => Application.loadedLevelName == "GameFlow" && GameObject.Find("GameFlowMain").GetComponent<GameFlowMain>().IsInited, 300), run.Log);
-					Host.Click(1005, 708);
-					run.Until(() => false, 3);
-					Host.Click(1005, 458);
-					Assert.True(run.Until(() => Application.loadedLevelName == "TestLayoutScene" && !CheatService.IsNull() && CheatService.Instance.IsInited, 300), run.Log);
+				// GameFlow's test buttons: "LoadScene", then TestLayoutScene (the tenth scene button), which holds the cheat console.
+				Assert.True(run.Until(() => Application.loadedLevelName == "GameFlow" && GameObject.Find("GameFlowMain").GetComponent<GameFlowMain>().IsInited, 300), run.Log);
+				Host.Click(1005, 708);
+				run.Until(() => false, 3);
+				Host.Click(1005, 458);
+				Assert.True(run.Until(() => Application.loadedLevelName == "TestLayoutScene" && !CheatService.IsNull() && CheatService.Instance.IsInited, 300), run.Log);
 
-					SmartFoxService sfs = InstanceService<SmartFoxService>.Instance;
-					sfs.IP = "127.0.0.1";
-					sfs.Port = run.Server.Port;
-					sfs.ConnectToServer();
-					run.Until(() => false, 20);
-					sfs.LoginToServer("GameZone", "cheater", "pass", false);
-					Assert.True(run.Until(() => run.Logged("GameServer: login cheater"), 200), run.Log);
-					run.Until(() => false, 10);
+				SmartFoxService sfs = InstanceService<SmartFoxService>.Instance;
+				sfs.IP = "127.0.0.1";
+				sfs.Port = run.Server.Port;
+				sfs.ConnectToServer();
+				run.Until(() => false, 20);
+				sfs.LoginToServer("GameZone", "cheater", "pass", false);
+				Assert.True(run.Until(() => run.Logged("GameServer: login cheater"), 200), run.Log);
+				run.Until(() => false, 10);
 
-					// Three clicks on the cheat button open the console: Add Resource (first row) sends its four
-					// default amounts, Add Pet (second row) its pet id; OK runs the command and closes the console.
-					OpenCheatConsole(run);
-					Host.Click(440, 594);
-					run.Until(() => false, 5);
-					Host.Click(730, 110);
-					Assert.True(run.Until(() => run.Logged("GameServer: cheat add resource 100,1000,10,10"), 200), run.Log);
-					OpenCheatConsole(run);
-					Host.Click(440, 500);
-					run.Until(() => false, 5);
-					Host.Click(730, 110);
-					Assert.True(run.Until(() => run.Logged("GameServer: cheat add pet 1002"), 200), run.Log);
-					// The answers reach CheatService's handler, not LoadPlayerData's.
-					run.Until(() => false, 10);
-					Assert.DoesNotContain("Exception", run.Log);
-				}
+				// Three clicks on the cheat button open the console: Add Resource (first row) sends its four
+				// default amounts, Add Pet (second row) its pet id; OK runs the command and closes the console.
+				OpenCheatConsole(run);
+				Host.Click(440, 594);
+				run.Until(() => false, 5);
+				Host.Click(730, 110);
+				Assert.True(run.Until(() => run.Logged("GameServer: cheat add resource 100,1000,10,10"), 200), run.Log);
+				OpenCheatConsole(run);
+				Host.Click(440, 500);
+				run.Until(() => false, 5);
+				Host.Click(730, 110);
+				Assert.True(run.Until(() => run.Logged("GameServer: cheat add pet 1002"), 200), run.Log);
+				// The answers reach CheatService's handler, not LoadPlayerData's.
+				run.Until(() => false, 10);
+				Assert.DoesNotContain("Exception", run.Log);
 			}
-			finally { Restore(saved); }
 		}
 
 		static void OpenCheatConsole(GameRun run)
@@ -107,21 +95,16 @@ namespace Game.Tests
 		public void TestBuildGameFlowButtonsLeadToThePrototypeScene()
 		{
 			if (Fresh.Run()) return;
-			Dictionary<string, string[][]> saved = new Dictionary<string, string[][]>();
-			try
+			using (GameRun run = TestBuild())
 			{
-				using (GameRun run = TestBuild(saved))
-				{
-					Assert.True(run.Until(() => Application.loadedLevelName == "GameFlow" && GameObject.Find("GameFlowMain").GetComponent<GameFlowMain>().IsInited, 300), run.Log);
-					// "LoadScene", then Prototype (the fifth scene button): its pet selector screen.
-					Host.Click(1005, 708);
-					run.Until(() => false, 3);
-					Host.Click(1005, 583);
-					Assert.True(run.Until(() => Application.loadedLevelName == "Prototype" && InstanceService<GuiService>.Instance.GetWidget("PetSelectorUI") != null, 300), run.Log);
-					Assert.NotNull(InstanceService<GuiService>.Instance.GetWidget("PetSelectorUI").GetComponent<PetSelectorComp>());
-				}
+				Assert.True(run.Until(() => Application.loadedLevelName == "GameFlow" && GameObject.Find("GameFlowMain").GetComponent<GameFlowMain>().IsInited, 300), run.Log);
+				// "LoadScene", then Prototype (the fifth scene button): its pet selector screen.
+				Host.Click(1005, 708);
+				run.Until(() => false, 3);
+				Host.Click(1005, 583);
+				Assert.True(run.Until(() => Application.loadedLevelName == "Prototype" && InstanceService<GuiService>.Instance.GetWidget("PetSelectorUI") != null, 300), run.Log);
+				Assert.NotNull(InstanceService<GuiService>.Instance.GetWidget("PetSelectorUI").GetComponent<PetSelectorComp>());
 			}
-			finally { Restore(saved); }
 		}
 
 		[Fact]
