@@ -1,5 +1,5 @@
 // The host's part, standing in for the Unity player: it builds the objects each scene holds, runs the
-// frame loop and turns lines typed on standard input into input ("click X Y", "key NAME", "wait N" frames).
+// frame loop and turns lines typed on standard input into input ("click X Y", "key NAME", "type TEXT", "wait N" frames).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -34,8 +34,11 @@ public static class Program
 		{ "Battle", Game("BattleMain") },
 		// BattleMain's additive arena (battle_scene_NNN, scene.battle_idx): the camera, team effect roots, seat anchors and the lucky-soul curves.
 		{ "battle_scene_001", BattleScene() },
+		// The arena's fights always use scene 15 (StageService.BattleSceneIndex).
+		{ "battle_scene_015", BattleScene() },
 		{ "Arena", Game("ArenaMain") },
-		{ "TracePet", Game("TracePetMain") },
+		// The pursuit stage: TracePetManager is there before TracePetMain starts (its additive trace_pet_NNN_NN holds only art).
+		{ "TracePet", Game("TracePetMain", new[] { "TracePetManager", "TracePetManager" }) },
 		{ "TeamSelector", Scene("TeamSelectorMain") },
 		{ "Store", Scene("StoreMain") },
 		{ "Adventure", Scene("AdventureMain") },
@@ -46,7 +49,8 @@ public static class Program
 		{ "TestLayoutScene", TestScene(new[] { "GameEssential", "GameEssential" }, Cheat) },
 		{ "TestListbox", TestScene() },
 		{ "testADV", Tool(new[] { "TestAdvMain", "TestAdvMain" }) },
-		{ "CutsceneViewer", Tool(new[] { "LoadingImage", "GUITexture" }, new[] { "CutsceneViewerMain", "CutsceneViewerMain", "CutsceneViewerMain._CutsceneFileName=cutscene_viewer", "CutsceneViewerMain._NextCutsceneDataList=[]" }) },
+		{ "CutsceneViewer", Tool(new[] { "LoadingImage", "GUITexture" }, new[] { "CutsceneViewerMain", "CutsceneViewerMain", "CutsceneViewerMain._CutsceneFileName=cutscene_viewer", "CutsceneViewerMain._NextCutsceneDataList=[]",
+			"CutsceneViewerMain._BattleMapName=battle_scene_001", "CutsceneViewerMain._SelfPlayerFileName=m_f001a", "CutsceneViewerMain._EnemyPlayerFileName=m_f001a" }) },
 		{ "AvatarViewer", Tool(new[] { "Avatar", "Animation", "Animation.clip=idle_01", "AnimationPlayer" }, new[] { "AvatarViewerMain", "AvatarViewerMain", "AvatarViewerMain._AnimName=idle_01" }) },
 		{ "BattleCutsceneViewer", Tool(new[] { "BattleCutsceneViewerSingleton", "BattleCutsceneViewerSingleton" }, new[] { "BattleCutsceneViewerMain", "BattleCutsceneViewerMain" }) },
 		{ "Benchmark", Tool(new[] { "BenchmarkMain", "BenchmarkMain" }) },
@@ -136,6 +140,15 @@ public static class Program
 			cutscene.AddComponent(Type.GetType("MirrorPointComp, Game"));
 			Host.Assets["Package/p_c_" + name] = cutscene;
 		}
+		// The life-steal paths (GameCommon group) BattleEffectService takes from p_c_life_stolen: a Curve per seat pair, "LS_Curve_S1O2" and the like.
+		GameObject stolen = Host.NewPrefab("p_c_life_stolen");
+		foreach (string pair in new[] { "S1O1", "S1O2", "S1O3", "S2O1", "S2O2", "S2O3", "S3O1", "S3O2", "S3O3", "S1S2", "S1S3", "S2S3", "O1O2", "O1O3", "O2O3" })
+		{
+			GameObject path = Host.NewPrefab("LS_Curve_" + pair);
+			path.transform.parent = stolen.transform;
+			path.AddComponent(Type.GetType("Curve, Game"));
+		}
+		Host.Assets["GameCommon/p_c_life_stolen"] = stolen;
 		// Each battle pet's root (p_SelfPlayer, p_OpponentPlayer, p_FriendPlayer), holding the effect dummies BattlePetEffectComp looks up.
 		foreach (string side in new[] { "Self", "Opponent", "Friend" })
 		{
@@ -144,10 +157,43 @@ public static class Program
 				Host.NewPrefab(dummy).transform.parent = root.transform;
 			Host.Assets["Scene/p_" + side + "Player"] = Host.Assets["common/p_" + side + "Player"] = root;
 		}
-		// The lucky soul's glow, whose FxComponent LuckySoulSystemUIComp sets up.
-		GameObject glow = Host.NewPrefab("p_e_luckysoul001");
-		glow.AddComponent(Type.GetType("FxComponent, Game"));
-		Host.Assets["Fx/p_e_luckysoul001"] = glow;
+		// The cutscene viewer's cutscene (a one-second Cutscene, its MirrorPointComp as the battle's), its
+		// element pedestal (the child named after the file less "p_" that it shows, with the FxComponent it plays).
+		GameObject viewer = Host.NewPrefab("cutscene_viewer");
+		viewer.AddComponent(Type.GetType("MirrorPointComp, Game"));
+		viewer.AddComponent<Cutscene>()._Duration = 1f;
+		Host.Assets["Package/cutscene_viewer"] = viewer;
+		GameObject pedestal = Host.NewPrefab("p_scene_pedestal_f001");
+		GameObject shown = Host.NewPrefab("scene_pedestal_f001");
+		shown.transform.parent = pedestal.transform;
+		shown.AddComponent(Type.GetType("FxComponent, Game"));
+		Host.Assets["ANIM/p_scene_pedestal_f001"] = pedestal;
+		// The viewer's pet model, on its idle animation.
+		GameObject model = Host.NewPrefab("m_f001a");
+		model.AddComponent<Animation>().clip = (AnimationClip)Resources.Load("idle_01", typeof(AnimationClip));
+		Host.Assets["ANIM/m_f001a"] = model;
+		// The lucky soul's glow, whose FxComponent LuckySoulSystemUIComp sets up; the arena result's victory and smoke (ArenaBattleFinishUIComp) and the tame page's flower (TamePetUIComp) likewise.
+		foreach (string fx in new[] { "p_e_luckysoul001", "p_e_victory01", "p_e_smoke_0", "p_e_flower_01" })
+		{
+			GameObject glow = Host.NewPrefab(fx);
+			glow.AddComponent(Type.GetType("FxComponent, Game"));
+			Host.Assets["Fx/" + fx] = glow;
+		}
+		// The gashapon result's reward effects (GashaponResultUIComp): p_e_gashapon_<grade> for a pet, p_e_treasure_h/l for an item, each an
+		// FxComponent whose _GameObjects the page reads by position (1 and 2 show the icon, 3 and 4 the name and count).
+		foreach (string fx in new[] { "p_e_gashapon_s", "p_e_gashapon_a", "p_e_gashapon_b", "p_e_gashapon_c", "p_e_gashapon_d", "p_e_gashapon_e", "p_e_treasure_h", "p_e_treasure_l" })
+		{
+			GameObject reward = Host.NewPrefab(fx);
+			GameObject[] parts = new GameObject[5];
+			for (int i = 0; i < parts.Length; i++)
+			{
+				parts[i] = Host.NewPrefab(fx + "_" + i);
+				parts[i].transform.parent = reward.transform;
+			}
+			Component comp = reward.AddComponent(Type.GetType("FxComponent, Game"));
+			comp.GetType().GetField("_GameObjects").SetValue(comp, parts);
+			Host.Assets["Fx/" + fx] = reward;
+		}
 	}
 
 	/// <summary>Creates the objects of the scene NAME; an unknown scene holds nothing.</summary>
@@ -230,6 +276,7 @@ public static class Program
 				string[] w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 				if (w.Length == 3 && w[0] == "click") Host.Click(float.Parse(w[1]), float.Parse(w[2]));
 				else if (w.Length == 2 && w[0] == "key") Host.Key(w[1]);
+				else if (w.Length == 2 && w[0] == "type") Host.Type(w[1]);
 				else if (w.Length == 2 && w[0] == "wait") wait = int.Parse(w[1]);
 				else if (w.Length == 1 && w[0] == "quit") frames = frame;
 				if (w.Length > 0 && w[0] != "wait") break;

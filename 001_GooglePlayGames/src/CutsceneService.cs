@@ -100,7 +100,7 @@ public class CutsceneService : InstanceService<CutsceneService>
 
 		/// <summary>
 		/// The object is hidden again after every load callback, loaded or not, so it stays
-		/// invisible until it plays.
+		/// invisible until it plays; a play started from the completion callback keeps it shown.
 		/// </summary>
 		private void LoadCutsceneAssetComplete( string name )
 		{
@@ -113,7 +113,8 @@ public class CutsceneService : InstanceService<CutsceneService>
 					OnLoadCutsceneAssetComplete();
 				}
 			}
-			mGameObj.SetActive(false);
+			if( mCurrentBehaviorType != CutsceneBehaviorType.play )
+				mGameObj.SetActive(false);
 		}
 
 		public void SetCutsceneBehavior(CutsceneBehaviorType type)

@@ -10,7 +10,7 @@ namespace GameServer
     public partial class Server
     {
         /// <summary>
-        /// GET /PATH answers GameServerData/www/PATH. An asset bundle manifest (PATH.manifest, one
+        /// GET /PATH answers GameServerData/www/PATH (GET /unity_log?... takes a log upload). An asset bundle manifest (PATH.manifest, one
         /// bundle a line) is sent as the bundle that holds it: a ZIP archive with the entry
         /// AssetBundleManifest. An asset bundle (NAME.unity3d) is an empty one: its art is the
         /// client's blank placeholders. Anything else is 404.
@@ -28,6 +28,10 @@ namespace GameServer
             if (Path.GetFileName(path) == "game_world_data.txt")
             {
                 body = Encoding.UTF8.GetBytes(GameWorldData());
+            }
+            else if (path == "unity_log")
+            {
+                body = Encoding.UTF8.GetBytes(LogUpload(requestLine.Split(' ')[1]));
             }
             else if (file.StartsWith(root) && File.Exists(file))
             {

@@ -98,17 +98,25 @@ namespace GameServer
             Reply(s, request, new JsonObject { ["_class"] = "BattleStartResponse", ["error_code"] = 0, ["battle_friend_id"] = request["battle_friend_id"]?.DeepClone() });
         }
 
-        /// <summary>AskLuckySoulRequest{section_id}: AskLuckySoulResponse{section_id, lucky_souls (one list of soul ids per wave)}.</summary>
+        /// <summary>AskLuckySoulRequest{section_id}: AskLuckySoulResponse{section_id, lucky_souls (one list of soul ids per wave, one id for each soul the battle may spawn)}.</summary>
         private void AskLuckySoul(Session s, JsonObject request)
         {
             if (!BattleRequest(s, request, "AskLuckySoul"))
             {
                 return;
             }
+            // Each wave gets as many souls as a battle may spawn (miscellaneous 903, LuckySoulMaxNumInOneBattle).
+            JsonObject max = StaticRow("miscellaneous", "id", 903);
+            int count = max == null ? 1 : Int(max["my_value"]);
             JsonArray waves = new JsonArray();
             for (int i = 0; i < 10; i++)
             {
-                waves.Add(new JsonArray(LuckySoulId));
+                JsonArray souls = new JsonArray();
+                for (int j = 0; j < count; j++)
+                {
+                    souls.Add(LuckySoulId);
+                }
+                waves.Add(souls);
             }
             Reply(s, request, new JsonObject { ["_class"] = "AskLuckySoulResponse", ["error_code"] = 0, ["section_id"] = request["section_id"]?.DeepClone(), ["lucky_souls"] = waves });
         }

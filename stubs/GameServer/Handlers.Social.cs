@@ -255,7 +255,7 @@ namespace GameServer
         #endregion
 
         #region Friends
-        /// <summary>LoadPlayerFriendDataRequest{load_friend_data, load_stranger_data}: friends and/or the made-up players who are neither friend nor inviter.</summary>
+        /// <summary>LoadPlayerFriendDataRequest{load_friend_data, load_stranger_data}: friends and/or the made-up players who are not friends (an inviter too: the client drops it from its strangers once accepted), the helpers of the adventure preparation.</summary>
         private void LoadPlayerFriendData(Session s, JsonObject request)
         {
             if (!IsLoggedIn(s, "LoadPlayerFriendData")) return;
@@ -271,7 +271,7 @@ namespace GameServer
                 {
                     infos.Add(BasicInfo(s.Player, other));
                 }
-                else if (loadStrangers && !state.Friends.Contains(id) && !state.Inviters.Contains(id))
+                else if (loadStrangers && !state.Friends.Contains(id))
                 {
                     infos.Add(BasicInfo(s.Player, other));
                     strangerIds.Add(id.ToString());

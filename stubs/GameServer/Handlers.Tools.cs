@@ -1,4 +1,4 @@
-// Stands in for the game server's cheat extension (CheatService): the cheat console's requests change the one player's state.
+// Stands in for the game server's cheat and benchmark extensions (CheatService, GameBenchmarkService) and its log upload page: the cheat console's requests change the one player's state; the benchmark clients' requests are answered on theirs.
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -12,6 +12,8 @@ namespace GameServer
         {
             mHandlers["EVENT_CHEAT_ADDRESOURCE"] = CheatAddResource;
             mHandlers["EVENT_CHEAT_ADDPET"] = CheatAddPet;
+            mHandlers["EVENT_BENCHMARK"] = Benchmark;
+            mHandlers["EVENT_DELETE_PLAYER_DATA"] = DeletePlayerData;
         }
 
         #region Cheats
@@ -57,6 +59,59 @@ namespace GameServer
                 param[i] = MessageCodec.ToText(list[i.ToString()]);
             }
             return param;
+        }
+        #endregion
+
+        #region Benchmark
+        /// <summary>BenchmarkRequest{benchmark_type}: the same class back with the type and error 0, after the step's preparation (BuyItem stocks store 1); the step then runs as the game's own request.</summary>
+        private void Benchmark(Session s, JsonObject request)
+        {
+            if (!IsLoggedIn(s, "EVENT_BENCHMARK"))
+            {
+                return;
+            }
+            string type = MessageCodec.ToText(request["benchmark_type"]);
+            Log("GameServer: benchmark " + type + " for " + s.Player.Nick);
+            if (type == "BuyItem")
+            {
+                // The store the buy step buys from (BuyItemBenchmark's store 1) gets its stock.
+                RefreshStoreItem(s, new JsonObject { ["shop_store_id"] = 1 });
+            }
+            Reply(s, request, new JsonObject { ["_class"] = "BenchmarkRequest", ["benchmark_type"] = request["benchmark_type"]?.DeepClone(), ["error"] = 0 });
+        }
+
+        /// <summary>DeletePlayerDataRequest: the account's character and belongings go, the next login finds a new player; DeletePlayerDataResponse{error_message 0}.</summary>
+        private void DeletePlayerData(Session s, JsonObject request)
+        {
+            if (!IsLoggedIn(s, "EVENT_DELETE_PLAYER_DATA"))
+            {
+                return;
+            }
+            mPlayers.Remove(s.Player.Nick);
+            s.Player = GetOrCreatePlayer(s.Player.Nick);
+            Reply(s, request, new JsonObject { ["_class"] = "DeletePlayerDataResponse", ["error_message"] = 0 });
+        }
+        #endregion
+
+        #region Log upload
+        /// <summary>DebugService.SaveToServer's GET LogServerUrl?account_id=..&amp;unity_console=...: the log entries ("$"-joined) are printed; answers "OK".</summary>
+        private string LogUpload(string url)
+        {
+            string account = "", console = "";
+            foreach (string pair in url.Substring(url.IndexOf('?') + 1).Split('&'))
+            {
+                string[] field = pair.Split('=', 2);
+                if (field[0] == "account_id")
+                {
+                    account = System.Uri.UnescapeDataString(field[1]);
+                }
+                if (field[0] == "unity_console")
+                {
+                    console = System.Uri.UnescapeDataString(field[1]);
+                }
+            }
+            Log("GameServer: log upload from account " + account + ": " + console.Split('$').Length + " entries");
+            return "OK";
         }
         #endregion
     }

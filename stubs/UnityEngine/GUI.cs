@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.GUI: headless IMGUI. A button reports a press when this frame's host click lies in its rect;
-// text controls return their text unchanged and take keyboard focus when clicked.
+// text controls take keyboard focus when clicked, and the focused one takes the text typed (Input.inputString).
 namespace UnityEngine
 {
 	public static class GUI
@@ -23,11 +23,13 @@ namespace UnityEngine
 		public static string GetNameOfFocusedControl() { return sFocusedControl; }
 		public static void FocusControl(string name) { sFocusedControl = name ?? ""; }
 
+		// The focused field takes this frame's typed text (Input.inputString) at its end.
 		static string Edit(Rect position, string text)
 		{
 			if (Clicked(position)) sFocusedControl = sNextControlName;
+			bool focused = sNextControlName != "" && sNextControlName == sFocusedControl;
 			sNextControlName = "";
-			return text;
+			return focused ? text + Input.inputString : text;
 		}
 		public static string TextField(Rect position, string text) { return Edit(position, text); }
 		public static string TextField(Rect position, string text, GUIStyle style) { return Edit(position, text); }

@@ -135,6 +135,9 @@ namespace UnityEngine
 		/// <summary>A mouse press at a screen point (origin bottom left, like Input.mousePosition) for one frame, released the next.</summary>
 		public static void Click(float x, float y) { Input.Queue(new Vector3(x, y, 0f), KeyCode.Mouse0); }
 
+		/// <summary>Text typed for one frame (Input.inputString): the focused text field takes it.</summary>
+		public static void Type(string text) { Input.QueueText(text); }
+
 		/// <summary>A key press for one frame, released the next; NAME is a KeyCode name ("Return", "F1") or Unity's key name ("return", "1").</summary>
 		public static void Key(string name)
 		{

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Input: mouse and key state for the current frame, fed by Host.Click/Host.Key.
+// Stand-in for UnityEngine.Input: mouse and key state and typed text for the current frame, fed by Host.Click/Host.Key/Host.Type.
 using System;
 using System.Collections.Generic;
 
@@ -23,6 +23,10 @@ namespace UnityEngine
 		public static bool GetKeyDown(string name) { return GetKeyDown(ParseKey(name)); }
 		public static bool GetKeyUp(string name) { return GetKeyUp(ParseKey(name)); }
 		public static bool anyKey { get { return sKeysHeld.Count > 0; } }
+		/// <summary>The text typed this frame (Host.Type).</summary>
+		public static string inputString { get { return sInputString; } }
+		static string sInputString = "";
+		static readonly Queue<string> sTyped = new Queue<string>();
 
 		public static bool touchSupported { get { return false; } }
 		public static int touchCount { get { return 0; } }
@@ -49,6 +53,9 @@ namespace UnityEngine
 
 		internal static void Queue(Vector3? mouse, KeyCode key) { sPending.Enqueue(new KeyValuePair<Vector3?, KeyCode>(mouse, key)); }
 
+		// Typed text is a press of its own: KeyCode.None in the queue, its text in sTyped.
+		internal static void QueueText(string text) { sTyped.Enqueue(text); Queue(null, KeyCode.None); }
+
 		// A press lasts one frame and is released the next; the next queued press comes after the release.
 		internal static void BeginFrame()
 		{
@@ -56,6 +63,7 @@ namespace UnityEngine
 			Array.Clear(sMouseUp, 0, 3);
 			sKeysDown.Clear();
 			sKeysUp.Clear();
+			sInputString = "";
 			bool released = false;
 			for (int i = 0; i < 3; i++)
 				if (sMouseHeld[i]) { sMouseHeld[i] = false; sMouseUp[i] = true; released = true; }
@@ -65,6 +73,7 @@ namespace UnityEngine
 			if (released || sPending.Count == 0) return;
 
 			KeyValuePair<Vector3?, KeyCode> press = sPending.Dequeue();
+			if (press.Value == KeyCode.None) { sInputString = sTyped.Dequeue(); return; }
 			if (press.Key.HasValue) sMousePosition = press.Key.Value;
 			int button = press.Value - KeyCode.Mouse0;
 			if (button >= 0 && button < 3) { sMouseDown[button] = true; sMouseHeld[button] = true; }
@@ -75,6 +84,8 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			sPending.Clear();
+			sTyped.Clear();
+			sInputString = "";
 			Array.Clear(sMouseDown, 0, 3);
 			Array.Clear(sMouseHeld, 0, 3);
 			Array.Clear(sMouseUp, 0, 3);

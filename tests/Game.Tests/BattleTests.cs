@@ -251,29 +251,38 @@ namespace Game.Tests
 			}
 		}
 
+		static bool Shown(string widget)
+		{
+			BaseUI ui = GuiService.Instance.GetWidget(widget);
+			return ui != null && ui.IsVisible;
+		}
+
+		/// <summary>
+		/// Mission 10401's one event is a chase: the TracePet scene asks StartTrace, its rule panel's OK starts
+		/// the game, skip and OK end it, the tame page opens on the server's pet, its tame button asks TamePet and
+		/// the result shows; the mission then ends with its reward pages.
+		/// </summary>
 		[Fact]
-		public void ATraceStartsAndATameIsAnsweredByTheServer()
+		public void AChaseMissionsTraceAndTameReachTheServerAndShowTheirResults()
 		{
 			if (Fresh.Run()) return;
 			using (GameRun run = new GameRun())
 			{
-				List<BattlePeriodType> periods = EnterBattle(run);
-				Assert.True(run.Until(() => InBattlePeriod(periods), 600), run.Log);
-				// What TracePetManager calls when the chase begins: the server names the pet and its chance.
-				int tracePet = 0;
-				float chance = 0;
-				StageService.Instance.OnStartTrace = (pet, probability) => { tracePet = pet; chance = probability; };
-				StageService.Instance.StartTrace(11);
-				Assert.True(run.Until(() => tracePet != 0, 300), run.Log);
-				Assert.Equal(2001, tracePet);
-				Assert.Equal(100f, chance);
-				// What the tame screen's button calls: the request with the items used, then the server's result.
-				bool? tamed = null;
-				TamePetService.Instance.OnTameResult = result => tamed = result;
-				TamePetService.Instance.TamePet(new int[0], new int[0], 50, 11);
-				Assert.True(run.Until(() => tamed != null, 300), run.Log);
-				Assert.True(tamed.Value);
+				Assert.True(run.LoginToMenu() && run.Until(() => GameMessageBox.Instance != null, 300), run.Log);
+				StageService.Instance.CurrentPlayerMission = new player_mission.row { mission_id = 10401 };
+				StageService.Instance.SendStartMissionRequest(1, 10401);
+				Assert.True(run.Until(() => Application.loadedLevelName == "TracePet" && Shown("TracePetUI") && TracePetManager.Instance.State == TraceGameState.ReadyCountDown, 900), run.Log);
+				Assert.Equal(2001, TracePetManager.Instance.TracePet.id);
+				GameRun.Press("TracePetUI/GameRule_Panel/Ok_Button");
+				Assert.True(run.Until(() => TracePetManager.Instance.State == TraceGameState.StartGame, 300), run.Log);
+				GameRun.Press("TracePetUI/Skip_Button");
+				GameRun.Press("GameMessageBox/GameMessageBoxSkin/Ok_Button");
+				Assert.True(run.Until(() => Shown("TamePetUI_Panel"), 600), run.Log);
+				Assert.Equal("100 %", ((EditText)GuiService.Instance.GetWidget("TamePetUI_Panel").GetChild("UseItemBG_Image/Tame_Button/TameProbability_EditText")).Text);
+				GameRun.Press("TamePetUI_Panel/UseItemBG_Image/Tame_Button");
+				Assert.True(run.Until(() => Shown("TamePetResult"), 600), run.Log);
 				Assert.Equal(new[] { "StartTrace", "TamePet" }, run.Server.BattleLog.FindAll(c => c == "StartTrace" || c == "TamePet"));
+				Assert.True(run.Until(() => run.Server.BattleLog.Contains("MissionEnd") && Shown("BattleEndRewardFirstUI_Panel"), 900), run.Log);
 			}
 		}
 	}

@@ -80,7 +80,7 @@ namespace Game.Tests
 					if (page != "None") Assert.Contains(page + "_Event", events);
 
 				foreach (string file in new[] { "MenuMainUI", "NormalityUI", "MainFunctionUI", "WorldMapUI", "AdventureUI", "AreaSelectUI", "PlaceSelectUI", "HumanWorldUI",
-					"MissionSelectUI", "MissionListItem", "EliteMissionSelectUI", "EliteMissionListItem", "MissionContentUI", "AdventurePreparationUI", "ApTeamListItem", "ApFriendListItem", "AdvSystemMainUI", "AdvSystemTransitionsUI", "SubMenuUI", "PlayerInformationUI" })
+					"MissionSelectUI", "MissionListItem", "EliteMissionSelectUI", "EliteMissionListItem", "MissionContentUI", "AdventurePreparationUI", "ApTeamListItem", "ApFriendListItem", "AdvSystemMainUI", "AdvSystemTransitionsUI", "TeachDialogMainUI", "TeachMaskMainUI", "PetsChooseOne", "SubMenuUI", "PlayerInformationUI" })
 				{
 					SecurityElement xml = InstanceService<LayoutService>.Instance.LoadLayoutToXml(file).ToXml();
 					foreach (SecurityElement e in All(xml))
@@ -199,7 +199,7 @@ namespace Game.Tests
 
 		/// <summary>
 		/// Job 25: a new player's tutorial mission starts by itself once the place map opens: it is
-		/// sent with the tutorial team, its Teach step runs before its Battle step, and the Battle scene loads.
+		/// sent with the tutorial team, its story dialog and Teach step are kept for the battle, and the Battle scene loads.
 		/// </summary>
 		[Fact]
 		public void TutorialMissionStartsOnThePlaceMapAndLeadsToItsBattle()
@@ -215,8 +215,54 @@ namespace Game.Tests
 				Assert.True(run.Logged("GameServer: StageService/EVENT_START_MISSION"), run.Log);
 				Assert.Equal(TeachService.TeachFirstBattleMissionId, InstanceService<StageService>.Instance.CurrentPlayerMission.mission_id);
 				Assert.Equal(TeachService.TeachMissionTeam, InstanceService<BattleContentService>.Instance.BattlePlayerTeamID);
-				// Event 1 (Teach) handed over to event 2 (Battle).
+				// Event 1 (Dialog) went on to the chain's Battle event, its Dialog and Teach events kept for the battle.
 				Assert.Equal(MissionEventType.Battle, Singleton<MissionEventService>.Instance.CurrentMissionEvent.type);
+			}
+		}
+
+		/// <summary>
+		/// Job 25, the tutorial's step order: in its battle the mission's story dialog (adv_story_map
+		/// group 1) plays first, then its Teach event: the wait for the first wave (teach 1), the
+		/// tutorial dialog of teach_dialog group 1 (teach 2), then the mask of group 2 (teach 3), whose
+		/// own next button ends the tutorial.
+		/// </summary>
+		[Fact]
+		public void TutorialStepsRunInOrderInItsBattle()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = new GameRun())
+			{
+				List<int> steps = new List<int>();
+				GameUIEvent.OnTriggerTeach += (missionId, teachId) => steps.Add(teachId);
+				ToWorldMap(run, false);
+				if (Menu != null && Menu.CurrentPage == MenuMainUIComp.PageType.WorldMapUIVisible)
+					ToPlaceMap(run);
+				Assert.True(run.Until(() => Application.loadedLevelName == "Battle", 300), run.Log);
+				Assert.Empty(steps);
+				Assert.True(run.Until(() => InstanceService<GuiService>.Instance.GetWidget("AdvSystemMainUI") != null && InstanceService<GuiService>.Instance.GetWidget("AdvSystemMainUI").IsVisible, 600), run.Log);
+				Assert.Equal("Elder", ((EditText)InstanceService<GuiService>.Instance.GetWidget("AdvSystemMainUI/talkbox/speaker")).Text);
+				for (int i = 0; i < 20 && steps.Count == 0; i++)
+				{
+					GameRun.Press("AdvSystemMainUI/next");
+					run.Until(() => false, 5);
+				}
+				Assert.Equal(new[] { 1 }, steps.ToArray());
+				TeachService teach = InstanceService<TeachService>.Instance;
+				Assert.True(run.Until(() => teach.CurrentTeach != null && teach.CurrentTeach.id == 2, 900), run.Log);
+				Assert.Equal(BattlePeriodType.TeachDialog, InstanceService<BattleService>.Instance.CurrentPeriodType);
+				BaseUI dialog = InstanceService<GuiService>.Instance.GetWidget("TeachDialog_Panel");
+				Assert.True(run.Until(() => dialog.IsVisible && ((EditText)dialog.GetChild("talkbox/dialogue")).Text.StartsWith("Your partner"), 100), run.Log);
+				for (int i = 0; i < 20 && teach.CurrentTeach.id == 2; i++)
+				{
+					GameRun.Press("TeachDialog_Panel/next");
+					run.Until(() => false, 5);
+				}
+				Assert.Equal(3, teach.CurrentTeach.id);
+				Assert.True(run.Until(() => InstanceService<GuiService>.Instance.GetWidget("TeachMask_Panel") != null, 100), run.Log);
+				GameRun.Press("TeachMask_Panel/next");
+				Assert.False(teach.IsTeaching());
+				Assert.Equal(new[] { 1, 2, 3 }, steps.ToArray());
+				Assert.Equal(MissionEventType.Battle, Singleton<MissionEventService>.Instance.RealCurrentMissionEvent.type);
 			}
 		}
 	}

@@ -1,6 +1,6 @@
 // Friends, invite codes, letters, daily reward, ranking, contest, promotions, profile, arena and the
 // server-pushed messages (issue 9): each job through the game's own services and screens against the
-// server stand-in, whose made-up players are Rival (9001, invite code RIVAL0001, room for friends)
+// server stand-in, whose made-up players are Rival (9001, invite code 900100001, room for friends)
 // and Scout (9002, friend list full); both have invited every new player.
 using System;
 using System.Linq;
@@ -196,7 +196,7 @@ namespace Game.Tests
 
 				PlayerFriendService.playerFriendBasicInfo found = null;
 				InstanceService<InviteCodeService>.Instance.OnSearchPlayerEnd = info => found = info;
-				InstanceService<InviteCodeService>.Instance.SearchPlayerByInviteCode("RIVAL0001");
+				InstanceService<InviteCodeService>.Instance.SearchPlayerByInviteCode("900100001");
 				Assert.True(run.Until(() => found != null, 300), run.Log);
 				Assert.Equal(Rival, found.account_id);
 
@@ -213,7 +213,7 @@ namespace Game.Tests
 				Friends.OnReceiveFriendDetailInfoEnd += info => detail = info;
 				Friends.GetPlayerDetailInfo(Rival, CommunityUIComp.CommunityPageType.friend);
 				Assert.True(run.Until(() => detail != null, 300), run.Log);
-				Assert.Equal("RIVAL0001", detail.invite_code);
+				Assert.Equal("900100001", detail.invite_code);
 
 				Friends.DeleteFriend(Rival);
 				Assert.True(run.Until(() => Friends.TotalFriendCount == 0 && Friends.FriendBasicInfos.Count == 0, 300), run.Log);
@@ -227,8 +227,8 @@ namespace Game.Tests
 			using (GameRun run = Start())
 			{
 				int gem = Self.PlayerMisc.gem;
-				InstanceService<InviteCodeService>.Instance.SendInviteCode("RIVAL0001");
-				Assert.True(run.Until(() => Self.PlayerMisc.inputted_invite_code == "RIVAL0001", 300), run.Log);
+				InstanceService<InviteCodeService>.Instance.SendInviteCode("900100001");
+				Assert.True(run.Until(() => Self.PlayerMisc.inputted_invite_code == "900100001", 300), run.Log);
 				Assert.Equal(gem + 10, Self.PlayerMisc.gem);
 
 				InstanceService<InviteCodeService>.Instance.GetInviteReward(1);
@@ -330,6 +330,18 @@ namespace Game.Tests
 				ok.OnMouseClick(ok);
 				Assert.True(run.Until(() => Application.loadedLevelName == "Battle", 300), run.Log);
 				Assert.Equal(tickets - 1, InstanceService<PlayerDataService>.Instance.GetPlayerResource(ResourceType.arena_ticket).Value);
+
+				// Given up from the battle menu, the fight ends as a loss: its result page counts the point and coin change, then Close leads back to the arena.
+				Assert.True(run.Until(() => run.Logged("ChangePeriodImmediate BattlePeriod"), 600), run.Log);
+				int coin = Self.PlayerMisc.arena_coin;
+				GameRun.Press("BattleMainUI/Battle_BgPanel/Menu_Button");
+				GameRun.Press("BattleMainUI/BattleMenuUI_Panel/Bg_Image/GiveUpBattle_Button");
+				GameRun.Press("GameMessageBox/GameMessageBoxSkin/Ok_Button");
+				Assert.True(run.Until(() => Widget("ArenaBattleFinishUI_Panel") != null && Widget("ArenaBattleFinishUI_Panel").GetChild("Close_Button").IsVisible, 300), run.Log);
+				Assert.False(arena.IsWin);
+				Assert.Equal(coin + 2, Self.PlayerMisc.arena_coin);
+				GameRun.Press("ArenaBattleFinishUI_Panel/Close_Button");
+				Assert.True(run.Until(() => Application.loadedLevelName == "Arena", 300), run.Log);
 			}
 		}
 

@@ -108,6 +108,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void BenchmarkButtonsRunTheirClientsAndPrintTheResults()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = new GameRun(scene: "Benchmark"))
+			{
+				// The benchmark takes the server's address from SmartFoxService when it starts.
+				Assert.True(run.Until(() => !SmartFoxService.IsNull(), 30), run.Log);
+				InstanceService<SmartFoxService>.Instance.Port = run.Server.Port;
+				Assert.True(run.Until(() => GameObject.Find("BenchmarkMain").GetComponent<BenchmarkMain>().IsInited, 300), run.Log);
+				// Its OnGUI buttons, one under the other from the top left: Start_Login first, Buy_Item fifth.
+				Host.Click(100, 695);
+				Assert.True(run.Until(() => run.Logged("Benchmark finished: succeed 1/1"), 300), run.Log);
+				Host.Click(100, 535);
+				Assert.True(run.Until(() => run.Logged("GameServer: TransactionService/EVENT_BUY_STORE_ITEM") && run.Log.Split("Benchmark finished: succeed 1/1").Length == 3, 300), run.Log);
+			}
+		}
+
+		[Fact]
 		public void AStarFindsTheCheapestPathAroundAWall()
 		{
 			if (Fresh.Run()) return;

@@ -112,6 +112,7 @@ namespace Cyterix
         /// </summary>
         public void UpdateTransform()
         {
+            GuiService.NormalizeToScreen(gameObject, mLocation);
             transform.localEulerAngles = mRotation;
             transform.localScale = new Vector3(mScale.x, mScale.y, 1f);
         }

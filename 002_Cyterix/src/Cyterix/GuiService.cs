@@ -860,6 +860,9 @@ namespace Cyterix
                     for(int i =0 ; i <  mBaseUiEvents.Count;++i)
                     {
                         BaseUI ui = mBaseUiEvents[i];
+                        // A UI destroyed with its scene no longer answers for its events.
+                        if (ui == null)
+                            continue;
                         findEvent = ui.GetGuiEvent(eventName);
                         if(findEvent != null)
                         {

@@ -129,12 +129,10 @@ namespace Cyterix {
             mServiceIndex[mTagIndex]++;
             if (mServiceIndex[mTagIndex] >= mServiceCount[mTagIndex]) {
                 mIsStartEnd[mTagIndex] = true;
-                // Category 0 keeps its services across scenes, so its start index moves past the
-                // ones already started. Services added later begin their turns from there and do
-                // not wait on finished ones.
-                if (mTagIndex == 0) {
-                    mStartIndex[mTagIndex] = mServiceCount[mTagIndex];
-                }
+                // Every category's start index moves past the ones already started (category 0
+                // keeps its services across scenes). Services added later begin their turns from
+                // there and do not wait on finished ones.
+                mStartIndex[mTagIndex] = mServiceCount[mTagIndex];
             }
 
             method = this.GetType().GetMethod("OnWaitInit", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -147,7 +145,7 @@ namespace Cyterix {
 
         /// <summary>
         /// Releases this service's slot. The turn index goes back only if the service got as far as
-        /// initialising.
+        /// initialising, and the start index only while its category stands finished.
         /// </summary>
         protected override void _OnDestroy() {
             if (mIsBackendInit)
@@ -158,7 +156,7 @@ namespace Cyterix {
                 mServiceIndex[mTagIndex]--;
             mServiceCount[mTagIndex]--;
 
-            if (mTagIndex == 0)
+            if (mIsStartEnd[mTagIndex])
                 mStartIndex[mTagIndex]--;
         }
 
