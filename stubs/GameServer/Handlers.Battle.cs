@@ -9,6 +9,8 @@ namespace GameServer
     {
         /// <summary>Pet offered for taming after a won battle (BattleVictoryReportResponse.tame_pet_id); 0 offers none.</summary>
         public int BattleTamePetId;
+        /// <summary>Pet a mission's won battle offers for taming, by mission id, when BattleTamePetId offers none.</summary>
+        public readonly Dictionary<int, int> MissionTamePets = new Dictionary<int, int> { [10402] = 2002 };
         /// <summary>Lucky soul id placed on each wave by AskLuckySoul.</summary>
         public int LuckySoulId = 1;
         /// <summary>Coins, player exp and pet exp a cleared mission (or each raid) gives.</summary>
@@ -139,7 +141,12 @@ namespace GameServer
                 int count = counts == null ? 1 : int.Parse(MessageCodec.ToText(counts[i.ToString()]));
                 LuckySouls(s.Player).Add(new[] { int.Parse(MessageCodec.ToText(types[i.ToString()])), count });
             }
-            Reply(s, request, new JsonObject { ["_class"] = "BattleVictoryReportResponse", ["error_code"] = 0, ["tame_pet_id"] = BattleTamePetId, ["tame_probabilty"] = 100f });
+            int missionId, tamePetId = BattleTamePetId;
+            if (tamePetId == 0 && mStartedMission.TryGetValue(s.Player, out missionId))
+            {
+                MissionTamePets.TryGetValue(missionId, out tamePetId);
+            }
+            Reply(s, request, new JsonObject { ["_class"] = "BattleVictoryReportResponse", ["error_code"] = 0, ["tame_pet_id"] = tamePetId, ["tame_probabilty"] = 100f });
         }
 
         /// <summary>BattleFailedRequest{friend_account_id, is_giveup}: BattleFailedResponse{error_code 0, action_point, ap_left_time}.</summary>

@@ -102,6 +102,9 @@ namespace Game.Tests
 				float left = 3f;
 				Assert.True(run.Until(() =>
 				{
+					// The opponents are kept alive, so the fight (and with it the countdown) does not end first.
+					foreach (BattlePetComp opponent in BattleService.Instance.OpponentBattlePetList)
+						if (opponent.PetData != null) opponent.Hp = opponent.MaxHP;
 					if (!pet.BuffList.ContainsKey(2)) return true;
 					Assert.Equal(-30f, pet.GetBuffDef());
 					Assert.True(debuff.DestoryCountdownTime <= left);

@@ -276,6 +276,8 @@ namespace Game.Tests
 				GameRun.Press("SellItemUI_Panel/Content_Panel/BackpackSell_Button");
 				Assert.True(run.Until(() => Resource(ResourceType.coin) == coin - 40, 300), run.Log);
 				Assert.Equal(food, Item(ItemType.train, 1).count);
+				// The box's sale effect closes it, the sell button ready for the next sale.
+				Assert.True(run.Until(() => !Shown("SellItemUI_Panel"), 60), run.Log);
 			}
 		}
 

@@ -250,6 +250,9 @@ namespace Game.Tests
 				TeachService teach = InstanceService<TeachService>.Instance;
 				Assert.True(run.Until(() => teach.CurrentTeach != null && teach.CurrentTeach.id == 2, 900), run.Log);
 				Assert.Equal(BattlePeriodType.TeachDialog, InstanceService<BattleService>.Instance.CurrentPeriodType);
+				// The fight waits behind the dialog: the wave's start effect ends once, so nothing sets the Battle period again.
+				run.Until(() => false, 30);
+				Assert.Equal(BattlePeriodType.TeachDialog, InstanceService<BattleService>.Instance.CurrentPeriodType);
 				BaseUI dialog = InstanceService<GuiService>.Instance.GetWidget("TeachDialog_Panel");
 				Assert.True(run.Until(() => dialog.IsVisible && ((EditText)dialog.GetChild("talkbox/dialogue")).Text.StartsWith("Your partner"), 100), run.Log);
 				for (int i = 0; i < 20 && teach.CurrentTeach.id == 2; i++)
