@@ -55,7 +55,7 @@ public static class Program
 		{ "BattleCutsceneViewer", Tool(new[] { "BattleCutsceneViewerSingleton", "BattleCutsceneViewerSingleton" }, new[] { "BattleCutsceneViewerMain", "BattleCutsceneViewerMain" }) },
 		{ "Benchmark", Tool(new[] { "BenchmarkMain", "BenchmarkMain" }) },
 		{ "UIEditor", Tool(new[] { "UIEditorMain", "UIEditorMain" }) },
-		{ "ViewerFx", Tool(new[] { "ViewerFxMain", "ViewerFxMain" }) },
+		{ "ViewerFx", Tool(new[] { "ViewerFxMain", "ViewerFxMain", "ViewerFxMain._FxName=p_e_luckysoul001", "ViewerFxMain._F1=CreateFx", "ViewerFxMain._F2=StartFx" }) },
 		{ "ViewerUI", Tool(new[] { "ViewerUIMain", "ViewerUIMain", "ViewerUIMain.LayoutFiles=TestUI" }) },
 	};
 
@@ -172,8 +172,9 @@ public static class Program
 		GameObject model = Host.NewPrefab("m_f001a");
 		model.AddComponent<Animation>().clip = (AnimationClip)Resources.Load("idle_01", typeof(AnimationClip));
 		Host.Assets["ANIM/m_f001a"] = model;
-		// The lucky soul's glow, whose FxComponent LuckySoulSystemUIComp sets up; the arena result's victory and smoke (ArenaBattleFinishUIComp) and the tame page's flower (TamePetUIComp) likewise.
-		foreach (string fx in new[] { "p_e_luckysoul001", "p_e_victory01", "p_e_smoke_0", "p_e_flower_01" })
+		// The lucky soul's glow, whose FxComponent LuckySoulSystemUIComp sets up; the arena result's victory and smoke (ArenaBattleFinishUIComp), the tame page's flower (TamePetUIComp)
+		// and a battle pet's defence and skill effects (BattlePetEffectComp, rescaled in a boss wave) likewise.
+		foreach (string fx in new[] { "p_e_luckysoul001", "p_e_victory01", "p_e_smoke_0", "p_e_flower_01", "p_e_def001", "p_e_oth004" })
 		{
 			GameObject glow = Host.NewPrefab(fx);
 			glow.AddComponent(Type.GetType("FxComponent, Game"));

@@ -161,7 +161,7 @@ namespace GameServer
 
         /// <summary>
         /// The MissionEndResponse of one clear: coins as reward, exp, pet exp, the lucky souls reported
-        /// by BattleVictoryReport; raids_ticket -1 and action_point -1 (not sent) unless a raid.
+        /// by BattleVictoryReport (a soul's lucky_soul value times its count); raids_ticket -1 and action_point -1 (not sent) unless a raid.
         /// </summary>
         private JsonObject MissionEndResponse(Session s, int times, bool isRaids)
         {
@@ -176,7 +176,7 @@ namespace GameServer
             foreach (int[] soul in LuckySouls(s.Player))
             {
                 soulTypes.Add(soul[0]);
-                soulValues.Add(soul[1] * 10);
+                soulValues.Add(soul[1] * Int(StaticRow("lucky_soul", "id", soul[0])["value"]));
             }
             LuckySouls(s.Player).Clear();
             misc["coin"] = int.Parse(MessageCodec.ToText(misc["coin"])) + MissionCoin * times;
@@ -201,7 +201,7 @@ namespace GameServer
             };
         }
 
-        /// <summary>MissionEndRequest{battle_friend_id, battle_self_pet_die_count}: the started mission's player_mission row counts one more clear; MissionEndResponse.</summary>
+        /// <summary>MissionEndRequest{battle_friend_id, battle_self_pet_die_count}: the started mission's player_mission row counts one more clear; MissionEndResponse with missionCompleted (that row) and missionsTriggered (the missions the clear opens).</summary>
         private void MissionEnd(Session s, JsonObject request)
         {
             if (!BattleRequest(s, request, "MissionEnd"))
@@ -210,12 +210,17 @@ namespace GameServer
             }
             int missionId;
             JsonObject row = mStartedMission.TryGetValue(s.Player, out missionId) ? FindRow(PlayerMissions(s.Player), "mission_id", missionId.ToString()) : null;
+            JsonObject response = MissionEndResponse(s, 1, false);
             if (row != null)
             {
+                List<JsonObject> open = OpenMissions(s.Player);
                 row["clear_count"] = Int(row["clear_count"]) + 1;
                 row["clear_date"] = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                // The client keeps each place's mission list once loaded, so the cleared mission and the ones it opens come with the answer.
+                response["missionsTriggered"] = Rows(OpenMissions(s.Player).FindAll(r => !open.Contains(r)));
+                response["missionCompleted"] = row.DeepClone();
             }
-            Reply(s, request, MissionEndResponse(s, 1, false));
+            Reply(s, request, response);
         }
 
         /// <summary>RaidsRequest{mission_id, continuityRaidsNumber}: the result comes back as MissionEndResponse.</summary>

@@ -25,6 +25,9 @@ namespace GameServer
             public int ArenaWin;
             public int ArenaLose;
             public int ArenaOpponent;
+            public int ArenaPoints;
+            /// <summary>The fights as player_battle_history rows, newest first: account_id the opponent, is_win -1 when the player won.</summary>
+            public List<JsonObject> ArenaFights = new List<JsonObject>();
         }
 
         private readonly Dictionary<Player, SocialState> mSocial = new Dictionary<Player, SocialState>();
@@ -1070,6 +1073,7 @@ namespace GameServer
             if (!IsLoggedIn(s, "ArenaData")) return;
             int now = UnixNow();
             JsonObject arena = (JsonObject)Social["Arena"];
+            SocialState state = SocialOf(s.Player);
             JsonObject response = new JsonObject
             {
                 ["_class"] = "ArenaDataResponse",
@@ -1079,10 +1083,17 @@ namespace GameServer
                 ["arena_start_time"] = now - Number(arena["StartedSecondsAgo"]),
                 ["arena_end_time"] = now + Number(arena["EndsInSeconds"]),
                 ["update_time"] = ArenaUpdateTime(),
-                ["battle_msg_win"] = 0,
-                ["battle_msg_lose"] = 0,
-                ["battle_msg_point"] = 0,
+                ["battle_msg_win"] = state.ArenaWin,
+                ["battle_msg_lose"] = state.ArenaLose,
+                ["battle_msg_point"] = state.ArenaPoints,
             };
+            if (Flag(request["get_battle_msg"]))
+            {
+                // The first Battle_Message_Download_Count (miscellaneous 246) fights; the rest by id, for ArenaBattleMsg.
+                int page = Math.Min(MiscValue(246), state.ArenaFights.Count);
+                BattleMsg(s.Player, state.ArenaFights.GetRange(0, page), null, response);
+                response["player_battle_history_ids"] = new JsonArray(state.ArenaFights.GetRange(page, state.ArenaFights.Count - page).ConvertAll(f => f["id"].DeepClone()).ToArray());
+            }
             if (Flag(request["get_opponent"]))
             {
                 response["opponents"] = ArenaOpponents(s.Player);
@@ -1117,10 +1128,31 @@ namespace GameServer
             });
         }
 
-        /// <summary>ArenaBattleMsgRequest: no battle history is kept, so none.</summary>
+        /// <summary>The fights as historys and their opponents, less those in skip, as history_players (BattleMsgPlayer).</summary>
+        private void BattleMsg(Player player, List<JsonObject> fights, JsonNode skip, JsonObject answer)
+        {
+            JsonArray historys = new JsonArray(), players = new JsonArray();
+            foreach (JsonObject fight in fights)
+            {
+                historys.Add(fight.DeepClone());
+                JsonObject ranked = ArenaRanking(player).Find(r => Number(r["account_id"]) == Number(fight["account_id"]));
+                if (!Items(skip).Exists(id => Number(id) == Number(fight["account_id"])) && !Items(players).Exists(p => Number(p["account_id"]) == Number(fight["account_id"])))
+                {
+                    players.Add(new JsonObject { ["account_id"] = Number(fight["account_id"]), ["nickname"] = (string)ranked["nickname"], ["level"] = Number(ranked["level"]), ["leader_id"] = Number(ranked["pet_id"]) });
+                }
+            }
+            answer["historys"] = historys;
+            answer["history_players"] = players;
+        }
+
+        /// <summary>ArenaBattleMsgRequest{player_battle_history_ids, skip_ids}: those fights, with the opponents not in skip_ids.</summary>
         private void ArenaBattleMsg(Session s, JsonObject request)
         {
-            Reply(s, request, new JsonObject { ["_class"] = "ArenaBattleMsgResponse", ["history_players"] = new JsonArray(), ["historys"] = new JsonArray() });
+            if (!IsLoggedIn(s, "ArenaBattleMsg")) return;
+            List<JsonNode> ids = Items(request["player_battle_history_ids"]);
+            JsonObject response = new JsonObject { ["_class"] = "ArenaBattleMsgResponse" };
+            BattleMsg(s.Player, SocialOf(s.Player).ArenaFights.FindAll(f => ids.Exists(id => Number(id) == Number(f["id"]))), request["skip_ids"], response);
+            Reply(s, request, response);
         }
 
         /// <summary>
@@ -1179,6 +1211,8 @@ namespace GameServer
             data["arena_point"] = Number(data["arena_point"]) + point;
             AddResource(s.Player, "arena_coin", coin);
             if (win) state.ArenaWin++; else state.ArenaLose++;
+            state.ArenaPoints += point;
+            state.ArenaFights.Insert(0, new JsonObject { ["id"] = state.ArenaFights.Count + 1, ["account_id"] = Number(opponent["account_id"]), ["friend_account_id"] = 0, ["battle_time"] = UnixNow(), ["stage_id"] = 0, ["opponent_account_id"] = s.Player.AccountId, ["is_win"] = win ? -1 : 1 });
             state.ArenaOpponent = 0;
             JsonObject ranked = ArenaRanking(s.Player).Find(r => Number(r["account_id"]) == Number(opponent["account_id"]));
             Reply(s, request, new JsonObject

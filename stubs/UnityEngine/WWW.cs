@@ -49,6 +49,8 @@ namespace UnityEngine
 			var r = new Response();
 			try
 			{
+				// Android's URL into the APK's built-in assets ("jar:file://<dataPath>!/assets/NAME"): here they are the project's Resources/Config files.
+				if (url.StartsWith("jar:file://") && url.Contains("!/assets/")) url = "file://" + Path.Combine(Host.RootFolder, "Resources", "Config", url.Substring(url.IndexOf("!/assets/") + 9));
 				var uri = new Uri(url);
 				if (uri.IsFile)
 					r.Bytes = await File.ReadAllBytesAsync(uri.LocalPath).ConfigureAwait(false);

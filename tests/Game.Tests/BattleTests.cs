@@ -62,6 +62,22 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>Mission 10102's second event is a boss battle (a 2002 between two 2001): its wave enters in the boss period (EnterBattle rescales the pets for it), fights, and the battle runs to its end.</summary>
+		[Fact]
+		public void ABossWaveRunsToTheBattlesEnd()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = new GameRun())
+			{
+				List<BattlePeriodType> periods = EnterBattle(run, 10102);
+				Assert.True(run.Until(() => BattleService.Instance.IsBossPeriod, 3000), run.Log);
+				periods.Clear();
+				Assert.True(run.Until(() => periods.Contains(BattlePeriodType.BattleClosing), 3000), run.Log);
+				Assert.Equal(BattlePeriodType.EnterBattle, periods[0]);
+				Assert.Contains(BattlePeriodType.Attack, periods);
+			}
+		}
+
 		[Fact]
 		public void GivingUpLosesTheBattleReportsItAndGoesBackToTheMenuWithoutMissionEnd()
 		{

@@ -223,8 +223,8 @@ namespace Game.Tests
 		/// <summary>
 		/// Job 25, the tutorial's step order: in its battle the mission's story dialog (adv_story_map
 		/// group 1) plays first, then its Teach event: the wait for the first wave (teach 1), the
-		/// tutorial dialog of teach_dialog group 1 (teach 2), then the mask of group 2 (teach 3), whose
-		/// own next button ends the tutorial.
+		/// tutorial dialog of teach_dialog group 1 (teach 2), the mask of group 2 (teach 3), then the
+		/// starter pet choice (teach 4).
 		/// </summary>
 		[Fact]
 		public void TutorialStepsRunInOrderInItsBattle()
@@ -263,9 +263,15 @@ namespace Game.Tests
 				Assert.Equal(3, teach.CurrentTeach.id);
 				Assert.True(run.Until(() => InstanceService<GuiService>.Instance.GetWidget("TeachMask_Panel") != null, 100), run.Log);
 				GameRun.Press("TeachMask_Panel/next");
-				Assert.False(teach.IsTeaching());
-				Assert.Equal(new[] { 1, 2, 3 }, steps.ToArray());
-				Assert.Equal(MissionEventType.Battle, Singleton<MissionEventService>.Instance.RealCurrentMissionEvent.type);
+				// Then the starter choice (teach 4, custom): the pets of mission events 51-53, the middle one
+				// first; confirming keeps its index for the victory report.
+				Assert.True(run.Until(() => InstanceService<GuiService>.Instance.GetWidget("PetsChooseOne_Panel") != null, 100), run.Log);
+				run.Until(() => false, 5);
+				Assert.Equal("Rain Sprite", ((EditText)InstanceService<GuiService>.Instance.GetWidget("PetsChooseOne_Panel/Name_Panel/MonsterName_Text")).Text);
+				GameRun.Press("PetsChooseOne_Panel/PetDetail_Panel/Confirm_Button");
+				Assert.Equal(1, (int)teach.TeachSelectIndex);
+				Assert.Equal(new[] { 1, 2, 3, 4 }, steps.ToArray());
+				Assert.Equal(52, Singleton<MissionEventService>.Instance.RealCurrentMissionEvent.id);
 			}
 		}
 	}

@@ -148,6 +148,12 @@ namespace Game.Tests
 				Assert.True(run.Until(() => Self.CanGetDailyReward == 0, 300), run.Log);
 				Assert.Equal(coin + 100, Self.PlayerMisc.coin);
 				Assert.Equal(1, Self.PlayerMisc.get_daily_reward_count);
+				// The claimed day's effect opens the reward window; its confirm button closes both windows.
+				BaseUI daily = Widget("DailyRewardWindow_Panel"), window = ReceiveRewardWindowComp.Instance().GetComponent<BaseUI>();
+				Assert.True(run.Until(() => window.IsVisible, 100), run.Log);
+				Button ok = (Button)window.GetChild("Bg_Panel/Confirm_Button");
+				ok.OnMouseClick(ok);
+				Assert.True(run.Until(() => !daily.IsVisible, 100), run.Log);
 
 				InstanceService<DailyRewardService>.Instance.GetDailyReward();
 				// The server refuses the second claim the same day; nothing more is given.
@@ -214,6 +220,8 @@ namespace Game.Tests
 				Friends.GetPlayerDetailInfo(Rival, CommunityUIComp.CommunityPageType.friend);
 				Assert.True(run.Until(() => detail != null, 300), run.Log);
 				Assert.Equal("900100001", detail.invite_code);
+				// The community page, opened above, shows it on its friend info page.
+				Assert.Equal("Rival", ((EditText)Widget("FriendInfoUI_Panel").GetChild("PlayerName_Text")).Text);
 
 				Friends.DeleteFriend(Rival);
 				Assert.True(run.Until(() => Friends.TotalFriendCount == 0 && Friends.FriendBasicInfos.Count == 0, 300), run.Log);
@@ -340,8 +348,13 @@ namespace Game.Tests
 				Assert.True(run.Until(() => Widget("ArenaBattleFinishUI_Panel") != null && Widget("ArenaBattleFinishUI_Panel").GetChild("Close_Button").IsVisible, 300), run.Log);
 				Assert.False(arena.IsWin);
 				Assert.Equal(coin + 2, Self.PlayerMisc.arena_coin);
+				// Battle messages are asked again once their interval has passed: back in the arena, they list that fight, lost to Rival.
+				Self.PlayerMisc.arena_battle_msg = 0;
 				GameRun.Press("ArenaBattleFinishUI_Panel/Close_Button");
 				Assert.True(run.Until(() => Application.loadedLevelName == "Arena", 300), run.Log);
+				Assert.True(run.Until(() => Widget("ArenaBattleMessage_Panel") != null && Widget("ArenaBattleMessage_Panel").IsVisible && ((ListBox)Widget("ArenaBattleMessage_Panel").GetChild("BattleMsg_Listbox")).ItemCount == 1, 300), run.Log);
+				Assert.Equal("1", ((EditText)Widget("ArenaBattleMessage_Panel").GetChild("InfoBG_Image/LoseCount_Text")).Text);
+				Assert.Equal("Rival", ArenaDataService.Instance.BattleMessage.GetBattleMsgPlayer(ArenaDataService.Instance.BattleMessage.Historys[0].account_id).nickname);
 			}
 		}
 

@@ -65,6 +65,7 @@ namespace Game.Tests
 		[Theory]
 		[InlineData("test")]
 		[InlineData("TestListbox")]
+		[InlineData("ViewerUI")]
 		public void TestScenesStartOnTheirOwnAndLoadTheirLayouts(string scene)
 		{
 			using (GameRun run = new GameRun(withServer: false, scene: scene))
