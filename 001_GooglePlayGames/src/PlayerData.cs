@@ -479,6 +479,10 @@ public class PlayerData
     /// </summary>
     public void UpdatePlayerPet()
     {
+        // The main pet stands in the first battle position.
+        PetData mainPet = Cyterix.InstanceService<PlayerPetService>.IsNull() ? null : Cyterix.InstanceService<PlayerPetService>.Instance.GetPetData(MainPetId);
+        if (mainPet != null)
+            UpdatePlayerPet(mainPet, (int)PetBattleService.eBattlePosition.bpPet1p);
     }
     /// <summary>
     /// 更新玩家道具相关

@@ -267,6 +267,8 @@ namespace Game.Tests
 			using (GameRun run = Start())
 			{
 				int ap = Self.PlayerMisc.action_point;
+				// The contest page shows the pet in the first battle position: the main pet.
+				Assert.Same(InstanceService<PlayerPetService>.Instance.SelfMainPet, Self.EquipPetList[1]);
 				InstanceService<ContestService>.Instance.AskContestJoin(1);
 				Assert.True(run.Until(() => Application.loadedLevelName == "Battle", 300), run.Log);
 				Assert.Equal(Rival, InstanceService<PlayerDataService>.Instance.EnemyPlayerData.CurrentPlayerData.account_id);
