@@ -13,6 +13,8 @@ namespace Game.Tests
 	{
 		public readonly GameServer.Server Server;
 		readonly System.IO.StringWriter mLog = new System.IO.StringWriter();
+		// Its writes lock the synchronized writer itself, so reading the log locks the same object.
+		readonly System.IO.TextWriter mOut;
 		readonly System.IO.TextWriter mConsole = Console.Out;
 		readonly string[][] mTitle;
 
@@ -21,7 +23,8 @@ namespace Game.Tests
 		{
 			Host.Reset();
 			// Debug.Log and the server's log lines are kept for the test to read.
-			Console.SetOut(System.IO.TextWriter.Synchronized(mLog));
+			mOut = System.IO.TextWriter.Synchronized(mLog);
+			Console.SetOut(mOut);
 			mTitle = Program.Scenes["Title"];
 			if (withServer)
 			{
@@ -110,7 +113,7 @@ namespace Game.Tests
 			Press("CreatePlayerUI/PlayerName_Panel/OK_Button");
 		}
 
-		public string Log { get { lock (mLog) return mLog.ToString(); } }
+		public string Log { get { lock (mOut) return mLog.ToString(); } }
 
 		public bool Logged(string text) { return Log.Contains(text); }
 
