@@ -435,8 +435,10 @@ namespace Game.Tests
 				// Backpack, its training items, the exp book chosen and "use": the training page lists the pets for it.
 				GameRun.Press("MainFunctionUI_Panel/Backpack_Button");
 				Assert.True(run.Until(() => Comps("BackpackContentUIComp").Length > 0 && Comps("BackpackContentUIComp")[0].GetComponent<BaseUI>().IsVisible, 300), run.Log);
-				GameRun.Press("BackpackUI_Panel/Bottom_Image/Train_Btn");
 				ListBox items = (ListBox)InstanceService<GuiService>.Instance.GetWidget("BackpackUI_Panel").GetChild("ItemList_ListBox");
+				// The first load answered before the tab is pressed, as a player's press comes later.
+				Assert.True(run.Until(() => run.Logged("LoadPlayerItemResponse") && items.ItemCount > 0, 300), run.Log);
+				GameRun.Press("BackpackUI_Panel/Bottom_Image/Train_Btn");
 				Component bookItem = null;
 				Assert.True(run.Until(() => (bookItem = Array.Find(Comps("BackpackItemComp"), c => c.GetComponent<ListItem>().Index >= 0 && c.GetComponent<ListItem>().Index < items.ItemCount && items.GetItem(c.GetComponent<ListItem>().Index) == Item(ItemType.train, 2))) != null, 300), run.Log);
 				Click(bookItem.GetComponent<BaseUI>(), null);
