@@ -282,7 +282,7 @@ public class ArenaBattleFinishUIComp : AdvanceComponent
                 mAddValueToTarget.SetData(0, InstanceService<ArenaService>.Instance.NewPoint - InstanceService<ArenaService>.Instance.OldPoint, mAddPoint.CustomValue / 1000f);
                 mAddPoint.IsVisible = true;
 
-                InstanceService<GameAudioService>.Instance.PlayerBackGroundMusic(InstanceService<ArenaService>.Instance.IsWin ? AudioMusicType.Win : AudioMusicType.Lose, 0f);
+                InstanceService<GameAudioService>.Instance.PlayerBackGroundMusic(InstanceService<ArenaService>.Instance.IsWin ? AudioMusicType.ArenaBattleEndWin : AudioMusicType.ArenaBattleEndLose, 0f);
                 InstanceService<GameAudioService>.Instance.PlayEffectAudio("ui_act_006", true);
                 break;
 

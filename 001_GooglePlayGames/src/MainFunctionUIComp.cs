@@ -265,7 +265,7 @@ public class MainFunctionUIComp : CyterixComponent
             mFreeGashaponCount++;
         }
 
-        if (InstanceService<PlayerGashaponService>.Instance.CanDoFreeGashapon((int)ResourceType.normal_free_gashapon))
+        if (InstanceService<PlayerGashaponService>.Instance.CanDoFreeGashapon((int)ResourceType.advance_free_gashapon))
         {
             mFreeGashaponCount++;
         }
