@@ -8,7 +8,6 @@ namespace UnityEngine
 	public static class Application
 	{
 		internal static string sLoadedLevelName = "Title";
-		internal static int sLoadedLevel;
 		static readonly List<string> sLevels = new List<string> { "Title" };
 		static string Folder(string name)
 		{
@@ -19,7 +18,6 @@ namespace UnityEngine
 
 		#region Levels
 		public static string loadedLevelName { get { return sLoadedLevelName; } }
-		public static int loadedLevel { get { return sLoadedLevel; } }
 		public static void LoadLevel(string name) { Host.QueueLevel(name, false); }
 		public static void LoadLevelAdditive(string name) { Host.QueueLevel(name, true); }
 		public static float GetStreamProgressForLevel(string levelName) { return 1f; }
@@ -34,7 +32,6 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			sLoadedLevelName = "Title";
-			sLoadedLevel = 0;
 			OpenedURLs.Clear();
 			ExternalCalls.Clear();
 		}
@@ -43,7 +40,6 @@ namespace UnityEngine
 		#region Platform
 		/// <summary>A standalone player unless the host sets another platform.</summary>
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
-		public static bool isEditor { get { return platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor; } }
 		public static bool isPlaying { get { return true; } }
 		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
 		public static bool isWebPlayer { get { return platform == RuntimePlatform.WindowsWebPlayer || platform == RuntimePlatform.OSXWebPlayer; } }
@@ -54,8 +50,6 @@ namespace UnityEngine
 		#region Paths
 		public static string dataPath { get { return Folder("Data"); } }
 		public static string persistentDataPath { get { return Folder("PersistentData"); } }
-		public static string streamingAssetsPath { get { return Folder("StreamingAssets"); } }
-		public static string temporaryCachePath { get { return Folder("TemporaryCache"); } }
 		#endregion
 
 		/// <summary>URLs the code asked to open (nothing is opened).</summary>
@@ -64,6 +58,5 @@ namespace UnityEngine
 		/// <summary>Calls the code made to the page that hosts the game, as "Function(arg, ...)" (nothing is called).</summary>
 		public static readonly List<string> ExternalCalls = new List<string>();
 		public static void ExternalCall(string functionName, params object[] args) { ExternalCalls.Add(functionName + "(" + string.Join(", ", args) + ")"); }
-		public static void Quit() { Debug.Log("Application.Quit"); }
 	}
 }

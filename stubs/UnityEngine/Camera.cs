@@ -64,15 +64,6 @@ namespace UnityEngine
 			return transform.position + transform.rotation * new Vector3(nx * half.x, ny * half.y, position.z);
 		}
 
-		public Vector3 WorldToScreenPoint(Vector3 position)
-		{
-			Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-			Rect p = pixelRect;
-			Vector2 half = HalfExtent(local.z);
-			float nx = half.x != 0f ? local.x / half.x : 0f, ny = half.y != 0f ? local.y / half.y : 0f;
-			return new Vector3(p.x + (nx + 1f) * 0.5f * p.width, p.y + (ny + 1f) * 0.5f * p.height, local.z);
-		}
-
 		// From the near plane through the screen point (parallel to the view direction when orthographic).
 		public Ray ScreenPointToRay(Vector3 position)
 		{

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.GameObject: components, activation, tags/layers, lookup by name/tag, messages.
+// Stand-in for UnityEngine.GameObject: components, activation, tags/layers, lookup by name, messages.
 using System;
 using System.Collections.Generic;
 
@@ -228,19 +228,6 @@ namespace UnityEngine
 			foreach (GameObject go in Host.sGameObjects.ToArray())
 				if (!go.mDestroyed && go.name == name && go.activeInHierarchy) return go;
 			return null;
-		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			GameObject[] all = FindGameObjectsWithTag(tag);
-			return all.Length > 0 ? all[0] : null;
-		}
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			var list = new List<GameObject>();
-			foreach (GameObject go in Host.sGameObjects)
-				if (!go.mDestroyed && go.mTag == tag && go.activeInHierarchy) list.Add(go);
-			return list.ToArray();
 		}
 
 		// A mesh object with a renderer; the cube gets a box collider (the stand-in colliders are shape-less otherwise).

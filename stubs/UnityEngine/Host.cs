@@ -34,7 +34,7 @@ namespace UnityEngine
 		/// <summary>The work directory: the nearest folder upwards from the current one that holds Resources/ (Resources.Load reads there).</summary>
 		public static string RootFolder = FindRoot();
 
-		/// <summary>Where Application.dataPath/persistentDataPath/streamingAssetsPath/temporaryCachePath point (git-ignored).</summary>
+		/// <summary>Where Application.dataPath and persistentDataPath point (git-ignored).</summary>
 		public static string DataFolder = Path.Combine(RootFolder, "obj", "PlayerData");
 
 		static string FindRoot()
@@ -118,7 +118,6 @@ namespace UnityEngine
 						if (!go.mDestroyed && go.transform.mParent == null && !go.mDontDestroyOnLoad)
 							DestroyNow(go);
 					Application.sLoadedLevelName = level.Key;
-					Application.sLoadedLevel = Application.LevelIndex(level.Key);
 				}
 				SceneLoader?.Invoke(level.Key);
 				int index = Application.LevelIndex(level.Key);

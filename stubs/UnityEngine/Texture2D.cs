@@ -1,8 +1,5 @@
-// Stand-in for UnityEngine.Texture2D: a plain pixel buffer; EncodeToPNG writes it as a PNG, LoadImage keeps the bytes and takes the PNG's size.
+// Stand-in for UnityEngine.Texture2D: a plain pixel buffer; EncodeToPNG writes the head of a PNG of its size, LoadImage keeps the bytes and takes the PNG's size.
 using System;
-using System.IO;
-using System.IO.Compression;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -60,51 +57,15 @@ namespace UnityEngine
 			return png;
 		}
 
+		// Only a PNG's signature and size, which is all LoadImage reads back (pixels are never drawn here).
 		public byte[] EncodeToPNG()
 		{
-			var raw = new MemoryStream();
-			for (int y = mHeight - 1; y >= 0; y--)
-			{
-				raw.WriteByte(0);
-				for (int x = 0; x < mWidth; x++)
-				{
-					Color c = mPixels[y * mWidth + x];
-					raw.WriteByte(ToByte(c.r)); raw.WriteByte(ToByte(c.g)); raw.WriteByte(ToByte(c.b)); raw.WriteByte(ToByte(c.a));
-				}
-			}
-			var z = new MemoryStream();
-			using (var zs = new ZLibStream(z, CompressionLevel.Fastest, true)) raw.WriteTo(zs);
-			var png = new MemoryStream();
-			png.Write(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10 }, 0, 8);
-			var ihdr = new byte[13];
-			WriteBigEndian(ihdr, 0, mWidth); WriteBigEndian(ihdr, 4, mHeight);
-			ihdr[8] = 8; ihdr[9] = 6;
-			WriteChunk(png, "IHDR", ihdr);
-			WriteChunk(png, "IDAT", z.ToArray());
-			WriteChunk(png, "IEND", new byte[0]);
-			return png.ToArray();
+			var png = new byte[24] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R', 0, 0, 0, 0, 0, 0, 0, 0 };
+			WriteBigEndian(png, 16, mWidth); WriteBigEndian(png, 20, mHeight);
+			return png;
 		}
 
-		static byte ToByte(float v) { return (byte)Math.Clamp((int)Math.Round(v * 255f), 0, 255); }
 		static int ReadBigEndian(byte[] b, int i) { return (b[i] << 24) | (b[i + 1] << 16) | (b[i + 2] << 8) | b[i + 3]; }
 		static void WriteBigEndian(byte[] b, int i, int v) { b[i] = (byte)(v >> 24); b[i + 1] = (byte)(v >> 16); b[i + 2] = (byte)(v >> 8); b[i + 3] = (byte)v; }
-
-		static void WriteChunk(Stream s, string type, byte[] data)
-		{
-			var head = new byte[8];
-			WriteBigEndian(head, 0, data.Length);
-			Encoding.ASCII.GetBytes(type, 0, 4, head, 4);
-			s.Write(head, 0, 8);
-			s.Write(data, 0, data.Length);
-			uint crc = 0xFFFFFFFF;
-			for (int i = 4; i < 8 + data.Length; i++)
-			{
-				crc ^= i < 8 ? head[i] : data[i - 8];
-				for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
-			}
-			var tail = new byte[4];
-			WriteBigEndian(tail, 0, (int)~crc);
-			s.Write(tail, 0, 4);
-		}
 	}
 }
