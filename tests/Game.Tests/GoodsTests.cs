@@ -7,7 +7,7 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// Issue 8: gashapon, shop, pet training and strengthening, teams, backpack and VIP purchases.
+	/// The gashapon, shop, pet training and strengthening, teams, backpack and VIP purchases.
 	/// </summary>
 	public class GoodsTests
 	{

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Job 12 (real-money purchase) and the platform sign-in parts of job 2.</summary>
+	/// <summary>The real-money purchase and the platform sign-in parts of the login.</summary>
 	public class OutsideTests
 	{
 		/// <summary>The message box's text while it shows, else null.</summary>

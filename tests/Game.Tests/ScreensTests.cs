@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>The menu, the world map and the adventure screens (jobs 5, 6 and 25).</summary>
+	/// <summary>The menu, the world map, the adventure screens and the tutorial.</summary>
 	public class ScreensTests
 	{
 		static IEnumerable<SecurityElement> All(SecurityElement e)
@@ -90,7 +90,7 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>Job 5: the menu opens on the world map; its adventure button asks StartAdventure and opens the area page, the area behind an uncleared mission locked.</summary>
+		/// <summary>The menu opens on the world map; its adventure button asks StartAdventure and opens the area page, the area behind an uncleared mission locked.</summary>
 		[Fact]
 		public void MenuOpensOnTheWorldMapAndTheAdventureButtonOpensTheAreas()
 		{
@@ -115,7 +115,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// Job 6: gate, place, mission, team and start: the place lists only its first mission (the
+		/// The adventure: gate, place, mission, team and start: the place lists only its first mission (the
 		/// next one opens once it is cleared), StartMission is answered and the Battle scene loads.
 		/// </summary>
 		[Fact]
@@ -198,7 +198,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// Job 25: a new player's tutorial mission starts by itself once the place map opens: it is
+		/// The tutorial: a new player's tutorial mission starts by itself once the place map opens: it is
 		/// sent with the tutorial team, its story dialog and Teach step are kept for the battle, and the Battle scene loads.
 		/// </summary>
 		[Fact]
@@ -221,7 +221,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// Job 25, the tutorial's step order: in its battle the mission's story dialog (adv_story_map
+		/// The tutorial's step order: in its battle the mission's story dialog (adv_story_map
 		/// group 1) plays first, then its Teach event: the wait for the first wave (teach 1), the
 		/// tutorial dialog of teach_dialog group 1 (teach 2), the mask of group 2 (teach 3), then the
 		/// starter pet choice (teach 4).

@@ -1,5 +1,5 @@
 // Friends, invite codes, letters, daily reward, ranking, contest, promotions, profile, arena and the
-// server-pushed messages (issue 9): each job through the game's own services and screens against the
+// server-pushed messages: each job through the game's own services and screens against the
 // server stand-in, whose made-up players are Rival (9001, invite code 900100001, room for friends)
 // and Scout (9002, friend list full); both have invited every new player.
 using System;
@@ -15,7 +15,7 @@ namespace Game.Tests
 		const int Rival = 9001;
 		const int Scout = 9002;
 
-		/// <summary>Logs a new player in and waits for the menu (GameRun.LoginToMenu, issue 4).</summary>
+		/// <summary>Logs a new player in and waits for the menu (GameRun.LoginToMenu).</summary>
 		static GameRun Start()
 		{
 			GameRun run = new GameRun();
