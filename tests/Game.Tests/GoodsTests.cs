@@ -206,11 +206,13 @@ namespace Game.Tests
 			using (GameRun run = Menu())
 			{
 				int pets = InstanceService<PlayerPetService>.Instance.PetDataList.Count;
-				// The first capsule of the store: today's free normal draw goes without asking.
-				Click(OpenGashapon(run), "Goods1_Button");
+				// The second capsule of the store: the free advance draw goes without asking.
+				Click(OpenGashapon(run), "Goods2_Button");
 				Assert.True(run.Until(() => InstanceService<PlayerPetService>.Instance.PetDataList.Count == pets + 1, 300), run.Log);
 				Assert.True(run.Logged("gashapon draw gives pet"), run.Log);
-				Assert.Equal(0, Resource(ResourceType.normal_free_gashapon));
+				Assert.Equal(0, Resource(ResourceType.advance_free_gashapon));
+				// The menu's summon button counts the free draws left: the normal one.
+				Assert.Equal("1", ((EditText)InstanceService<GuiService>.Instance.GetWidget("MainFunctionUI_Panel").GetChild("Summon_Button/Count_Text")).Text);
 				// The show page follows the reward; a click on it skips to the result page.
 				Assert.True(run.Until(() => Comps("GashaponDynamicShowUIComp").Length > 0 && Comps("GashaponDynamicShowUIComp")[0].GetComponent<BaseUI>().IsVisible, 300), run.Log);
 				Click(Comps("GashaponDynamicShowUIComp")[0].GetComponent<BaseUI>(), null);
