@@ -20,7 +20,8 @@ public static class Program
 	{
 		{ "Title", new[] {
 			new[] { "Main Camera", "Camera" },
-			new[] { "GameSettingComp", "GameSettingComp" },
+			// The Android build's payment: Google Play (the iap rows' android product ids, through MobileSdkPlugin).
+			new[] { "GameSettingComp", "GameSettingComp", "GameSettingComp._PaymentType=google" },
 			new[] { "SingletonService", "SingletonService", "SingletonService._Language=en", "SingletonService._UseDownload=true", "SingletonService._IsUseTableAssets=true" },
 			new[] { "EssentialService", "EssentialService" },
 			new[] { "LoadingSetup", "LoadingSetup" },

@@ -30,9 +30,10 @@ namespace Game.Tests
 			{
 				Server = new GameServer.Server();
 				int port = Server.Start(0);
-				// The scene's inspector points the client at this run's server.
+				// The scene's inspector, as the Player sets it, also points the client at this run's server.
 				List<string[]> title = new List<string[]>(mTitle);
-				title[title.FindIndex(o => o[0] == "GameSettingComp")] = new[] { "GameSettingComp", "GameSettingComp", "GameSettingComp._ServerIP=127.0.0.1", "GameSettingComp._ServerPort=" + port };
+				int setting = title.FindIndex(o => o[0] == "GameSettingComp");
+				title[setting] = new List<string>(title[setting]) { "GameSettingComp._ServerIP=127.0.0.1", "GameSettingComp._ServerPort=" + port }.ToArray();
 				Program.Scenes["Title"] = title.ToArray();
 				// The config's download address (the server stand-in serves the downloads on its port) points at this run's server.
 				string config = System.IO.File.ReadAllText(System.IO.Path.Combine(Host.RootFolder, "Resources", "Config", "config.xml"));

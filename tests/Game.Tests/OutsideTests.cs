@@ -67,14 +67,15 @@ namespace Game.Tests
 				ListBox list = OpenDeposit(run);
 				Assert.True(list != null && list.ItemCount == 3, run.Log);
 
-				// A click on the first row: the order is issued, the store answers unpaid, the verify reports fail.
+				// A click on the first row: the order is issued, Google Play is asked for the row's Android product and answers unpaid, the verify reports fail.
 				Button button = RowButton(run, 0);
 				int gems = Gems();
 				button.OnMouseClick(button);
 				Assert.True(run.Until(() => ShownMessage() == Singleton<TextService>.Instance.GetText(50703), 300), run.Log);
 				Assert.Single(run.Server.IssuedOrders);
-				Assert.Contains(AndroidJavaObject.CallLog, c => c.Contains(".buyItem(") && c.Contains(run.Server.IssuedOrders[0]));
-				Assert.True(run.Logged("verify " + run.Server.IssuedOrders[0] + " (none): fail"), run.Log);
+				Assert.True(run.Logged("order " + run.Server.IssuedOrders[0] + " for iap 1 (google)"), run.Log);
+				Assert.Contains(AndroidJavaObject.CallLog, c => c.Contains(".buyItem(") && c.Contains(run.Server.IssuedOrders[0]) && c.Contains(IapRow(1).android_product_id));
+				Assert.True(run.Logged("verify " + run.Server.IssuedOrders[0] + " (google): fail"), run.Log);
 				Assert.Equal(gems, Gems());
 			}
 		}
