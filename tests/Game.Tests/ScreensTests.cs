@@ -53,6 +53,7 @@ namespace Game.Tests
 			run.Until(() => false, 10);
 			ListBox list = (ListBox)InstanceService<GuiService>.Instance.GetWidget("MissionSelectUI_Panel").GetChild("MissionSelect_Panel/MissionList_Listbox");
 			Assert.Equal(1, list.ItemCount);
+			Assert.Equal(missionId, ((player_mission.row)list.ItemDataList[0]).mission_id);
 			list.GetComponentsInChildren<ListItem>()[0].ItemExecute(missionId);
 			Assert.True(run.Until(() => Menu.CurrentSubPage == MenuMainUIComp.SubPageType.MissionContentUIVisible, 200), run.Log);
 			run.Until(() => false, 10);
@@ -138,7 +139,10 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>Not enough action points: entering a mission that costs more shows the code's own message and stays on the mission.</summary>
+		/// <summary>
+		/// Not enough action points: entering a mission that costs more shows the code's own message and stays on the mission.
+		/// It is reached after another place's list was left with the menu button, so that place's list is not the one shown.
+		/// </summary>
 		[Fact]
 		public void EnteringAMissionWithoutEnoughActionPointsShowsTheMessage()
 		{
@@ -147,6 +151,13 @@ namespace Game.Tests
 			{
 				ToWorldMap(run, true);
 				ToPlaceMap(run);
+				Assert.True(run.Until(() => Menu.CurrentPage == MenuMainUIComp.PageType.PlaceSelectUIVisible, 200), run.Log);
+				run.Until(() => false, 10);
+				GameRun.Press("PlaceSelectUI_Panel/PlaceSelectMap_Panel/Place_03_Button");
+				Assert.True(run.Until(() => Menu.CurrentSubPage == MenuMainUIComp.SubPageType.MissionSelectUIVisible, 200), run.Log);
+				run.Until(() => false, 10);
+				GameRun.Press("MainFunctionUI_Panel/Menu_Button");
+				Assert.True(run.Until(() => Menu.CurrentSubPage == MenuMainUIComp.SubPageType.None, 200), run.Log);
 				// Place 102's mission 10201 costs 99 action points; a new player has 30.
 				ToMissionContent(run, "Place_04_Button", 10201);
 				GameRun.Press("MissionContentUI_Panel/Frame_Panel/EnterMission_Button");
@@ -161,7 +172,7 @@ namespace Game.Tests
 		/// <summary>
 		/// Elite tries: the elite button lists elite mission 1001 (3 tries a day); its content shows
 		/// 3/3 to a new player, and once the day's three clears are used entering is refused with the
-		/// code's message and no StartMission.
+		/// code's message and no StartMission, until a try is bought.
 		/// </summary>
 		[Fact]
 		public void EliteMissionAllowsThreeTriesADay()
@@ -194,6 +205,16 @@ namespace Game.Tests
 				Assert.True(InstanceService<GameMessageBox>.Instance.IsVisible, run.Log);
 				Assert.Equal(NameConvention.GetMessageStr(50455), ((EditText)InstanceService<GuiService>.Instance.GetWidget("GameMessageBox").GetChild("GameMessageBoxSkin/Message_Text")).Text);
 				Assert.False(run.Logged("EVENT_START_MISSION"));
+
+				// A try bought from the page: its last box, closed by a click over the mission's reward buttons, leaves the page working.
+				GameRun.Press("GameMessageBox/GameMessageBoxSkin/Ok_Button");
+				GameRun.Press("MissionContentUI_Panel/Frame_Panel/RemainingNumberImage/BuyEliteTrialChallengeNumber_Button");
+				GameRun.Press("GameMessageBox/GameMessageBoxSkin/Ok_Button");
+				Assert.True(run.Until(() => stages.CurrentPlayerMission.vip_elite_count == 1, 300), run.Log);
+				Host.Click(640, 260);
+				run.Until(() => false, 10);
+				Host.Click(930, 145);
+				Assert.True(run.Until(() => Menu.CurrentSubPage == MenuMainUIComp.SubPageType.AdventurePreparationUIVisible, 300), run.Log);
 			}
 		}
 
