@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.GUI: headless IMGUI. A button reports a press when this frame's host click lies in its rect;
-// text controls take keyboard focus when clicked, and the focused one takes the text typed (Input.inputString).
+// text controls take keyboard focus when clicked, and the focused one takes the text typed (Input.inputString) and Backspace.
 namespace UnityEngine
 {
 	public static class GUI
@@ -23,12 +23,13 @@ namespace UnityEngine
 		public static string GetNameOfFocusedControl() { return sFocusedControl; }
 		public static void FocusControl(string name) { sFocusedControl = name ?? ""; }
 
-		// The focused field takes this frame's typed text (Input.inputString) at its end.
+		// The focused field takes this frame's typed text (Input.inputString) at its end; Backspace takes its last character off.
 		static string Edit(Rect position, string text)
 		{
 			if (Clicked(position)) sFocusedControl = sNextControlName;
 			bool focused = sNextControlName != "" && sNextControlName == sFocusedControl;
 			sNextControlName = "";
+			if (focused && Input.GetKeyDown(KeyCode.Backspace) && text.Length > 0) text = text.Substring(0, text.Length - 1);
 			return focused ? text + Input.inputString : text;
 		}
 		public static string TextField(Rect position, string text) { return Edit(position, text); }
