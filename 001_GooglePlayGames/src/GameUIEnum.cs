@@ -59,9 +59,13 @@ public enum AddJoinState
     Remove = 3,
 }
 
+/// <summary>
+/// The promotions list item's Close: the ActiveAdsUIVisible_Event index that hides the list (1 is
+/// ActiveAdService's show).
+/// </summary>
 public enum ActiveAdsEventType
 {
-    OnRefreshDataAndUIVisible = 1,
+    OnRefreshDataAndUIVisible = 2,
 }
 
 public enum BossTotalState

@@ -289,6 +289,10 @@ namespace Game.Tests
 				Assert.Equal("Summer event", ads.RefreshAndGetShowingList()[0].title);
 				// The menu's promotions window shows it.
 				Assert.True(run.Until(() => Widget("ActiveAdsUI_Panel") != null && Widget("ActiveAdsUI_Panel").IsVisible && ((ListBox)Widget("ActiveAdsUI_Panel").GetChild("ActiveAds_ListBox")).ItemCount == 1, 100), run.Log);
+				// Its Close closes it.
+				BaseUI list = Widget("ActiveAdsUI_Panel");
+				GameRun.Press("CloseButton");
+				Assert.True(run.Until(() => !list.IsVisible, 30), run.Log);
 			}
 		}
 
