@@ -354,6 +354,9 @@ namespace Game.Tests
 				Assert.True(run.Until(() => Widget("ArenaBattleFinishUI_Panel") != null && Widget("ArenaBattleFinishUI_Panel").GetChild("Close_Button").IsVisible, 300), run.Log);
 				Assert.False(arena.IsWin);
 				Assert.Equal(coin + 2, Self.PlayerMisc.arena_coin);
+				// The page counted the server's point change (none: a new player has no points to lose) and coins.
+				Assert.Equal("0", ((EditText)Widget("ArenaBattleFinishUI_Panel").GetChild("ArenaPoint_Image/AddPoint_Text")).Text);
+				Assert.Equal("2", ((EditText)Widget("ArenaBattleFinishUI_Panel").GetChild("ArenaCoin_Image/Coin_Text")).Text);
 				// Battle messages are asked again once their interval has passed: back in the arena, they list that fight, lost to Rival.
 				Self.PlayerMisc.arena_battle_msg = 0;
 				GameRun.Press("ArenaBattleFinishUI_Panel/Close_Button");
