@@ -407,6 +407,9 @@ namespace Game.Tests
 				int box = InstanceService<PlayerDataService>.Instance.SelfPlayerData.PlayerMaxPetCount;
 				vip.BuyPetExpansionConfirm();
 				Assert.True(run.Until(() => ShownMessage() != null, 60), run.Log);
+				// After the one-button box (its OK centred), OK stands beside Cancel again.
+				BaseUI skin = InstanceService<GuiService>.Instance.GetWidget("GameMessageBox").GetChild("GameMessageBoxSkin");
+				Assert.True(run.Until(() => skin.GetChild("Ok_Button").Pos.x + skin.GetChild("Ok_Button").Size.x <= skin.GetChild("Cancel_Button").Pos.x, 5), run.Log);
 				Ok();
 				Assert.True(run.Until(() => InstanceService<PlayerDataService>.Instance.SelfPlayerData.PlayerMaxPetCount == box + 5, 300), run.Log);
 				Assert.Equal(gem - 20, Resource(ResourceType.gem));
