@@ -96,7 +96,12 @@ namespace Game.Tests
 				Assert.Equal(NameConvention.GetMessageStr(50004), MessageBoxText());
 				// The name block list (Config/CharacterNameBlock_en) allows letters, digits and '_' only.
 				GameRun.Press("GameMessageBox/GameMessageBoxSkin/Ok_Button");
-				GameRun.CreatePlayer("Bad name!");
+				// Typed into the name box: a click on it, then the keys.
+				Host.Click(560, 570);
+				run.Until(() => false, 5);
+				Host.Type("Bad name!");
+				run.Until(() => false, 5);
+				GameRun.Press("CreatePlayerUI/PlayerName_Panel/OK_Button");
 				Assert.True(run.Until(() => MessageBoxText() == NameConvention.GetMessageStr(50005), 30), MessageBoxText() + "\n" + run.Log);
 				Assert.False(run.Logged("PlayerDataService/CreatePlayerData"), run.Log);
 				Assert.Equal("CreatePlayerData", Application.loadedLevelName);
