@@ -38,12 +38,19 @@ namespace Game.Tests
 				run.Until(() => false, 10);
 
 				// Three clicks on the cheat button open the console: Add Resource (first row) sends its four
-				// default amounts, Add Pet (second row) its pet id; OK runs the command and closes the console.
+				// amounts, the coin one (second parameter row) typed anew in the input box; Add Pet (second
+				// row) its pet id; OK runs the command and closes the console.
 				OpenCheatConsole(run);
 				Host.Click(440, 594);
 				run.Until(() => false, 5);
+				Host.Click(830, 520);
+				run.Until(() => false, 5);
+				Host.Click(640, 410);
+				for (int i = 0; i < 4; i++) Host.Key("Backspace");
+				Host.Type("7");
+				Host.Click(540, 310);
 				Host.Click(730, 110);
-				Assert.True(run.Until(() => run.Logged("GameServer: cheat add resource 100,1000,10,10"), 200), run.Log);
+				Assert.True(run.Until(() => run.Logged("GameServer: cheat add resource 100,7,10,10"), 200), run.Log);
 				OpenCheatConsole(run);
 				Host.Click(440, 500);
 				run.Until(() => false, 5);
