@@ -18,7 +18,6 @@ namespace GameServer
         private void RegisterHandlers()
         {
             mHandlers["EVENT_CHECK_CONNECTION"] = CheckConnection;
-            mHandlers["EVENT_PLAYER_SELECT_GAME_SERVER"] = SelectGameServer;
             mHandlers["LoadPlayerData"] = LoadPlayerData;
             mHandlers["CreatePlayerData"] = CreatePlayerData;
             mHandlers["TABLE_DOWNLOAD"] = TableDownload;
@@ -145,30 +144,6 @@ namespace GameServer
         private void CheckConnection(Session s, JsonObject request)
         {
             Reply(s, request, new JsonObject { ["_class"] = "CheckConnectionResponse", ["is_success"] = s.Player != null });
-        }
-
-        /// <summary>
-        /// SelectGameServerRequest{nick, ip, port}: SelectGameServerResponse{success, ip, port,
-        /// pass (a login code), create_time (ms since 1970, UTC)}; this server is the game server.
-        /// </summary>
-        private void SelectGameServer(Session s, JsonObject request)
-        {
-            string nick = (string)request["nick"];
-            Player player;
-            bool success = nick != null && mPlayers.TryGetValue(nick, out player);
-            if (success)
-            {
-                mPlayers[nick].SelectedGameServer = true;
-            }
-            Reply(s, request, new JsonObject
-            {
-                ["_class"] = "SelectGameServerResponse",
-                ["success"] = success,
-                ["ip"] = Address,
-                ["port"] = Port,
-                ["pass"] = Guid.NewGuid().ToString("N"),
-                ["create_time"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(),
-            });
         }
 
         /// <summary>

@@ -8,8 +8,6 @@ namespace GameServer
     {
         public int AccountId;
         public string Nick;
-        /// <summary>Set by SelectGameServer: the next zone login of this nick is the game server login.</summary>
-        public bool SelectedGameServer;
         /// <summary>Table name to rows, each row its plain column values.</summary>
         public Dictionary<string, List<JsonObject>> Tables = new Dictionary<string, List<JsonObject>>();
     }

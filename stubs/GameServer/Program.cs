@@ -7,7 +7,7 @@ namespace GameServer
     public static class Program
     {
         /// <summary>
-        /// Usage: GameServer [port] [--data DIR] [--login-server] [--no-encrypt]
+        /// Usage: GameServer [port] [--data DIR] [--no-encrypt]
         /// [--encrypt-type XOR|AES] [--encrypt-password TEXT] [--version V] [--lock NICK]...
         /// The defaults come from GameServerData/settings.json (port 9339).
         /// </summary>
@@ -28,7 +28,6 @@ namespace GameServer
                 switch (args[i])
                 {
                     case "--data": i++; break;
-                    case "--login-server": server.LoginServer = true; break;
                     case "--no-encrypt": server.Codec.Encrypt = false; break;
                     case "--encrypt-type": server.Codec.EncryptType = args[++i]; break;
                     case "--encrypt-password": server.Codec.EncryptPassword = args[++i]; break;

@@ -22,8 +22,6 @@ namespace GameServer
 
         /// <summary>The client's message encoding setting (SingletonService._IsMessageEncrypt and its type and password).</summary>
         public MessageCodec Codec = new MessageCodec();
-        /// <summary>Answer a first zone login as the login server: LoginServerResponse with game_world_server rows.</summary>
-        public bool LoginServer;
         /// <summary>When set, a readable login password whose version= differs is refused with VERSION_ERROR.</summary>
         public string RequiredVersion = "";
         /// <summary>Accounts (login nick) refused with ACC_LOCK.</summary>
@@ -63,7 +61,6 @@ namespace GameServer
             Codec.Encrypt = (bool)mSettings["Encrypt"];
             Codec.EncryptType = (string)mSettings["EncryptType"];
             Codec.EncryptPassword = (string)mSettings["EncryptPassword"];
-            LoginServer = (bool)mSettings["LoginServer"];
             RequiredVersion = (string)mSettings["RequiredVersion"];
             foreach (JsonNode account in (JsonArray)mSettings["LockedAccounts"])
             {
@@ -281,25 +278,6 @@ namespace GameServer
             s.UserId = ++mNextUserId;
             response["userId"] = s.UserId;
             response["account_id"] = player.AccountId;
-
-            // A nick that has just selected a game server logs into the game server: plain LoginResponse.
-            if (LoginServer && !player.SelectedGameServer)
-            {
-                response["_class"] = "LoginServerResponse";
-                response["addr"] = Address;
-                response["port"] = Port;
-                response["login_code"] = "";
-                JsonArray rows = new JsonArray();
-                foreach (JsonNode row in (JsonArray)mSettings["GameWorldServers"])
-                {
-                    JsonObject r = (JsonObject)row.DeepClone();
-                    r["ip"] = Address;
-                    r["port"] = Port;
-                    rows.Add(r);
-                }
-                response["game_world_server_rows"] = rows;
-            }
-            player.SelectedGameServer = false;
             Reply(s, null, response);
 
             Send(s, new JsonObject { ["e"] = "rmList", ["rooms"] = new JsonArray(RoomInfo()) });
