@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json.Nodes;
 using System.Threading;
@@ -22,7 +23,7 @@ namespace GameServer
 
         /// <summary>The client's message encoding setting (SingletonService._IsMessageEncrypt and its type and password).</summary>
         public MessageCodec Codec = new MessageCodec();
-        /// <summary>When set, a readable login password whose version= differs is refused with VERSION_ERROR.</summary>
+        /// <summary>When set, a login whose password carries another version is refused with VERSION_ERROR.</summary>
         public string RequiredVersion = "";
         /// <summary>Accounts (login nick) refused with ACC_LOCK.</summary>
         public List<string> LockedAccounts = new List<string>();
@@ -43,6 +44,7 @@ namespace GameServer
         {
             public TcpClient Client;
             public StreamWriter Writer;
+            public string RandomKey = "";
             public int UserId = -1;
             public string Nick;
             public Player Player;
@@ -210,7 +212,8 @@ namespace GameServer
             switch ((string)request["c"])
             {
                 case "rndK":
-                    Send(s, new JsonObject { ["e"] = "rndK", ["key"] = Guid.NewGuid().ToString("N").Substring(0, 16) });
+                    s.RandomKey = Guid.NewGuid().ToString("N").Substring(0, 16);
+                    Send(s, new JsonObject { ["e"] = "rndK", ["key"] = s.RandomKey });
                     break;
                 case "login":
                     ZoneLogin(s, (string)request["zone"], (string)request["nick"], (string)request["pass"]);
@@ -248,8 +251,7 @@ namespace GameServer
             {
                 error = "ACC_LOCK";
             }
-            else if (!string.IsNullOrEmpty(RequiredVersion) && pass.Contains("&version=")
-                && pass.Substring(pass.IndexOf("&version=") + 9).Split('&')[0] != RequiredVersion)
+            else if (!string.IsNullOrEmpty(RequiredVersion) && !HasRequiredVersion(s, nick, pass))
             {
                 error = "VERSION_ERROR";
             }
@@ -281,6 +283,21 @@ namespace GameServer
             Reply(s, null, response);
 
             Send(s, new JsonObject { ["e"] = "rmList", ["rooms"] = new JsonArray(RoomInfo()) });
+        }
+
+        /// <summary>
+        /// The password carries the client's version (GetLoginPasswordParameters): readable, or as
+        /// the client hashes it with the session's random key, the MD5 of the key and the machine
+        /// login's text (no token).
+        /// </summary>
+        private bool HasRequiredVersion(Session s, string nick, string pass)
+        {
+            if (pass.Contains("&version="))
+            {
+                return pass.Substring(pass.IndexOf("&version=") + 9).Split('&')[0] == RequiredVersion;
+            }
+            string text = s.RandomKey + "password=&action=login&nick=" + nick + "&logintype=machine&quicklogintype=normal&version=" + RequiredVersion;
+            return pass == Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(text))).ToLowerInvariant();
         }
 
         private JsonObject RoomInfo()

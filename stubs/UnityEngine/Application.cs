@@ -63,7 +63,7 @@ namespace UnityEngine
 		public static void OpenURL(string url) { OpenedURLs.Add(url); Debug.Log("OpenURL " + url); }
 		/// <summary>Calls the code made to the page that hosts the game, as "Function(arg, ...)" (nothing is called).</summary>
 		public static readonly List<string> ExternalCalls = new List<string>();
-		public static void ExternalCall(string functionName, params object[] args) { ExternalCalls.Add(functionName + "(" + string.Join(", ", args) + ")"); }
+		public static void ExternalCall(string functionName, params object[] args) { ExternalCalls.Add(functionName + "(" + string.Join(", ", args) + ")"); Debug.Log("ExternalCall " + ExternalCalls[ExternalCalls.Count - 1]); }
 		public static void Quit() { Debug.Log("Application.Quit"); }
 	}
 }

@@ -66,6 +66,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AServerOfAnotherVersionRefusesTheLoginAndOfTheClientsVersionLetsItIn()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = new GameRun())
+			{
+				// The client's version (test_version) goes only inside the password's hash.
+				run.Server.RequiredVersion = "9.9";
+				Assert.False(run.Login(), run.Log);
+				Assert.Contains("OnLoginResponse(VERSION_ERROR)", Application.ExternalCalls);
+				run.Server.RequiredVersion = "test_version";
+				Assert.True(run.Login(), run.Log);
+			}
+		}
+
+		[Fact]
 		public void WrongGameVersionShowsTheVersionMessageAndTheScreenDoesNotLogIn()
 		{
 			if (Fresh.Run()) return;
