@@ -64,13 +64,16 @@ namespace GameServer
             mHandlers["EVENT_ARENA_BATTLE_FINISH"] = ArenaBattleFinish;
             mHandlers["EVENT_GET_ARENA_TEAM"] = GetArenaTeam;
 
-            // The load answer tells whether today's daily reward is still there.
+            // The load answer tells whether today's daily reward is still there, and today's promotions
+            // update (yyyyMMdd, UTC; the client shows the promotions once for each) and the time to the next.
             Handler loadPlayerData = mHandlers["LoadPlayerData"];
             mHandlers["LoadPlayerData"] = (s, request) =>
             {
                 if (s.Player != null)
                 {
                     mPlayerData["LoadPlayerData"]["can_get_daily_reward"] = SocialOf(s.Player).DailyRewardDay == Today() ? 0 : 1;
+                    mPlayerData["LoadPlayerData"]["today_active_ads_update_time"] = long.Parse(DateTime.UtcNow.ToString("yyyyMMdd"));
+                    mPlayerData["LoadPlayerData"]["update_active_ads_countdown"] = ArenaUpdateTime() - UnixNow();
                 }
                 loadPlayerData(s, request);
             };
