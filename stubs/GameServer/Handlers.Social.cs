@@ -162,6 +162,29 @@ namespace GameServer
             return null;
         }
 
+        /// <summary>The made-up player, or another account in their form, whose invite code this is; null when none.</summary>
+        private JsonObject InviteCodeOwner(Player self, string code)
+        {
+            foreach (JsonObject other in Others())
+            {
+                if ((string)other["invite_code"] == code) return other;
+            }
+            foreach (Player player in mPlayers.Values)
+            {
+                JsonObject data = PlayerDataRow(player);
+                JsonObject pet = player.Tables["player_pet"].Find(p => Number(p["id"]) == Number(data["main_pet_id"]));
+                if (player != self && (string)data["invite_code"] == code && pet != null)
+                {
+                    return new JsonObject
+                    {
+                        ["account_id"] = player.AccountId, ["invite_code"] = code, ["nickname"] = (string)data["nickname"], ["player_level"] = Number(data["player_level"]),
+                        ["vip_level"] = Number(PlayerMisc(player)["vip_level"]), ["ultra_skill_level"] = Number(pet["ultra_skill_level"]), ["pet"] = pet.DeepClone(),
+                    };
+                }
+            }
+            return null;
+        }
+
         private static JsonObject PlayerDataRow(Player player)
         {
             return player.Tables["player_data"][0];
@@ -516,25 +539,23 @@ namespace GameServer
         #endregion
 
         #region Invite codes
-        /// <summary>SearchPlayerByInviteCodeRequest{player_inviter_code}: the made-up player with that code; 60010 when none.</summary>
+        /// <summary>SearchPlayerByInviteCodeRequest{player_inviter_code}: the other player with that code; 60010 when none.</summary>
         private void SearchPlayerByInviteCode(Session s, JsonObject request)
         {
             if (!IsLoggedIn(s, "SearchPlayerByInviteCode")) return;
-            string code = (string)request["player_inviter_code"] ?? "";
-            foreach (JsonObject other in Others())
+            JsonObject other = InviteCodeOwner(s.Player, (string)request["player_inviter_code"] ?? "");
+            if (other != null)
             {
-                if ((string)other["invite_code"] == code)
-                {
-                    Reply(s, request, new JsonObject { ["_class"] = "SearchPlayerByInviteCodeResponse", ["result_player_basic_info"] = BasicInfo(s.Player, other), ["error_code"] = 0 });
-                    return;
-                }
+                Reply(s, request, new JsonObject { ["_class"] = "SearchPlayerByInviteCodeResponse", ["result_player_basic_info"] = BasicInfo(s.Player, other), ["error_code"] = 0 });
+                return;
             }
             Reply(s, request, new JsonObject { ["_class"] = "SearchPlayerByInviteCodeResponse", ["error_code"] = 60010 });
         }
 
         /// <summary>
         /// SendInviteCodeRequest{player_invite_code}: a code is entered once (60023 after that), must
-        /// belong to another player (60010), and gives the InviteCodeReward resource.
+        /// belong to another player (60010), and gives the InviteCodeReward resource; an account whose
+        /// code it is counts one more invite.
         /// </summary>
         private void SendInviteCode(Session s, JsonObject request)
         {
@@ -542,16 +563,12 @@ namespace GameServer
             string code = (string)request["player_invite_code"] ?? "";
             JsonObject misc = PlayerMisc(s.Player);
             JsonObject response = new JsonObject { ["_class"] = "SendInviteCodeResponse", ["player_invite_code"] = code, ["type"] = "none", ["count"] = 0 };
-            bool found = false;
-            foreach (JsonObject other in Others())
-            {
-                found |= (string)other["invite_code"] == code;
-            }
+            JsonObject owner = InviteCodeOwner(s.Player, code);
             if (!string.IsNullOrEmpty((string)misc["inputted_invite_code"]))
             {
                 response["error_code"] = 60023;
             }
-            else if (!found)
+            else if (owner == null)
             {
                 response["error_code"] = 60010;
             }
@@ -559,6 +576,10 @@ namespace GameServer
             {
                 JsonObject reward = (JsonObject)Social["InviteCodeReward"];
                 misc["inputted_invite_code"] = code;
+                foreach (Player player in mPlayers.Values)
+                {
+                    if (player.AccountId == Number(owner["account_id"])) SocialOf(player).InviteSuccessCount++;
+                }
                 AddResource(s.Player, (string)reward["type"], Number(reward["count"]));
                 response["error_code"] = 0;
                 response["type"] = (string)reward["type"];

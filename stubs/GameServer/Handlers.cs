@@ -59,6 +59,8 @@ namespace GameServer
                 }
                 player.Tables[table.Key] = rows;
             }
+            // Its own invite code, nine digits as the client's entry boxes take them.
+            player.Tables["player_data"][0]["invite_code"] = (100000000 + player.AccountId).ToString();
             mPlayers[nick] = player;
             Log("GameServer: new account " + player.AccountId + " for " + nick);
             return player;

@@ -165,13 +165,13 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void EmptySearchCodeAndEmptyNameSendNothing()
+		public void OwnSearchCodeAndEmptyNameSendNothing()
 		{
 			if (Fresh.Run()) return;
 			using (GameRun run = Start())
 			{
-				// A new player's own invite code is empty, so an empty code is "your own code".
-				InstanceService<InviteCodeService>.Instance.SearchPlayerByInviteCode("");
+				// The player's own invite code is "your own code", and nothing is sent.
+				InstanceService<InviteCodeService>.Instance.SearchPlayerByInviteCode(Self.CurrentPlayerData.invite_code);
 				Assert.True(run.Until(() => Says(Singleton<TextService>.Instance.GetText(50409)), 60), run.Log);
 				InstanceService<GameMessageBox>.Instance.Hide();
 				// The change-name page's OK with no name typed: the length message, nothing sent.
