@@ -1,6 +1,7 @@
 // Stands in for the game server's social, reward and arena extensions: friends, invite codes, letters, daily reward, ranking, contest, promotions, profile, arena and the pushed resource messages.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -776,7 +777,7 @@ namespace GameServer
             Reply(s, request, new JsonObject { ["_class"] = "GetDailyRewardResponse", ["error_code"] = 0, ["reward_info"] = ResourceReward(Number(day["ref_id"]), Number(day["count"])) });
         }
 
-        /// <summary>The player and the made-up players by arena point, highest first: (account id, nickname, level, point, pet table id).</summary>
+        /// <summary>The player and the made-up players by arena point, highest first: (account id, nickname, level, point, pet table id, wins, losses).</summary>
         private List<JsonObject> ArenaRanking(Player player)
         {
             List<JsonObject> ranking = new List<JsonObject>();
@@ -789,6 +790,8 @@ namespace GameServer
                 ["level"] = Number(self["player_level"]),
                 ["arena_point"] = Number(self["arena_point"]),
                 ["pet_id"] = mainPet == null ? 0 : Number(mainPet["pet_id"]),
+                ["win"] = SocialOf(player).ArenaWin,
+                ["lose"] = SocialOf(player).ArenaLose,
             });
             foreach (JsonObject other in Others())
             {
@@ -799,6 +802,8 @@ namespace GameServer
                     ["level"] = Number(other["player_level"]),
                     ["arena_point"] = Number(other["arena_point"]),
                     ["pet_id"] = Number(other["pet"]["pet_id"]),
+                    ["win"] = Number(other["win"]),
+                    ["lose"] = Number(other["lose"]),
                 });
             }
             ranking.Sort((a, b) => (Number(b["arena_point"])).CompareTo(Number(a["arena_point"])));
@@ -814,33 +819,42 @@ namespace GameServer
             return (int)ArenaRanking(player).Find(r => Number(r["account_id"]) == player.AccountId)["rank"];
         }
 
-        /// <summary>RankingListRequest{type, start, end, get_self_rank}: RankingListResponse with the arena ranking's slice.</summary>
+        /// <summary>
+        /// RankingListRequest{type, start, end, get_self_rank}: RankingListResponse with the slice of
+        /// the ranking by the type's value as the row shows it: battles (ByTotal), wins, losses or
+        /// win percentage (ByWPCT), highest first, ties in arena order.
+        /// </summary>
         private void RankingList(Session s, JsonObject request)
         {
             if (!IsLoggedIn(s, "RankingList")) return;
-            SocialState state = SocialOf(s.Player);
+            int type = Number(request["type"]);
             int start = Number(request["start"]);
             int end = Number(request["end"]);
-            JsonArray players = new JsonArray();
-            foreach (JsonObject r in ArenaRanking(s.Player))
+            Func<JsonObject, int> value = r =>
             {
-                int index = Number(r["rank"]) - 1;
-                if (index >= start && index <= end)
+                int win = Number(r["win"]), lose = Number(r["lose"]);
+                return type == 0 ? win + lose : type == 1 ? win : type == 2 ? lose : win + lose == 0 ? 0 : 100 * win / (win + lose);
+            };
+            List<JsonObject> ranking = ArenaRanking(s.Player).OrderByDescending(value).ToList();
+            int selfRank = ranking.FindIndex(r => Number(r["account_id"]) == s.Player.AccountId) + 1;
+            Log("GameServer: ranking type " + type + ": " + string.Join(", ", ranking.Select(r => (string)r["nickname"] + " " + Number(r["win"]) + "-" + Number(r["lose"]))));
+            JsonArray players = new JsonArray();
+            for (int index = start; index <= end && index < ranking.Count; index++)
+            {
+                JsonObject r = ranking[index];
+                bool self = Number(r["account_id"]) == s.Player.AccountId;
+                players.Add(new JsonObject
                 {
-                    bool self = Number(r["account_id"]) == s.Player.AccountId;
-                    players.Add(new JsonObject
-                    {
-                        ["rank"] = Number(r["rank"]),
-                        ["account_id"] = Number(r["account_id"]),
-                        ["game_id"] = (string)r["nickname"],
-                        ["win"] = self ? state.ArenaWin : 0,
-                        ["lose"] = self ? state.ArenaLose : 0,
-                        ["pet_count"] = self ? s.Player.Tables["player_pet"].Count : 1,
-                        ["last_win"] = Now(),
-                        ["pet_id"] = Number(r["pet_id"]),
-                        ["level"] = Number(r["level"]),
-                    });
-                }
+                    ["rank"] = index + 1,
+                    ["account_id"] = Number(r["account_id"]),
+                    ["game_id"] = (string)r["nickname"],
+                    ["win"] = Number(r["win"]),
+                    ["lose"] = Number(r["lose"]),
+                    ["pet_count"] = self ? s.Player.Tables["player_pet"].Count : 1,
+                    ["last_win"] = Now(),
+                    ["pet_id"] = Number(r["pet_id"]),
+                    ["level"] = Number(r["level"]),
+                });
             }
             Reply(s, request, new JsonObject
             {
@@ -848,7 +862,7 @@ namespace GameServer
                 ["type"] = Number(request["type"]),
                 ["start"] = start,
                 ["end"] = end,
-                ["self_rank"] = Flag(request["get_self_rank"]) ? SelfRank(s.Player) : 0,
+                ["self_rank"] = Flag(request["get_self_rank"]) ? selfRank : 0,
                 ["players"] = players,
             });
         }

@@ -257,6 +257,11 @@ namespace Game.Tests
 				Assert.True(run.Until(() => done, 300), run.Log);
 				Assert.Equal(3, ranking.GetSelfRank((RankingType)0));
 				Assert.Equal("Rival", ranking.Ranking[0, 0].game_id);
+				// The losses tab is in order of losses: Scout (5-15) before Rival (30-10).
+				done = false;
+				ranking.AskRankingList(RankingType.ByLose, 0, 9, true);
+				Assert.True(run.Until(() => done, 300), run.Log);
+				Assert.Equal("Scout", ranking.Ranking[(int)RankingType.ByLose, 0].game_id);
 			}
 		}
 
