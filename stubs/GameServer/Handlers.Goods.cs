@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -569,9 +570,9 @@ namespace GameServer
 
         /// <summary>
         /// UseItemRequest{pet_use_items[{player_pet_id, player_item_infos[{player_item_id, index,
-        /// use_count}], group_count[], is_upgrade_star}]}: each group's items are spent (an exp
-        /// book's exp goes to the pet, an equip is worn in its slot); a group with a missing item
-        /// fails with ItemIsNotExist. Answered with the infos grouped back.
+        /// use_count}], group_count[], is_upgrade_star}]}: each group's items are spent and work on
+        /// the pet (ApplyItem); a group with a missing item fails with ItemIsNotExist. A star
+        /// upgrade raises the star and empties the food slots. Answered with the infos grouped back.
         /// </summary>
         private void UseItem(Session s, JsonObject request)
         {
@@ -595,7 +596,7 @@ namespace GameServer
                     int size = Int(groupNode);
                     JsonArray group = new JsonArray();
                     int error = pet == null ? PlayerPetDoesNotExist : 0;
-                    List<KeyValuePair<JsonObject, int>> spent = new List<KeyValuePair<JsonObject, int>>();
+                    List<KeyValuePair<JsonObject, JsonObject>> spent = new List<KeyValuePair<JsonObject, JsonObject>>();
                     for (int i = next; i < next + size && i < infos.Count; i++)
                     {
                         JsonObject info = (JsonObject)infos[i];
@@ -613,19 +614,29 @@ namespace GameServer
                         }
                         else
                         {
-                            spent.Add(new KeyValuePair<JsonObject, int>(item, useCount));
+                            spent.Add(new KeyValuePair<JsonObject, JsonObject>(item, info));
                         }
                     }
                     next += size;
                     if (error == 0)
                     {
-                        foreach (KeyValuePair<JsonObject, int> item in spent)
+                        foreach (KeyValuePair<JsonObject, JsonObject> item in spent)
                         {
-                            ApplyItem(pet, item.Key, item.Value);
+                            ApplyItem(pet, item.Key, Math.Max(1, Int(item.Value["use_count"])), Int(item.Value["index"]));
                         }
                     }
                     errors.Add(error);
                     grouped.Add(group);
+                }
+                if (pet != null && MessageCodec.ToText(use["is_upgrade_star"]) == "True" && !errors.Any(e => Int(e) != 0))
+                {
+                    pet["star_level"] = Int(pet["star_level"]) + 1;
+                    pet["train_item_ids"] = "";
+                }
+                if (pet != null)
+                {
+                    Log("GameServer: pet " + petId + " now level " + Int(pet["level"]) + ", star " + Int(pet["star_level"]) + ", foods " + MessageCodec.ToText(pet["train_item_ids"])
+                        + ", attitude " + Int(pet["attitude_id"]) + ", personality " + Int(pet["personality_id"]));
                 }
                 results.Add(new JsonObject
                 {
@@ -640,8 +651,20 @@ namespace GameServer
             Reply(s, request, new JsonObject { ["_class"] = "UseItemResponse", ["pet_use_item_results"] = results });
         }
 
-        /// <summary>count of an item used on a pet: train items are spent (exp books add their exp), equips are worn.</summary>
-        private void ApplyItem(JsonObject pet, JsonObject item, int count)
+        // The food affects that the client adds to the pet's row (PetData.RealTrainItem).
+        private static readonly Dictionary<string, string> FoodBonuses = new Dictionary<string, string>
+        {
+            { "max_hp", "hp_bonus" }, { "atk", "atk_bonus" }, { "def", "def_bonus" }, { "matk", "matk_bonus" }, { "speed", "spd_bonus" },
+            { "anger", "anger" }, { "cure", "cure" }, { "critical_strike_chance", "critical_strike_chance" }, { "atk_hit", "atk_hit" },
+        };
+
+        /// <summary>
+        /// count of an item used on a pet, as the client's item machines take it: equips are worn;
+        /// train items are spent, an exp book adds its exp, a food fills slot index and adds its
+        /// bonuses, an attitude book raises the attitude below its end (IsMaxAttitude), a
+        /// personality book sets personality index.
+        /// </summary>
+        private void ApplyItem(JsonObject pet, JsonObject item, int count, int index)
         {
             string type = (string)item["item_type"];
             if (type == "equip")
@@ -659,7 +682,38 @@ namespace GameServer
             }
             item["count"] = Int(item["count"]) - count;
             JsonObject train = type == "train" ? StaticRow("item_train", "id", Int(item["item_id"])) : null;
-            if (train != null && (string)train["affect_type1"] == "exp")
+            string trainType = train == null ? "" : (string)train["type"];
+            if (trainType == "food")
+            {
+                List<string> slots = new List<string>(((string)pet["train_item_ids"] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries));
+                while (slots.Count <= index) slots.Add("0");
+                slots[index] = MessageCodec.ToText(item["item_id"]);
+                pet["train_item_ids"] = string.Join(",", slots);
+                for (int i = 1; i <= 3; i++)
+                {
+                    string column;
+                    if (train["affect_type" + i] != null && FoodBonuses.TryGetValue((string)train["affect_type" + i], out column))
+                    {
+                        pet[column] = Int(pet[column]) + Int(train["affect_value" + i]);
+                    }
+                }
+            }
+            else if (trainType == "attitude_book")
+            {
+                JsonObject species = StaticRow("pet", "id", Int(pet["pet_id"]));
+                JsonObject grade = species == null ? null : StaticRow("attitude_grade", "id", " EDCBAS".IndexOf((string)species["_grade"]));
+                int attitude = Int(pet["attitude_id"]);
+                if ((grade == null || Int(grade["end_attitude_id"]) <= 0 || attitude < Int(grade["end_attitude_id"])) && StaticRow("attitude", "id", attitude + 1) != null)
+                {
+                    pet["attitude_id"] = attitude + 1;
+                    pet["attitude_exp"] = 0;
+                }
+            }
+            else if (trainType == "personality_book" && StaticRow("personality", "id", index) != null)
+            {
+                pet["personality_id"] = index;
+            }
+            else if (trainType == "exp_book")
             {
                 int level = Int(pet["level"]);
                 int exp = Int(pet["exp"]) + Int(train["affect_value1"]) * count;

@@ -363,6 +363,32 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AFoodAnAttitudeBookAndAPersonalityBookOnAPetStayAfterTheNextLogin()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = Menu())
+			{
+				PlayerItemService items = InstanceService<PlayerItemService>.Instance;
+				// The level 10 pet eats food 1 in its first slot (saved on the server), then takes an attitude book and personality 2.
+				PetData pet = null;
+				foreach (PetData p in InstanceService<PlayerPetService>.Instance.PetDataList.Values) if (p.Level == 10) pet = p;
+				pet.TrainItem(Item(ItemType.train, 1), 0);
+				Assert.True(pet.SaveTrain());
+				Assert.True(run.Until(() => pet.PlayerPetRow.TrainItemIds[0] == 1, 300), run.Log);
+				items.UsePlayerItemFromServer(pet, Item(ItemType.train, 3));
+				Assert.True(run.Until(() => pet.AttitudeID == 2, 300), run.Log);
+				items.UsePlayerItemFromServer(pet, Item(ItemType.train, 4), 2);
+				Assert.True(run.Until(() => pet.PersonalityID == 2, 300), run.Log);
+
+				InstanceService<LoginService>.Instance.LogoutGame();
+				Assert.True(run.Until(() => Application.loadedLevelName == "Login", 300), run.Log);
+				Assert.True(run.LoginToMenu(), run.Log);
+				player_pet.row row = InstanceService<PlayerPetService>.Instance.GetPetData(pet.PlayerPetID).PlayerPetRow;
+				Assert.Equal(new[] { 1, 2, 2 }, new[] { row.TrainItemIds[0], row.attitude_id, row.personality_id });
+			}
+		}
+
+		[Fact]
 		public void TeamIsSavedAndABadTeamIsRefused()
 		{
 			if (Fresh.Run()) return;
