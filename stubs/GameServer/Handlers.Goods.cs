@@ -52,7 +52,7 @@ namespace GameServer
         #region Goods data
         /// <summary>
         /// The client's static table NAME (Resources/Text/NAME.txt, copied beside the server as
-        /// GameServerData/static/NAME.txt): its rows with plain column names.
+        /// GameServerData/static/NAME.txt, whatever --data names): its rows with plain column names.
         /// </summary>
         private List<JsonObject> Static(string name)
         {
@@ -61,7 +61,7 @@ namespace GameServer
             {
                 return rows;
             }
-            rows = ReadTableFile(Path.Combine(mDataDir, "static", name + ".txt"));
+            rows = ReadTableFile(Path.Combine(Path.GetDirectoryName(typeof(Server).Assembly.Location), "GameServerData", "static", name + ".txt"));
             mStaticTables[name] = rows;
             return rows;
         }
