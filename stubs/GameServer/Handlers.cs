@@ -1,5 +1,4 @@
 // Stands in for the game server's extension handlers: one method per command name the client sends.
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json.Nodes;
