@@ -1,6 +1,7 @@
 // Stands in for the game server's social, reward and arena extensions: friends, invite codes, letters, daily reward, ranking, contest, promotions, profile, arena and the pushed resource messages.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -64,13 +65,16 @@ namespace GameServer
             mHandlers["EVENT_ARENA_BATTLE_FINISH"] = ArenaBattleFinish;
             mHandlers["EVENT_GET_ARENA_TEAM"] = GetArenaTeam;
 
-            // The load answer tells whether today's daily reward is still there.
+            // The load answer tells whether today's daily reward is still there, and today's promotions
+            // update (yyyyMMdd, UTC; the client shows the promotions once for each) and the time to the next.
             Handler loadPlayerData = mHandlers["LoadPlayerData"];
             mHandlers["LoadPlayerData"] = (s, request) =>
             {
                 if (s.Player != null)
                 {
                     mPlayerData["LoadPlayerData"]["can_get_daily_reward"] = SocialOf(s.Player).DailyRewardDay == Today() ? 0 : 1;
+                    mPlayerData["LoadPlayerData"]["today_active_ads_update_time"] = long.Parse(DateTime.UtcNow.ToString("yyyyMMdd"));
+                    mPlayerData["LoadPlayerData"]["update_active_ads_countdown"] = ArenaUpdateTime() - UnixNow();
                 }
                 loadPlayerData(s, request);
             };
@@ -154,6 +158,29 @@ namespace GameServer
                 if (Number(other["account_id"]) == accountId)
                 {
                     return other;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>The made-up player, or another account in their form, whose invite code this is; null when none.</summary>
+        private JsonObject InviteCodeOwner(Player self, string code)
+        {
+            foreach (JsonObject other in Others())
+            {
+                if ((string)other["invite_code"] == code) return other;
+            }
+            foreach (Player player in mPlayers.Values)
+            {
+                JsonObject data = PlayerDataRow(player);
+                JsonObject pet = player.Tables["player_pet"].Find(p => Number(p["id"]) == Number(data["main_pet_id"]));
+                if (player != self && (string)data["invite_code"] == code && pet != null)
+                {
+                    return new JsonObject
+                    {
+                        ["account_id"] = player.AccountId, ["invite_code"] = code, ["nickname"] = (string)data["nickname"], ["player_level"] = Number(data["player_level"]),
+                        ["vip_level"] = Number(PlayerMisc(player)["vip_level"]), ["ultra_skill_level"] = Number(pet["ultra_skill_level"]), ["pet"] = pet.DeepClone(),
+                    };
                 }
             }
             return null;
@@ -513,25 +540,23 @@ namespace GameServer
         #endregion
 
         #region Invite codes
-        /// <summary>SearchPlayerByInviteCodeRequest{player_inviter_code}: the made-up player with that code; 60010 when none.</summary>
+        /// <summary>SearchPlayerByInviteCodeRequest{player_inviter_code}: the other player with that code; 60010 when none.</summary>
         private void SearchPlayerByInviteCode(Session s, JsonObject request)
         {
             if (!IsLoggedIn(s, "SearchPlayerByInviteCode")) return;
-            string code = (string)request["player_inviter_code"] ?? "";
-            foreach (JsonObject other in Others())
+            JsonObject other = InviteCodeOwner(s.Player, (string)request["player_inviter_code"] ?? "");
+            if (other != null)
             {
-                if ((string)other["invite_code"] == code)
-                {
-                    Reply(s, request, new JsonObject { ["_class"] = "SearchPlayerByInviteCodeResponse", ["result_player_basic_info"] = BasicInfo(s.Player, other), ["error_code"] = 0 });
-                    return;
-                }
+                Reply(s, request, new JsonObject { ["_class"] = "SearchPlayerByInviteCodeResponse", ["result_player_basic_info"] = BasicInfo(s.Player, other), ["error_code"] = 0 });
+                return;
             }
             Reply(s, request, new JsonObject { ["_class"] = "SearchPlayerByInviteCodeResponse", ["error_code"] = 60010 });
         }
 
         /// <summary>
         /// SendInviteCodeRequest{player_invite_code}: a code is entered once (60023 after that), must
-        /// belong to another player (60010), and gives the InviteCodeReward resource.
+        /// belong to another player (60010), and gives the InviteCodeReward resource; an account whose
+        /// code it is counts one more invite.
         /// </summary>
         private void SendInviteCode(Session s, JsonObject request)
         {
@@ -539,16 +564,12 @@ namespace GameServer
             string code = (string)request["player_invite_code"] ?? "";
             JsonObject misc = PlayerMisc(s.Player);
             JsonObject response = new JsonObject { ["_class"] = "SendInviteCodeResponse", ["player_invite_code"] = code, ["type"] = "none", ["count"] = 0 };
-            bool found = false;
-            foreach (JsonObject other in Others())
-            {
-                found |= (string)other["invite_code"] == code;
-            }
+            JsonObject owner = InviteCodeOwner(s.Player, code);
             if (!string.IsNullOrEmpty((string)misc["inputted_invite_code"]))
             {
                 response["error_code"] = 60023;
             }
-            else if (!found)
+            else if (owner == null)
             {
                 response["error_code"] = 60010;
             }
@@ -556,6 +577,10 @@ namespace GameServer
             {
                 JsonObject reward = (JsonObject)Social["InviteCodeReward"];
                 misc["inputted_invite_code"] = code;
+                foreach (Player player in mPlayers.Values)
+                {
+                    if (player.AccountId == Number(owner["account_id"])) SocialOf(player).InviteSuccessCount++;
+                }
                 AddResource(s.Player, (string)reward["type"], Number(reward["count"]));
                 response["error_code"] = 0;
                 response["type"] = (string)reward["type"];
@@ -752,7 +777,7 @@ namespace GameServer
             Reply(s, request, new JsonObject { ["_class"] = "GetDailyRewardResponse", ["error_code"] = 0, ["reward_info"] = ResourceReward(Number(day["ref_id"]), Number(day["count"])) });
         }
 
-        /// <summary>The player and the made-up players by arena point, highest first: (account id, nickname, level, point, pet table id).</summary>
+        /// <summary>The player and the made-up players by arena point, highest first: (account id, nickname, level, point, pet table id, wins, losses).</summary>
         private List<JsonObject> ArenaRanking(Player player)
         {
             List<JsonObject> ranking = new List<JsonObject>();
@@ -765,6 +790,8 @@ namespace GameServer
                 ["level"] = Number(self["player_level"]),
                 ["arena_point"] = Number(self["arena_point"]),
                 ["pet_id"] = mainPet == null ? 0 : Number(mainPet["pet_id"]),
+                ["win"] = SocialOf(player).ArenaWin,
+                ["lose"] = SocialOf(player).ArenaLose,
             });
             foreach (JsonObject other in Others())
             {
@@ -775,6 +802,8 @@ namespace GameServer
                     ["level"] = Number(other["player_level"]),
                     ["arena_point"] = Number(other["arena_point"]),
                     ["pet_id"] = Number(other["pet"]["pet_id"]),
+                    ["win"] = Number(other["win"]),
+                    ["lose"] = Number(other["lose"]),
                 });
             }
             ranking.Sort((a, b) => (Number(b["arena_point"])).CompareTo(Number(a["arena_point"])));
@@ -790,33 +819,42 @@ namespace GameServer
             return (int)ArenaRanking(player).Find(r => Number(r["account_id"]) == player.AccountId)["rank"];
         }
 
-        /// <summary>RankingListRequest{type, start, end, get_self_rank}: RankingListResponse with the arena ranking's slice.</summary>
+        /// <summary>
+        /// RankingListRequest{type, start, end, get_self_rank}: RankingListResponse with the slice of
+        /// the ranking by the type's value as the row shows it: battles (ByTotal), wins, losses or
+        /// win percentage (ByWPCT), highest first, ties in arena order.
+        /// </summary>
         private void RankingList(Session s, JsonObject request)
         {
             if (!IsLoggedIn(s, "RankingList")) return;
-            SocialState state = SocialOf(s.Player);
+            int type = Number(request["type"]);
             int start = Number(request["start"]);
             int end = Number(request["end"]);
-            JsonArray players = new JsonArray();
-            foreach (JsonObject r in ArenaRanking(s.Player))
+            Func<JsonObject, int> value = r =>
             {
-                int index = Number(r["rank"]) - 1;
-                if (index >= start && index <= end)
+                int win = Number(r["win"]), lose = Number(r["lose"]);
+                return type == 0 ? win + lose : type == 1 ? win : type == 2 ? lose : win + lose == 0 ? 0 : 100 * win / (win + lose);
+            };
+            List<JsonObject> ranking = ArenaRanking(s.Player).OrderByDescending(value).ToList();
+            int selfRank = ranking.FindIndex(r => Number(r["account_id"]) == s.Player.AccountId) + 1;
+            Log("GameServer: ranking type " + type + ": " + string.Join(", ", ranking.Select(r => (string)r["nickname"] + " " + Number(r["win"]) + "-" + Number(r["lose"]))));
+            JsonArray players = new JsonArray();
+            for (int index = start; index <= end && index < ranking.Count; index++)
+            {
+                JsonObject r = ranking[index];
+                bool self = Number(r["account_id"]) == s.Player.AccountId;
+                players.Add(new JsonObject
                 {
-                    bool self = Number(r["account_id"]) == s.Player.AccountId;
-                    players.Add(new JsonObject
-                    {
-                        ["rank"] = Number(r["rank"]),
-                        ["account_id"] = Number(r["account_id"]),
-                        ["game_id"] = (string)r["nickname"],
-                        ["win"] = self ? state.ArenaWin : 0,
-                        ["lose"] = self ? state.ArenaLose : 0,
-                        ["pet_count"] = self ? s.Player.Tables["player_pet"].Count : 1,
-                        ["last_win"] = Now(),
-                        ["pet_id"] = Number(r["pet_id"]),
-                        ["level"] = Number(r["level"]),
-                    });
-                }
+                    ["rank"] = index + 1,
+                    ["account_id"] = Number(r["account_id"]),
+                    ["game_id"] = (string)r["nickname"],
+                    ["win"] = Number(r["win"]),
+                    ["lose"] = Number(r["lose"]),
+                    ["pet_count"] = self ? s.Player.Tables["player_pet"].Count : 1,
+                    ["last_win"] = Now(),
+                    ["pet_id"] = Number(r["pet_id"]),
+                    ["level"] = Number(r["level"]),
+                });
             }
             Reply(s, request, new JsonObject
             {
@@ -824,7 +862,7 @@ namespace GameServer
                 ["type"] = Number(request["type"]),
                 ["start"] = start,
                 ["end"] = end,
-                ["self_rank"] = Flag(request["get_self_rank"]) ? SelfRank(s.Player) : 0,
+                ["self_rank"] = Flag(request["get_self_rank"]) ? selfRank : 0,
                 ["players"] = players,
             });
         }
