@@ -279,9 +279,13 @@ public static class CyterixConvert
     #endregion
 
     #region Reflection
+    /// <summary>
+    /// A type whose value a message carries as its text (CyterixMessageObject): .NET's primitives, enums,
+    /// strings, decimals, dates, and the framework's Integer (a private int and its ToString).
+    /// </summary>
     public static bool IsPrimitive(Type type)
     {
-        return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime);
+        return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime) || type == typeof(Integer);
     }
 
     /// <summary>
