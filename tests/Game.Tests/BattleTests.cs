@@ -38,6 +38,18 @@ namespace Game.Tests
 			return SkillService.Instance.GetBuff(id);
 		}
 
+		/// <summary>The reward pages' Close buttons, each once it shows and takes clicks: the second page closes to the Menu.</summary>
+		static void CloseRewardPages(GameRun run)
+		{
+			foreach (string page in new[] { "BattleEndRewardFirstUI_Panel", "BattleEndRewardSecondUI_Panel" })
+			{
+				Button close = null;
+				Assert.True(run.Until(() => Shown(page) && (close = (Button)GuiService.Instance.GetWidget(page).GetChild("Close_Button")).IsVisible && close.IsEnableMouseEvent && close.OnMouseClick != null, 1500), run.Log);
+				close.OnMouseClick(close);
+			}
+			Assert.True(run.Until(() => Application.loadedLevelName == "Menu" && GameMessageBox.Instance != null, 600), run.Log);
+		}
+
 		[Fact]
 		public void AMissionsBattleRunsItsPeriodsToTheEndThenMissionEndShowsTheRewardPages()
 		{
@@ -240,33 +252,70 @@ namespace Game.Tests
 				Assert.True(run.Until(() => StageService.Instance.MissionEndData.lucky_soul_type != null, 3000), run.Log);
 				Assert.Equal(new[] { 1 }, StageService.Instance.MissionEndData.lucky_soul_type);
 				Assert.Equal(new[] { 10 }, StageService.Instance.MissionEndData.lucky_soul_value);
+				// The second reward page flies the soul's coins in, then closes to the Menu.
+				CloseRewardPages(run);
 			}
 		}
 
+		/// <summary>The world map's adventure, the fantasy world, the elite button and its mission 1001's page, as a player opens them.</summary>
+		static void ToEliteMission(GameRun run)
+		{
+			MenuMainUIComp menu = null;
+			Assert.True(run.Until(() => (menu = MenuMainUIComp.Instance) != null && GameMessageBox.Instance != null, 300), run.Log);
+			run.Until(() => false, 10);
+			if (menu.CurrentPage != MenuMainUIComp.PageType.WorldMapUIVisible) menu.ChangePage(MenuMainUIComp.PageType.WorldMapUIVisible, true);
+			foreach (string button in new[] { "WorldMapUI_Panel/StartAdventure_Button", "AreaSelectUI_Panel/Area_Panel/FantasyWorldGateway_Button", "PlaceSelectUI_Panel/EliteTrial_Button" })
+			{
+				run.Until(() => false, 10);
+				GameRun.Press(button);
+			}
+			Assert.True(run.Until(() => menu.CurrentSubPage == MenuMainUIComp.SubPageType.EliteMissionSelectUIVisible, 200), run.Log);
+			run.Until(() => false, 10);
+			((ListBox)GuiService.Instance.GetWidget("EliteMissionSelectUI_Panel").GetChild("EliteMissions_Panel/EliteMission_Listbox")).GetComponentsInChildren<ListItem>()[0].ItemExecute(1001);
+			Assert.True(run.Until(() => menu.CurrentSubPage == MenuMainUIComp.SubPageType.MissionContentUIVisible, 200), run.Log);
+			run.Until(() => false, 10);
+		}
+
+		/// <summary>
+		/// Elite mission 1001, its one wave a boss, won with no pet lost is worth three stars, which opens
+		/// its raid on its page: the raid spends the account's one raid ticket and the mission's action points
+		/// and pays the mission's rewards (its group: 200 coins), which the reward page shows; with no ticket
+		/// left the page refuses the next raid itself (50453).
+		/// </summary>
 		[Fact]
-		public void ARaidClearsTheMissionThreeTimesAndPaysItsRewards()
+		public void AnEliteMissionWonWithThreeStarsIsRaidedFromItsPageForATicketAndActionPoints()
 		{
 			if (Fresh.Run()) return;
 			using (GameRun run = new GameRun())
 			{
-				Assert.True(run.LoginToMenu() && run.Until(() => GameMessageBox.Instance != null && MenuMainUIComp.Instance != null, 300), run.Log);
+				Assert.True(run.LoginToMenu(), run.Log);
+				ToEliteMission(run);
+				BaseUI raids = GuiService.Instance.GetWidget("MissionContentUI_Panel").GetChild("Frame_Panel/RaidsLeftUpBg");
+				Assert.False(raids.IsVisible);
+				StageService.Instance.SendStartMissionRequest(1, 1001);
+				Assert.True(run.Until(() => !BattleService.IsNull() && BattleService.Instance.IsBossPeriod && BattleService.Instance.CurrentPeriodType == BattlePeriodType.Battle, 1500), run.Log);
+				Assert.True(run.Until(() => run.Server.BattleLog.Contains("MissionEnd") && !StageService.Instance.IsWaitMissionEndResponse, 3000), run.Log);
+				Assert.Equal(3, StageService.Instance.MissionEndData.evaluation);
+				CloseRewardPages(run);
+				ToEliteMission(run);
+				raids = GuiService.Instance.GetWidget("MissionContentUI_Panel").GetChild("Frame_Panel/RaidsLeftUpBg");
+				Assert.True(raids.IsVisible);
 				long coins = System.Convert.ToInt64(PlayerDataService.Instance.GetSelfResource(ResourceType.coin));
-				StageService.Instance.CurrentPlayerMission = new player_mission.row { mission_id = 10101 };
-				bool completed = false;
-				StageService.Instance.OnPlayerMissionsComplete += (row, ui, raids) => completed = raids;
-				// What the raid page's button sends.
-				StageService.Instance.SendRaidsRequest(3);
-				// The result comes back as a MissionEndResponse marked as a raid.
-				Assert.True(run.Until(() => completed, 600), run.Log);
-				Assert.Contains("Raids", run.Server.BattleLog);
-				Assert.Equal(3, StageService.Instance.MissionEndData.rewardinfo.Length);
-				Assert.Equal(coins + 300, System.Convert.ToInt64(PlayerDataService.Instance.GetSelfResource(ResourceType.coin)));
-				Assert.Equal("Menu", Application.loadedLevelName);
-				// The menu switches to the reward page, which shows the raid's rewards.
-				Assert.Equal(MenuMainUIComp.PageType.BattleEndRewardSecondUIVisible, MenuMainUIComp.Instance.CurrentPage);
-				Assert.True(run.Until(() => GuiService.Instance.GetWidget("BattleEndRewardSecondUI_Panel") != null && GuiService.Instance.GetWidget("BattleEndRewardSecondUI_Panel").IsVisible, 300), run.Log);
+				long ap = System.Convert.ToInt64(PlayerDataService.Instance.GetSelfResource(ResourceType.action_point));
+				GameRun.Press("MissionContentUI_Panel/Frame_Panel/RaidsLeftUpBg/Raids_Button");
+				Assert.True(run.Until(() => Shown("BattleEndRewardSecondUI_Panel"), 600), run.Log);
 				EditText coin = (EditText)GuiService.Instance.GetWidget("BattleEndRewardSecondUI_Panel").GetChild("Content_Panel/Coin_Image/Coin_EditText");
-				Assert.True(run.Until(() => coin.Text == "+300", 600), coin.Text);
+				Assert.True(run.Until(() => coin.Text == "+200", 600), coin.Text);
+				Assert.Equal(coins + 200, System.Convert.ToInt64(PlayerDataService.Instance.GetSelfResource(ResourceType.coin)));
+				Assert.Equal(ap - 5, System.Convert.ToInt64(PlayerDataService.Instance.GetSelfResource(ResourceType.action_point)));
+				Assert.Equal(0L, System.Convert.ToInt64(PlayerDataService.Instance.GetSelfResource(ResourceType.raids_ticket)));
+				Button close = null;
+				Assert.True(run.Until(() => (close = (Button)GuiService.Instance.GetWidget("BattleEndRewardSecondUI_Panel").GetChild("Close_Button")).IsVisible && close.IsEnableMouseEvent, 600), run.Log);
+				close.OnMouseClick(close);
+				Assert.False(StageService.Instance.IsRaids);
+				GameRun.Press("MissionContentUI_Panel/Frame_Panel/RaidsLeftUpBg/Raids_Button");
+				Assert.Equal(NameConvention.GetMessageStr(50453), ((EditText)GuiService.Instance.GetWidget("GameMessageBox/GameMessageBoxSkin").GetChild("Message_Text")).Text);
+				Assert.Single(run.Server.BattleLog.FindAll(c => c == "Raids"));
 			}
 		}
 
@@ -277,9 +326,11 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// Mission 10401's one event is a chase: the TracePet scene asks StartTrace, its rule panel's OK starts
-		/// the game, skip and OK end it, the tame page opens on the server's pet, its tame button asks TamePet and
-		/// the result shows; the mission then ends with its reward pages.
+		/// Mission 10401's one event is a chase: the TracePet scene asks StartTrace, whose pet is the one the
+		/// chase event names (battle group 1: 2001) at the probability of the mission's m_chase reward row (80),
+		/// its rule panel's OK starts the game, skip and OK end it, the tame page opens on that pet, its tame
+		/// button asks TamePet and the result shows; the mission then ends with its reward pages, whose rewards
+		/// bring the tamed pet into the pet list.
 		/// </summary>
 		[Fact]
 		public void AChaseMissionsTraceAndTameReachTheServerAndShowTheirResults()
@@ -297,12 +348,27 @@ namespace Game.Tests
 				GameRun.Press("TracePetUI/Skip_Button");
 				GameRun.Press("GameMessageBox/GameMessageBoxSkin/Ok_Button");
 				Assert.True(run.Until(() => Shown("TamePetUI_Panel"), 600), run.Log);
-				Assert.Equal("100 %", ((EditText)GuiService.Instance.GetWidget("TamePetUI_Panel").GetChild("UseItemBG_Image/Tame_Button/TameProbability_EditText")).Text);
+				Assert.Equal("80 %", ((EditText)GuiService.Instance.GetWidget("TamePetUI_Panel").GetChild("UseItemBG_Image/Tame_Button/TameProbability_EditText")).Text);
+				int pets = PlayerPetService.Instance.PetDataList.Count;
 				GameRun.Press("TamePetUI_Panel/UseItemBG_Image/Tame_Button");
 				Assert.True(run.Until(() => Shown("TamePetResult"), 600), run.Log);
 				Assert.Equal(new[] { "StartTrace", "TamePet" }, run.Server.BattleLog.FindAll(c => c == "StartTrace" || c == "TamePet"));
 				Assert.True(run.Until(() => run.Server.BattleLog.Contains("MissionEnd") && Shown("BattleEndRewardFirstUI_Panel"), 900), run.Log);
+				// The server's seeded roll (first of the run) is under 80: the pet is tamed and comes with the rewards.
+				Assert.True(run.Logged("tame of pet 2001 at 80 %: True"), run.Log);
+				Assert.Equal(pets + 1, PlayerPetService.Instance.PetDataList.Count);
+				Assert.Contains(PlayerPetService.Instance.PetDataList.Values, p => p.PetId == 2001);
 			}
+		}
+
+		/// <summary>The tutorial's chosen starter (an Integer) goes in the victory report as its number, which the server reads.</summary>
+		[Fact]
+		public void TheTutorialsStarterChoiceIsWrittenAsItsNumber()
+		{
+			if (Fresh.Run()) return;
+			System.Collections.Hashtable message = new BattleVictoryReportRequest { teach_select_index = 2 }.ToHashTable();
+			object index = message[CyterixMessageObject.TransformMessageValue("teach_select_index", CyterixMessageObject.TransformType.Encrypt)];
+			Assert.Equal("2", CyterixMessageObject.TransformMessageValue((string)index, CyterixMessageObject.TransformType.Decrypt));
 		}
 	}
 }
