@@ -414,6 +414,31 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>The team page's Detail opens the chosen pet's detail page (DetailInformationUI) with its data; its Close returns to the team page.</summary>
+		[Fact]
+		public void TeamPageDetailShowsThePetAndClosesBack()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = Menu())
+			{
+				PetData main = MainPet();
+				GameRun.Press("MainFunctionUI_Panel/SetParty_Button");
+				Assert.True(run.Until(() => Shown("TeamSelector_Panel"), 120), run.Log);
+				run.Until(() => false, 10);
+				Click(InstanceService<GuiService>.Instance.GetWidget("TeamSelector_Panel"), "Information_Panel/DetailInfo_Btn");
+				Assert.True(run.Until(() => Shown("DetailInformation2_Panel"), 30), run.Log);
+				BaseUI detail = InstanceService<GuiService>.Instance.GetWidget("DetailInformation2_Panel");
+				Assert.False(Shown("TeamSelector_Panel"));
+				Assert.Equal(Singleton<TextService>.Instance.GetText(main.PetRow.text), ((EditText)detail.GetChild("Information_Panel/MonsterHead_Panel/PetNameBoard/PetName_Text")).Text);
+				Assert.Equal(main.PlayerPetRow.level.ToString(), ((EditText)detail.GetChild("Information_Panel/Data_Panel/DataContent_Panel/Exp_ProgressBar/LV_Value_EditText")).Text);
+				// Its five skills: attack, magic, buff, ultra and coop.
+				Assert.Equal(5, ((ListBox)detail.GetChild("PetInfo_ListBox")).ItemCount);
+
+				Click(detail, "BottomBg_Image/Close_Button");
+				Assert.True(run.Until(() => Shown("TeamSelector_Panel") && !Shown("DetailInformation2_Panel"), 30), run.Log);
+			}
+		}
+
 		[Fact]
 		public void VipBuysActionPointsAndBoxSpace()
 		{
