@@ -1250,9 +1250,7 @@ namespace GameServer
                 return;
             }
             string missionId = MessageCodec.ToText(request["mission_id"]);
-            List<JsonObject> missions;
-            s.Player.Tables.TryGetValue("player_mission", out missions);
-            JsonObject mission = missions == null ? null : FindRow(missions, "mission_id", missionId);
+            JsonObject mission = FindRow(PlayerMissions(s.Player), "mission_id", missionId);
             int bought = mission == null ? 0 : Int(mission["vip_elite_count"]);
             JsonObject row = VipRow("EliteTrial", bought + 1);
             int error = row == null ? 60008 : CheckPrice(s.Player, 1, Int(row["gem_cost"]));
@@ -1265,6 +1263,7 @@ namespace GameServer
                     mission["vip_elite_count"] = bought;
                 }
             }
+            Log("GameServer: elite try bought on mission " + missionId + " (error " + error + "): vip_elite_count " + bought);
             Reply(s, request, new JsonObject
             {
                 ["_class"] = "BuyEliteTrialChallengeNumberResponse",

@@ -246,6 +246,10 @@ namespace GameServer
             }
             int placeId = Int(request["place_id"]);
             List<JsonObject> rows = OpenMissions(s.Player).FindAll(row => Int(row["state"]) == 0 && Int(MissionOf(this, row)["place_id"]) == placeId);
+            foreach (JsonObject row in rows.FindAll(row => Int(row["vip_elite_count"]) > 0))
+            {
+                Log("GameServer: mission " + row["mission_id"] + " vip_elite_count " + row["vip_elite_count"]);
+            }
             Reply(s, request, new JsonObject { ["_class"] = "GetPlayerMissionListResponse", ["error_message"] = 0, ["playerMissions"] = Rows(rows) });
         }
 
