@@ -47,6 +47,16 @@ namespace GameServer
             mHandlers["EVENT_BUY_ACTION_POINT"] = BuyActionPoint;
             mHandlers["EVENT_BUY_ELITE_TRIAL_CHALLENGE_NUMBER"] = BuyEliteTrialChallengeNumber;
             mHandlers["EVENT_BUY_ARENA_TICKET"] = BuyArenaTicket;
+            // The login's values carry the free draws' countdowns, as the gashapon store's answer does.
+            Handler loadPlayerData = mHandlers["LoadPlayerData"];
+            mHandlers["LoadPlayerData"] = (s, request) =>
+            {
+                if (s.Player != null)
+                {
+                    SetFreeDrawCountdowns(s.Player, (JsonObject)mPlayerData["LoadPlayerData"]);
+                }
+                loadPlayerData(s, request);
+            };
         }
 
         #region Goods data
@@ -250,7 +260,7 @@ namespace GameServer
         #region Gashapon
         /// <summary>
         /// LoadGashaponStoreRequest: LoadGashaponStoreResponse with the stores and capsules of
-        /// player.json "Gashapon", the free draws the player has and a reload after an hour.
+        /// player.json "Gashapon", the free draws the player has with their countdowns and a reload after an hour.
         /// </summary>
         private void LoadGashaponStore(Session s, JsonObject request)
         {
@@ -259,19 +269,71 @@ namespace GameServer
                 return;
             }
             JsonObject gashapon = (JsonObject)mPlayerData["Gashapon"];
-            Reply(s, request, new JsonObject
+            JsonObject response = new JsonObject
             {
                 ["_class"] = "LoadGashaponStoreResponse",
                 ["error_code"] = 0,
                 ["gashapon_store_rows"] = gashapon["gashapon_store"].DeepClone(),
                 ["gashapon_rows"] = gashapon["gashapon"].DeepClone(),
                 ["reload_countdown"] = 3600,
-                ["normal_free_resource_value"] = GetResource(s.Player, 12),
-                ["advance_free_resource_value"] = GetResource(s.Player, 13),
-                ["next_normal_free_reset_time"] = 0,
-                ["next_normal_free_restore_time"] = 0,
-                ["next_advance_free_restore_time"] = 0,
-            });
+            };
+            SetFreeDrawCountdowns(s.Player, response);
+            response["normal_free_resource_value"] = GetResource(s.Player, 12);
+            response["advance_free_resource_value"] = GetResource(s.Player, 13);
+            Reply(s, request, response);
+        }
+
+        /// <summary>When each free draw (resource 12 normal, 13 advanced) was last used, unix seconds (0: not since its refill), and the day of the normal one's last refill.</summary>
+        private class FreeDraws
+        {
+            public int NormalUsed;
+            public int AdvanceUsed;
+            public string Day;
+        }
+
+        private readonly Dictionary<Player, FreeDraws> mFreeDraws = new Dictionary<Player, FreeDraws>();
+
+        /// <summary>
+        /// The player's free draws as of now: the normal one refilled to its resource row's max_count at
+        /// the server's daily reset (midnight UTC, as the daily reward), the advanced one once its restore
+        /// period has passed since it was used.
+        /// </summary>
+        private FreeDraws FreeDrawsOf(Player player)
+        {
+            FreeDraws free;
+            if (!mFreeDraws.TryGetValue(player, out free))
+            {
+                free = mFreeDraws[player] = new FreeDraws { Day = Today() };
+            }
+            if (free.Day != Today())
+            {
+                free.Day = Today();
+                free.NormalUsed = 0;
+                Misc(player)["normal_free_gashapon"] = Int(StaticRow("resource", "id", 12)["max_count"]);
+            }
+            if (free.AdvanceUsed > 0 && FreeRestoreLeft(free.AdvanceUsed, 13) == 0)
+            {
+                free.AdvanceUsed = 0;
+                Misc(player)["_advanced_free_gashapon"] = Int(StaticRow("resource", "id", 13)["max_count"]);
+            }
+            return free;
+        }
+
+        /// <summary>Seconds left of a free draw's restore period (its resource row's restore_time, in minutes as the client reads it) since its use.</summary>
+        private int FreeRestoreLeft(int used, int resourceType)
+        {
+            return used == 0 ? 0 : Math.Max(0, used + Int(StaticRow("resource", "id", resourceType)["restore_time"]) * 60 - UnixNow());
+        }
+
+        /// <summary>The countdowns the client's PlayerGashaponService runs: to the next daily reset, and each free draw's restore.</summary>
+        private void SetFreeDrawCountdowns(Player player, JsonObject answer)
+        {
+            FreeDraws free = FreeDrawsOf(player);
+            answer["next_normal_free_reset_time"] = ArenaUpdateTime() - UnixNow();
+            answer["next_normal_free_restore_time"] = FreeRestoreLeft(free.NormalUsed, 12);
+            answer["next_advance_free_restore_time"] = FreeRestoreLeft(free.AdvanceUsed, 13);
+            Log("GameServer: free draws: normal " + GetResource(player, 12) + " (reset in " + answer["next_normal_free_reset_time"] + " s, restore in "
+                + answer["next_normal_free_restore_time"] + " s), advanced " + GetResource(player, 13) + " (restore in " + answer["next_advance_free_restore_time"] + " s)");
         }
 
         /// <summary>
@@ -307,6 +369,7 @@ namespace GameServer
                 Reply(s, request, response);
                 return;
             }
+            FreeDraws free = FreeDrawsOf(s.Player);
             int resourceType = freeType > 0 ? Int(row["priority_type"]) : Int(row["currency_type"]);
             int price = freeType > 0 ? Int(row["priority_value"]) : Int(row["currency_value"]);
             int error = CheckPrice(s.Player, resourceType, price);
@@ -317,6 +380,14 @@ namespace GameServer
                 return;
             }
             AddResource(s.Player, resourceType, -price);
+            if (freeType == 12)
+            {
+                free.NormalUsed = UnixNow();
+            }
+            else if (freeType == 13)
+            {
+                free.AdvanceUsed = UnixNow();
+            }
             string[] pets = ((string)store["show_pets"] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries);
             int petId = int.Parse(pets[mDrawRandom.Next(pets.Length)].Trim());
             JsonObject pet = AddPet(s.Player, petId);

@@ -220,6 +220,33 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>The menu's summon button's badge: the free draws left.</summary>
+		static string FreeDrawBadge()
+		{
+			return ((EditText)InstanceService<GuiService>.Instance.GetWidget("MainFunctionUI_Panel").GetChild("Summon_Button/Count_Text")).Text;
+		}
+
+		/// <summary>
+		/// A new player's badge counts two free draws; the free normal one used, one, also after the next
+		/// login the same day (its count is checked while the countdown to the server's daily reset runs).
+		/// </summary>
+		[Fact]
+		public void AUsedFreeDrawStaysOffTheBadgeAfterTheNextLogin()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = Menu())
+			{
+				Assert.True(run.Until(() => FreeDrawBadge() == "2", 300), run.Log);
+				Click(OpenGashapon(run), "Goods1_Button");
+				Assert.True(run.Until(() => FreeDrawBadge() == "1", 300), run.Log);
+				InstanceService<LoginService>.Instance.LogoutGame();
+				Assert.True(run.Until(() => Application.loadedLevelName == "Login", 300), run.Log);
+				Assert.True(run.LoginToMenu(), run.Log);
+				Assert.True(run.Until(() => Shown("MainFunctionUI_Panel") && FreeDrawBadge() != "", 600), run.Log);
+				Assert.Equal("1", FreeDrawBadge());
+			}
+		}
+
 		/// <summary>Opens the item shop from the world map; its stock listed.</summary>
 		static void OpenShop(GameRun run)
 		{
