@@ -65,7 +65,7 @@ namespace Game.Tests
 		static void OpenCheatConsole(GameRun run)
 		{
 			// Clicks slower than a double click (0.3 s), all three within 3 s.
-			for (int i = 0; i < 3; i++) { Host.Click(1230, 690); run.Until(() => false, 15); }
+			for (int i = 0; i < 3; i++) { Host.Click(1270, 660); run.Until(() => false, 15); }
 			Assert.True(InstanceService<GuiService>.Instance.GetWidget("CheatUI").IsVisible, run.Log);
 		}
 
