@@ -209,6 +209,7 @@ namespace Game.Tests
 				// A try bought from the page: its last box, closed by a click over the mission's reward buttons, leaves the page working.
 				GameRun.Press("GameMessageBox/GameMessageBoxSkin/Ok_Button");
 				GameRun.Press("MissionContentUI_Panel/Frame_Panel/RemainingNumberImage/BuyEliteTrialChallengeNumber_Button");
+				run.Until(() => false, 5); // the OK/Cancel box puts its buttons back in its first frame, as a person sees it before a tap
 				GameRun.Press("GameMessageBox/GameMessageBoxSkin/Ok_Button");
 				Assert.True(run.Until(() => stages.CurrentPlayerMission.vip_elite_count == 1, 300), run.Log);
 				Host.Click(640, 260);
