@@ -669,9 +669,10 @@ public class PetData
     }
 
     /// <summary>
-    /// Raises the skill one level on the client: the new level's bonuses go into the unrealized
-    /// values (showMap gets the gains to show) and the type joins AddSkillLevelPack, which
-    /// PlayerPetService sends and commits or rolls back on the reply.
+    /// Raises the skill one level on the client: its coin (GetAddSkillLevelRequireCost) is paid, the
+    /// new level's bonuses go into the unrealized values (showMap gets the gains to show) and the type
+    /// joins AddSkillLevelPack, which PlayerPetService sends and commits or rolls back (refunding the
+    /// coin) on the reply.
     /// </summary>
     public void AddSkillLevel(PetSkillType type, CyterixSTL.Dictionary<SkillShowType, int> showMap)
     {
@@ -679,6 +680,9 @@ public class PetData
         skill.row skillRow = GetSkillRow(type);
         if (bonus == null || skillRow == null)
             return;
+        int cost = GetAddSkillLevelRequireCost(type);
+        InstanceService<PlayerDataService>.Instance.ConsumeSelfResource(ResourceType.coin, cost);
+        CyterixDebug.Log(CyterixDebug.Type.PetLogic, CyterixDebug.Level.DEBUG, "PetData : AddSkillLevel => " + type + " cost = " + cost + " coin = " + InstanceService<PlayerDataService>.Instance.SelfPlayerData.Coin);
         int level = GetSkillLevel(type) + 1;
         SetSkillLevel(type, level);
         mPlayerPetRow.UpdateLevelBonusForType(skillRow.id, level, bonus, showMap);

@@ -995,7 +995,9 @@ namespace GameServer
 
         /// <summary>
         /// AddPlayerPetSkillRequest{player_pet_id, addSkills (PetSkillType values, one per level)}:
-        /// each raises that skill's level by one and spends a skill point.
+        /// each raises that skill's level by one and spends a skill point and coin, as the client's
+        /// PetData.GetAddSkillLevelRequireCost: X_Skill_Add_Basic_Cost + X_Skill_Add_Multiple_Cost
+        /// (miscellaneous 2011-2014, 2007-2010) times the level it is raised from.
         /// </summary>
         private void AddPlayerPetSkill(Session s, JsonObject request)
         {
@@ -1012,10 +1014,18 @@ namespace GameServer
                 ["addSkills"] = IntArray(addSkills.ConvertAll(Int)),
             };
             JsonObject pet = FindPet(s.Player, Int(request["player_pet_id"]));
+            string[] columns = { "atk_skill_level", "magic_skill_level", "buff_skill_level", "ultra_skill_level" };
             int points = 0;
+            int cost = 0;
+            int[] raised = new int[columns.Length];
             foreach (JsonNode skill in addSkills)
             {
+                int index = Int(skill) - 1;
                 points += Int(skill) > 0 ? 1 : 0;
+                if (pet != null && index >= 0 && index < columns.Length)
+                {
+                    cost += MiscValue(2011 + index) + MiscValue(2007 + index) * (Int(pet[columns[index]]) + raised[index]++);
+                }
             }
             if (pet == null)
             {
@@ -1025,18 +1035,19 @@ namespace GameServer
             {
                 response["error_code"] = "60091," + GetResource(s.Player, 14) + ",0";
             }
+            else if (CheckPrice(s.Player, 2, cost) != 0)
+            {
+                response["error_code"] = CoinNotEnoughError + "," + GetResource(s.Player, 2);
+            }
             else
             {
-                string[] columns = { "atk_skill_level", "magic_skill_level", "buff_skill_level", "ultra_skill_level" };
-                foreach (JsonNode skill in addSkills)
+                for (int index = 0; index < columns.Length; index++)
                 {
-                    int index = Int(skill) - 1;
-                    if (index >= 0 && index < columns.Length)
-                    {
-                        pet[columns[index]] = Int(pet[columns[index]]) + 1;
-                    }
+                    pet[columns[index]] = Int(pet[columns[index]]) + raised[index];
                 }
                 AddResource(s.Player, 14, -points);
+                AddResource(s.Player, 2, -cost);
+                Log("GameServer: pet " + Int(pet["id"]) + " skills now " + string.Join(",", Array.ConvertAll(columns, c => Int(pet[c]))) + " for " + cost + " coin, coin now " + GetResource(s.Player, 2));
             }
             Reply(s, request, response);
         }

@@ -349,12 +349,14 @@ namespace Game.Tests
 				Assert.Equal(coin - 100, Resource(ResourceType.coin));
 				Assert.Null(pets.GetPetData(feed.PlayerPetID));
 
-				// The attack skill one level up (the pet is level 2 now), kept on the server's answer.
+				// The attack skill one level up (the pet is level 2 now), kept on the server's answer: 100 + 50 x level 1 coin, on both sides.
 				Assert.True(pet.IsCanAddSkillLevel(PetData.PetSkillType.atk_skill));
 				pet.AddSkillLevel(PetData.PetSkillType.atk_skill, new CyterixSTL.Dictionary<SkillShowType, int>());
 				Assert.True(pets.SaveAddSkillLevel(pet));
 				Assert.True(run.Until(() => pet.AddSkillLevelPack.Count == 0, 300), run.Log);
 				Assert.Equal(2, pet.PlayerPetRow.atk_skill_level);
+				Assert.Equal(coin - 250, Resource(ResourceType.coin));
+				Assert.True(run.Logged("for 150 coin, coin now " + (coin - 250)), run.Log);
 
 				// Lock: the changed pets go to the server in one batch.
 				pets.AddChangePetLock(pet.PlayerPetID);
