@@ -679,6 +679,7 @@ public class PetData
         skill.row skillRow = GetSkillRow(type);
         if (bonus == null || skillRow == null)
             return;
+        InstanceService<PlayerDataService>.Instance.ConsumeSelfResource(ResourceType.coin, GetAddSkillLevelRequireCost(type));
         int level = GetSkillLevel(type) + 1;
         SetSkillLevel(type, level);
         mPlayerPetRow.UpdateLevelBonusForType(skillRow.id, level, bonus, showMap);
