@@ -257,6 +257,39 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>
+		/// A battle that raises the player's level (the mission's exp a whole level's worth): after its exp the
+		/// second reward page waits on the level-up window (old and new level, old and new max action points),
+		/// whose OK closes it into the rest of the page, which then closes to the Menu.
+		/// </summary>
+		[Fact]
+		public void ABattleThatRaisesThePlayersLevelShowsTheLevelUpWindowThenTheRestOfTheRewardPage()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = new GameRun())
+			{
+				run.Server.MissionExp = 200;
+				EnterBattle(run);
+				Button close = null;
+				Assert.True(run.Until(() => Shown("BattleEndRewardFirstUI_Panel") && (close = (Button)GuiService.Instance.GetWidget("BattleEndRewardFirstUI_Panel").GetChild("Close_Button")).IsVisible && close.IsEnableMouseEvent && close.OnMouseClick != null, 3000), run.Log);
+				close.OnMouseClick(close);
+				Assert.True(run.Until(() => Shown("PlayerLevelUp_Panel"), 1500), run.Log);
+				BaseUI window = GuiService.Instance.GetWidget("PlayerLevelUp_Panel").GetChild("LevelUpPanel");
+				Assert.Equal("1", ((EditText)window.GetChild("SourceLevel_Image/SourceLevel_Text")).Text);
+				Assert.Equal("2", ((EditText)window.GetChild("SourceLevel_Image/DestinationLevel_Image/DestinationLevel_Text")).Text);
+				Assert.Equal("32", ((EditText)window.GetChild("ApTitle_Image/SourceAp_Text")).Text);
+				Assert.Equal("34", ((EditText)window.GetChild("ApTitle_Image/SourceAp_Text/DestinationAp_Text")).Text);
+				run.Until(() => false, 60);
+				close = (Button)GuiService.Instance.GetWidget("BattleEndRewardSecondUI_Panel").GetChild("Close_Button");
+				Assert.False(close.IsVisible);
+				GameRun.Press("PlayerLevelUp_Panel/LevelUpPanel/OK_Button");
+				Assert.False(Shown("PlayerLevelUp_Panel"));
+				Assert.True(run.Until(() => close.IsVisible && close.IsEnableMouseEvent, 600), run.Log);
+				close.OnMouseClick(close);
+				Assert.True(run.Until(() => Application.loadedLevelName == "Menu", 600), run.Log);
+			}
+		}
+
 		/// <summary>The world map's adventure, the fantasy world, the elite button and its mission 1001's page, as a player opens them.</summary>
 		static void ToEliteMission(GameRun run)
 		{
