@@ -7,8 +7,7 @@ namespace GameServer
     public static class Program
     {
         /// <summary>
-        /// Usage: GameServer [port] [--data DIR] [--no-encrypt]
-        /// [--encrypt-type XOR|AES] [--encrypt-password TEXT] [--version V] [--lock NICK]...
+        /// Usage: GameServer [port] [--data DIR] [--version V] [--lock NICK]...
         /// The defaults come from GameServerData/settings.json (port 9339).
         /// </summary>
         public static int Main(string[] args)
@@ -28,9 +27,6 @@ namespace GameServer
                 switch (args[i])
                 {
                     case "--data": i++; break;
-                    case "--no-encrypt": server.Codec.Encrypt = false; break;
-                    case "--encrypt-type": server.Codec.EncryptType = args[++i]; break;
-                    case "--encrypt-password": server.Codec.EncryptPassword = args[++i]; break;
                     case "--version": server.RequiredVersion = args[++i]; break;
                     case "--lock": server.LockedAccounts.Add(args[++i]); break;
                     default: port = int.Parse(args[i]); break;
