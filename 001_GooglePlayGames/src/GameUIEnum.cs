@@ -151,12 +151,13 @@ public static class Language
 
 #region Game values
 /// <summary>
-/// gashapon.row.priority_type values whose free draw revises the probabilities.
+/// gashapon.row.priority_type values whose free draw revises the probabilities: the free draws'
+/// resources (ResourceType.normal_free_gashapon, advance_free_gashapon).
 /// </summary>
 public enum PriorityType
 {
-    Normal_Point_Free_Prob_Revise = 1,
-    Advance_Point_Free_Prob_Revise = 2,
+    Normal_Point_Free_Prob_Revise = 12,
+    Advance_Point_Free_Prob_Revise = 13,
 }
 
 /// <summary>
