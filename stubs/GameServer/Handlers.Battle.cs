@@ -412,6 +412,7 @@ namespace GameServer
             AddResource(s.Player, 10, -times);
             AddResource(s.Player, 3, -actionPoint);
             row["clear_count"] = Int(row["clear_count"]) + times;
+            row["clear_date"] = UnixNow();
             LuckySouls(s.Player).Clear();
             JsonObject response = MissionEndResponse(s, mission, times, true, Int(row["star"]), false);
             response["missionCompleted"] = row.DeepClone();

@@ -1343,6 +1343,7 @@ namespace GameServer
                 if (mission != null)
                 {
                     mission["vip_elite_count"] = bought;
+                    mission["vip_elite_date"] = UnixNow();
                 }
             }
             Log("GameServer: elite try bought on mission " + missionId + " (error " + error + "): vip_elite_count " + bought);

@@ -51,13 +51,17 @@ namespace GameServer
         private bool IsMissionCleared(Player player, int missionId)
         {
             JsonObject row = FindRow(PlayerMissions(player), "mission_id", missionId.ToString());
-            return row != null && Int(row["clear_count"]) > 0;
+            return row != null && Int(row["clear_date"]) > 0;
         }
 
         /// <summary>Each player's missions, kept here: the client's player_mission table is keyed by account, so LoadPlayerData only carries the tutorial mission.</summary>
         private readonly Dictionary<Player, List<JsonObject>> mMissions = new Dictionary<Player, List<JsonObject>>();
 
-        /// <summary>The player's mission rows, starting from the ones the account was created with (the tutorial mission).</summary>
+        /// <summary>
+        /// The player's mission rows, starting from the ones the account was created with (the tutorial mission).
+        /// An Every_Day_Limit mission's tries start again at the server's daily reset (midnight UTC): a row not
+        /// cleared and with no try bought since then has its clear_count and vip_elite_count back at 0.
+        /// </summary>
         private List<JsonObject> PlayerMissions(Player player)
         {
             List<JsonObject> rows;
@@ -70,6 +74,15 @@ namespace GameServer
                     rows.AddRange(created);
                 }
                 mMissions[player] = rows;
+            }
+            int dayStart = ArenaUpdateTime() - 86400;
+            foreach (JsonObject row in rows)
+            {
+                if ((string)MissionOf(this, row)["limit_type"] == "Every_Day_Limit" && Math.Max(Int(row["clear_date"]), Int(row["vip_elite_date"])) < dayStart)
+                {
+                    row["clear_count"] = 0;
+                    row["vip_elite_count"] = 0;
+                }
             }
             return rows;
         }
@@ -115,7 +128,7 @@ namespace GameServer
                     PlayerMissions(player).Add(row);
                 }
                 string type = (string)mission["mission_type"];
-                bool cleared = Int(row["clear_count"]) > 0;
+                bool cleared = Int(row["clear_date"]) > 0;
                 row["state"] = cleared && (type == "MAIN" || type == "STORY") ? 1 : 0;
                 open.Add(row);
                 // The next mission of this place opens only after this one is cleared.
@@ -184,7 +197,7 @@ namespace GameServer
                 }
                 int count;
                 places.TryGetValue(placeId, out count);
-                bool isNew = Int(row["clear_count"]) == 0 && (type == "MAIN" || type == "STORY" || type == "ELITE");
+                bool isNew = Int(row["clear_date"]) == 0 && (type == "MAIN" || type == "STORY" || type == "ELITE");
                 places[placeId] = count + (isNew ? 1 : 0);
                 if (type == "EVENT")
                 {

@@ -220,6 +220,39 @@ namespace Game.Tests
 		}
 
 		/// <summary>
+		/// The next day (past the server's daily reset, midnight UTC) elite mission 1001's tries are back: the
+		/// account's row, its three tries and a bought one used yesterday, shows 3/3 on its page, and the mission
+		/// still counts as cleared before (no new mission on its place).
+		/// </summary>
+		[Fact]
+		public void EliteMissionTriesComeBackTheNextDay()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = new GameRun())
+			{
+				ToWorldMap(run, true);
+				int yesterday = (int)DateTimeOffset.UtcNow.AddDays(-1).ToUnixTimeSeconds();
+				run.Server.SyncPlayerTables(tables => tables["player_mission"] = new List<System.Text.Json.Nodes.JsonObject> { new System.Text.Json.Nodes.JsonObject
+				{
+					["id"] = 9001, ["mission_id"] = 1001, ["star"] = 3, ["clear_count"] = 3, ["clear_date"] = yesterday,
+					["vip_elite_count"] = 1, ["vip_elite_date"] = yesterday, ["state"] = 0, ["_start_left_time"] = 0, ["_end_left_time"] = 0,
+				} });
+				ToPlaceMap(run);
+				Assert.True(run.Until(() => Menu.CurrentPage == MenuMainUIComp.PageType.PlaceSelectUIVisible, 200), run.Log);
+				Assert.Equal(0, InstanceService<StageService>.Instance.PlaceNewMissionCountDictionary[1]);
+				run.Until(() => false, 10);
+				GameRun.Press("PlaceSelectUI_Panel/EliteTrial_Button");
+				Assert.True(run.Until(() => Menu.CurrentSubPage == MenuMainUIComp.SubPageType.EliteMissionSelectUIVisible, 200), run.Log);
+				run.Until(() => false, 10);
+				ListBox list = (ListBox)InstanceService<GuiService>.Instance.GetWidget("EliteMissionSelectUI_Panel").GetChild("EliteMissions_Panel/EliteMission_Listbox");
+				list.GetComponentsInChildren<ListItem>()[0].ItemExecute(1001);
+				Assert.True(run.Until(() => Menu.CurrentSubPage == MenuMainUIComp.SubPageType.MissionContentUIVisible, 200), run.Log);
+				run.Until(() => false, 10);
+				Assert.Equal("3/3", ((EditText)InstanceService<GuiService>.Instance.GetWidget("MissionContentUI_Panel").GetChild("Frame_Panel/RemainingNumberImage/RemainingNumber_Text")).Text);
+			}
+		}
+
+		/// <summary>
 		/// The tutorial: a new player's tutorial mission starts by itself once the place map opens: it is
 		/// sent with the tutorial team, its story dialog and Teach step are kept for the battle, and the Battle scene loads.
 		/// </summary>
