@@ -151,39 +151,48 @@ namespace GameServer
             }
         }
 
-        private JsonObject Other(int accountId)
+        /// <summary>The made-up players, then the other accounts in their form: main pet, level and friend count from their own rows.</summary>
+        private IEnumerable<JsonObject> Everyone(Player self)
         {
             foreach (JsonObject other in Others())
             {
-                if (Number(other["account_id"]) == accountId)
-                {
-                    return other;
-                }
-            }
-            return null;
-        }
-
-        /// <summary>The made-up player, or another account in their form, whose invite code this is; null when none.</summary>
-        private JsonObject InviteCodeOwner(Player self, string code)
-        {
-            foreach (JsonObject other in Others())
-            {
-                if ((string)other["invite_code"] == code) return other;
+                yield return other;
             }
             foreach (Player player in mPlayers.Values)
             {
                 JsonObject data = PlayerDataRow(player);
                 JsonObject pet = player.Tables["player_pet"].Find(p => Number(p["id"]) == Number(data["main_pet_id"]));
-                if (player != self && (string)data["invite_code"] == code && pet != null)
+                if (player != self && pet != null)
                 {
-                    return new JsonObject
+                    yield return new JsonObject
                     {
-                        ["account_id"] = player.AccountId, ["invite_code"] = code, ["nickname"] = (string)data["nickname"], ["player_level"] = Number(data["player_level"]),
+                        ["account_id"] = player.AccountId, ["invite_code"] = (string)data["invite_code"], ["nickname"] = (string)data["nickname"], ["player_level"] = Number(data["player_level"]),
                         ["vip_level"] = Number(PlayerMisc(player)["vip_level"]), ["ultra_skill_level"] = Number(pet["ultra_skill_level"]), ["pet"] = pet.DeepClone(),
+                        ["friend_count"] = SocialOf(player).Friends.Count,
                     };
                 }
             }
-            return null;
+        }
+
+        /// <summary>The made-up player or other account with that id; null when none.</summary>
+        private JsonObject Other(Player self, int accountId)
+        {
+            return Everyone(self).FirstOrDefault(other => Number(other["account_id"]) == accountId);
+        }
+
+        /// <summary>The made-up player or other account whose invite code this is; null when none.</summary>
+        private JsonObject InviteCodeOwner(Player self, string code)
+        {
+            return Everyone(self).FirstOrDefault(other => (string)other["invite_code"] == code);
+        }
+
+        /// <summary>Changes the social state of the account with that id; nothing for a made-up player.</summary>
+        private void ChangeSocialOf(int accountId, Action<SocialState> change)
+        {
+            foreach (Player player in mPlayers.Values)
+            {
+                if (player.AccountId == accountId) change(SocialOf(player));
+            }
         }
 
         private static JsonObject PlayerDataRow(Player player)
@@ -248,7 +257,7 @@ namespace GameServer
             };
         }
 
-        /// <summary>PlayerFriendService.playerFriendBasicInfo of a made-up player, seen by player.</summary>
+        /// <summary>PlayerFriendService.playerFriendBasicInfo of a made-up player or other account, seen by player.</summary>
         private JsonObject BasicInfo(Player player, JsonObject other)
         {
             SocialState state = SocialOf(player);
@@ -285,7 +294,7 @@ namespace GameServer
         #endregion
 
         #region Friends
-        /// <summary>LoadPlayerFriendDataRequest{load_friend_data, load_stranger_data}: friends and/or the made-up players who are not friends (an inviter too: the client drops it from its strangers once accepted), the helpers of the adventure preparation.</summary>
+        /// <summary>LoadPlayerFriendDataRequest{load_friend_data, load_stranger_data}: friends and/or the made-up players and other accounts who are not friends (an inviter too: the client drops it from its strangers once accepted), the helpers of the adventure preparation.</summary>
         private void LoadPlayerFriendData(Session s, JsonObject request)
         {
             if (!IsLoggedIn(s, "LoadPlayerFriendData")) return;
@@ -294,7 +303,7 @@ namespace GameServer
             bool loadStrangers = Flag(request["load_stranger_data"]);
             List<JsonObject> infos = new List<JsonObject>();
             List<string> strangerIds = new List<string>();
-            foreach (JsonObject other in Others())
+            foreach (JsonObject other in Everyone(s.Player))
             {
                 int id = Number(other["account_id"]);
                 if (loadFriends && state.Friends.Contains(id))
@@ -398,7 +407,7 @@ namespace GameServer
             List<JsonObject> infos = new List<JsonObject>();
             foreach (int id in state.Inviters)
             {
-                infos.Add(BasicInfo(s.Player, Other(id)));
+                infos.Add(BasicInfo(s.Player, Other(s.Player, id)));
             }
             Reply(s, request, new JsonObject
             {
@@ -411,7 +420,7 @@ namespace GameServer
         }
 
         /// <summary>
-        /// AcceptInviteRequest{inviter_account_id}: the inviter becomes a friend; 60040 without the
+        /// AcceptInviteRequest{inviter_account_id}: the inviter becomes a friend, on both sides; 60040 without the
         /// invitation, 60020 when already a friend, 50404 when this player's friend list is full,
         /// 50405 when the inviter's is.
         /// </summary>
@@ -420,7 +429,7 @@ namespace GameServer
             if (!IsLoggedIn(s, "AcceptInvite")) return;
             SocialState state = SocialOf(s.Player);
             int inviterId = Number(request["inviter_account_id"]);
-            JsonObject inviter = Other(inviterId);
+            JsonObject inviter = Other(s.Player, inviterId);
             string error = "0";
             if (state.Friends.Contains(inviterId))
             {
@@ -442,7 +451,9 @@ namespace GameServer
             {
                 state.Inviters.Remove(inviterId);
                 state.Friends.Add(inviterId);
+                ChangeSocialOf(inviterId, other => { other.Invited.Remove(s.Player.AccountId); other.Friends.Add(s.Player.AccountId); });
             }
+            Log("GameServer: account " + s.Player.AccountId + " accepts the invite of account " + inviterId + " (error " + error + "): friends " + string.Join(",", state.Friends));
             Reply(s, request, new JsonObject
             {
                 ["_class"] = "AcceptInviteResponse",
@@ -473,14 +484,14 @@ namespace GameServer
 
         /// <summary>
         /// InviteToBecomeFriendRequest{invite_player_id}: 60010 for no such player, 60020 when already
-        /// friends, 50404 when this player's list is full, 50405 when the other's is.
+        /// friends, 50404 when this player's list is full, 50405 when the other's is; an account takes the invite among its inviters.
         /// </summary>
         private void InviteToBecomeFriend(Session s, JsonObject request)
         {
             if (!IsLoggedIn(s, "InviteToBecomeFriend")) return;
             SocialState state = SocialOf(s.Player);
             int id = Number(request["invite_player_id"]);
-            JsonObject other = Other(id);
+            JsonObject other = Other(s.Player, id);
             int error = 0;
             if (other == null)
             {
@@ -501,22 +512,25 @@ namespace GameServer
             else if (!state.Invited.Contains(id))
             {
                 state.Invited.Add(id);
+                ChangeSocialOf(id, invited => invited.Inviters.Add(s.Player.AccountId));
             }
+            Log("GameServer: account " + s.Player.AccountId + " invites account " + id + " (error " + error + ")");
             Reply(s, request, new JsonObject { ["_class"] = "InviteToBecomeFriendResponse", ["invite_player_id"] = id, ["error_code"] = error });
         }
 
-        /// <summary>GetPlayerDetailInfoRequest{player_account_id, need_more}: a made-up player's level, code, pets and team; 60010 for anyone else.</summary>
+        /// <summary>GetPlayerDetailInfoRequest{player_account_id, need_more}: a made-up player's or other account's level, code, main pet and team; 60010 for anyone else.</summary>
         private void GetPlayerDetailInfo(Session s, JsonObject request)
         {
             if (!IsLoggedIn(s, "GetPlayerDetailInfo")) return;
             int id = Number(request["player_account_id"]);
-            JsonObject other = Other(id);
+            JsonObject other = Other(s.Player, id);
             if (other == null)
             {
                 Reply(s, request, new JsonObject { ["_class"] = "GetPlayerDetailInfoResponse", ["player_account_id"] = id, ["error_code"] = 60010 });
                 return;
             }
             JsonObject info = BasicInfo(s.Player, other);
+            Log("GameServer: detail of account " + id + " (" + (string)other["nickname"] + ", level " + Number(other["player_level"]) + ", main pet " + Number(other["pet"]["id"]) + " of kind " + Number(other["pet"]["pet_id"]) + ", friends " + Number(other["friend_count"]) + ") for account " + s.Player.AccountId);
             Reply(s, request, new JsonObject
             {
                 ["_class"] = "GetPlayerDetailInfoResponse",
@@ -577,10 +591,7 @@ namespace GameServer
             {
                 JsonObject reward = (JsonObject)Social["InviteCodeReward"];
                 misc["inputted_invite_code"] = code;
-                foreach (Player player in mPlayers.Values)
-                {
-                    if (player.AccountId == Number(owner["account_id"])) SocialOf(player).InviteSuccessCount++;
-                }
+                ChangeSocialOf(Number(owner["account_id"]), state => state.InviteSuccessCount++);
                 AddResource(s.Player, (string)reward["type"], Number(reward["count"]));
                 response["error_code"] = 0;
                 response["type"] = (string)reward["type"];
@@ -1044,7 +1055,7 @@ namespace GameServer
         private JsonObject ArenaRankPlayer(Player player, JsonObject ranked)
         {
             int id = Number(ranked["account_id"]);
-            JsonObject other = Other(id);
+            JsonObject other = Other(player, id);
             JsonArray pets = new JsonArray();
             JsonArray members = new JsonArray();
             if (other != null)
@@ -1203,7 +1214,7 @@ namespace GameServer
             int opponentId = Number(request["opponent_id"]);
             JsonObject misc = PlayerMisc(s.Player);
             int error = 0;
-            if (Other(opponentId) == null)
+            if (Other(s.Player, opponentId) == null)
             {
                 error = 60010;
             }
@@ -1235,7 +1246,7 @@ namespace GameServer
         {
             if (!IsLoggedIn(s, "ArenaBattleFinish")) return;
             SocialState state = SocialOf(s.Player);
-            JsonObject opponent = Other(state.ArenaOpponent);
+            JsonObject opponent = Other(s.Player, state.ArenaOpponent);
             if (opponent == null)
             {
                 Reply(s, request, new JsonObject { ["_class"] = "ArenaBattleFinishResponse", ["error_code"] = 60010, ["arena_point"] = 0, ["arena_coin"] = 0 });
