@@ -113,7 +113,7 @@ namespace GameServer
                 ["_class"] = "StartMissionResponse",
                 ["error_message"] = 0,
                 ["action_point"] = Misc(s)["action_point"].DeepClone(),
-                ["ap_left_time"] = 0,
+                ["ap_left_time"] = RestoreResource(s.Player, 3),
             });
         }
 
@@ -212,7 +212,7 @@ namespace GameServer
             {
                 return;
             }
-            Reply(s, request, new JsonObject { ["_class"] = "BattleFailedResponse", ["error_code"] = 0, ["action_point"] = Misc(s)["action_point"].DeepClone(), ["ap_left_time"] = 0 });
+            Reply(s, request, new JsonObject { ["_class"] = "BattleFailedResponse", ["error_code"] = 0, ["action_point"] = Misc(s)["action_point"].DeepClone(), ["ap_left_time"] = RestoreResource(s.Player, 3) });
         }
 
         /// <summary>
@@ -257,7 +257,7 @@ namespace GameServer
             return rewards;
         }
 
-        /// <summary>Adds exp to the player: its level rises while the level row's max_exp is met, up to Max_Level (miscellaneous 111).</summary>
+        /// <summary>Adds exp to the player: its level rises while the level row's max_exp is met, up to Max_Level (miscellaneous 111), each level giving Give_Ap_When_Level_Up (miscellaneous 123) action points.</summary>
         private void AddPlayerExp(Player player, int exp)
         {
             JsonObject data = player.Tables["player_data"][0];
@@ -272,6 +272,7 @@ namespace GameServer
                 }
                 exp -= Int(row["max_exp"]);
                 level++;
+                AddResource(player, 3, MiscValue(123));
             }
             data["player_level"] = level;
             Misc(player)["exp"] = exp;
@@ -303,7 +304,7 @@ namespace GameServer
         /// <summary>
         /// The MissionEndResponse of times clears of the mission: its rewards, exp and pet exp (kept),
         /// the lucky souls reported by BattleVictoryReport (a soul's lucky_soul value times its count,
-        /// paid), the pets won in it; raids_ticket -1 and action_point -1 (not sent) unless a raid.
+        /// paid), the pets won in it, the action points (with a level-up's gift); raids_ticket -1 (not sent) unless a raid.
         /// </summary>
         private JsonObject MissionEndResponse(Session s, JsonObject mission, int times, bool isRaids, int evaluation, bool giveStarReward)
         {
@@ -341,8 +342,8 @@ namespace GameServer
                 ["pet_exp"] = MissionPetExp * times,
                 ["coin"] = coin,
                 ["raids_ticket"] = isRaids ? misc["raids_ticket"].DeepClone() : -1,
-                ["action_point"] = isRaids ? misc["action_point"].DeepClone() : -1,
-                ["ap_left_time"] = 0,
+                ["action_point"] = misc["action_point"].DeepClone(),
+                ["ap_left_time"] = RestoreResource(s.Player, 3),
                 ["rewardinfo"] = rewards,
                 ["lucky_soul_type"] = soulTypes,
                 ["lucky_soul_value"] = soulValues,

@@ -47,13 +47,14 @@ namespace GameServer
             mHandlers["EVENT_BUY_ACTION_POINT"] = BuyActionPoint;
             mHandlers["EVENT_BUY_ELITE_TRIAL_CHALLENGE_NUMBER"] = BuyEliteTrialChallengeNumber;
             mHandlers["EVENT_BUY_ARENA_TICKET"] = BuyArenaTicket;
-            // The login's values carry the free draws' countdowns, as the gashapon store's answer does.
+            // The login's values carry the free draws' countdowns, as the gashapon store's answer does; the restoring resources' are in player_misc.
             Handler loadPlayerData = mHandlers["LoadPlayerData"];
             mHandlers["LoadPlayerData"] = (s, request) =>
             {
                 if (s.Player != null)
                 {
                     SetFreeDrawCountdowns(s.Player, (JsonObject)mPlayerData["LoadPlayerData"]);
+                    Log("GameServer: " + string.Join(", ", RemainColumns.Select(r => ResourceColumn(r.Key) + " " + GetResource(s.Player, r.Key) + " (next in " + Misc(s.Player)[r.Value] + " s)")));
                 }
                 loadPlayerData(s, request);
             };
@@ -160,6 +161,43 @@ namespace GameServer
             {
                 content[column] = Int(content[column]) + amount;
             }
+        }
+
+        /// <summary>The player_misc column of each restoring resource's countdown (seconds to its next point), as the login sends it.</summary>
+        private static readonly Dictionary<int, string> RemainColumns = new Dictionary<int, string> { [3] = "_ap_remain", [7] = "_at_remain", [14] = "_skill_point_remain" };
+
+        /// <summary>Brings each restoring resource up to date and keeps its countdown in its RemainColumns column.</summary>
+        private void RestoreResources(Player player)
+        {
+            foreach (var remain in RemainColumns)
+            {
+                Misc(player)[remain.Value] = RestoreResource(player, remain.Key);
+            }
+        }
+
+        /// <summary>
+        /// The client's PlayerResource rule for a restoring resource (3 action points, 7 arena tickets, 14 skill
+        /// points): one point each restore_time minutes (its resource row) since the last restore (player_misc's
+        /// COLUMN_update, unix seconds) while below its max (the level's max_ap; the row's max_count, for tickets
+        /// at most Max_Arena_Ticket_Restore_Value_By_Time); at the max the countdown waits, whole, for the next
+        /// spend. Returns the seconds left to the next point.
+        /// </summary>
+        private int RestoreResource(Player player, int resourceType)
+        {
+            JsonObject row = StaticRow("resource", "id", resourceType), misc = Misc(player);
+            int max = resourceType == 3 ? Int(StaticRow("level", "level", Int(player.Tables["player_data"][0]["player_level"]))["max_ap"])
+                : resourceType == 7 ? Math.Min(Int(row["max_count"]), MiscValue(253)) : Int(row["max_count"]);
+            int period = Int(row["restore_time"]) * 60, now = UnixNow(), value = GetResource(player, resourceType);
+            string column = ResourceColumn(resourceType) + "_update";
+            int last = Int(misc[column]);
+            int points = value >= max || last == 0 ? 0 : Math.Min((now - last) / period, max - value);
+            AddResource(player, resourceType, points);
+            if (points > 0)
+            {
+                Log("GameServer: " + ResourceColumn(resourceType) + " restored by " + points + " to " + GetResource(player, resourceType));
+            }
+            misc[column] = value + points >= max || last == 0 ? now : last + points * period;
+            return period - (now - Int(misc[column]));
         }
 
         /// <summary>0 when the player can pay, else the error code for that currency.</summary>
@@ -1104,7 +1142,7 @@ namespace GameServer
             }
             else if (GetResource(s.Player, 14) < points)
             {
-                response["error_code"] = "60091," + GetResource(s.Player, 14) + ",0";
+                response["error_code"] = "60091," + GetResource(s.Player, 14) + "," + RestoreResource(s.Player, 14);
             }
             else if (CheckPrice(s.Player, 2, cost) != 0)
             {
@@ -1297,7 +1335,7 @@ namespace GameServer
                 ["_class"] = "BuyActionPointResponse",
                 ["action_point"] = GetResource(s.Player, 3),
                 ["gem"] = gemChange,
-                ["left_time"] = 0,
+                ["left_time"] = RestoreResource(s.Player, 3),
                 ["error_message"] = error,
             });
         }
@@ -1316,7 +1354,7 @@ namespace GameServer
                 ["_class"] = "BuyArenaTicketResponse",
                 ["arena_ticket"] = GetResource(s.Player, 7),
                 ["gem"] = gemChange,
-                ["left_time"] = 0,
+                ["left_time"] = RestoreResource(s.Player, 7),
                 ["error_code"] = error,
             });
         }

@@ -1194,8 +1194,8 @@ namespace GameServer
         }
 
         /// <summary>
-        /// ArenaBattleRequest{opponent_id, team_id}: a ticket is paid (50651 without one), the next one
-        /// coming back after TicketRestoreSeconds; 60010 for an unknown opponent.
+        /// ArenaBattleRequest{opponent_id, team_id}: a ticket is paid (50651 without one), with the seconds
+        /// left to the next restored one (RestoreResource); 60010 for an unknown opponent.
         /// </summary>
         private void ArenaBattle(Session s, JsonObject request)
         {
@@ -1221,7 +1221,7 @@ namespace GameServer
                 ["_class"] = "ArenaBattleResponse",
                 ["error_code"] = error,
                 ["arena_ticket"] = Number(misc["arena_ticket"]),
-                ["remain_time"] = error == 0 ? Number(Social["Arena"]["TicketRestoreSeconds"]) : 0,
+                ["remain_time"] = RestoreResource(s.Player, 7),
                 ["is_stranger"] = false,
             });
         }

@@ -340,6 +340,11 @@ namespace GameServer
                 return;
             }
             Log("GameServer: " + xtName + "/" + cmd);
+            if (s.Player != null)
+            {
+                // The restoring resources are brought up to date before any handler reads or changes them.
+                RestoreResources(s.Player);
+            }
             handler(s, request);
         }
 

@@ -290,6 +290,30 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>
+		/// Action points come back on the server as the client counts them: one each restore period (resource
+		/// row 3) since the last restore, here a period and 10 s ago on the server, so the mission's start
+		/// answers that point less the mission's 5, and the rest of the period for the client's countdown.
+		/// </summary>
+		[Fact]
+		public void AnActionPointRestoredOnTheServerSinceItsLastRestoreReachesTheClient()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = new GameRun())
+			{
+				Assert.True(run.LoginToMenu() && run.Until(() => GameMessageBox.Instance != null, 300), run.Log);
+				PlayerResource ap = PlayerDataService.Instance.GetPlayerResource(ResourceType.action_point);
+				int period = ((resource.row)InstanceService<TableService>.Instance.GetTable(typeof(resource)).Find(3)).GetRestoreTimeToSecond();
+				run.Server.SyncPlayerTables(tables => { tables["player_misc"][0]["action_point"] = 20; tables["player_misc"][0]["action_point_update"] = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - period - 10; });
+				StageService.Instance.CurrentPlayerMission = new player_mission.row { mission_id = 10101 };
+				StageService.Instance.SendStartMissionRequest(1, 10101);
+				Assert.True(run.Until(() => ap.Value == 16, 300), run.Log);
+				Assert.InRange(ap.RemainTime, period - 20, period - 10);
+				run.Until(() => false, 60);
+				Assert.Equal(16, ap.Value);
+			}
+		}
+
 		/// <summary>The world map's adventure, the fantasy world, the elite button and its mission 1001's page, as a player opens them.</summary>
 		static void ToEliteMission(GameRun run)
 		{

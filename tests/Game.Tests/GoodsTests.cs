@@ -477,11 +477,11 @@ namespace Game.Tests
 				VipService vip = InstanceService<VipService>.Instance;
 				int gem = Resource(ResourceType.gem);
 				// The vip ActionPoint row: 30 points for 10 gem, asked first; the server's total (a new
-				// player's 30 and the 30 bought) replaces the client's count.
+				// player's 32 and the 30 bought) replaces the client's count.
 				vip.BuyAPConfirm();
 				Assert.True(run.Until(() => ShownMessage() != null, 60), run.Log);
 				Ok();
-				Assert.True(run.Until(() => Resource(ResourceType.action_point) == 60, 300), run.Log);
+				Assert.True(run.Until(() => Resource(ResourceType.action_point) == 62, 300), run.Log);
 				Assert.Equal(gem - 10, Resource(ResourceType.gem));
 
 				// The box: 5 more places for 10 gem.

@@ -158,7 +158,7 @@ namespace Game.Tests
 				run.Until(() => false, 10);
 				GameRun.Press("MainFunctionUI_Panel/Menu_Button");
 				Assert.True(run.Until(() => Menu.CurrentSubPage == MenuMainUIComp.SubPageType.None, 200), run.Log);
-				// Place 102's mission 10201 costs 99 action points; a new player has 30.
+				// Place 102's mission 10201 costs 99 action points; a new player has 32.
 				ToMissionContent(run, "Place_04_Button", 10201);
 				GameRun.Press("MissionContentUI_Panel/Frame_Panel/EnterMission_Button");
 				run.Until(() => false, 10);
