@@ -102,9 +102,9 @@ public static class TextForMatType
     public const int TextForMat_572 = 572;
     public const int TextForMat_573 = 573;
     public const int TextForMat_579 = 579;
-    public const int PetTeamIndex = 580;
-    public const int ArenaTeamIndex = 581;
-    public const int DriectText_ArenaTeamNumberShort = 582;
+    public const int PetTeamIndex = 365;
+    public const int ArenaTeamIndex = 366;
+    public const int DriectText_ArenaTeamNumberShort = 50351;
 }
 
 /// <summary>
