@@ -261,7 +261,7 @@ public class TextConfig
     public const int Not_enough_Gem_for_Pet_Reinforce = GemNotEnoughAndGoGemStore;
     public const int Not_Enough_Gold_For_No_Transform_Stage_3 = CoinNotEnough;
     public const int CanNotUpSkillNoCoin = CoinNotEnough;
-    public const int ReachLimitWarning = 50202;
+    public const int ReachLimitWarning = ArriveBuyLimit;
     public const int ReachMaxiumPurchasedChallengeTimes = ReachedEliteMaximumNumberOfPurchases;
     public const int ReachMaxiumPurchasedChallengeTimesByNoVip = NoneVIP_ReachedMaximumNumberOfPurchases;
     public const int CanNotOpenFunctionAndShowLevel = 50102;
