@@ -320,6 +320,7 @@ namespace GameServer
             {
                 PlayerMisc(s.Player)["stranger_ids"] = string.Join(",", strangerIds);
             }
+            Log("GameServer: friends of account " + s.Player.AccountId + ": " + string.Join(",", state.Friends));
             Reply(s, request, new JsonObject
             {
                 ["_class"] = "LoadPlayerFriendDataResponse",
@@ -365,7 +366,7 @@ namespace GameServer
             Reply(s, request, new JsonObject { ["_class"] = "SendGiftToFriendResponse", ["error_code"] = error, ["friend_account_id"] = friendId });
         }
 
-        /// <summary>DeleteFriendRequest{friend_account_id}: "60012,id" when not a friend, "60013,id" past the day's delete limit.</summary>
+        /// <summary>DeleteFriendRequest{friend_account_id}: off both friend lists; "60012,id" when not a friend, "60013,id" past the day's delete limit.</summary>
         private void DeleteFriend(Session s, JsonObject request)
         {
             if (!IsLoggedIn(s, "DeleteFriend")) return;
@@ -389,7 +390,9 @@ namespace GameServer
             {
                 state.Friends.Remove(friendId);
                 state.DeletesToday++;
+                ChangeSocialOf(friendId, other => other.Friends.Remove(s.Player.AccountId));
             }
+            Log("GameServer: account " + s.Player.AccountId + " deletes friend account " + friendId + " (error " + error + "): friends " + string.Join(",", state.Friends));
             Reply(s, request, new JsonObject
             {
                 ["_class"] = "DeleteFriendResponse",
@@ -466,13 +469,15 @@ namespace GameServer
             });
         }
 
-        /// <summary>RejectInviteRequest{inviter_account_id}: the invitation is dropped; 60040 without one.</summary>
+        /// <summary>RejectInviteRequest{inviter_account_id}: the invitation is dropped, on both sides; 60040 without one.</summary>
         private void RejectInvite(Session s, JsonObject request)
         {
             if (!IsLoggedIn(s, "RejectInvite")) return;
             SocialState state = SocialOf(s.Player);
             int inviterId = Number(request["inviter_account_id"]);
             bool found = state.Inviters.Remove(inviterId);
+            ChangeSocialOf(inviterId, other => other.Invited.Remove(s.Player.AccountId));
+            Log("GameServer: account " + s.Player.AccountId + " rejects the invite of account " + inviterId + " (error " + (found ? 0 : 60040) + "): inviters " + string.Join(",", state.Inviters));
             Reply(s, request, new JsonObject
             {
                 ["_class"] = "RejectInviteResponse",
@@ -518,7 +523,7 @@ namespace GameServer
             Reply(s, request, new JsonObject { ["_class"] = "InviteToBecomeFriendResponse", ["invite_player_id"] = id, ["error_code"] = error });
         }
 
-        /// <summary>GetPlayerDetailInfoRequest{player_account_id, need_more}: a made-up player's or other account's level, code, main pet and team; 60010 for anyone else.</summary>
+        /// <summary>GetPlayerDetailInfoRequest{player_account_id, need_more}: a made-up player's or other account's level, code, main pet and teams; 60010 for anyone else.</summary>
         private void GetPlayerDetailInfo(Session s, JsonObject request)
         {
             if (!IsLoggedIn(s, "GetPlayerDetailInfo")) return;
@@ -530,7 +535,11 @@ namespace GameServer
                 return;
             }
             JsonObject info = BasicInfo(s.Player, other);
-            Log("GameServer: detail of account " + id + " (" + (string)other["nickname"] + ", level " + Number(other["player_level"]) + ", main pet " + Number(other["pet"]["id"]) + " of kind " + Number(other["pet"]["pet_id"]) + ", friends " + Number(other["friend_count"]) + ") for account " + s.Player.AccountId);
+            // An account's own teams, with their pets and its main pet; a made-up player's main pet as team 1.
+            Player account = mPlayers.Values.FirstOrDefault(p => p.AccountId == id);
+            List<JsonObject> teams = account == null ? new List<JsonObject> { TeamOf(other, 1) } : account.Tables["player_pet_team"];
+            List<JsonObject> pets = account == null ? new List<JsonObject> { PetOf(other) } : account.Tables["player_pet"].FindAll(p => Number(p["id"]) == Number(other["pet"]["id"]) || teams.Exists(t => Enumerable.Range(1, 6).Any(i => Number(t["pet" + i + "_id"]) == Number(p["id"]))));
+            Log("GameServer: detail of account " + id + " (" + (string)other["nickname"] + ", level " + Number(other["player_level"]) + ", main pet " + Number(other["pet"]["id"]) + " of kind " + Number(other["pet"]["pet_id"]) + ", friends " + Number(other["friend_count"]) + ", teams " + string.Join(",", teams.Select(t => Number(t["team_id"]))) + " of pets " + string.Join(",", pets.Select(p => Number(p["id"]))) + ") for account " + s.Player.AccountId);
             Reply(s, request, new JsonObject
             {
                 ["_class"] = "GetPlayerDetailInfoResponse",
@@ -541,8 +550,8 @@ namespace GameServer
                 ["error_code"] = 0,
                 ["ultra_skill_level"] = Number(other["ultra_skill_level"]),
                 ["invite_battle_time"] = 0,
-                ["playerPetRows"] = new JsonArray(PetOf(other)),
-                ["playerPetTeamRows"] = new JsonArray(TeamOf(other, 1)),
+                ["playerPetRows"] = new JsonArray(pets.Select(p => p.DeepClone()).ToArray()),
+                ["playerPetTeamRows"] = new JsonArray(teams.Select(t => t.DeepClone()).ToArray()),
                 ["player_items"] = new JsonArray(),
                 ["latest_login"] = Now(),
                 ["is_more"] = Flag(request["need_more"]),

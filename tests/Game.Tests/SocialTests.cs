@@ -228,6 +228,69 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>
+		/// Logs out, then in as the device's saved account (a new one, named Second, when empty) to the menu: the
+		/// session's client refuses the first try of another account (ACC_CHANGE, to the login page), the second logs in.
+		/// </summary>
+		static void LoginAs(GameRun run, string account)
+		{
+			Assert.True(run.Until(() => CyterixService.IsStartEnd, 300), run.Log);
+			InstanceService<LoginService>.Instance.LogoutGame();
+			Assert.True(run.Until(() => Application.loadedLevelName == "Login" && Widget("LoginMainUI") != null, 300), run.Log);
+			Singleton<OptionService>.Instance.SetOption(MobileSdkPlugin.GetDeviceIdentifier(), OptionService.Option.account, account);
+			int refused = Application.ExternalCalls.Count;
+			run.Until(() => false, 5);
+			GameRun.Press("LoginMainUI");
+			Assert.True(run.Until(() => Application.ExternalCalls.Skip(refused).Contains("OnLoginResponse(ACC_CHANGE)"), 600), run.Log);
+			Assert.True(run.LoginToMenu("Second"), run.Log);
+			Assert.True(run.Until(() => MenuMainUIComp.Instance != null, 300), run.Log);
+		}
+
+		static string SavedAccount() { return Singleton<OptionService>.Instance.GetOption(MobileSdkPlugin.GetDeviceIdentifier(), OptionService.Option.account, ""); }
+
+		[Fact]
+		public void TwoAccountsSeeADeleteAndARejectFromTheOtherSide()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = Start())
+			{
+				int first = PlayerDataService.Instance.AccountId;
+				string firstAccount = SavedAccount();
+				LoginAs(run, "");
+				int second = PlayerDataService.Instance.AccountId;
+				string secondAccount = SavedAccount(), secondCode = Self.CurrentPlayerData.invite_code;
+				Friends.InviteToBecomeFriend(first);
+				Assert.True(run.Until(() => Says(Singleton<TextService>.Instance.GetText(50407)), 300), run.Log);
+
+				// The first accepts, deletes the second, and invites it.
+				LoginAs(run, firstAccount);
+				Accept(run, second);
+				Assert.True(run.Until(() => Friends.TotalFriendCount == 1, 300), run.Log);
+				Friends.DeleteFriend(second);
+				Assert.True(run.Until(() => Friends.TotalFriendCount == 0, 300), run.Log);
+				Friends.InviteToBecomeFriend(second);
+				Assert.True(run.Until(() => Says(Singleton<TextService>.Instance.GetText(50407)), 300), run.Log);
+
+				// The second no longer lists the first as a friend, and rejects its invite.
+				LoginAs(run, secondAccount);
+				// (with the strangers: the friend list of this session's earlier account is not due a reload yet)
+				Assert.True(Friends.LoadSocialData(true, true, true));
+				Assert.True(run.Until(() => Friends.IsLoadedFriendData && Friends.InviterBasicInfos.Any(i => i.account_id == first), 300), run.Log);
+				Assert.Equal(0, Friends.TotalFriendCount);
+				Assert.Empty(Friends.FriendBasicInfos);
+				Friends.RejectInvite(first);
+				Assert.True(run.Until(() => !Friends.InviterBasicInfos.Any(i => i.account_id == first), 300), run.Log);
+
+				// The first may invite the second again.
+				LoginAs(run, firstAccount);
+				PlayerFriendService.playerFriendBasicInfo found = null;
+				InstanceService<InviteCodeService>.Instance.OnSearchPlayerEnd = info => found = info;
+				InstanceService<InviteCodeService>.Instance.SearchPlayerByInviteCode(secondCode);
+				Assert.True(run.Until(() => found != null, 300), run.Log);
+				Assert.False(found.is_invited_or_be_invited_or_friend);
+			}
+		}
+
 		[Fact]
 		public void AnInviteCodeIsEnteredAndItsRewardTaken()
 		{
