@@ -737,7 +737,8 @@ namespace GameServer
         /// <summary>
         /// GetAllPlayerLetterRewardRequest{load_last_letter_id, count}: every letter's reward taken;
         /// the taken ids, rewards and the page of letters after load_last_letter_id; 60042 when none
-        /// had a reward.
+        /// had a reward. A letter whose resource would pass its max_count (the client's resource table)
+        /// keeps its reward, and the answer is 60103.
         /// </summary>
         private void GetAllPlayerLetterReward(Session s, JsonObject request)
         {
@@ -745,20 +746,26 @@ namespace GameServer
             SocialState state = SocialOf(s.Player);
             List<string> ids = new List<string>();
             JsonArray rewards = new JsonArray();
+            int kept = 0;
             foreach (JsonObject letter in OpenLetters(state))
             {
-                JsonObject reward;
-                if (Number(letter["reward_count"]) > 0 && TakeLetterReward(s.Player, letter, out reward) == 0)
+                JsonObject reward, limit = StaticRow("resource", "id", Number(letter["reward_id"]));
+                if (Number(letter["reward_count"]) > 0 && limit != null && GetResource(s.Player, Number(letter["reward_id"])) + Number(letter["reward_count"]) > Int(limit["max_count"]))
+                {
+                    kept++;
+                }
+                else if (Number(letter["reward_count"]) > 0 && TakeLetterReward(s.Player, letter, out reward) == 0)
                 {
                     ids.Add(MessageCodec.ToText(letter["id"]));
                     rewards.Add(reward);
                 }
             }
+            Log("GameServer: letter rewards taken " + ids.Count + ", kept at their limit " + kept);
             Reply(s, request, new JsonObject
             {
                 ["_class"] = "GetAllPlayerLetterRewardResponse",
                 ["letter_ids"] = string.Join(",", ids),
-                ["error_code"] = ids.Count > 0 ? 0 : 60042,
+                ["error_code"] = kept > 0 ? 60103 : ids.Count > 0 ? 0 : 60042,
                 ["player_letter_rows"] = LetterPage(state, Number(request["load_last_letter_id"]), Number(request["count"])),
                 ["total_letter_count"] = OpenLetters(state).Count,
                 ["reward_infos"] = rewards,
