@@ -18,6 +18,8 @@ namespace GameServer
         private const int NotFindShopStore = 60073;
         private const int ShopItemSoldOut = 60079;
         private const int NotHaveEnoughCountToSell = 60083;
+        private const int SomeOfPlayerResourceReachMaxCount = 60103;
+        private const int SomeOfPlayerResourceReachMaxCountAndWillSendLetter = 60104;
         private const int ReachPetReinforceExceedMaxCount = 60105;
 
         private readonly Dictionary<string, List<JsonObject>> mStaticTables = new Dictionary<string, List<JsonObject>>();
@@ -147,13 +149,30 @@ namespace GameServer
             return column == null ? 0 : Int(Misc(player)[column]);
         }
 
-        /// <summary>Adds amount (negative to spend); coin and action points are kept in player_content too.</summary>
-        private static void AddResource(Player player, int resourceType, int amount)
+        /// <summary>
+        /// Adds amount (negative to spend); coin and action points are kept in player_content too. A grant
+        /// past the resource row's max_count follows the client's rule (PlayerDataService.AddSelfResource):
+        /// gem and gashapon ticket are not added but mailed in a resource_full letter (60104), any other
+        /// resource stops at its max (60103). 0 when added whole.
+        /// </summary>
+        private int AddResource(Player player, int resourceType, int amount)
         {
             string column = ResourceColumn(resourceType);
             if (column == null)
             {
-                return;
+                return 0;
+            }
+            JsonObject row = StaticRow("resource", "id", resourceType);
+            int error = 0;
+            if (amount > 0 && row != null && GetResource(player, resourceType) + amount > Int(row["max_count"]))
+            {
+                if (resourceType == 1 || resourceType == 11)
+                {
+                    SendResourceFullLetter(player, row, amount);
+                    return SomeOfPlayerResourceReachMaxCountAndWillSendLetter;
+                }
+                amount = Int(row["max_count"]) - GetResource(player, resourceType);
+                error = SomeOfPlayerResourceReachMaxCount;
             }
             Misc(player)[column] = Int(Misc(player)[column]) + amount;
             JsonObject content = player.Tables["player_content"][0];
@@ -161,6 +180,7 @@ namespace GameServer
             {
                 content[column] = Int(content[column]) + amount;
             }
+            return error;
         }
 
         /// <summary>The player_misc column of each restoring resource's countdown (seconds to its next point), as the login sends it.</summary>

@@ -132,15 +132,30 @@ namespace GameServer
                 }
             }
             state.InviteSuccessCount = Number(Social["InviteSuccessCount"]);
-            int now = UnixNow();
             foreach (JsonNode template in (JsonArray)Social["Letters"])
             {
-                JsonObject letter = NewRow(player, "player_letter", (JsonObject)template);
-                letter["send_time"] = now;
-                state.Letters.Add(letter);
+                state.Letters.Add(NewLetter(player, (JsonObject)template));
             }
             mSocial[player] = state;
             return state;
+        }
+
+        /// <summary>A player_letter row of the player from a player.json letter template, sent now.</summary>
+        private JsonObject NewLetter(Player player, JsonObject template)
+        {
+            JsonObject letter = NewRow(player, "player_letter", template);
+            letter["send_time"] = UnixNow();
+            return letter;
+        }
+
+        /// <summary>The Social "ResourceFullLetter" holding count of the resource (its resource row), the resource's name in the title's _nickname.</summary>
+        private void SendResourceFullLetter(Player player, JsonObject resourceRow, int count)
+        {
+            JsonObject letter = NewLetter(player, (JsonObject)Social["ResourceFullLetter"]);
+            letter["reward_id"] = Int(resourceRow["id"]);
+            letter["reward_count"] = count;
+            letter["_nickname"] = (string)StaticRow("text_en", "id", Int(resourceRow["text"]))["text"];
+            SocialOf(player).Letters.Add(letter);
         }
 
         private IEnumerable<JsonObject> Others()
@@ -205,14 +220,10 @@ namespace GameServer
             return player.Tables["player_misc"][0];
         }
 
-        /// <summary>Adds count of a resource (ResourceType name) to the player's player_misc column, when it has one.</summary>
-        private static void AddResource(Player player, string resource, int count)
+        /// <summary>AddResource of the resource whose player_misc column (ResourceType name) this is.</summary>
+        private int AddResource(Player player, string resource, int count)
         {
-            JsonObject misc = PlayerMisc(player);
-            if (misc.ContainsKey(resource))
-            {
-                misc[resource] = Math.Max(0, Number(misc[resource]) + count);
-            }
+            return AddResource(player, Enumerable.Range(0, 15).FirstOrDefault(type => ResourceColumn(type) == resource), count);
         }
 
         private static readonly string[] ResourceNames = { "none", "gem", "coin", "action_point", "arena_coin", "trial_coin", "friend_point", "arena_ticket" };
@@ -785,7 +796,8 @@ namespace GameServer
         #region Daily reward, ranking, contest, promotions, profile
         /// <summary>
         /// GetDailyRewardRequest: the next DailyRewards entry, once a day (UTC); a second claim the
-        /// same day answers DailyRewardTakenError.
+        /// same day answers DailyRewardTakenError; past the resource's max, AddResource's 60104 (mailed)
+        /// or 60103 (stopped at the max).
         /// </summary>
         private void GetDailyReward(Session s, JsonObject request)
         {
@@ -800,8 +812,9 @@ namespace GameServer
             JsonObject day = (JsonObject)rewards[state.DailyRewardCount % rewards.Count];
             state.DailyRewardDay = Today();
             state.DailyRewardCount++;
-            AddResource(s.Player, ResourceName(day["ref_id"]), Number(day["count"]));
-            Reply(s, request, new JsonObject { ["_class"] = "GetDailyRewardResponse", ["error_code"] = 0, ["reward_info"] = ResourceReward(Number(day["ref_id"]), Number(day["count"])) });
+            int error = AddResource(s.Player, Number(day["ref_id"]), Number(day["count"]));
+            Log("GameServer: daily reward " + Number(day["count"]) + " of resource " + Number(day["ref_id"]) + " (error " + error + ")");
+            Reply(s, request, new JsonObject { ["_class"] = "GetDailyRewardResponse", ["error_code"] = error, ["reward_info"] = ResourceReward(Number(day["ref_id"]), Number(day["count"])) });
         }
 
         /// <summary>The player and the made-up players by arena point, highest first: (account id, nickname, level, point, pet table id, wins, losses).</summary>
@@ -1132,12 +1145,21 @@ namespace GameServer
             return (int)new DateTimeOffset(DateTime.UtcNow.Date.AddDays(1)).ToUnixTimeSeconds();
         }
 
+        /// <summary>
+        /// A bound of the season the week now is in, as the rules page reads Arena_Start_Time and Arena_End_Time
+        /// (miscellaneous 242, 243: "week,day,HH:MM", week 0 this one or 1 the next, day 1 Monday to 7 Sunday), UTC.
+        /// </summary>
+        private int ArenaSeasonTime(int miscId)
+        {
+            string[] bound = MessageCodec.ToText(MiscRow(miscId)["my_value"]).Split(',');
+            DateTime monday = DateTime.UtcNow.Date.AddDays(-(((int)DateTime.UtcNow.DayOfWeek + 6) % 7));
+            return (int)new DateTimeOffset(monday.AddDays(int.Parse(bound[0]) * 7 + int.Parse(bound[1]) - 1).Add(TimeSpan.Parse(bound[2]))).ToUnixTimeSeconds();
+        }
+
         /// <summary>ArenaDataRequest{get_opponent, get_arena_team, get_battle_msg}: point, rank, season times and what was asked for.</summary>
         private void ArenaData(Session s, JsonObject request)
         {
             if (!IsLoggedIn(s, "ArenaData")) return;
-            int now = UnixNow();
-            JsonObject arena = (JsonObject)Social["Arena"];
             SocialState state = SocialOf(s.Player);
             JsonObject response = new JsonObject
             {
@@ -1145,8 +1167,8 @@ namespace GameServer
                 ["arena_point"] = Number(PlayerDataRow(s.Player)["arena_point"]),
                 ["rank"] = SelfRank(s.Player),
                 ["total_rank"] = ArenaRanking(s.Player).Count,
-                ["arena_start_time"] = now - Number(arena["StartedSecondsAgo"]),
-                ["arena_end_time"] = now + Number(arena["EndsInSeconds"]),
+                ["arena_start_time"] = ArenaSeasonTime(242),
+                ["arena_end_time"] = ArenaSeasonTime(243),
                 ["update_time"] = ArenaUpdateTime(),
                 ["battle_msg_win"] = state.ArenaWin,
                 ["battle_msg_lose"] = state.ArenaLose,

@@ -164,6 +164,43 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>
+		/// A grant past its resource row's max_count, as the client's AddSelfResource takes it: the daily
+		/// reward's 100 coins stop at the max (60103), the invite code's 10 gems are not added but mailed in a
+		/// resource_full letter; both stay so on the server (its player_misc pushed again).
+		/// </summary>
+		[Fact]
+		public void AGrantPastItsMaxStopsThereOrIsMailedAsTheClientsRuleSays()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = Start())
+			{
+				TableService.Table resources = InstanceService<TableService>.Instance.GetTable(typeof(resource));
+				int coinMax = ((resource.row)resources.Find((int)ResourceType.coin)).max_count, gemMax = ((resource.row)resources.Find((int)ResourceType.gem)).max_count;
+				run.Server.SyncPlayerTables(tables => { tables["player_misc"][0]["coin"] = coinMax - 50; tables["player_misc"][0]["gem"] = gemMax - 5; }, "player_misc");
+				Assert.True(run.Until(() => Self.PlayerMisc.coin == coinMax - 50 && Self.PlayerMisc.gem == gemMax - 5, 300), run.Log);
+
+				Assert.True(run.Until(() => Widget("DailyRewardWindow_Panel") != null && Widget("DailyRewardWindow_Panel").IsVisible && ((ListBox)Widget("DailyRewardWindow_Panel").GetChild("RewardContent_Panel/Reward_List")).ItemCount > 0, 300), run.Log);
+				GameRun.Press("DailyRewardWindow_Panel/RewardContent_Panel/Confirm_Button");
+				Assert.True(run.Until(() => Self.CanGetDailyReward == 0, 300), run.Log);
+				Assert.True(run.Logged("daily reward 100 of resource 2 (error 60103)"), run.Log);
+
+				InstanceService<InviteCodeService>.Instance.SendInviteCode("900100001");
+				Assert.True(run.Until(() => Self.PlayerMisc.inputted_invite_code == "900100001", 300), run.Log);
+				Assert.Equal(gemMax - 5, Self.PlayerMisc.gem);
+
+				run.Server.SyncPlayerTables(tables => { }, "player_misc");
+				Assert.True(run.Until(() => Self.PlayerMisc.coin == coinMax, 300), run.Log);
+				Assert.Equal(gemMax - 5, Self.PlayerMisc.gem);
+
+				PlayerLetterService letters = InstanceService<PlayerLetterService>.Instance;
+				Assert.True(run.Until(() => Widget("WorldMapUI_Panel") != null && Widget("WorldMapUI_Panel").IsVisible, 300), run.Log);
+				GameRun.Press("WorldMapUI_Panel/Mail_Button");
+				Assert.True(run.Until(() => letters.TotalLetterCount == 5, 300), run.Log);
+				Assert.Contains(letters.PlayerLetterRows, l => l.letter_type == player_letter.row.LetterType.resource_full && l.reward_id == (int)ResourceType.gem && l.reward_count == 10);
+			}
+		}
+
 		[Fact]
 		public void OwnSearchCodeAndEmptyNameSendNothing()
 		{
