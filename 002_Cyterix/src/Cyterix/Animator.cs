@@ -118,7 +118,7 @@ namespace Cyterix
         {
             mIsPlaying = false;
             mAnimations.Clear();
-            mTracks.Clear();
+            mTracks = new CyterixSTL.List<Track>();
         }
 
         /// <summary>
@@ -135,7 +135,7 @@ namespace Cyterix
 
         private void BuildTracks()
         {
-            mTracks.Clear();
+            mTracks = new CyterixSTL.List<Track>();
             foreach (AnimationObj anim in mAnimations)
             {
                 if (anim.Obj == null)
@@ -183,7 +183,8 @@ namespace Cyterix
                 return;
 
             bool isAllEnd = true;
-            foreach (Track track in mTracks)
+            CyterixSTL.List<Track> tracks = mTracks;
+            foreach (Track track in tracks)
             {
                 if (track.IsEnd)
                     continue;
@@ -204,6 +205,13 @@ namespace Cyterix
                     isAllEnd = false;
                 }
                 SetValue(track.Anim.Obj, track.Member, Lerp(track.From, track.To, t));
+                // A value that starts another run on this widget (IsVisible false playing its hide
+                // state) ends this one and hands this frame to the new run.
+                if (tracks != mTracks)
+                {
+                    Update();
+                    return;
+                }
             }
 
             if (!isAllEnd)
