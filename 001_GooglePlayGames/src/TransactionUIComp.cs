@@ -156,6 +156,7 @@ class TransactionUIComp : AdvanceComponent
             // means a purchase.
             if (mSelectedStoreItem == null)//刷新
             {
+                UpdateResourceCount();
                 UpdateTransactionItemList();
             }
             else//购买
