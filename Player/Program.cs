@@ -191,6 +191,7 @@ public static class Program
 			{
 				parts[i] = Host.NewPrefab(fx + "_" + i);
 				parts[i].transform.parent = reward.transform;
+				if (i == 1 || i == 2) parts[i].AddComponent<ParticleSystemRenderer>();
 			}
 			Component comp = reward.AddComponent(Type.GetType("FxComponent, Game"));
 			comp.GetType().GetField("_GameObjects").SetValue(comp, parts);
