@@ -94,7 +94,7 @@ namespace UnityEngine
 			return original is GameObject ? clone : map[original];
 		}
 
-		// Copies the instance fields declared below MonoBehaviour/Behaviour/Component; references into the cloned hierarchy are remapped.
+		// Copies the instance fields declared below MonoBehaviour/Behaviour/Component; references into the cloned hierarchy, alone or in an array, are remapped.
 		internal static void CopyFields(Object src, Object dst, Dictionary<Object, Object> map)
 		{
 			for (Type t = src.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Object); t = t.BaseType)
@@ -102,6 +102,13 @@ namespace UnityEngine
 				{
 					object v = f.GetValue(src);
 					if (v is Object o && map.TryGetValue(o, out Object mapped)) v = mapped;
+					else if (v is Object[] array)
+					{
+						Object[] copy = (Object[])array.Clone();
+						for (int i = 0; i < copy.Length; i++)
+							if (!ReferenceEquals(copy[i], null) && map.TryGetValue(copy[i], out Object element)) copy[i] = element;
+						v = copy;
+					}
 					f.SetValue(dst, v);
 				}
 		}
