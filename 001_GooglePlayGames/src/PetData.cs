@@ -1137,6 +1137,7 @@ public class PetData
             if (!mIsEquipChanged[pos])
                 continue;
             Equips[pos] = mChangedEquips[pos];
+            mPlayerPetRow.GetEquips(mAscription)[pos] = mChangedEquips[pos];
             int id = mChangedEquipItems[pos] == null ? 0 : mChangedEquipItems[pos].id;
             switch (pos)
             {

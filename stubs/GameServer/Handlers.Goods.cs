@@ -700,8 +700,9 @@ namespace GameServer
         /// <summary>
         /// UseItemRequest{pet_use_items[{player_pet_id, player_item_infos[{player_item_id, index,
         /// use_count}], group_count[], is_upgrade_star}]}: each group's items are spent and work on
-        /// the pet (ApplyItem); a group with a missing item fails with ItemIsNotExist. A star
-        /// upgrade raises the star and empties the food slots. Answered with the infos grouped back.
+        /// the pet (ApplyItem), player item -1 taking equip slot index off; a group with a missing
+        /// item fails with ItemIsNotExist. A star upgrade raises the star and empties the food
+        /// slots. Answered with the infos grouped back.
         /// </summary>
         private void UseItem(Session s, JsonObject request)
         {
@@ -733,6 +734,7 @@ namespace GameServer
                         int itemRowId = Int(info["player_item_id"]);
                         if (itemRowId == -1)
                         {
+                            spent.Add(new KeyValuePair<JsonObject, JsonObject>(null, info));
                             continue;
                         }
                         JsonObject item = FindRow(s.Player.Tables["player_item"], "id", itemRowId.ToString());
@@ -751,7 +753,7 @@ namespace GameServer
                     {
                         foreach (KeyValuePair<JsonObject, JsonObject> item in spent)
                         {
-                            ApplyItem(pet, item.Key, Math.Max(1, Int(item.Value["use_count"])), Int(item.Value["index"]));
+                            ApplyItem(s.Player, pet, item.Key, Math.Max(1, Int(item.Value["use_count"])), Int(item.Value["index"]));
                         }
                     }
                     errors.Add(error);
@@ -788,24 +790,27 @@ namespace GameServer
         };
 
         /// <summary>
-        /// count of an item used on a pet, as the client's item machines take it: equips are worn;
-        /// train items are spent, an exp book adds its exp, a food fills slot index and adds its
-        /// bonuses, an attitude book raises the attitude below its end (IsMaxAttitude), a
+        /// count of an item used on a pet, as the client's item machines take it: an equip is worn
+        /// in slot index (0 to 2), freeing the one there, and no item (a take-off) empties that
+        /// slot; train items are spent, an exp book adds its exp, a food fills slot index and adds
+        /// its bonuses, an attitude book raises the attitude below its end (IsMaxAttitude), a
         /// personality book sets personality index.
         /// </summary>
-        private void ApplyItem(JsonObject pet, JsonObject item, int count, int index)
+        private void ApplyItem(Player player, JsonObject pet, JsonObject item, int count, int index)
         {
-            string type = (string)item["item_type"];
+            string type = item == null ? "equip" : (string)item["item_type"];
             if (type == "equip")
             {
-                for (int slot = 1; slot <= 3; slot++)
+                string slot = "equipment" + (index + 1) + "_id";
+                JsonObject worn = FindRow(player.Tables["player_item"], "id", Int(pet[slot]).ToString());
+                if (worn != null)
                 {
-                    if (Int(pet["equipment" + slot + "_id"]) == 0)
-                    {
-                        pet["equipment" + slot + "_id"] = item["id"].DeepClone();
-                        item["using_count"] = Int(item["using_count"]) + 1;
-                        return;
-                    }
+                    worn["using_count"] = Int(worn["using_count"]) - 1;
+                }
+                pet[slot] = item == null ? 0 : item["id"].DeepClone();
+                if (item != null)
+                {
+                    item["using_count"] = Int(item["using_count"]) + 1;
                 }
                 return;
             }
