@@ -204,7 +204,11 @@ namespace Cyterix
                 {
                     isAllEnd = false;
                 }
-                SetValue(track.Anim.Obj, track.Member, Lerp(track.From, track.To, t));
+                // A value that can't be blended (IsVisible) is set only when its run ends, so the
+                // widget keeps what it is given meanwhile.
+                object value = Lerp(track.From, track.To, t);
+                if (value != null)
+                    SetValue(track.Anim.Obj, track.Member, value);
                 // A value that starts another run on this widget (IsVisible false playing its hide
                 // state) ends this one and hands this frame to the new run.
                 if (tracks != mTracks)
@@ -257,7 +261,7 @@ namespace Cyterix
 
         /// <summary>
         /// Numbers, vectors and colours move smoothly; any other value is set when the animation
-        /// ends.
+        /// ends (null until then).
         /// </summary>
         private static object Lerp(object from, object to, float t)
         {
@@ -271,7 +275,7 @@ namespace Cyterix
                 return Vector3.Lerp((Vector3)from, (Vector3)to, t);
             if (to is Color)
                 return Color.Lerp((Color)from, (Color)to, t);
-            return t >= 1f ? to : from;
+            return t >= 1f ? to : null;
         }
 
         private static object Add(object value, object by)
