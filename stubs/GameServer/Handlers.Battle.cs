@@ -278,9 +278,20 @@ namespace GameServer
             Misc(player)["exp"] = exp;
         }
 
-        /// <summary>Adds exp to each pet of the team: its level rises while the pet_level row's need_exp is met (PetData.GetLevel).</summary>
+        /// <summary>The level table's max_pet_level of the player's level: the highest level its pets may reach (PetData.GetLevelCap), 0 for none.</summary>
+        private int MaxPetLevel(Player player)
+        {
+            JsonObject row = StaticRow("level", "level", Int(player.Tables["player_data"][0]["player_level"]));
+            return row == null ? 0 : Int(row["max_pet_level"]);
+        }
+
+        /// <summary>
+        /// Adds exp to each pet of the team: its level rises while the pet_level row's need_exp is met (PetData.GetLevel),
+        /// up to MaxPetLevel, where its exp stops with the level's bar full (PetData.IsCanAddExp).
+        /// </summary>
         private void AddTeamExp(Player player, int teamId, int exp)
         {
+            int cap = MaxPetLevel(player);
             JsonObject team = FindRow(player.Tables["player_pet_team"], "team_id", teamId.ToString());
             for (int seat = 1; team != null && seat <= 6; seat++)
             {
@@ -291,18 +302,18 @@ namespace GameServer
                 }
                 int level = Int(pet["level"]), petExp = Int(pet["exp"]) + exp;
                 JsonObject need = StaticRow("pet_level", "pet_level", level);
-                for (; need != null && Int(need["need_exp"]) > 0 && petExp >= Int(need["need_exp"]); need = StaticRow("pet_level", "pet_level", level))
+                for (; need != null && Int(need["need_exp"]) > 0 && petExp >= Int(need["need_exp"]) && (cap <= 0 || level < cap); need = StaticRow("pet_level", "pet_level", level))
                 {
                     petExp -= Int(need["need_exp"]);
                     level++;
                 }
                 pet["level"] = level;
-                pet["exp"] = need == null || Int(need["need_exp"]) <= 0 ? 0 : petExp;
+                pet["exp"] = need == null || Int(need["need_exp"]) <= 0 ? 0 : Math.Min(petExp, Int(need["need_exp"]));
             }
         }
 
         /// <summary>
-        /// The MissionEndResponse of times clears of the mission: its rewards, exp and pet exp (kept),
+        /// The MissionEndResponse of times clears of the mission: its rewards, exp and pet exp (kept), the level its pets may reach (MaxPetLevel),
         /// the lucky souls reported by BattleVictoryReport (a soul's lucky_soul value times its count,
         /// paid), the pets won in it, the action points (with a level-up's gift); raids_ticket -1 (not sent) unless a raid.
         /// </summary>
@@ -337,7 +348,7 @@ namespace GameServer
                 ["_class"] = "MissionEndResponse",
                 ["error_code"] = 0,
                 ["evaluation"] = evaluation,
-                ["level"] = s.Player.Tables["player_data"][0]["player_level"].DeepClone(),
+                ["level"] = MaxPetLevel(s.Player),
                 ["exp"] = exp,
                 ["pet_exp"] = MissionPetExp * times,
                 ["coin"] = coin,

@@ -734,7 +734,7 @@ namespace GameServer
             letter["is_delete"] = 1;
             int resourceId = Number(letter["reward_id"]);
             reward = ResourceReward(resourceId, Number(letter["reward_count"]));
-            AddResource(player, ResourceName(resourceId), Number(letter["reward_count"]));
+            AddResource(player, resourceId, Number(letter["reward_count"]));
             return 0;
         }
 
