@@ -122,11 +122,12 @@ namespace Cyterix
         }
 
         /// <summary>
-        /// True while a run is still playing, so starting another one breaks it off.
+        /// True while a run still has a track to play, so starting another one breaks it off; a run
+        /// whose last value starts the next state (a State set at its end) is not broken off.
         /// </summary>
         public bool IsShowBreakOffMsg()
         {
-            return mIsPlaying && mTracks.Count > 0;
+            return mIsPlaying && mTracks.Exists(track => !track.IsEnd);
         }
 
         #endregion
