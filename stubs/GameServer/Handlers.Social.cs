@@ -166,7 +166,7 @@ namespace GameServer
             }
         }
 
-        /// <summary>The made-up players, then the other accounts in their form: main pet, level and friend count from their own rows.</summary>
+        /// <summary>The made-up players, then the other accounts (all of them for a null self) in their form: main pet, level and friend count from their own rows.</summary>
         private IEnumerable<JsonObject> Everyone(Player self)
         {
             foreach (JsonObject other in Others())
@@ -539,7 +539,7 @@ namespace GameServer
         {
             if (!IsLoggedIn(s, "GetPlayerDetailInfo")) return;
             int id = Number(request["player_account_id"]);
-            JsonObject other = Other(s.Player, id);
+            JsonObject other = Other(null, id);
             if (other == null)
             {
                 Reply(s, request, new JsonObject { ["_class"] = "GetPlayerDetailInfoResponse", ["player_account_id"] = id, ["error_code"] = 60010 });
