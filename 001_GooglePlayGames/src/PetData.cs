@@ -916,7 +916,7 @@ public class PetData
             CyterixSTL.List<PlayerItemInfo> list = new CyterixSTL.List<PlayerItemInfo>();
             foreach (PlayerItemInfo info in mTrainItems[type])
             {
-                if (!IsExpBook(info))
+                if (type != ItemType.train || !IsExpBook(info))
                     list.Add(info);
             }
             if (list.Count > 0)
@@ -1128,7 +1128,8 @@ public class PetData
     }
 
     /// <summary>
-    /// The server took the equipment changes: they become the pet's equipment.
+    /// The server took the equipment changes: they become the pet's equipment, and the items
+    /// they replace or take off are free again.
     /// </summary>
     public void RealEquipItem()
     {
@@ -1139,6 +1140,9 @@ public class PetData
             Equips[pos] = mChangedEquips[pos];
             mPlayerPetRow.GetEquips(mAscription)[pos] = mChangedEquips[pos];
             int id = mChangedEquipItems[pos] == null ? 0 : mChangedEquipItems[pos].id;
+            int previousId = new[] { mPlayerPetRow.equipment1_id, mPlayerPetRow.equipment2_id, mPlayerPetRow.equipment3_id }[pos];
+            if (previousId > 0)
+                InstanceService<PlayerItemService>.Instance.UnEquipPet(previousId);
             switch (pos)
             {
                 case 0: mPlayerPetRow.equipment1_id = id; break;

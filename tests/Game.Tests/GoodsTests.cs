@@ -420,6 +420,26 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnEquipTakenOffIsFreeAgainOnceTheServerTakesIt()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = Menu())
+			{
+				// A new account's Iron Claw on the main pet's first slot, then taken off, each saved as the training page does.
+				PetData pet = MainPet();
+				player_item.row claw = Item(ItemType.equip, 1);
+				pet.EquipItem(claw, 0);
+				Assert.True(pet.SaveTrain());
+				Assert.True(run.Until(() => pet.PlayerPetRow.equipment1_id == claw.id, 300), run.Log);
+				Assert.Equal(0, claw.GetCount());
+				pet.UnEquipItem(0);
+				Assert.True(pet.SaveTrain());
+				Assert.True(run.Until(() => pet.PlayerPetRow.equipment1_id == 0, 300), run.Log);
+				Assert.Equal(1, claw.GetCount());
+			}
+		}
+
+		[Fact]
 		public void TeamIsSavedAndABadTeamIsRefused()
 		{
 			if (Fresh.Run()) return;
