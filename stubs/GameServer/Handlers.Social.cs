@@ -551,6 +551,11 @@ namespace GameServer
             List<JsonObject> teams = account == null ? new List<JsonObject> { TeamOf(other, 1) } : account.Tables["player_pet_team"];
             List<JsonObject> pets = account == null ? new List<JsonObject> { PetOf(other) } : account.Tables["player_pet"].FindAll(p => Number(p["id"]) == Number(other["pet"]["id"]) || teams.Exists(t => Enumerable.Range(1, 6).Any(i => Number(t["pet" + i + "_id"]) == Number(p["id"]))));
             Log("GameServer: detail of account " + id + " (" + (string)other["nickname"] + ", level " + Number(other["player_level"]) + ", main pet " + Number(other["pet"]["id"]) + " of kind " + Number(other["pet"]["pet_id"]) + ", friends " + Number(other["friend_count"]) + ", teams " + string.Join(",", teams.Select(t => Number(t["team_id"]))) + " of pets " + string.Join(",", pets.Select(p => Number(p["id"]))) + ") for account " + s.Player.AccountId);
+            // Its arena team as its arena page has it unless it saved one (a made-up player's: his main pet), and the items its pets wear.
+            int arenaTeamId = Number(Social["Arena"]["ArenaTeamId"]);
+            List<JsonObject> teamRows = teams.Select(t => (JsonObject)t.DeepClone()).ToList();
+            if (!teams.Exists(t => Number(t["team_id"]) == arenaTeamId)) teamRows.Add(account == null ? TeamOf(other, arenaTeamId) : ArenaTeam(account));
+            List<JsonObject> items = account == null ? new List<JsonObject>() : account.Tables["player_item"].FindAll(item => pets.Exists(p => Enumerable.Range(1, 3).Any(i => Number(p["equipment" + i + "_id"]) == Number(item["id"]))));
             Reply(s, request, new JsonObject
             {
                 ["_class"] = "GetPlayerDetailInfoResponse",
@@ -562,8 +567,8 @@ namespace GameServer
                 ["ultra_skill_level"] = Number(other["ultra_skill_level"]),
                 ["invite_battle_time"] = 0,
                 ["playerPetRows"] = new JsonArray(pets.Select(p => p.DeepClone()).ToArray()),
-                ["playerPetTeamRows"] = new JsonArray(teams.Select(t => t.DeepClone()).ToArray()),
-                ["player_items"] = new JsonArray(),
+                ["playerPetTeamRows"] = JsonList(teamRows),
+                ["player_items"] = new JsonArray(items.Select(item => item.DeepClone()).ToArray()),
                 ["latest_login"] = Now(),
                 ["is_more"] = Flag(request["need_more"]),
                 ["can_send_gift"] = Flag(info["can_send_gift"]),
