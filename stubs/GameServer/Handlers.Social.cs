@@ -534,7 +534,7 @@ namespace GameServer
             Reply(s, request, new JsonObject { ["_class"] = "InviteToBecomeFriendResponse", ["invite_player_id"] = id, ["error_code"] = error });
         }
 
-        /// <summary>GetPlayerDetailInfoRequest{player_account_id, need_more}: a made-up player's or other account's level, code, main pet and teams; 60010 for anyone else.</summary>
+        /// <summary>GetPlayerDetailInfoRequest{player_account_id, need_more}: a made-up player's or an account's (one's own too) level, code, main pet, teams and worn items; 60010 for anyone else.</summary>
         private void GetPlayerDetailInfo(Session s, JsonObject request)
         {
             if (!IsLoggedIn(s, "GetPlayerDetailInfo")) return;
