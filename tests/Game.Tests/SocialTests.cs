@@ -472,6 +472,30 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>Rival's page from the community page, then from the Arena: its main pet opens its detail page each time, whose Close goes back to the page.</summary>
+		[Fact]
+		public void APetOfAPlayersPageOpensItsDetailInTheArenaAfterTheCommunity()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = Start())
+			{
+				GameRun.Press("MainFunctionUI_Panel/Community_Button");
+				foreach (string scene in new[] { "Menu", "Arena" })
+				{
+					if (scene == "Arena") Application.LoadLevel("Arena");
+					Assert.True(run.Until(() => Application.loadedLevelName == scene && Widget(scene == "Menu" ? "CommunityUI_Panel" : "ArenaMain_Panel") != null, 300), run.Log);
+					Friends.GetPlayerDetailInfo(Rival, CommunityUIComp.CommunityPageType.search, "Rival", 12);
+					Assert.True(run.Until(() => Widget("FriendInfoUI_Panel") != null && Widget("FriendInfoUI_Panel").IsVisible, 300), run.Log);
+					Cyterix.Button pet = (Cyterix.Button)Widget("FriendInfoUI_Panel").GetChild("MainPet_button");
+					pet.OnMousePress(pet);
+					Assert.True(run.Until(() => Widget("CommunityDetailInformation3_Panel") != null && Widget("CommunityDetailInformation3_Panel").IsVisible, 60), run.Log);
+					Assert.Equal("10", ((EditText)Widget("CommunityDetailInformation3_Panel").GetChild("Information_Panel/Data_Panel/DataContent_Panel/Exp_ProgressBar/LV_Value_EditText")).Text);
+					GameRun.Press("CommunityDetailInformation3_Panel/BottomBg_Image/Close_Button");
+					Assert.True(run.Until(() => Widget("FriendInfoUI_Panel") != null && Widget("FriendInfoUI_Panel").IsVisible, 60), run.Log);
+				}
+			}
+		}
+
 		[Fact]
 		public void PushedTablesUpdateThePlayerAndAForcedLogoutIsShown()
 		{
