@@ -1379,8 +1379,8 @@ public class PlayerFriendService : InstanceService<PlayerFriendService>
         {
             mMonsterData.petData = new PetData(playerPetRow, PetAscription.self);
         }
-        // The panel is looked up once and cached; if the widget or component is missing the field
-        // stays null and the next line throws.
+        // The panel is looked up again once the cached one has gone with its scene (a destroyed
+        // component compares equal to null); each scene that opens a player's page holds one.
         if (mDetailInfoComp == null)
         {
             GuiService.Instance.TriggerGuiEvent("Event_DetailInformationUI", 1, true);
