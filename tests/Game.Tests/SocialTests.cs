@@ -164,6 +164,35 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>The daily reward window, its reward window and the promotions take a click on a blank spot of theirs: the world map's adventure button beneath answers only once they are closed.</summary>
+		[Fact]
+		public void TheMenuWindowsTakeTheClicksOnTheirBlankSpots()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = Start())
+			{
+				BaseUI ads = null;
+				Assert.True(run.Until(() => Widget("DailyRewardWindow_Panel") != null && Widget("DailyRewardWindow_Panel").IsVisible, 300), run.Log);
+				Host.Click(640, 400);
+				run.Until(() => false, 10);
+				Host.Click(640, 100);
+				Assert.True(run.Until(() => ReceiveRewardWindowComp.Instance() != null && ReceiveRewardWindowComp.Instance().GetComponent<BaseUI>().IsVisible, 300), run.Log);
+				Host.Click(640, 400);
+				run.Until(() => false, 10);
+				Host.Click(640, 230);
+				Assert.True(run.Until(() => (ads = Widget("ActiveAdsUI_Panel")) != null && ads.IsVisible, 300), run.Log);
+				run.Until(() => false, 10);
+				Host.Click(640, 400);
+				run.Until(() => false, 30);
+				Assert.Equal(0, Sent(run, "EVENT_START_ADVENTURE"));
+				Host.Click(1040, 110);
+				Assert.True(run.Until(() => !ads.IsVisible, 60), run.Log);
+				run.Until(() => false, 10);
+				Host.Click(640, 400);
+				Assert.True(run.Until(() => Sent(run, "EVENT_START_ADVENTURE") == 1, 300), run.Log);
+			}
+		}
+
 		/// <summary>
 		/// A grant past its resource row's max_count, as the client's AddSelfResource takes it: the daily
 		/// reward's 100 coins stop at the max (60103), the invite code's 10 gems are not added but mailed in a
