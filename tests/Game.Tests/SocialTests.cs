@@ -266,6 +266,38 @@ namespace Game.Tests
 		}
 
 		/// <summary>
+		/// A player's page takes the clicks on its own area: opened over the inviter list (a tab first shown after the
+		/// page was built), a click on its blank spot over the first row's Accept sends nothing; its Return still closes it.
+		/// </summary>
+		[Fact]
+		public void APlayersPageOverTheInviterListKeepsABlankSpotClickFromTheRowBeneath()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = Start())
+			{
+				GameRun.Press("MainFunctionUI_Panel/Community_Button");
+				Assert.True(run.Until(() => Widget("CommunityUI_Panel") != null && Widget("CommunityUI_Panel").IsVisible, 100), run.Log);
+				// The page is built over the friend tab, then left with its Return.
+				Friends.GetPlayerDetailInfo(Scout, CommunityUIComp.CommunityPageType.friend);
+				Assert.True(run.Until(() => Widget("FriendInfoUI_Panel") != null && Widget("FriendInfoUI_Panel").IsVisible, 300), run.Log);
+				run.Until(() => false, 5);
+				Host.Click(1240, 680);
+				Assert.True(run.Until(() => !Widget("FriendInfoUI_Panel").IsVisible, 30), run.Log);
+				GameRun.Press("CommunityUI_Panel/Bottom_Image/Inviter_Btn");
+				Assert.True(run.Until(() => ((ListBox)Widget("InviterUI_Panel").GetChild("InviterListbox")).ItemCount == 2, 300), run.Log);
+				run.Until(() => false, 5);
+				// The first row's CharacterInfo opens Rival's page over the list.
+				Host.Click(720, 560);
+				Assert.True(run.Until(() => Widget("FriendInfoUI_Panel").IsVisible, 300), run.Log);
+				run.Until(() => false, 5);
+				Host.Click(900, 560);
+				run.Until(() => false, 30);
+				Assert.Equal(0, Sent(run, "EVENT_ACCEPT_INVITE"));
+				Assert.True(Widget("FriendInfoUI_Panel").IsVisible);
+			}
+		}
+
+		/// <summary>
 		/// Logs out, then in as the device's saved account (a new one, named Second, when empty) to the menu: the
 		/// session's client refuses the first try of another account (ACC_CHANGE, to the login page), the second logs in.
 		/// </summary>
