@@ -140,6 +140,30 @@ namespace Game.Tests
 		}
 
 		/// <summary>
+		/// A blank spot of the mission content page, then of the mission list its Return goes back to, takes the
+		/// click itself: no place button of the map beneath asks its missions.
+		/// </summary>
+		[Fact]
+		public void ABlankSpotOfTheMissionPagesAsksNoOtherPlace()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = new GameRun())
+			{
+				ToWorldMap(run, true);
+				ToPlaceMap(run);
+				ToMissionContent(run, "Place_03_Button", 10101);
+				int asked = run.Log.Split("EVENT_GET_PLAYER_MISSION_LIST").Length;
+				Host.Click(902, 446);
+				run.Until(() => false, 30);
+				GameRun.Press("MissionContentUI_Panel/Frame_Panel/Return_Button");
+				Assert.True(run.Until(() => Menu.CurrentSubPage == MenuMainUIComp.SubPageType.MissionSelectUIVisible, 200), run.Log);
+				Host.Click(598, 250);
+				run.Until(() => false, 30);
+				Assert.Equal(asked, run.Log.Split("EVENT_GET_PLAYER_MISSION_LIST").Length);
+			}
+		}
+
+		/// <summary>
 		/// Not enough action points: entering a mission that costs more shows the code's own message and stays on the mission.
 		/// It is reached after another place's list was left with the menu button, so that place's list is not the one shown.
 		/// </summary>
