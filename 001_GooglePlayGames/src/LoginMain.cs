@@ -499,8 +499,9 @@ public class LoginMain : InstanceService<LoginMain>
                 }
 
                 // This check comes after the table check, so a full bar moves straight to none in
-                // the same frame, even if the state was just set to table.
-                if (mProgress >= 1f)
+                // the same frame once the state is table; a bar still full from an earlier login's
+                // tables does not leave before this login's player data has loaded.
+                if (mProgress >= 1f && mLoadingState == LoadingState.table)
                 {
                     mLoadingState = LoadingState.none;
                 }
