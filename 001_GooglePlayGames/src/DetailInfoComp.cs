@@ -130,7 +130,8 @@ public class DetailInfoComp : AdvanceComponent
         // before the pending locks are applied below.
         if (InstanceService<PlayerPetService>.Instance.PetChangedLockList.Count > 0)
         {
-            var teamSelectorUiComp = InstanceService<GuiService>.Instance.GetWidget("TeamSelector_Panel").GetComponent<TeamSelectorUIComp>();
+            var teamSelector = InstanceService<GuiService>.Instance.GetWidget("TeamSelector_Panel");
+            var teamSelectorUiComp = teamSelector != null ? teamSelector.GetComponent<TeamSelectorUIComp>() : null;
             if (teamSelectorUiComp != null)
             {
                 teamSelectorUiComp.UpdateSelectedMonsterInMonsterList();
@@ -237,7 +238,8 @@ public class DetailInfoComp : AdvanceComponent
     //训练
     public void OnTrainButtonClick(Button button)
     {
-        var teamSelectorUiComp = InstanceService<GuiService>.Instance.GetWidget("TeamSelector_Panel").GetComponent<TeamSelectorUIComp>();
+        var teamSelector = InstanceService<GuiService>.Instance.GetWidget("TeamSelector_Panel");
+        var teamSelectorUiComp = teamSelector != null ? teamSelector.GetComponent<TeamSelectorUIComp>() : null;
         if (teamSelectorUiComp != null)
         {
             teamSelectorUiComp.OpenTrainUI(mMonsterData);

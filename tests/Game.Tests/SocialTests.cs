@@ -533,7 +533,10 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>Rival's page from the community page, then from the Arena: its main pet opens its detail page each time, whose Close goes back to the page.</summary>
+		/// <summary>
+		/// Rival's page from the community page, then one's own and Rival's from the Arena: the main pet opens its detail page each time,
+		/// whose Close goes back to the page; on one's own, Train does nothing there (no team page) and Lock, then Close, sends the lock, which the next login reads.
+		/// </summary>
 		[Fact]
 		public void APetOfAPlayersPageOpensItsDetailInTheArenaAfterTheCommunity()
 		{
@@ -541,19 +544,31 @@ namespace Game.Tests
 			using (GameRun run = Start())
 			{
 				GameRun.Press("MainFunctionUI_Panel/Community_Button");
-				foreach (string scene in new[] { "Menu", "Arena" })
+				int self = PlayerDataService.Instance.AccountId, mainPet = Self.MainPetId;
+				foreach (int account in new[] { Rival, self, Rival })
 				{
-					if (scene == "Arena") Application.LoadLevel("Arena");
+					string scene = account == self ? "Arena" : Application.loadedLevelName;
+					if (account == self) Application.LoadLevel("Arena");
 					Assert.True(run.Until(() => Application.loadedLevelName == scene && Widget(scene == "Menu" ? "CommunityUI_Panel" : "ArenaMain_Panel") != null, 300), run.Log);
-					Friends.GetPlayerDetailInfo(Rival, CommunityUIComp.CommunityPageType.search, "Rival", 12);
+					Friends.GetPlayerDetailInfo(account, CommunityUIComp.CommunityPageType.search, account == Rival ? "Rival" : PlayerDataService.Instance.SelfName, account == Rival ? 12 : 1);
 					Assert.True(run.Until(() => Widget("FriendInfoUI_Panel") != null && Widget("FriendInfoUI_Panel").IsVisible, 300), run.Log);
 					Cyterix.Button pet = (Cyterix.Button)Widget("FriendInfoUI_Panel").GetChild("MainPet_button");
 					pet.OnMousePress(pet);
 					Assert.True(run.Until(() => Widget("CommunityDetailInformation3_Panel") != null && Widget("CommunityDetailInformation3_Panel").IsVisible, 60), run.Log);
-					Assert.Equal("10", ((EditText)Widget("CommunityDetailInformation3_Panel").GetChild("Information_Panel/Data_Panel/DataContent_Panel/Exp_ProgressBar/LV_Value_EditText")).Text);
+					Assert.Equal(account == Rival ? "10" : "1", ((EditText)Widget("CommunityDetailInformation3_Panel").GetChild("Information_Panel/Data_Panel/DataContent_Panel/Exp_ProgressBar/LV_Value_EditText")).Text);
+					if (account == self)
+					{
+						GameRun.Press("CommunityDetailInformation3_Panel/BottomBg_Image/Train_Btn");
+						GameRun.Press("CommunityDetailInformation3_Panel/Information_Panel/Data_Panel/AdditionalFunctionBg/Lock_Btn");
+					}
 					GameRun.Press("CommunityDetailInformation3_Panel/BottomBg_Image/Close_Button");
 					Assert.True(run.Until(() => Widget("FriendInfoUI_Panel") != null && Widget("FriendInfoUI_Panel").IsVisible, 60), run.Log);
 				}
+				Assert.True(run.Until(() => Sent(run, "EVENT_LOCK_PLAYER_PET") == 1, 300), run.Log);
+				InstanceService<LoginService>.Instance.LogoutGame();
+				Assert.True(run.Until(() => Application.loadedLevelName == "Login", 300), run.Log);
+				Assert.True(run.LoginToMenu(), run.Log);
+				Assert.Equal(1, InstanceService<PlayerPetService>.Instance.GetPetData(mainPet).PlayerPetRow.is_lock);
 			}
 		}
 
