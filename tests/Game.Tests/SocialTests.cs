@@ -468,7 +468,24 @@ namespace Game.Tests
 			if (Fresh.Run()) return;
 			using (GameRun run = Start())
 			{
-				Assert.True(InstanceService<PlayerDataService>.Instance.ChangePlayerInfoRequest("Newname", 0));
+				// The player info's change name: a click outside the box, on the info's Close beneath, does nothing;
+				// the name typed and confirmed goes out with the info's Close.
+				Assert.True(run.Until(() => Widget("WorldMapUI_Panel") != null && Widget("WorldMapUI_Panel").IsVisible, 300), run.Log);
+				GameRun.Press("WorldMapUI_Panel/PlayerInfo_Panel/PetIcon_Button");
+				run.Until(() => false, 10);
+				GameRun.Press("PlayerInformationUI_Panel/Bg_Image/ChangePlayerName_Button");
+				run.Until(() => false, 10);
+				Host.Click(1005, 575);
+				run.Until(() => false, 10);
+				Assert.True(Widget("PlayerInformationUI_Panel").IsVisible, run.Log);
+				Host.Click(640, 440);
+				run.Until(() => false, 5);
+				Host.Type("Newname");
+				run.Until(() => false, 5);
+				GameRun.Press("ChangePlayerNameUI_BgPanel/Bg_Image1/OK_Button");
+				Assert.True(run.Until(() => Message() != null, 30), run.Log);
+				GameRun.Press("GameMessageBox/GameMessageBoxSkin/Ok_Button");
+				GameRun.Press("PlayerInformationUI_Panel/Bg_Image/Close_Button");
 				Assert.True(run.Until(() => InstanceService<PlayerDataService>.Instance.SelfName == "Newname", 300), run.Log);
 				Assert.True(run.Logged("now Newname"));
 
