@@ -426,6 +426,7 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>The world map's Contest button opens the contest page, its Close hides it again and the world map beneath takes the clicks (its adventure button answers); reopened, its Join loads the Battle.</summary>
 		[Fact]
 		public void JoiningAContestLoadsTheBattle()
 		{
@@ -435,7 +436,29 @@ namespace Game.Tests
 				int ap = Self.PlayerMisc.action_point;
 				// The contest page shows the pet in the first battle position: the main pet.
 				Assert.Same(InstanceService<PlayerPetService>.Instance.SelfMainPet, Self.EquipPetList[1]);
-				InstanceService<ContestService>.Instance.AskContestJoin(1);
+				// The day's first Menu: the daily reward taken, its reward window and the promotions closed.
+				BaseUI ads = null, contest = null;
+				Assert.True(run.Until(() => Widget("DailyRewardWindow_Panel") != null && Widget("DailyRewardWindow_Panel").IsVisible, 300), run.Log);
+				Host.Click(640, 100);
+				Assert.True(run.Until(() => ReceiveRewardWindowComp.Instance() != null && ReceiveRewardWindowComp.Instance().GetComponent<BaseUI>().IsVisible, 300), run.Log);
+				Host.Click(640, 230);
+				Assert.True(run.Until(() => (ads = Widget("ActiveAdsUI_Panel")) != null && ads.IsVisible, 300), run.Log);
+				Host.Click(1040, 110);
+				Assert.True(run.Until(() => !ads.IsVisible, 60), run.Log);
+				// The world map's Contest button opens the page, its Close hides it and the adventure button beneath answers.
+				Host.Click(1160, 320);
+				Assert.True(run.Until(() => (contest = Widget("ContestUI_Panel")) != null && contest.IsVisible, 60), run.Log);
+				Host.Click(1160, 630);
+				Assert.True(run.Until(() => !contest.IsVisible, 60), run.Log);
+				Host.Click(640, 400);
+				Assert.True(run.Until(() => MenuMainUIComp.Instance.CurrentPage == MenuMainUIComp.PageType.AreaSelectUIVisible, 300), run.Log);
+				run.Until(() => false, 10);
+				MenuMainUIComp.Instance.ChangePage(MenuMainUIComp.PageType.WorldMapUIVisible, true);
+				run.Until(() => false, 10);
+				// Back on the world map, the page opens again and its Join joins.
+				Host.Click(1160, 320);
+				Assert.True(run.Until(() => contest.IsVisible, 60), run.Log);
+				Host.Click(640, 220);
 				Assert.True(run.Until(() => Application.loadedLevelName == "Battle", 300), run.Log);
 				Assert.Equal(Rival, InstanceService<PlayerDataService>.Instance.EnemyPlayerData.CurrentPlayerData.account_id);
 			}
