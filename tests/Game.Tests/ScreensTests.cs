@@ -117,7 +117,8 @@ namespace Game.Tests
 
 		/// <summary>
 		/// The adventure: gate, place, mission, team and start: the place lists only its first mission (the
-		/// next one opens once it is cleared), StartMission is answered and the Battle scene loads.
+		/// next one opens once it is cleared), StartMission is answered and the Battle scene loads. The start page's
+		/// Return first goes back to the mission page, whose Enter (a click: an Enter left off takes none) opens it again.
 		/// </summary>
 		[Fact]
 		public void AdventureFromPlaceToMissionAndTeamStartsTheBattle()
@@ -130,6 +131,11 @@ namespace Game.Tests
 				ToMissionContent(run, "Place_03_Button", 10101);
 				Assert.Equal(new[] { 10101 }, new List<int>(InstanceService<StageService>.Instance.MissionDictionary[101].Keys).ToArray());
 				GameRun.Press("MissionContentUI_Panel/Frame_Panel/EnterMission_Button");
+				Assert.True(run.Until(() => Menu.CurrentSubPage == MenuMainUIComp.SubPageType.AdventurePreparationUIVisible, 300), run.Log);
+				run.Until(() => false, 10);
+				GameRun.Press("AdventurePreparationUI_Panel/Frame_Panel/Return_Button");
+				run.Until(() => false, 10);
+				Host.Click(930, 145);
 				Assert.True(run.Until(() => Menu.CurrentSubPage == MenuMainUIComp.SubPageType.AdventurePreparationUIVisible, 300), run.Log);
 				run.Until(() => false, 10);
 				GameRun.Press("AdventurePreparationUI_Panel/Frame_Panel/StartMission_Button");
