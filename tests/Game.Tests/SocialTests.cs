@@ -426,7 +426,7 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>The world map's Contest button opens the contest page, its Close hides it again and the world map beneath takes the clicks (its adventure button answers); reopened, its Join loads the Battle.</summary>
+		/// <summary>The world map's Contest button opens the contest page, its Close hides it again and the world map beneath takes the clicks (its adventure button answers); a bottom-bar page hides it too; reopened, its Join loads the Battle.</summary>
 		[Fact]
 		public void JoiningAContestLoadsTheBattle()
 		{
@@ -455,6 +455,14 @@ namespace Game.Tests
 				run.Until(() => false, 10);
 				MenuMainUIComp.Instance.ChangePage(MenuMainUIComp.PageType.WorldMapUIVisible, true);
 				run.Until(() => false, 10);
+				// A bottom-bar page (the team page) hides it, and the world map shown again leaves it hidden.
+				Host.Click(1160, 320);
+				Assert.True(run.Until(() => contest.IsVisible, 60), run.Log);
+				Host.Click(95, 50);
+				Assert.True(run.Until(() => MenuMainUIComp.Instance.CurrentPage == MenuMainUIComp.PageType.TeamSelectorUIVisible, 90), run.Log);
+				MenuMainUIComp.Instance.ChangePage(MenuMainUIComp.PageType.WorldMapUIVisible, true);
+				run.Until(() => false, 10);
+				Assert.False(contest.IsVisible);
 				// Back on the world map, the page opens again and its Join joins.
 				Host.Click(1160, 320);
 				Assert.True(run.Until(() => contest.IsVisible, 60), run.Log);
