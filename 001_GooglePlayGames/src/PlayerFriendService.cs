@@ -1367,17 +1367,21 @@ public class PlayerFriendService : InstanceService<PlayerFriendService>
     DetailInfoComp mDetailInfoComp;
     public void OpenDetailInformationUI(player_pet.row playerPetRow, int player_level)
     {
+        // One's own pet shows the account's own PetData, whose row then stands for the page's in
+        // the check below, so a lock set here or on the team page is the same one.
+        PetData ownPetData = playerPetRow.account_id == InstanceService<SmartFoxService>.Instance.AccountId ? InstanceService<PlayerPetService>.Instance.GetPetData(playerPetRow.id) : null;
+        if (ownPetData != null) playerPetRow = ownPetData.PlayerPetRow;
         // One MonsterData is reused; its pet is rebuilt only when a different row object is
         // passed, compared by reference.
         if (mMonsterData == null)
         {
             mMonsterData = new MonsterData();
-            mMonsterData.petData = new PetData(playerPetRow, PetAscription.self);
+            mMonsterData.petData = ownPetData ?? new PetData(playerPetRow, PetAscription.self);
 
         }
         else if (mMonsterData.petData.PlayerPetRow != playerPetRow)
         {
-            mMonsterData.petData = new PetData(playerPetRow, PetAscription.self);
+            mMonsterData.petData = ownPetData ?? new PetData(playerPetRow, PetAscription.self);
         }
         // The panel is looked up again once the cached one has gone with its scene (a destroyed
         // component compares equal to null); each scene that opens a player's page holds one.

@@ -601,6 +601,7 @@ namespace Game.Tests
 						GameRun.Press("CommunityDetailInformation3_Panel/BottomBg_Image/Train_Btn");
 						GameRun.Press("CommunityDetailInformation3_Panel/Information_Panel/Data_Panel/AdditionalFunctionBg/Lock_Btn");
 						Assert.True(run.Until(() => Widget("CommunityDetailInformation3_Panel").GetChild("Information_Panel/Data_Panel/AdditionalFunctionBg/Lock_Btn/Lock_Image").IsVisible, 10), run.Log);
+						Assert.Equal(1, InstanceService<PlayerPetService>.Instance.GetPetData(mainPet).PlayerPetRow.is_lock);
 					}
 					GameRun.Press("CommunityDetailInformation3_Panel/BottomBg_Image/Close_Button");
 					Assert.True(run.Until(() => Widget("FriendInfoUI_Panel") != null && Widget("FriendInfoUI_Panel").IsVisible, 60), run.Log);
