@@ -54,6 +54,7 @@ public class Action_CameraControl : ActionReceiveComp
     {
         // The cache is cleared first so the next access resolves against the new link.
         mCamera = null;
+        mSkyBox = null;
         base.ChangeConnectObject();
     }
 
