@@ -74,9 +74,9 @@ public class Action_PlayAnimation : ActionReceiveComp
             for ( int i = 0; i < mAnimPlayer.Length; ++ i )
             {
                 AnimationPlayer animPlayer = mAnimPlayer[i];
-                // With cutscene data, each object must be allowed to play the clip. Without it,
-                // every non-null player plays unconditionally.
-                if ( null != animPlayer && null != CutsceneActionData )
+                // With cutscene data and connect objects, each object must be allowed to play the
+                // clip. Without them, every non-null player plays unconditionally.
+                if ( null != animPlayer && null != CutsceneActionData && null != mConnectObjects )
                 {
                     if ( CutsceneActionData.CanPlayAnim( animName, mConnectObjects[i] ) )
                     {
