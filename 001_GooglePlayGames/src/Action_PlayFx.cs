@@ -17,7 +17,7 @@ public class Action_PlayFx : ActionReceiveComp
         public delegate void OnFxDestoryFunPtr( string fxName );
 
         /// <summary>
-        /// Live instance count for the current play. Each destroyed instance decrements it, and the
+        /// Live instance count for the current play. Each destroyed or failed instance decrements it, and the
         /// finish callback fires at zero.
         /// </summary>
         int                         mFxPlayingCount         = 0;
@@ -64,6 +64,7 @@ public class Action_PlayFx : ActionReceiveComp
                     if ( null == fxObj )
                     {
                         CyterixDebug.Log( CyterixDebug.Type.Animation, CyterixDebug.Level.Error, "Action_PlayFx : CreateFx => fxObj is Null, _FxName = " + _FxName + " _AttachDummyName = " + _AttachDummyName + " _Number  = " + _Number + " parentTrans = " + parentTrans );
+                        OnFXDestory( null );
                     }
                     else
                     {
@@ -75,6 +76,10 @@ public class Action_PlayFx : ActionReceiveComp
                             fxComponent.OnDestoryHandle = OnFXDestory;
                             float scale = GetParentScale( i );
                             fxComponent.Scale( scale );
+                        }
+                        else
+                        {
+                            OnFXDestory( null );
                         }
                     }
                 }
