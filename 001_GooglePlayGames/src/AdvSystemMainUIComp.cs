@@ -801,6 +801,11 @@ public class AdvSystemMainUIComp : AdvanceComponent
     private void PlayExtra(string type, string value)
     {
         CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, (object)("AdvSystemMainUIComp => PlayExtra : type = " + type + " value = " + value), null, true, false);
+        if (type == "LoadACG" && !string.IsNullOrEmpty(value))
+        {
+            string[] acgArray = value.Split(';');
+            value = acgArray.Length > 1 && this.IsBoy ? acgArray[1] : acgArray[0];
+        }
         // "-" with no value means the row has no extra. "-" with a value is handled like LoadCG
         // below.
         if (type == "-" && string.IsNullOrEmpty(value))
@@ -809,7 +814,13 @@ public class AdvSystemMainUIComp : AdvanceComponent
         }
         else if (type == "LoadACG" && this.mExtraLayouts.ContainsKey(value))
         {
+            if (this.mNowPlayExtra != null)
+            {
+                this.mNowPlayExtra.OnPlayAnimationFinish -= new BaseUI.OnPlayAnimationFinishFunPtr(this.OnPlayACGOver);
+                this.mNowPlayExtra.OnPlayAnimationFinish -= new BaseUI.OnPlayAnimationFinishFunPtr(this.OnPlayCGOver);
+            }
             this.mNowPlayExtra = this.mExtraLayouts[value];
+            this.mNowPlayExtra.OnPlayAnimationFinish -= new BaseUI.OnPlayAnimationFinishFunPtr(this.OnPlayACGOver);
             // An ACG plays once, and the row goes on to its transitions only when the animation
             // finishes.
             this.mNowPlayExtra.OnPlayAnimationFinish += new BaseUI.OnPlayAnimationFinishFunPtr(this.OnPlayACGOver);
@@ -1070,6 +1081,8 @@ public class AdvSystemMainUIComp : AdvanceComponent
         }
         if ((UnityEngine.Object)this.mOptionsPanel != (UnityEngine.Object)null)
             this.mOptionsPanel.IsVisible = false;
+        this.mSoundEffectData.StopSoundEffect();
+        this.mCgSoundEffectData.StopSoundEffect();
         // Emptying the list makes Next go to End, which skips the rest of the story.
         this.mAdvStoryMapRowList.Clear();
         this.ChangeState(AdvSystemMainUIComp.AdvSystemState.Next, string.Empty, string.Empty);
