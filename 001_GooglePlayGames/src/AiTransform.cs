@@ -41,6 +41,7 @@ public class AiTransform : AdvanceComponent
 			mAgent.updatePosition = true;
 
 			mAgent.SetDestination( trgPos );
+			mAgent.Resume();
 			mIsArrived = false;
 
 			if ( OnMove != null ) {

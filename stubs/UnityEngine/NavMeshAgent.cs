@@ -10,5 +10,6 @@ namespace UnityEngine
 
 		public bool SetDestination(Vector3 target) { destination = target; return true; }
 		public void Stop() { }
+		public void Resume() { }
 	}
 }
