@@ -137,6 +137,7 @@ public class ArenaBattleFinishUIComp : AdvanceComponent
 
             if (Mathf.Abs(mCurrentValue) > mTargetValue)
             {
+                mCurrentValue = Mathf.Sign(mCurrentValue) * mTargetValue;
                 return true;
             }
 
