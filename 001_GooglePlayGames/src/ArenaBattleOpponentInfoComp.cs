@@ -28,12 +28,14 @@ class ArenaBattleOpponentInfoComp : CyterixComponent
             }
         }
         
-        // Nothing unsubscribes this handler, since OnCompDestroy is empty.
+        // OnCompDestroy unsubscribes this handler.
         InstanceService<BattleService>.Instance.OnChangePeriodHandle += OnChangePeriodHandle;
     }
 
     protected override void OnCompDestroy()
     {
+        if (!InstanceService<BattleService>.IsNull())
+            InstanceService<BattleService>.Instance.OnChangePeriodHandle -= OnChangePeriodHandle;
     }
 
     private void OnChangePeriodHandle(BattlePeriodType periodType)
@@ -62,7 +64,7 @@ class ArenaBattleOpponentInfoComp : CyterixComponent
 
                 // On wave 1, the first three slots are shown unless all of them are empty, and
                 // then the next three are shown. Using the offset 3 requires at least six entries.
-                optional = optional == 3 ? 0 : 3;
+                optional = optional == 3 ? 3 : 0;
             }
 
             for (int i = 0; i < mPetIconList.Length; ++i)
