@@ -163,7 +163,7 @@ public class ArenaService : InstanceService<ArenaService>
         bool isNeedGetArenaTeam = !PlayerPetService.Instance.HasArenaTeam();
         // The rank cache is marked stale at the same moment the arena data is found past its
         // update time, so the next GetAllRankData call fetches from the start.
-        mNeedUpdateRank = isArenaDataUpdated;
+        mNeedUpdateRank = mNeedUpdateRank || isArenaDataUpdated;
         // A request is sent only if something is missing or due. Returns false when nothing is
         // needed, and in that case the callback is neither stored nor called.
         if (isArenaBattleMsg || isArenaDataUpdated ||isNeedGetArenaOpponent || isNeedGetArenaTeam)
@@ -820,7 +820,10 @@ public class ArenaService : InstanceService<ArenaService>
             PlayerDataService.Instance.SelfPlayerData.UpdateArenaBattleResult(mIsWin);
             // A finish response usually carries one replacement opponent. Passing the fought
             // opponent's id swaps only that slot in UpdateOpponent.
-            UpdateOpponent(response.opponents, GetOpponentId());
+            if (response.opponents != null)
+            {
+                UpdateOpponent(response.opponents, GetOpponentId());
+            }
             GuiService.Instance.TriggerGuiEvent("ArenaBattleFinishUIVisible_Event", 1, true);
         }
         else
