@@ -64,9 +64,9 @@ public class BarRunEffectComp : AdvanceComponent
             int plusValue = (int)(dt * mPerSecondExp * mSpeed);
             // A step larger than the remaining target is capped to it, e.g. mFinalExp 30 with a
             // step of 50 gives 30.
-            if (mFinalExp < plusValue)
+            if (mFinalExp - mCurrentAddExp < plusValue)
             {
-                plusValue = mFinalExp;
+                plusValue = mFinalExp - mCurrentAddExp;
             }
             else if (plusValue <= 0)
             {
@@ -83,10 +83,10 @@ public class BarRunEffectComp : AdvanceComponent
                 mCurrentLevel = afterLevel;
                 // On level-up the exp that filled the old level is taken off both the target and
                 // the running total, keeping them measured from the new level's start. Example:
-                // start 80, max 100, target 50: 20 is used, leaving a target of 30 from afterExp.
+                // start 80, max 100, target 50: 20 is used, leaving a target of 30 from the new level's start.
                 mFinalExp -= mMaxExp - mStartExp;
                 mCurrentAddExp -= mMaxExp - mStartExp;
-                mStartExp = afterExp;
+                mStartExp = afterExp - mCurrentAddExp;
 
                 if (OnLevelUp != null)
                 {
