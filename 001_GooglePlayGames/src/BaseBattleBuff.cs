@@ -151,8 +151,8 @@ public class BaseBattleBuff
                 mBattleBuffCustomInfo.level_bonus = buffLevelBonus;
                 mBuffExclusice = Cyterix.InstanceService<BattleService>.Instance.GetBuffExclusive(mBuffRow.exclusive_type);
                 mBattleBuffCustomInfo.buff_id = mBuffRow.id;
-                // Unlike SetData, this assumes the source and its PetData are non-null.
-                mBattleBuffCustomInfo.id = mFromBattlePetComp.PetData.PlayerPetID;
+                // As in SetData, zero stands for a source with no pet or no pet data.
+                mBattleBuffCustomInfo.id = (mFromBattlePetComp == null || mFromBattlePetComp.PetData == null) ? 0 : mFromBattlePetComp.PetData.PlayerPetID;
             }
         }
         else if (mBuffRow.IsCanStackType(mTriggerType)|| mBuffRow.IsOnlyMaxValueType()&& buff_row.id>0)
@@ -165,8 +165,8 @@ public class BaseBattleBuff
                 mStackList.Add(mBattleBuffCustomInfo);
             }
             var custom = new BuffCustomInfo();
-            // Assumes the source and its PetData are non-null.
-            custom.id = from.PetData.PlayerPetID;
+            // Zero stands for a source with no pet or no pet data.
+            custom.id = (from == null || from.PetData == null) ? 0 : from.PetData.PlayerPetID;
             custom.buff_id = buff_row.id;
             custom.exclusive = Cyterix.InstanceService<BattleService>.Instance.GetBuffExclusive(buff_row.exclusive_type);
             custom.level_bonus = buffLevelBonus;
