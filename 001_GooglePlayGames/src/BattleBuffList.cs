@@ -347,6 +347,17 @@ public class BattleBuffList
     public void RemoveBuffImmediate(BaseBattleBuff battleBuff)
     {
         mBattleBuffList.Remove(battleBuff.BuffRow.id);
+        if (mMostTimeDeBuff == battleBuff)
+        {
+            mMostTimeDeBuff = null;
+            foreach (BaseBattleBuff bb in mBattleBuffList.Values)
+            {
+                if (null == bb || bb.BuffRow.IsDeBuff == false) continue;
+
+                if (null == mMostTimeDeBuff || mMostTimeDeBuff.BuffRow.duration_time < bb.BuffRow.duration_time)
+                    mMostTimeDeBuff = bb;
+            }
+        }
         if (OnRemoveBuff != null)
             OnRemoveBuff(battleBuff);
     }
