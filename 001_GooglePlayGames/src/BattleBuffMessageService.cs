@@ -103,6 +103,7 @@ public class BattleBuffMessageService : InstanceService<BattleBuffMessageService
             // Only a hide counts as completion; showing the UI again doesn't fire the callback.
             if(isVisible == false)
             {
+                mIsPlayComplete = true;
                 if(OnPlayComplete != null)
                 {
                     OnPlayComplete();
@@ -205,6 +206,16 @@ public class BattleBuffMessageService : InstanceService<BattleBuffMessageService
             MessageData data = GetFreeEffectUI();
             data.SetText(message);
             data.PlayEffect();
+            // Keep only entries still playing, dropping any earlier copy of the reused slot.
+            List<MessageData> activeList = new List<MessageData>();
+            for (int i = 0; i < mUseUIList.Count; i++)
+            {
+                if (mUseUIList[i].IsPlayComplete == false && mUseUIList[i] != data)
+                {
+                    activeList.Add(mUseUIList[i]);
+                }
+            }
+            mUseUIList = activeList;
             mUseUIList.Add(data);
 
             // Every earlier entry moves up one step, leaving the newest at its base position.
