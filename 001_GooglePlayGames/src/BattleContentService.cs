@@ -232,7 +232,7 @@ public class BattleContentService : InstanceService<BattleContentService>
         float val;
         for (count--; count >= 0; count--)
         {
-            var ret = float.TryParse(split[count], out val);
+            var ret = float.TryParse(split[count], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out val);
             // Entries that fail to parse become 0 instead of being dropped, so index positions
             // stay aligned with the text.
             mAcceleratedRates[count] = ret ? val : 0; 
