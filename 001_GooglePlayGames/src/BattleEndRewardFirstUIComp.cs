@@ -615,11 +615,12 @@ public class BattleEndRewardFirstUIComp : AdvanceComponent
         int addValueInt = addValue < 1 ? 1 : (int)addValue;
         mExpValueSetting[i].already_add_value += addValueInt;
         mExpValueSetting[i].now_value += addValueInt;
-        // The overshoot past add_value is removed here and again below when the total is reached,
-        // which lets now_value drop by twice the overshoot on the last frame.
+        // The overshoot past add_value is removed here, and already_add_value is held at add_value
+        // so the check below removes nothing more.
         if (mExpValueSetting[i].already_add_value > mExpValueSetting[i].add_value)
         {          
           mExpValueSetting[i].now_value -= (mExpValueSetting[i].already_add_value - mExpValueSetting[i].add_value);
+          mExpValueSetting[i].already_add_value = mExpValueSetting[i].add_value;
         }
         if (mExpValueSetting[i].now_value >= mPetLevelRows[i].need_exp)
         {
@@ -630,6 +631,7 @@ public class BattleEndRewardFirstUIComp : AdvanceComponent
           if (mMissionEndData.level > mBeforePetLevel[i])
           {
             mBeforePetLevel[i]++;
+            mPetLevelRows[i] = InstanceService<PetService>.Instance.GetPetLevelTableRow(mBeforePetLevel[i]);
             //等級文字更動
             mLvEditTexts[i].Text = mBeforePetLevel[i].ToString();
 
@@ -704,6 +706,18 @@ public class BattleEndRewardFirstUIComp : AdvanceComponent
     mRankLevelPanel.PlayEffectAnimation(GuiState.Out);
     mCloseButton.IsVisible = false;
     mIsFirstPlayFirstPropertyUp = true;
+    mStarDelayConitnueTime = 0f;
+    for (int i = 0; i < mIsLevelUpStart.Length; i++)
+    {
+      mIsLevelUpStart[i] = false;
+      mLevelUpContinueTime[i] = 0f;
+    }
+    if (mIsShowStarPerform)
+    {
+      mIsPerformStarFinish = false;
+    }
+    mIsShowStarPerform = false;
+    mPerformStarTime = 0f;
 
     if (mStarRewardUI != null)
     {
