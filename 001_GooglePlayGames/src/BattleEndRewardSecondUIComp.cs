@@ -803,6 +803,10 @@ public class BattleEndRewardSecondUIComp : AdvanceComponent
         mLuckySoulCoinValueSettingList.Clear();
         mIsFirstSet = false;
         mIsLevelUp = false;
+        mNowAnimationState = AnimationState.None;
+        mCloseButton.IsVisible = false;
+        mCloseButton.IsEnableMouseEvent = false;
+        mColliderPanel.IsVisible = true;
 
     }
 
