@@ -124,8 +124,8 @@ internal class BattleMain : CyterixService {
     #region Player
     private void OnLoadPlayerComplete(UnityEngine.Object res, ResourceGroupService.ResourceGroup group, string file) {
         mLoadCompleteCount ++;
-        // The count is never reset, so a re-login reload adds to the count left from the first
-        // pass.
+        // The count is reset each time the player models are requested, so a re-login reload
+        // counts from zero.
         if(mLoadCompleteCount < 3) {
             return;
         }
@@ -182,6 +182,7 @@ internal class BattleMain : CyterixService {
         if(!mIsLoadPlayerComplete || !mIsSceneLoadComplete || !mIsLoadMissionResourceComplete) {
             AssetBundleType abt = CustomAssetBundleType.Battle.ConvertCustomEnum<AssetBundleType>();
             if(!mIsLoadPlayerComplete) {
+                mLoadCompleteCount = 0;
                 Singleton<GameResourceGroupService>.Instance.LoadResourceFromUrl(
                     abt,
                     ResourceGroupService.ResourceGroup.common,
