@@ -245,6 +245,7 @@ public class BattleMainUIComp : AdvanceComponent
             InstanceService<BattleService>.Instance.OnAddFriendPetHandle -= OnAddFriendPetHandle;
             InstanceService<BattleService>.Instance.OnChangeSeat -= OnChangeSeat;
             InstanceService<BattleService>.Instance.OnLaunchSpecialSkillBuff -= OnLaunchSpecialSkillBuff;
+            InstanceService<BattleService>.Instance.OnStopSpecialSkillBuff -= OnStopSpecialSkillBuff;
             InstanceService<BattleService>.Instance.OnCanUseCoopSkillEffectHaldle -= OnCanUseCoopSkillEffect;
             InstanceService<BattleService>.Instance.OnStopCoopSkillEffectHaldle -= OnStopCoopSkillEffect;
             InstanceService<BattleService>.Instance.OnRpEffectChange -= OnRpEffectChange;
