@@ -510,9 +510,9 @@ public class BattleService : InstanceService<BattleService>
 				if ( direction == skill.Direction.owner )
 				{
 					int count		= 0;
-					// Five slots: the three self front seats and the three opponent front seats,
-					// minus the caster's own front seat.
-					seatList		= new BattleSeat[ 5 ];
+					// The three self front seats and the three opponent front seats, minus the
+					// caster's own front seat when the caster sits in one.
+					seatList		= new BattleSeat[ ( currentSide != BattleSide.Friend && current_seatIdx >= 1 && current_seatIdx <= 3 ) ? 5 : 6 ];
 					for ( int i = 0 ; i < 3 ; i ++ )
 					{
 						if ( currentSide == BattleSide.Self && i + 1 == current_seatIdx )
@@ -1558,8 +1558,8 @@ public class BattleService : InstanceService<BattleService>
 			}
 
 			// 開啟特殊攻擊可使用特效
-			BattlePetComp backingComp = SelfBackPetList[ 0 ];
-			if ( backingComp.CanUseCoopSkill() == true )
+			BattlePetComp backingComp = SelfBackPetList.Count > 0 ? SelfBackPetList[ 0 ] : null;
+			if ( backingComp != null && backingComp.CanUseCoopSkill() == true )
 			{
 				CanUseCoopSkillEffect();
 			}
