@@ -469,6 +469,7 @@ public class BattlefiledTagUIComp : CyterixComponent
                     ShowExpression(ExpressionType.Blue);
                 }
 
+                var attackIndex = mAttackIndex;
                 for (int i = 0, max = mFightData.targets.Length; i < max; i++)
                 {
                     var petComp = mFightData.targets[i];
@@ -481,8 +482,8 @@ public class BattlefiledTagUIComp : CyterixComponent
                     var effectComp = petComp.GetBattlePetEffectComp();
                     // Targets can have fewer entries than there are hit events. The index is
                     // pulled back to that row's last entry: with 3 entries, a 5th hit event reads
-                    // entry 2. The lowered index also stays in place for the targets after this
-                    // one.
+                    // entry 2. Each target starts again from the hit event's own index.
+                    mAttackIndex = attackIndex;
                     if (mAttackIndex >= mFightData.atkValues[i].Length)
                     {
                         mAttackIndex = (mFightData.atkValues[i].Length - 1);
@@ -572,7 +573,7 @@ public class BattlefiledTagUIComp : CyterixComponent
                         }
                     }
                 }
-                mAttackIndex++;
+                mAttackIndex = attackIndex + 1;
             }
         }
 
