@@ -355,7 +355,7 @@ public class ChangeMonsterEquipUIComp : CyterixComponent
 		MonsterData monsterData = mMonsterTrainInfoBasicTrainUIComp.MonsterTrainInfoUIComp.MonsterData;
 
 		// 訓練食物帶來的PetElement差異
-		PetElement trainData = monsterData.petData.GetBasePetElement();
+		PetElement trainData = monsterData.petData.GetBasicPetElementDataWithTrainFoods();
 
         // 差價的數值
         PetElement diffEl = equipEl - unequipEl;
