@@ -37,7 +37,7 @@ using UnityEngine;
 
 			mBackpackUIComp = mBaseUI.GetComponentInParent<BackpackUIComp>();
 
-			// Subscribed for the life of the component; nothing here removes it.
+			// Subscribed for the life of the component; removed in _OnDestroy.
 			InstanceService<PlayerDataService>.Instance.OnPlayerResourceUpdate += OnPlayerResourceUpdate;
 		}
 
@@ -107,5 +107,11 @@ using UnityEngine;
 		private void OnPlayerResourceUpdate()
 		{
 			SettingCoinResource();
+		}
+
+		protected override void _OnDestroy()
+		{
+			if (!InstanceService<PlayerDataService>.IsNull())
+				InstanceService<PlayerDataService>.Instance.OnPlayerResourceUpdate -= OnPlayerResourceUpdate;
 		}
 	}
