@@ -193,6 +193,7 @@ public class CoopSkillMagicUIComp : AdvanceComponent
             }
 
             mWorkEnergyBall.Add(ball);
+            ball.SetSpeed(mMoveSpeed);
             Vector2 start = GetRandomPos(true);
             Vector2 through = GetRandomPos(false);
             ball.SetPath(start, through, mSkill.CoopSkillType);
@@ -409,6 +410,7 @@ public class CoopSkillMagicUIComp : AdvanceComponent
         {
             // Stops movement so the hit animation plays where the ball was tapped.
             mStopMove = true;
+            mEnergyBallBtn.IsEnable = false;
             mEffectBall.Pos = mEnergyBallBtn.Pos; 
             mEffectBall.PlayEffectAnimation(GuiState.ON);
             mEnergyBallBtn.PlayEffectAnimation(GuiState.ON);
@@ -470,6 +472,11 @@ public class CoopSkillMagicUIComp : AdvanceComponent
         public void Disable()
         {
             mEnergyBallBtn.IsEnable = false;
+        }
+
+        public void SetSpeed(float speed)
+        {
+            mSpeed = speed;
         }
 
     }
