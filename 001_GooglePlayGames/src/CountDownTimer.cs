@@ -69,10 +69,11 @@ public class CountDownTimer
 
                 if(mCallBack != null)
                 {
-                    mCallBack();
-                    // Cleared after the call, so a one-shot callback never runs again on a later
+                    CountDownFinishFunPtr callBack = mCallBack;
+                    // Cleared before the call, so a one-shot callback never runs again on a later
                     // restart.
                     mCallBack = null;
+                    callBack();
                 }
             }
         }
