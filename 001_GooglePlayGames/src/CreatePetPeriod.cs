@@ -30,7 +30,7 @@ public class CreatePetPeriod : BaseBattlePeriod
                     int maxCount = 3;
                     int emptyCount = 0;
                     int subtract = 0;
-                    for (int i = 0, count = 6; i < count; ++i)
+                    for (int i = 0, count = 6; i < count && (i < maxCount || subtract > 0); ++i)
                     {
                         PetData petData = petDatas[i];
                         if (petData == null)
