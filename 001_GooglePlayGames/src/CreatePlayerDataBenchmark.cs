@@ -69,8 +69,8 @@ internal class CreatePlayerDataBenchmark : BenchmarkClient {
 	private void OnCreatePlayerResponse(CyterixMessageObject mo)
 	{
 		CreatePlayerDataResponse response = (CreatePlayerDataResponse)mo;
-		// Any positive error_message is a failure. Zero or below counts as success.
-		if (response.error_message > 0)
+		// Any nonzero error_message is a failure. Zero counts as success.
+		if (response.error_message != 0)
 		{
 			mIsSucceed = Result.Failed;
 			mSBSmartfoxService.Error = response.error_message.ToString();
