@@ -380,6 +380,11 @@ public class CutsceneService : InstanceService<CutsceneService>
 		}
 
 		CutsceneData data = mLoadDataList[playName];
+		if( data == null )
+		{
+			CyterixDebug.Log(CyterixDebug.Type.Game, CyterixDebug.Level.Warning, "CutsceneService : PlayCutscene => LoadData still loading PlayName = " + playName );
+			return null;
+		}
 		data.SetCutscentActionData(cutsceneActionData);
 		data.SetCutsceneBehavior(CutsceneData.CutsceneBehaviorType.play);
 		// The finish callback is set after play starts. Completion is only checked in LateUpdate,
@@ -396,7 +401,7 @@ public class CutsceneService : InstanceService<CutsceneService>
 
 	public void StopCutscene(string playName)
 	{
-		if( playName != null && mLoadDataList.ContainsKey(playName) == true )
+		if( playName != null && mLoadDataList.ContainsKey(playName) == true && mLoadDataList[playName] != null )
 		{
 			mLoadDataList[playName].SetCutsceneBehavior(CutsceneData.CutsceneBehaviorType.stop);
 		}
@@ -408,7 +413,7 @@ public class CutsceneService : InstanceService<CutsceneService>
 	
 	public void ClearConnectObj(string playName)
 	{
-		if( playName != null && mLoadDataList.ContainsKey(playName) == true )
+		if( playName != null && mLoadDataList.ContainsKey(playName) == true && mLoadDataList[playName] != null )
 		{
 			mLoadDataList[playName].ClearConnectObj();
 		}
@@ -416,7 +421,7 @@ public class CutsceneService : InstanceService<CutsceneService>
 
 	public void ChangeConnectObject(string playName, Action_ConnectObject.Player attackPlayerType, string selfObjectName, string[] enemyObjectNames)
 	{
-		if( mLoadDataList.ContainsKey(playName) == true )
+		if( mLoadDataList.ContainsKey(playName) == true && mLoadDataList[playName] != null )
 		{
 			mLoadDataList[playName].ChangeConnectObject(attackPlayerType, selfObjectName, enemyObjectNames);
 		}
@@ -428,7 +433,7 @@ public class CutsceneService : InstanceService<CutsceneService>
 
 	public void ChangeConnectObject(string playName, string cutsceneObjectName, params string[] objectNames)
 	{
-		if( mLoadDataList.ContainsKey(playName) == true )
+		if( mLoadDataList.ContainsKey(playName) == true && mLoadDataList[playName] != null )
 		{
 			mLoadDataList[playName].ChangeConnectObject(cutsceneObjectName, objectNames);
 		}
