@@ -166,6 +166,8 @@ public class CutsceneViewerMain : CyterixService
 
 			EffectTargetType type = _IsReverse ? EffectTargetType.enemy : EffectTargetType.self;
 			SetBattlePlace(type, _CutsceneFileName);
+
+			mCurrentCutsceneData = new CutsceneViewData { fileName = _CutsceneFileName, isReverse = _IsReverse };
 			
 			InstanceService<CutsceneService>.Instance.PlayCutscene(_CutsceneFileName, null, PlayStartCutsceneComplete);
 		}
