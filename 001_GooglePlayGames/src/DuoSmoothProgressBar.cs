@@ -105,7 +105,7 @@ public class DuoSmoothProgressBar : AdvanceComponent
                     {
                         // A growing rear bar only advances up to the front bar's current value and
                         // stops once it catches up.
-                        if (front_bar.Percent < bar.Percent)
+                        if (front_bar.Percent > bar.Percent)
                         {
                             step_value = (GetFrontBarCurrent() - source_value)*dt/interval_time;
                         }
