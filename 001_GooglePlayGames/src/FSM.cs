@@ -149,6 +149,7 @@ public class FSM : AdvanceComponent
         // StartCoroutine was called with the method name string, so only the string overload of
         // StopCoroutine can stop it.
         StopCoroutine("WaitChangeBehaviour");
+        mWaitChangeBehaviourId = -1;
     }
    
     public int PreBehaviorId
@@ -221,8 +222,8 @@ public class FSM : AdvanceComponent
     //等待将要改变的当前行为初始化成功
     private IEnumerator WaitChangeBehaviour(BaseBehaviour nextBehaviour)
     {
-        // mWaitChangeBehaviourId is never reset to -1 here, so once a wait has run, OnUpdate no
-        // longer applies the default fallback.
+        // mWaitChangeBehaviourId is reset to -1 once the behaviour is activated, so OnUpdate can
+        // apply the default fallback again afterwards.
         mWaitChangeBehaviourId = nextBehaviour._Id;
 
         //等待组件初始化成功
@@ -237,6 +238,7 @@ public class FSM : AdvanceComponent
         }
         //说明中途没有变更，那就换啦~
         mActiveBehaviour = nextBehaviour;
+        mWaitChangeBehaviourId = -1;
 
         //激活行为
         mActiveBehaviour.BehaviourEnter();
