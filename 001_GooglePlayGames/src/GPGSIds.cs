@@ -35,7 +35,8 @@ public class GPGSIds
 
     public string GetLeaderboardId(int themeId)
     {
-        return GetId("leaderboard_" + themeId);
+        string id = GetId("leaderboard_" + themeId);
+        return string.IsNullOrEmpty(id) ? GetId("leaderboard_") : id;
     }
 
     public string GetAchievementId(string themeId, AchievementType type,
