@@ -287,8 +287,8 @@ public class GameMessageBox : InstanceService<GameMessageBox>
     {
       if (mCurrentMessage == GameMessage.Waiting || mCurrentMessage == GameMessage.TeachWaiting)
       {
-        // While messages are still waiting to go to the server, the waiting box stays up and falls
-        // through to the plain hide below.
+        // While messages are still waiting to go to the server, the waiting box stays up and the
+        // recorded message is kept, so a later Hide(msg) still closes it.
         if (!NetworkService.Instance.IsHasMessageObjNotSendToServer)
         {
           Hide ();
@@ -301,6 +301,7 @@ public class GameMessageBox : InstanceService<GameMessageBox>
           }
           return;
         }
+        return;
       }
       Hide ();
       mCurrentMessage = GameMessage.None;
