@@ -773,7 +773,6 @@ public class GooglePlayGameUnityService : InstanceService<GooglePlayGameUnitySer
             network.AddField("code", mServerAuthCode);
             network.AddField("client_id", "YOUR_GOOGLE_WEB_CLIENT_ID.apps.googleusercontent.com");
             network.AddField("client_secret", mClientSecret);
-            network.AddField("code", mServerAuthCode);
             network.AddField("grant_type", "authorization_code");
 
             network.OnLoadDataCompleteCallback = OnLoadDataCompleteCallback;
