@@ -89,11 +89,15 @@ public class InviteRewardListItemComp : CyterixComponent
                 var petRow = (pet.row)rewardRow;
                 try
                 {
-                    // For a pet, the icon is only filled in while the reward is still locked.
+                    // For a pet, the icon is filled in for both locked and unlocked rewards.
                     if (invite_success_count < inviteRewardRow.count)
                     {
                         mGetInviteRewardButton.IsEnable = false;
                         mIconManage.PetIcon.SetPetInfo(petRow, true);
+                    }
+                    else
+                    {
+                        mIconManage.PetIcon.SetPetInfo(petRow, false);
                     }
                 }
                 catch(Exception e)
