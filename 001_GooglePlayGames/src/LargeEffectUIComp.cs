@@ -75,6 +75,10 @@ public class LargeEffectUIComp : CyterixComponent
     /// </summary>
     private LargeEffectUIComp.OnLargeEffectPlayFinishFunPtr OnLargeEffectPlayFinish;
 
+    // True while a win or lose banner started by Play is showing, so only that banner's end runs
+    // the Play callback; a banner shown through ShowBattleEnd leaves an earlier one alone.
+    private bool mIsBattleEndFromPlay;
+
     private Cyterix.Panel mUI;
 
     private Cyterix.Panel mVictory;
@@ -253,10 +257,12 @@ public class LargeEffectUIComp : CyterixComponent
                 this.OnFadeOut(new LargeEffectUIComp.OnFadeFinishFunPtr(this.OnLargeEffectFinish));
                 break;
             case LargeEffectType.Victory:
-                this.ShowBattleEnd(true, null);
+                this.ShowBattleEnd(true, this.OnBattleEndFinishCallback);
+                mIsBattleEndFromPlay = true;
                 break;
             case LargeEffectType.Failed:
-                this.ShowBattleEnd(false, null);
+                this.ShowBattleEnd(false, this.OnBattleEndFinishCallback);
+                mIsBattleEndFromPlay = true;
                 break;
             case LargeEffectType.MaxSkill:
                 if (lanuchSkillPetComp != null)
@@ -347,6 +353,7 @@ public class LargeEffectUIComp : CyterixComponent
     {
 
         OnBattleEndFinishCallback = finishCallback;
+        mIsBattleEndFromPlay = false;
         if (isWin)
         {
             mVictory.IsVisible = true;
@@ -566,12 +573,18 @@ public class LargeEffectUIComp : CyterixComponent
     {
         if (this.OnBattleEndFinishCallback != null)
             this.OnBattleEndFinishCallback();
+
+        if (mIsBattleEndFromPlay)
+            OnLargeEffectFinish();
     }
 
     private void OnBattleLoseShowFinish(GuiState state)
     {
         if (this.OnBattleEndFinishCallback != null)
             this.OnBattleEndFinishCallback();
+
+        if (mIsBattleEndFromPlay)
+            OnLargeEffectFinish();
     }
 
     private void OnBossWarningShowFinish(GuiState state)
