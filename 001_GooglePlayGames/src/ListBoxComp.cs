@@ -50,6 +50,12 @@ public class ListBoxComp : MonoBehaviour
         Cyterix.InstanceService<Cyterix.TouchService>.Instance.OnTouchEnded += OnTouchEnded;
     }
 
+	private void OnDestroy()
+	{
+		if (!Cyterix.InstanceService<Cyterix.TouchService>.IsNull())
+			Destory();
+	}
+
 	private void Destory()
 	{
 		Cyterix.InstanceService<Cyterix.TouchService>.Instance.OnTouchBegan -= OnTouchBegan;
