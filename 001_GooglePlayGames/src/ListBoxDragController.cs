@@ -676,8 +676,8 @@ public class ListBoxDragController : AdvanceComponent
         }
         else
         {
-            // Every non-cursor frame is offset by the focus origin, including the selection frame.
-            frame.Pos = target.RealPos - mFocusInitRealPos;
+            // Every non-cursor frame is offset by its own initial origin.
+            frame.Pos = target.RealPos - frameInitRealPos;
         }
 
         frame.IsVisible = true;
