@@ -28,14 +28,14 @@ internal class LoginBenchmark : BenchmarkClient {
 	{
 		mSBSmartfoxService.UseRandomKey = false;
 		mSBSmartfoxService.RegisterMessageHandler (MessageType.LOGIN, OnLoginResponse);
-		// mResult is set only here. BeforeStartBenchmark resets mIsSucceed but leaves mResult as
-		// it was.
+		// mResult is set here. BeforeStartBenchmark resets both mIsSucceed and mResult.
 		mResult = GameBenchmark.Result.None;
 	}
 	
 	protected override IEnumerator BeforeStartBenchmark ()
 	{
 		mIsSucceed = false;
+		mResult = GameBenchmark.Result.None;
 		
 		yield break;
 	}
