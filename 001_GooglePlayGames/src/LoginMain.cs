@@ -419,6 +419,7 @@ public class LoginMain : InstanceService<LoginMain>
                 OptionService.Instance.SetOption<int>("CurrentJoinedGameSVId", lss.id);
                 LoginService.Instance.isFirstLogin = false;
                 LoginService.Instance.IsRequestingDataToServer = false;
+                mIsLoading = false;
                 //初始資料table如是空 則table資料有問題
                 //如果有初始資料則載入主頁面
                 if (PlayerDataService.Instance.SelfPlayerData == null ||
@@ -460,7 +461,7 @@ public class LoginMain : InstanceService<LoginMain>
                 // mTotal. With mTotal 150, 100 bundles loaded and bundle progress 1, the bundle
                 // part alone is 100/150 ≈ 0.67.
                 mProgress = mAssetBundleProgress * mAssetLoadedCount / mTotal +
-                            mTableProgress * mTableLoadedCount / mTotal;
+                            mTableProgress * (mCount - mAssetLoadedCount) / mTotal;
 
                 if (PlayerDataService.Instance.IsNewPlayer && mProgress >= mLogProgress)
                 {
