@@ -48,7 +48,7 @@ public class LoginSVListItemComp : CyterixComponent
                 isCurrentFocus = true;
             }
         }
-        mUI.PlayEffectAnimation(isCurrentFocus ? GuiState.Release : GuiState.Press);
+        mUI.PlayEffectAnimation(isCurrentFocus ? GuiState.Press : GuiState.Release);
     }
 
     private void OnButtonClick(Button button)
