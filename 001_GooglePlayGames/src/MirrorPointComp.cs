@@ -33,9 +33,14 @@ public class MirrorPointComp : MonoBehaviour
         #endregion
         // Includes mTarget itself and all active descendants.
         Transform[] pTransArray = mTarget.GetComponentsInChildren<Transform>();
+        Vector3[] pOrigPosArray = new Vector3[pTransArray.Length];
+        for (int i = 0; i < pTransArray.Length; i++)
+        {
+            pOrigPosArray[i] = pTransArray[i].position;
+        }
         for (int i = 0; i < pTransArray.Length; i++ )
         {
-            Vector3 v = pTransArray[i].position;
+            Vector3 v = pOrigPosArray[i];
             // Cameras keep their position.
             if (pTransArray[i].gameObject.GetComponent<Camera>() != null)
             {
