@@ -472,8 +472,8 @@ internal class MissionContentUIComp : CyterixComponent
         int index = customValue % 100;
         if (type == (int)TipType.enemy)
         {
-            // The index is applied to Enemys, while the slots were filled from ShowEnemys.
-            MissionEnemyData.EnemyInfo enemyInfo = mission.GetEnemyData().Enemys[index];
+            // The index is applied to ShowEnemys, the list the slots were filled from.
+            MissionEnemyData.EnemyInfo enemyInfo = mission.GetEnemyData().ShowEnemys[index];
 
             mTipUIcomp.SetTip(button.RealPos, enemyInfo);
         }
