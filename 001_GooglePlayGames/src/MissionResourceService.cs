@@ -92,9 +92,13 @@ public class MissionResourceService : Singleton<MissionResourceService>
 
 		mission_assetbundles.row row = (mission_assetbundles.row)mMissionAssetbundles.Find(mission_row.id);
 
-		// Also returns here without hiding the waiting box that may have just been shown.
+		// Also returns here, hiding the waiting box if it was just shown.
 		if (row == null || row.Assetbundles == null) 
         {
+			if (!Singleton<MissionEventService>.Instance.IsNeedChangeScene(mission_row))
+			{
+				InstanceService<GameMessageBox>.Instance.Hide(GameMessage.Waiting);
+			}
 			if(callback!=null) 
             {
 				callback();
