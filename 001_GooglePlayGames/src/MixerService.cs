@@ -25,6 +25,7 @@ public class MixerService : InstanceService<MixerService>
     StaffData[] mStaffCardData;
     int mTotalPayMoney;
 	int mStaffNum;
+	int mPendingPayMoney;
 	int mIndex ;
 
 	public PetData BaseDinosaurData { get { return mBaseDinosaurData; } set { mBaseDinosaurData = value; } }
@@ -160,6 +161,7 @@ public class MixerService : InstanceService<MixerService>
 			msg.staffType = new string[mStaffNum];
 
 			msg.money = mTotalPayMoney;
+			mPendingPayMoney = msg.money;
 
 			int count = 0;
 			for (int i = 0; i < mStaffCardData.Length; i++)
@@ -194,10 +196,10 @@ public class MixerService : InstanceService<MixerService>
 	public void OnLoadMixer(Cyterix.CyterixMessageObject mo)
 	{
         // The server reply fires after the slots were emptied by Mix, so ConsumeSelfResource works
-        // from mTotalPayMoney as it stands now.
+        // from the amount captured when the request was sent.
         MixerMessageResponse response = mo as MixerMessageResponse;     
 
-        PlayerDataService.Instance.ConsumeSelfResource(ResourceType.coin, mTotalPayMoney);
+        PlayerDataService.Instance.ConsumeSelfResource(ResourceType.coin, mPendingPayMoney);
 
         System.Array.Clear(mStaffCardData, 0, mStaffCardData.Length);
 		mStaffNum = 0;
