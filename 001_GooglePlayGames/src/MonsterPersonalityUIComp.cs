@@ -93,7 +93,7 @@ public class MonsterPersonalityUIComp : CyterixComponent
     {
         // Reopening for the same pet keeps the built list and only resets the selection to the
         // current personality.
-        if (mSelectedPetData != null && petData.PetRow.id == mSelectedPetData.PetRow.id)
+        if (mSelectedPetData != null && petData == mSelectedPetData)
         {
             mSelectedPersonalityRow = mSelectedPetData.PersonalityRow;
         }
