@@ -324,6 +324,7 @@ public class MonsterTrainInfoBasicTrainUIComp : CyterixComponent
             {
                 IItem equipItem = equipRow;
                 mIconComp[i].SetItemIcon(equipItem);
+                mEquipmentButton[i].PlayEffectAnimation(GuiState.STATE_01);
             }
         }
 
