@@ -245,7 +245,7 @@ public class MonsterTrainListItemComp : AdvanceComponent
         if (!mBaseUI.IsParentVisible)
             return;
 
-        if (mMonsterTrainUIComp != null)
+        if (mIMonsterTrainListItem != null)
         {
             mIMonsterTrainListItem.OnUseItemFinished(this);
         }
@@ -725,13 +725,14 @@ public class MonsterUIEffectData : IMonsterUiData
 
     public void StopEffect()
     {
-        for (int i = 0; i < mEffectUIList.Count; i++)
+        for (int i = 0; mEffectUIList != null && i < mEffectUIList.Count; i++)
         {
             mEffectUIList[i].OnPlayAnimFinish -= OnPlayAnimationFinish;
             mEffectUIList[i].BaseUI.IsVisible = false;
         }
 
-        mEffectUIList.Clear();
+        if (mEffectUIList != null)
+            mEffectUIList.Clear();
 
         // A forced stop also reports completion, so listeners are told even when effects are cut
         // short.
