@@ -196,7 +196,7 @@ public class NormalityUIComp : AdvanceComponent
             InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50101, false, new object[]
             {
                 InstanceService<PlayerDataService>.Instance.GetOpenFunctionLevel((ActiveFuctionType)button.CustomValue)
-            }), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, new GameMessageBox.OnGameMessageBoxButtonClickFunPtr(MenuMainUIComp.Instance.OnBackToMenu), null);
+            }), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, (MenuMainUIComp.Instance != null) ? new GameMessageBox.OnGameMessageBoxButtonClickFunPtr(MenuMainUIComp.Instance.OnBackToMenu) : null, null);
             return;
         }
     }
@@ -211,7 +211,13 @@ public class NormalityUIComp : AdvanceComponent
             return;
         }
         InstanceService<GuiService>.Instance.TriggerGuiEvent("ActiveAdsUIVisible_Event", 2, true);
-        MenuMainUIComp.Instance.RecordSubPageVisible(MenuMainUIComp.SubPageType.DepositUIVisible, true, false);
+        if (MenuMainUIComp.Instance != null)
+        {
+            MenuMainUIComp.Instance.RecordSubPageVisible(MenuMainUIComp.SubPageType.DepositUIVisible, true, false);
+            return;
+        }
+        InstanceService<GuiService>.Instance.TriggerGuiEvent(MenuMainUIComp.SubPageType.DepositUIVisible.ToString() + "_Event", 1, true);
+        InstanceService<GuiService>.Instance.TriggerGuiEvent(MenuMainUIComp.SubPageType.BuyCoinVisible.ToString() + "_Event", 2, true);
         return;
     }
 }
