@@ -108,7 +108,12 @@ public class NpcPetService : InstanceService<NpcPetService>
 
         List<PetData> petDatas = new List<PetData>();
         for (int i = 0; i < count; i++)
-            petDatas.AddRange(GetNpcPetDatas(battle_rows[i], is_boss_battle));            
+        {
+            PetData[] wave_pets = GetNpcPetDatas(battle_rows[i], is_boss_battle);
+            if (wave_pets == null) continue;
+            foreach (PetData pet_data in wave_pets)
+                if (pet_data != null) petDatas.Add(pet_data);
+        }
 
         return petDatas;
     }
