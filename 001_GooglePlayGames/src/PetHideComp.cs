@@ -360,6 +360,7 @@ public class PetHideComp : AdvanceComponent
 		{
 			ChangeState( State.Move );
 			mTargetShelter = TracePetManager.Instance.GetShelter( 0 );
+			mNowShelter = mTargetShelter;
 		}
 		else if( aliveShelterCount == 0 )
 		{
@@ -403,7 +404,7 @@ public class PetHideComp : AdvanceComponent
 		// ChangeTargetChances is a percentage: 50 gives a 1 in 2 chance of switching.
 		bool bRandAllow = CyterixUtils.Random( 1, 100 ) <= ChangeTargetChances;
 		// Keeps drawing shelters until one differs from the current shelter.
-		while( bRandAllow )
+		while( bRandAllow && TracePetManager.Instance.GetShieldAliveCount() > 1 )
 		{
 			GameObject tmpShelter = TracePetManager.Instance.GetShelterByRandom();
 			if( tmpShelter != mNowShelter )
