@@ -350,7 +350,7 @@ public class PetSelectorComp: AdvanceComponent
 	private void LoadCharacterComplete(UnityEngine.Object res, ResourceGroupService.ResourceGroup group, string file)
 	{
 		// Results for a file the user has already moved away from are discarded.
-		if( file.CompareTo(mNowLoadingFileName) != 0 ) return;
+		if( file.CompareTo(mNowLoadingFileName) != 0 || mStandbyModels.ContainsKey(file) ) return;
 		
 	    mCharacter = (GameObject)UnityEngine.Object.Instantiate(InstanceService<ResourceGroupService>.Instance.LoadResource(group, file));
 	    mCharacter.name = "Character_" + file;
@@ -372,8 +372,8 @@ public class PetSelectorComp: AdvanceComponent
 			mAnimationPlayer.PlayAnimation("idle_01");	// 所有寵物直接初使化之後播放idle_01
 		}
 		
-		// Add throws on a duplicate key; the early return above keeps a file from being loaded
-		// twice while it is the current one.
+		// Add throws on a duplicate key; the early return above drops a result for a file that is
+		// already cached.
 		mStandbyModels.Add(file, mCharacter);
 		mStandbyOrder.Add(file);
 	    mIsLoadPetComplete = true;
