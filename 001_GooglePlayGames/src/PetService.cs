@@ -154,13 +154,11 @@ public class PetService : InstanceService<PetService>
     /// <param name="callback">callback返回的function參數中的file="pet_xxx文件路徑"</param>
     public void CreatePetImage(Image petImage, int modelId, bool isUseAllBody, ResourceGroupService.OnLoadResourceFromUrlFunPtr callback)
     {
-        if (petImage == null)
-            return;
-
         string assertbundleName = NameConvention.GetPetFileName(modelId); //pet_001.unity3d
         // A placeholder texture is shown while the real one loads, so the image never shows a
         // missing-texture graphic.
-        petImage.TextureName = isUseAllBody ? "mon_000" : "mon_000_head";  //需提供別的texture供載入預覽用，否則島圖中看到紅色錯誤貼圖X
+        if (petImage != null)
+            petImage.TextureName = isUseAllBody ? "mon_000" : "mon_000_head";  //需提供別的texture供載入預覽用，否則島圖中看到紅色錯誤貼圖X
 
         string petTextureName = isUseAllBody ? NameConvention.GetPetAllBodyTextureName(modelId) : NameConvention.GetPetHeadTextureName(modelId);
 
@@ -212,8 +210,8 @@ public class PetService : InstanceService<PetService>
 
     public void CreatePetImage(int modelId, ResourceGroupService.OnLoadResourceFromUrlFunPtr callback)
     {
-        // Passing a null image makes the overload return at once, so this callback is never
-        // called.
+        // Passing a null image skips the placeholder texture; the callback still receives the
+        // loaded resource.
         this.CreatePetImage(null, modelId, false, callback);
     }
 
