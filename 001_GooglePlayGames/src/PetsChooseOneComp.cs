@@ -86,6 +86,7 @@ public class PetsChooseOneComp : CyterixComponent
 						}
 
 					}
+					mission_event_id = 0;
 				} else {
 					mission_event_id = pet_mission_row.after_event_id;
 				}
