@@ -109,17 +109,17 @@ public class PlayerAdventureService : InstanceService<PlayerAdventureService>
     public bool HasReward(int sub_id)
     {
         player_adventure.row adventure_row = Find(sub_id);
-        // The result of this call is discarded; this overload always returns false.
-        HasReward(adventure_row);
-        return false;
+        // The result of the row overload is returned.
+        return HasReward(adventure_row);
     }
 
     public bool HasReward(player_adventure.row row)
     {
         if (row != null && row.is_completed == true && row.is_rewarded == false)
         {
+            return true;
         }
-        // Always returns false, even for a completed row whose reward is not yet taken.
+        // Returns false unless the row is completed and its reward is not yet taken.
         return false;
     }
 
