@@ -414,14 +414,12 @@ internal class PlayerGashaponService : InstanceService<PlayerGashaponService>
             }
             else
                 InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr((int)response.error_code, true), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)null);
-            // Refund path. It mirrors the deduction in GoBuyGashapon, but it picks the free or
-            // paid branch with CanDoFreeGashapon instead of the request's free_gashapon_type. If
-            // the free-draw state changed while the request was in flight, the refund can go to a
-            // different resource than the one charged.
+            // Refund path. It mirrors the deduction in GoBuyGashapon and picks the free or paid
+            // branch with the free_gashapon_type carried by the response.
             if (response.error_code > 0)
             {
                 gashapon.row row = this.GetGashaponRow(response.gashapon_store_id, response.gashapon_idx);
-                if (this.CanDoFreeGashapon(row.priority_type))
+                if (response.free_gashapon_type > 0)
                     InstanceService<PlayerDataService>.Instance.AddSelfResource(InstanceService<PlayerDataService>.Instance.GetResourceType(row.priority_type), row.priority_value, false);
                 else
                     InstanceService<PlayerDataService>.Instance.AddSelfResource(InstanceService<PlayerDataService>.Instance.GetResourceType(row.currency_type), row.currency_value, false);
