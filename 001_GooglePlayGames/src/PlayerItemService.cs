@@ -185,9 +185,9 @@ public class PlayerItemService : InstanceService<PlayerItemService>
         for (int i = 0; i < response.pet_use_item_results.Length; i++)
         {
             ProcessPetUseItem(response.pet_use_item_results[i]);
-            // errors is read here without a null check, unlike the length guard inside
+            // A null errors array is skipped here, as with the length guard inside
             // ProcessPetUseItem.
-            for (int e = 0; e < response.pet_use_item_results[i].errors.Length; e++)
+            for (int e = 0; response.pet_use_item_results[i].errors != null && e < response.pet_use_item_results[i].errors.Length; e++)
             {
                 if (response.pet_use_item_results[i].errors[e] == 0)
                 {
