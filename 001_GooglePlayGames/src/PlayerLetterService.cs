@@ -566,7 +566,7 @@ public class PlayerLetterService : InstanceService<PlayerLetterService>
                 }
                 for (int i = 1; i < mPlayerLetterRows.Count - 1; i++)
                 {
-                    if (mPlayerLetterRows[i]._download_letter_type == player_letter.row.DownloadLetterType.none)
+                    if (mPlayerLetterRows[i]._download_letter_type == player_letter.row.DownloadLetterType.FirstLetter)
                     {
                         return mPlayerLetterRows[i];
                     }
