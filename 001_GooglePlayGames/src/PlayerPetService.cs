@@ -835,9 +835,11 @@ public class PlayerPetService : InstanceService<PlayerPetService>
         {
             ReinforcePlayerPetRequest packet = new ReinforcePlayerPetRequest();
             packet.src_player_pet_id = srcPet.PlayerPetID;
-            packet.feed_player_pet_ids = new int[feedPets.Count];
+            System.Collections.Generic.List<int> feedIds = new System.Collections.Generic.List<int>();
             for (int i = 0; i < feedPets.Count; i++)
-                packet.feed_player_pet_ids[i] = feedPets[i].PlayerPetID;
+                if (feedPets[i] != null)
+                    feedIds.Add(feedPets[i].PlayerPetID);
+            packet.feed_player_pet_ids = feedIds.ToArray();
             packet.reinforce_type = type;
             NetworkService.Instance.SendServerMessage(packet);
         }
@@ -905,9 +907,8 @@ public class PlayerPetService : InstanceService<PlayerPetService>
                 PetData src_pet = GetPetData(response.src_player_pet_id);
                 if (src_pet == null)
                     CyterixDebug.Log(CyterixDebug.Type.DEAL_MSG, CyterixDebug.Level.DEBUG, "PlayerPetService : OnReinforcePetResponse => srcPet is null !!!!");
-                int costCoin = src_pet.GetReinforceNeedResource(response.feed_player_pet_ids.Length, response.reinforce_type);
-
-                PlayerDataService.Instance.AddSelfResource(ResourceType.coin, costCoin);
+                int feedCount = response.feed_player_pet_ids == null ? 0 : response.feed_player_pet_ids.Length;
+                int costCoin = src_pet == null ? 0 : src_pet.GetReinforceNeedResource(feedCount, response.reinforce_type);
 
                 ReinforceAndExceedErrorProcess(error_code, ResourceType.coin, costCoin, src_pet);
             }
@@ -1107,7 +1108,7 @@ public class PlayerPetService : InstanceService<PlayerPetService>
                 PetData src_pet = GetPetData(response.src_player_pet_id);
                 int costGem = src_pet.GetResetReinforceNeedResource();
                 int[] error_code = CyterixConvert.ToIntArray(response.error_code, ',');
-                ReinforceAndExceedErrorProcess(error_code, ResourceType.gem, costGem, null);
+                ReinforceAndExceedErrorProcess(error_code, ResourceType.gem, costGem, src_pet);
             }
             if (OnResetReinforcePet != null)
                 OnResetReinforcePet(!response.error_code.Equals("0"), petData);
@@ -1142,7 +1143,8 @@ public class PlayerPetService : InstanceService<PlayerPetService>
                 int[] stage = new int[error_code.Length - 1];
                 for (int i = 1; i < error_code.Length; i++)
                     stage[i - 1] = error_code[i];
-                petData.PlayerPetRow.SetReinLimit(stage);
+                if (petData != null)
+                    petData.PlayerPetRow.SetReinLimit(stage);
                 break;
             case ErrorType.PlayerLevelNotEnough:
                 InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr((int)ErrorType.PlayerLevelNotEnough, false,
@@ -1154,6 +1156,8 @@ public class PlayerPetService : InstanceService<PlayerPetService>
                 break;
             // The five levels arrive in the order hp, atk, matk, def, spd, at positions 1 to 5.
             case ErrorType.ReinforceReachMaxLevel:
+                if (petData == null)
+                    break;
                 petData.PlayerPetRow.SetReinforceLevel(ReinforceType.hp, error_code[1]);
                 petData.PlayerPetRow.SetReinforceLevel(ReinforceType.atk, error_code[2]);
                 petData.PlayerPetRow.SetReinforceLevel(ReinforceType.matk, error_code[3]);
