@@ -84,8 +84,8 @@ public class PlayerResource
                 // is floor(130/60)+1 = 3.
                 int times = UnityEngine.Mathf.FloorToInt(UnityEngine.Mathf.Abs(mRemainTime / restoreSecond)) + 1;
 
-                // The amount added is capped at MaxValue, not at the room left below it.
-                int restoreValue = UnityEngine.Mathf.Min(mResourceRow.GetRestoreValue() * times, MaxValue);
+                // The amount added is capped at the room left below MaxValue.
+                int restoreValue = UnityEngine.Mathf.Min(mResourceRow.GetRestoreValue() * times, MaxValue - Value);
 
                 InstanceService<PlayerDataService>.Instance.AddSelfResource(mType, restoreValue);
                 // The overshoot is kept, so in the example remain becomes -130 + 180 = 50.
