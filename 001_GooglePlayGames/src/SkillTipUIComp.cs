@@ -55,8 +55,7 @@ class SkillTipUIComp : CyterixComponent
 				// Refresh first so Size reflects the new text before it is used to place the tip
 				// above pos.
 				mProtoTip.RefreshProtoTip();
-                pos.y -= mProtoTip.Size.y;
-                mProtoTip.Pos = pos;
+                SetTipPos(pos);
                 mProtoTip.IsVisible = true;
         }
         /// <summary>
