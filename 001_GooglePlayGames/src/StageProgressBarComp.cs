@@ -34,6 +34,7 @@ public class StageProgressBarComp : CyterixComponent
 
         if(stage_num == 0)
         {
+            mMaxSize = mLimitBar.Size;
             mLimitBarSizePercents = new float[] { 1.0f };
         }
         else
