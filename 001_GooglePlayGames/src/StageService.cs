@@ -550,7 +550,7 @@ public class StageService : InstanceService<StageService>
 
         if (mIsGetMissionListResponseReceive.Contains(place_id))
         {
-            if (mMissionDictionary[place_id].Count == 0)
+            if (!mMissionDictionary.ContainsKey(place_id) || mMissionDictionary[place_id].Count == 0)
             {
                 GameMessageBox.Instance.Show(NameConvention.GetMessageStr(50464, false));
                 return;
@@ -1001,7 +1001,7 @@ public class StageService : InstanceService<StageService>
                             // The cached row is looked up by id. The row in this list can be a
                             // different object from the one stored in mMissionDictionary.
                             var missionRow = GetMissionById(row.mission_id);
-                            if (missionRow.state != 1)
+                            if (missionRow != null && missionRow.state != 1)
                             {
                                 missionRow._end_left_time = 0;
                                 var row_mission_row = row.MissionRow;
@@ -1349,7 +1349,7 @@ public class StageService : InstanceService<StageService>
                 {
                     mEventMissionDictionary[placeRow.area_id].Remove(missionRow.place_id);
                 }
-                if (mEventMissionDictionary[placeRow.area_id].Count == 0)
+                if (mEventMissionDictionary.ContainsKey(placeRow.area_id) && mEventMissionDictionary[placeRow.area_id].Count == 0)
                 {
                     mEventMissionDictionary.Remove(placeRow.area_id);
                 }
