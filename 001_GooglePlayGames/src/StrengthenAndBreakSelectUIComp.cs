@@ -563,9 +563,10 @@ public class StrengthenAndBreakSelectUIComp : CyterixComponent
 
     private void UpdateChangedValue(string changed, bool isLimit)
     {
+        var isSame = changed.Equals(mPropertyText.Text);
         mPropertyText.Text = changed;
 
-        if (mPropertyText.Text.Equals(changed))
+        if (isSame)
         {
             mPropertyText.PlayEffectAnimation(GuiState.Show + 2);
         }
