@@ -467,18 +467,39 @@ public class TeamSelectorUIComp : AdvanceComponent
     private CyterixSTL.List<object> GetPlayerPetMonsterList()
     {
         CyterixSTL.List<object> monsterList = new CyterixSTL.List<object>();
-        // Wraps every owned pet in key order. Because new wrappers are created, all isSelected and
-        // hasJoined flags start false.
+        // Wraps every owned pet in key order. A pet already wrapped in mMonsterList keeps its
+        // wrapper and flags; new wrappers start with isSelected and hasJoined false.
         foreach (int key in InstanceService<PlayerPetService>.Instance.PetDataList.SortedKey)
         {
 
-            MonsterData data = new MonsterData();
-            data.petData = InstanceService<PlayerPetService>.Instance.PetDataList[key];
-            data.isSelected = false;
-            data.hasJoined = false;
+            PetData petData = InstanceService<PlayerPetService>.Instance.PetDataList[key];
+            MonsterData data = FindMonsterData(petData);
+            if (data == null)
+            {
+                data = new MonsterData();
+                data.petData = petData;
+                data.isSelected = false;
+                data.hasJoined = false;
+            }
             monsterList.Add(data);
         }
         return monsterList;
+    }
+
+    private MonsterData FindMonsterData(PetData petData)
+    {
+        if (mMonsterList != null)
+        {
+            for (int i = 0; i < mMonsterList.Count; i++)
+            {
+                MonsterData monsterData = (MonsterData)mMonsterList[i];
+                if (monsterData.petData == petData)
+                {
+                    return monsterData;
+                }
+            }
+        }
+        return null;
     }
 
     /// <summary>
@@ -1323,8 +1344,8 @@ public class TeamSelectorUIComp : AdvanceComponent
 
     private void OnAddPet(PetData petData)
     {
-        // Rebuilding creates new wrappers with fresh flags. The current team still references the
-        // old objects until ChangeTeam runs.
+        // Rebuilding reuses existing wrappers, so the current team keeps sharing objects with the
+        // list.
         mIsNeedUpdate = true;
         mMonsterList = GetPlayerPetMonsterList();
     }
