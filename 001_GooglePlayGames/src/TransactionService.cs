@@ -992,9 +992,8 @@ public class TransactionService : InstanceService<TransactionService>
                             }
                             else
                             {
-                                // This branch calls GetCount on player_item_row without a null
-                                // check.
-                                int row_row = player_item_row.GetCount();
+                                // A missing player_item_row counts as none held.
+                                int row_row = player_item_row != null ? player_item_row.GetCount() : 0;
 
                                 for(int i = 0;i<row_row;i++)
                                 {
@@ -1027,11 +1026,11 @@ public class TransactionService : InstanceService<TransactionService>
                         case ErrorType.SellItemFailed:
                             // When the error list has a second value, that value is taken as the
                             // current count.
-                            if (player_item_row != null || errors.Length > CyterixConvert.ONE)
+                            if (player_item_row != null && errors.Length > CyterixConvert.ONE)
                             {
                                 PlayerItemService.Instance.SetPlayerItemCount(player_item_row, errors[CyterixConvert.ONE]);
                             }
-                            else
+                            else if (player_item_row != null)
                             {
                                 PlayerItemService.Instance.SetPlayerItemCount(player_item_row, response.sell_count);
                             }
