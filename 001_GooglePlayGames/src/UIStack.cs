@@ -49,7 +49,14 @@ public class UIStack
     {
         CyterixDebug.Log(CyterixDebug.Type.scripts, CyterixDebug.Level.info,
             "UIStack" + " : " + "RecoverUI" + " => " + "comp name is " + comp.BaseUI.name);
-        // No duplicate check; an instance that finishes both show and hide is added twice.
+        // An instance that finishes both show and hide is already in the pool and is added once.
+        for (int i = 0; i < mFreeUIList.Count; i++)
+        {
+            if (mFreeUIList[i] == comp)
+            {
+                return;
+            }
+        }
         mFreeUIList.Add(comp);
     }
 }
