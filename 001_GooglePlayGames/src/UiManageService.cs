@@ -191,9 +191,12 @@ public class UiManageService : InstanceService<UiManageService>
             return;
         }
 
-        CloseUiPage ( mCurentUi );
+        bool _reload = CloseUiPage ( mCurentUi );
         this.mCurentUi = this.mPreviouUiName;
-        OpenUiPage ( mPreviouUiName );
+        if (!_reload)
+        {
+            OpenUiPage ( mPreviouUiName );
+        }
     }
     //=================
     public void ChangeUiAndSetMode(UiName targetUi, object operate)
@@ -203,8 +206,8 @@ public class UiManageService : InstanceService<UiManageService>
             return;
         }
 
-        // Unlike ChangeUiPage, this opens the target even when closing started a scene reload.
-        CloseUiPage ( mCurentUi );
+        // As in ChangeUiPage, the target is opened only when closing did not start a scene reload.
+        bool _reload = CloseUiPage ( mCurentUi );
         this.mPreviouUiName = mCurentUi;
         this.mCurentUi = targetUi;
 
@@ -214,7 +217,10 @@ public class UiManageService : InstanceService<UiManageService>
             this.mSubPetEquipUIModeState = (SubPetEquipUIMode) operate;
         }
 
-        OpenUiPage ( targetUi );
+        if (!_reload)
+        {
+            OpenUiPage ( targetUi );
+        }
     }
 
     //===========
