@@ -72,6 +72,7 @@ public class UseCoopSkillPeriod : BaseBattlePeriod
         // Targets are checked again because they can die during the delay.
         if( CheckAllowTarget() == false )
         {
+            BattleMainUIComp.Instance.UnLockPetGrids();
             CanelCoopSkill();
             return;
         }
