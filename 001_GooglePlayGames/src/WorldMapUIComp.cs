@@ -169,9 +169,10 @@ public class WorldMapUIComp : CyterixComponent
         {
             MenuMainUIComp.Instance.ShowDailyRewardUI();
             // Re-queried each time the screen appears: enabled only while there is at least one
-            // promotion to show. Reads ActiveAdService without the null check used in
+            // promotion to show. Skipped when ActiveAdService is absent, as in
             // OnConstructor.
-            mActiveAdsBtn.IsEnable = InstanceService<ActiveAdService>.Instance.RefreshAndGetShowingList().Count > 0;
+            if (!InstanceService<ActiveAdService>.IsNull())
+                mActiveAdsBtn.IsEnable = InstanceService<ActiveAdService>.Instance.RefreshAndGetShowingList().Count > 0;
         }
     }
 
