@@ -204,10 +204,12 @@ public class player_shop_store : Table
 
             var buy_count = GetSaleOutItems().Count + 1;
             var items = getShopItems();
+            if (items == null)
+                return null;
 
             foreach(var item in items)
             {
-                if (item.ref_id == buy_count)
+                if (item != null && item.ref_id == buy_count)
                     return item;
             }
 
@@ -222,10 +224,12 @@ public class player_shop_store : Table
         {
             var idx = GetSaleOutItems().Count;
             var items = getShopItems();
+            if (items == null)
+                return null;
 
             foreach (var item in items)
             {
-                if (item.ref_id == idx)
+                if (item != null && item.ref_id == idx)
                     return item;
             }
 
@@ -259,9 +263,9 @@ public class player_shop_store : Table
         public bool HasThisShopItem(int shop_item_id)
         {
             var itemses = getShopItems();
-            for(int i =0; i < getShopItems().Length; ++i)
+            for(int i =0; itemses != null && i < itemses.Length; ++i)
             {
-                if(itemses[i].id == shop_item_id)
+                if(itemses[i] != null && itemses[i].id == shop_item_id)
                 {
                     return true;
                 }
