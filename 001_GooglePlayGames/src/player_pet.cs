@@ -681,6 +681,7 @@ public class player_pet : Table
         {
             this.now_affect_level = this.unrealized_affect_level;
             this.power = this.unrealized_power;
+            this.hit = this.unrealized_hit;
             this.trigger_time = this.unrealized_trigger_time;
             this.duration_time = this.unrealized_duration_time;
             this.duration_count = this.unrealized_duration_count;
@@ -691,6 +692,7 @@ public class player_pet : Table
         {
             this.unrealized_affect_level = this.now_affect_level;
             this.unrealized_power = this.power;
+            this.unrealized_hit = this.hit;
             this.unrealized_trigger_time = this.trigger_time;
             this.unrealized_duration_time = this.duration_time;
             this.unrealized_duration_count = this.duration_count;
@@ -713,6 +715,8 @@ public class player_pet : Table
         public int unrealized_affect_level = 1;
 
         public int power;
+
+        public int hit;
 
         public int trigger_time;
 
