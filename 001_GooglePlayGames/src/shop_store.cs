@@ -170,7 +170,7 @@ public class shop_store : Table
 
             // Every refresh time today has passed, so the earliest one tomorrow is next.
             day = 1;
-            update_time = _refresh_time_data[0];
+            update_time = _refresh_time_data.Length > 0 ? _refresh_time_data[0] : String.Empty;
         }
 
         /// <summary>
