@@ -191,16 +191,28 @@ namespace AstarProcess
 				}
 
 				/// <summary>
-				/// Endpoint order does not matter, so A-B equals B-A. Both operands are
-				/// dereferenced, so comparing against null with == throws.
+				/// Endpoint order does not matter, so A-B equals B-A. A null operand
+				/// equals only another null.
 				/// </summary>
 				public static bool operator == (Edge lhs, Edge rhs)
 				{
+						if (System.Object.ReferenceEquals (lhs, rhs)) {
+								return true;
+						}
+						if ((System.Object)lhs == null || (System.Object)rhs == null) {
+								return false;
+						}
 						return (lhs.endPointA == rhs.endPointA || lhs.endPointA == rhs.endPointB) && (lhs.endPointB == rhs.endPointA || lhs.endPointB == rhs.endPointB);
 				}
 
 				public static bool operator != (Edge lhs, Edge rhs)
 				{
+						if (System.Object.ReferenceEquals (lhs, rhs)) {
+								return false;
+						}
+						if ((System.Object)lhs == null || (System.Object)rhs == null) {
+								return true;
+						}
 						return (lhs.endPointA == rhs.endPointA) ? lhs.endPointB != rhs.endPointB : (lhs.endPointA != rhs.endPointB || lhs.endPointB != rhs.endPointA);
 				}
 
