@@ -370,7 +370,9 @@ public class BaseAvatar : AdvanceComponent
     {
         if (mAvatarCategoryList.ContainsKey(typeName))
         {
-            mIsOtherLoadComplete = false;
+            // An empty name only removes the model, so no load completion follows.
+            if (!string.IsNullOrEmpty(modelFileName))
+                mIsOtherLoadComplete = false;
             mAvatarCategoryList[typeName].ModelFileName = modelFileName;
         }
         else
@@ -601,15 +603,15 @@ public class BaseAvatar : AdvanceComponent
                 // with no texture is drawn transparent.
                 if (texture == null)
                 {
-                    Color color = characterRenderer.material.color;
+                    Color color = mat.color;
                     color.a = 0;
-                    characterRenderer.material.color = color;
+                    mat.color = color;
                 }
                 else
                 {
-                    Color color = characterRenderer.material.color;
+                    Color color = mat.color;
                     color.a = 1;
-                    characterRenderer.material.color = color;
+                    mat.color = color;
                 }
 
                 if (texture != null && mat.shader.name.Contains("Rim"))
@@ -726,6 +728,22 @@ public class BaseAvatar : AdvanceComponent
     protected void LoadAvatarCategoryModelComplete()
     {
         mLoadAvatarCategoryModelComplete = true;
+        // Category loads may overlap; the character waits for the last one still loading.
+        for (int i = 0; i < mAvatarCategoryList.Count; i++)
+        {
+            AvatarCategory category = mAvatarCategoryList[mAvatarCategoryList.SortedKey[i]];
+            if (!category.IsLoadComplete && !string.IsNullOrEmpty(category.ModelFileName))
+                return;
+        }
+        mIsOtherLoadComplete = true;
+        if (!mIsChangeElements && mCharacterObj != null)
+        {
+            SetVisible(true);
+            if (OnLoadCharacterElementsCompleteHandle != null)
+            {
+                OnLoadCharacterElementsCompleteHandle();
+            }
+        }
     }
 
     /// <summary>
@@ -896,10 +914,10 @@ public class BaseAvatar : AdvanceComponent
             get { return mCyterixModel.ModelName; }
             set
             {
-                // An empty name destroys the current model and leaves the load-complete flag as it
-                // was.
+                // An empty name destroys the current model and clears the load-complete flag.
                 if (string.IsNullOrEmpty(value))
                 {
+                    mIsLoadComplete = false;
                     mCyterixModel.DestroyModel();
                 }
                 else
