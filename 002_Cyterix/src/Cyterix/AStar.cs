@@ -128,7 +128,7 @@ namespace Cyterix
 				return;
 			if (newY < 0 || newY >= grid[0].Length)
 				return;
-			if (grid[newX][newY] == Constants.SOLID)
+			if (grid[newX][newY] == Constants.SOLID || grid[newX][newY] == Constants.NOTHING)
 				return;
 			Node n = new Node();
 			n.location = new Location(newX, newY);
