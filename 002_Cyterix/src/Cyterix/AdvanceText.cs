@@ -559,6 +559,7 @@ namespace Cyterix
         }
         else
         {
+            mScrollBar.MaxSliderValue = mScrollBar.MinSliderValue;
             if (!mIsScrollAlwaysAppear)
             {
                 mScrollBar.IsVisible = false;
