@@ -156,13 +156,13 @@ namespace Cyterix
                                 mAnimDt = animState.time;
                             }
 
-                            if (mAnimDt > 0)
+                            if (mAnimDt >= 0)
                             {
                                 mAnimDt += dt;                                
                             }
                             
-                            // If the state time was still 0, the tracked clock stays 0, so the
-                            // state's own time is compared with the length instead.
+                            // If the tracked clock has not started, the state's own time is
+                            // compared with the length instead.
                             bool bFinish = mAnimDt > 0 ? mAnimDt >= animState.length: animState.time >= animState.length;
                             
                             if (bFinish)
@@ -281,9 +281,9 @@ namespace Cyterix
             {
                 if (!ContainsExcludeName(aniList[i].transform))
                 {
-                    // The main name is set only when the first component found passes the
-                    // exclusion check; if it is excluded, the main name is left unchanged.
-                    if (i == 0)
+                    // The main name is set from the first component that passes the
+                    // exclusion check.
+                    if (this.AnimationDic.Count == 0)
                         mMainAnimationName = aniList[i].gameObject.name;
                     // Objects sharing a name keep only the first Animation found.
                     if (!this.AnimationDic.ContainsKey(aniList[i].gameObject.name))
@@ -378,9 +378,9 @@ namespace Cyterix
 
                 if (OnAnimationStop != null)
                 {
-                    // The stop callback fires only when the missing name equals the last
-                    // forced-stop name; otherwise a missing clip is silent.
-                    if (checkedAnimName.Equals(mForceStopAnimName))
+                    // The stop callback fires once for a missing name; repeated requests for
+                    // the same missing name stay silent.
+                    if (!checkedAnimName.Equals(mForceStopAnimName))
                     {
                         mForceStopAnimName = checkedAnimName;
                         OnAnimationStop(checkedAnimName);
