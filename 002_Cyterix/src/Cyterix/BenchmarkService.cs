@@ -111,6 +111,7 @@ namespace Cyterix
             BenchmarkFinishNum = 0;
             BenchmarkSucceedNum = 0;
             IsStartBenchmark = false;
+            mIsReadyToFinish = false;
             // Stops the run by its string name, which works only because StartBenchmark starts it
             // by the same name; ToFinishBenchmark is started by value and keeps running.
             StopCoroutine("RunBenchmark");
