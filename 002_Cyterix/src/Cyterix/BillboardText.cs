@@ -58,6 +58,8 @@ namespace Cyterix
         private string mPrefab = "";
         private TextAnchor mTextAnchor = TextAnchor.LowerRight;
         private float mTextMeshFontScale = 1;
+        private bool mIsTextMeshFontScaleSet = false;
+        private bool mIsFormatOverflow = false;
         private float mDepth = 0;
         private Vector3 mTextScale = new Vector3(1, 1, 1);
         private Vector2 mSize = Vector2.zero;
@@ -422,7 +424,8 @@ namespace Cyterix
                 mTextMesh = CreateTxtMesh(TextColor);
                 // Assigning these properties to themselves pushes the cached values onto the newly
                 // created mesh.
-                TextMeshFontScale = TextMeshFontScale;
+                if (mIsTextMeshFontScaleSet)
+                    TextMeshFontScale = TextMeshFontScale;
                 TextScale = TextScale;
             }
             if (mAutoFormat)
@@ -503,7 +506,7 @@ namespace Cyterix
             }
             set
             {
-                if (mTextAnchor != value)
+                if (mTextAnchor != value || mPrefab == "")
                 {
                     mTextAnchor = value;
                     // Each anchor has its own prefab. Setting this path is what allows FontName
@@ -541,9 +544,9 @@ namespace Cyterix
             set
             {
                 mTextScale = value;
-                if (mTextMesh != null && mTextMesh.transform.localScale != mTextScale)
+                if (mTextMesh != null && mTextMesh.transform.localScale != mTextScale * mFontScale)
                 {
-                    mTextMesh.transform.localScale = mTextScale;
+                    mTextMesh.transform.localScale = mTextScale * mFontScale;
                 }
             }
         }
@@ -565,6 +568,7 @@ namespace Cyterix
                         value = 549f;
                     }
                     mTextMeshFontScale = value;
+                    mIsTextMeshFontScaleSet = true;
                     if (mTextMesh != null)
                         mTextMesh.fontSize = (int)mTextMeshFontScale;
                 }
@@ -848,7 +852,7 @@ namespace Cyterix
                     trgTextMesh.text = trgTextMesh.text.Insert(insertStartPos, richText.attribute) + GetRichTextTypeEndTag(richText.attribute_type);
                 }
 
-                if (releaseLoop)
+                if (releaseLoop || mIsFormatOverflow)
                     break;
                 pos = pos + formatText.Length;
             }
@@ -857,6 +861,7 @@ namespace Cyterix
 
         private string FormatString(string text, TextMesh trgTextMesh, Vector2 size, bool isAsiaGrammarMode, bool isFixSize )
         {
+            mIsFormatOverflow = false;
             string[] splitString = null;
             int length = 0;
             if (isAsiaGrammarMode)
@@ -907,9 +912,8 @@ namespace Cyterix
                 Renderer txtMeshRenderer = trgTextMesh.GetComponent<Renderer>();
                 textMesh = txtMeshRenderer.bounds.size;
                 bool isReturn = false;
-                // This loop runs again only if a wrapped line is still wider than the box, for
-                // example a single word that alone exceeds size.x. The inner branch then strips
-                // and re-adds the same piece each pass.
+                // A wrapped line that is still wider than the box, for example a single word that
+                // alone exceeds size.x, ends the loop after one pass.
                 while (textMesh.x > size.x)
                 {
 
@@ -946,16 +950,19 @@ namespace Cyterix
                             {
                                 // The replacement covers exactly as many trailing characters as it
                                 // has. For example, "..." removes the last three characters and
-                                // appends "...". Remove throws if the text left is shorter than
-                                // the replacement.
+                                // appends "...". If the text left is shorter than the replacement,
+                                // all of it is replaced.
                                 int replaceLength = mReplaceText.Length;
-                                string result = trgTextMesh.text.Remove(trgTextMesh.text.Length - replaceLength);
+                                string result = trgTextMesh.text.Substring(0, Math.Max(0, trgTextMesh.text.Length - replaceLength));
                                 trgTextMesh.text = result + mReplaceText;
                             }
+                            mIsFormatOverflow = true;
                             isReturn = true;
                             break;
                         }
                     }
+                    if (textMesh.x > size.x)
+                        break;
                 }
                 if (isReturn) break;
             }
