@@ -173,6 +173,8 @@ namespace Cyterix
             // lifted.
             if (!mIsEnableMouseEventDefault)
                 return;
+            if (restrict_property != mRestrictProperty)
+                return;
             if (restrict_value == null)
                 return;
 
@@ -183,6 +185,13 @@ namespace Cyterix
                 this.IsEnableMouseEvent = ui_value <= (float)restrict_value;
             }
 
+        }
+
+        protected override void OnCompDestroy()
+        {
+            if (!InstanceService<GuiService>.IsNull())
+                InstanceService<GuiService>.Instance.OnLiftingRestrict -= OnLiftingRestrict;
+            base.OnCompDestroy();
         }
 
         protected override void InitPlayEffectAnimation()
