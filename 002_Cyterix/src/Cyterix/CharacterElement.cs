@@ -16,11 +16,15 @@ namespace Cyterix
 			public bool isDone;
 		}
 		/// <summary>
-		/// Shared by all elements and keyed only by bundle name, so each bundle loads once whatever
-		/// the character or part.
+		/// Shared by all elements and keyed by bundle, character and part name, so each such
+		/// element loads once.
 		/// </summary>
 		static Dictionary<string,CharacterElementData> mBundleList = new Dictionary<string, CharacterElementData>();
 		private string mVersion;
+		
+		private string DataKey{
+			get{ return bundleName + "|" + characterName + "|" + name; }
+		}
 		
 		public CharacterElement(string characterName,string name, string bundleName, string version){
 			this.characterName = characterName;
@@ -33,12 +37,12 @@ namespace Cyterix
 			get{
 				// The entry goes in before loading starts, so later polls wait on that load
 				// instead of starting another.
-				if(!mBundleList.ContainsKey(bundleName)){
+				if(!mBundleList.ContainsKey(DataKey)){
 					CharacterElementData data = new CharacterElementData();
-					mBundleList.Add(bundleName,data);
+					mBundleList.Add(DataKey,data);
 					InstanceService<ResourceGroupService>.Instance.StartCoroutine(LoadAsset());
 				}
-				if(!mBundleList[bundleName].isDone){
+				if(!mBundleList[DataKey].isDone){
 					return false;
 				}
 				return true;
@@ -50,12 +54,12 @@ namespace Cyterix
 				InstanceService<ResourceGroupService>.Instance.LoadAssetBundle(AssetBundleType.InitGame.ToString(),ResourceGroupService.ResourceGroup.Model,bundleName + ".unity3d",mVersion)
 			);
 			// For character hero and part hair this asks for hero_rendererobject_hair.
-			mBundleList[bundleName].rendererObject = InstanceService<ResourceGroupService>.Instance.LoadResource(ResourceGroupService.ResourceGroup.Model,characterName + "_rendererobject_" + name, null, true);
-			mBundleList[bundleName].bone = (StringHolder)InstanceService<ResourceGroupService>.Instance.LoadResource(ResourceGroupService.ResourceGroup.Model,characterName + "_bonenames_" + name, null, true);
+			mBundleList[DataKey].rendererObject = InstanceService<ResourceGroupService>.Instance.LoadResource(ResourceGroupService.ResourceGroup.Model,characterName + "_rendererobject_" + name, null, true);
+			mBundleList[DataKey].bone = (StringHolder)InstanceService<ResourceGroupService>.Instance.LoadResource(ResourceGroupService.ResourceGroup.Model,characterName + "_bonenames_" + name, null, true);
 			
 			// Set last, so IsLoaded turns true only after the renderer object and bone names are
 			// stored.
-			mBundleList[bundleName].isDone = true;
+			mBundleList[DataKey].isDone = true;
 		}
 		
 		/// <summary>
@@ -63,14 +67,14 @@ namespace Cyterix
 		/// materials with that copy's.
 		/// </summary>
 		public SkinnedMeshRenderer GetSkinnedMeshRenderer(){
-			GameObject go = (GameObject)Object.Instantiate(mBundleList[bundleName].rendererObject);
+			GameObject go = (GameObject)Object.Instantiate(mBundleList[DataKey].rendererObject);
 			Renderer r = go.GetComponent<Renderer>();
-			mBundleList[bundleName].materials = r.GetComponent<Renderer>().materials;
+			mBundleList[DataKey].materials = r.GetComponent<Renderer>().materials;
 			return (SkinnedMeshRenderer)r;
 		}
 		
 		public string[] GetBoneNames(){
-			StringHolder holder = mBundleList[bundleName].bone;
+			StringHolder holder = mBundleList[DataKey].bone;
 			return holder.content;
 		}
 		
@@ -78,20 +82,20 @@ namespace Cyterix
 		/// Does nothing until a renderer is built; only the latest built copy changes.
 		/// </summary>
 		public void SetTexture(Texture texture){
-			if(mBundleList[bundleName].materials!=null){
-				for(int i=0;i< mBundleList[bundleName].materials.Length;i++){
-					mBundleList[bundleName].materials[i].mainTexture = texture;
+			if(mBundleList[DataKey].materials!=null){
+				for(int i=0;i< mBundleList[DataKey].materials.Length;i++){
+					mBundleList[DataKey].materials[i].mainTexture = texture;
 				}
 			}
 		}
 
 		public void SetTexture(string name, Texture texture)
 	    {
-	        if (mBundleList[bundleName].materials != null)
+	        if (mBundleList[DataKey].materials != null)
 	        {
-	            for (int i = 0; i < mBundleList[bundleName].materials.Length; i++)
+	            for (int i = 0; i < mBundleList[DataKey].materials.Length; i++)
 	            {
-	                mBundleList[bundleName].materials[i].SetTexture(name, texture);
+	                mBundleList[DataKey].materials[i].SetTexture(name, texture);
 	            }
 	        }
 	    }
@@ -99,11 +103,11 @@ namespace Cyterix
 
 	    public void SetColor(string name, Color color)
 	    {
-	        if (mBundleList[bundleName].materials != null)
+	        if (mBundleList[DataKey].materials != null)
 	        {
-	            for (int i = 0; i < mBundleList[bundleName].materials.Length; i++)
+	            for (int i = 0; i < mBundleList[DataKey].materials.Length; i++)
 	            {
-	                mBundleList[bundleName].materials[i].SetColor(name, color);
+	                mBundleList[DataKey].materials[i].SetColor(name, color);
 	            }
 	        }
 	    }
