@@ -996,7 +996,7 @@ namespace Cyterix
 
     private void SetSelectedItem()
     {
-      if (mIsEnable && mSelectedIndex >= 0)
+      if (mSelectedIndex >= 0)
       {
         mSelectedUserData = mItemListBox.GetViewedItem(mSelectedIndex);
         SwitchItemListBox(false);
