@@ -222,6 +222,7 @@ namespace Cyterix
 					if(mBeforeState != -1){
 						for(int i = 0; i < mFxStateIndex[mBeforeState].Length; ++i){
 							if(mFxStateIndex[mBeforeState][i] != ""){
+								if(!mFxDictionary.ContainsKey(mFxServiceKey[int.Parse(mFxStateIndex[mBeforeState][i])])) continue;
 								if(_QuickStop){
 									mFxDictionary[mFxServiceKey[int.Parse(mFxStateIndex[mBeforeState][i])]].QuickStop();
 								}else{
