@@ -385,7 +385,7 @@ namespace Cyterix
                         }
                         else
                         {
-                            field.SetValue(retVal, new NetworkObject(val));
+                            field.SetValue(retVal, field.FieldType == typeof(NetworkObject) ? new NetworkObject(val) : val);
                         }
                     }
                 }
