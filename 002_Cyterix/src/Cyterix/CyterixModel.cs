@@ -47,6 +47,7 @@ namespace Cyterix
 		
 		public void DestroyModel()
 		{
+			mShowIdx++;
 			mModelName = "";
 			UnityEngine.Object.DestroyObject(mModel);
 		}
