@@ -217,7 +217,7 @@ namespace Cyterix
             {
                 GetUI(keyUiName, valueUiName, out baseUI, out valueUI);
             }
-            if (baseUI == null || (guiEvent == null && valueUI == null)) return;
+            if (baseUI == null || (guiEvent == null && valueUI == null && valueUiName != "")) return;
             // GetKeyUI only logs a non-Button key, so a key of another type still throws here.
             Button button = (Button)baseUI;
             DirctoryValue item = null;
@@ -243,7 +243,7 @@ namespace Cyterix
             else if (triggerType == TriggerValueType.Click)
             {
                 button.OnMouseClick_backup = OnKeyUIClick;
-                if (valueUI != null)
+                if (valueUI != null || guiEvent == null)
                 {
                     item = new DirctoryValue(valueUI, type);
                 }
