@@ -600,10 +600,8 @@ public class EditText : BaseUI
            }
         }else if (new_text.Length > mMaxLength)
         {
-           // Over-length input falls back to the first MaxLength characters of the previous text,
-           // not of the new text. The previous text must therefore already be at least MaxLength
-           // long here.
-           new_text = mText.Substring(0, mMaxLength);
+           // Over-length input is cut to the first MaxLength characters of the new text.
+           new_text = new_text.Substring(0, mMaxLength);
         }
         //去除换行符;
         if (new_text != mText)
