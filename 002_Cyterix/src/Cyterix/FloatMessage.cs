@@ -122,6 +122,8 @@ public  class FloatMessage : BaseUI
     /// </summary>
     private void OnLiftingRestrict(string restrict_property, object restrict_value)
     {
+        if (restrict_property != mRestrictProperty)
+            return;
         if (restrict_value == null)
             return;
         if (restrict_value.GetType() == typeof(float))
@@ -140,6 +142,10 @@ public  class FloatMessage : BaseUI
     }
     protected override void OnCompDestroy()
     {
+    	if (!InstanceService<GuiService>.IsNull())
+    	{
+    		InstanceService<GuiService>.Instance.OnLiftingRestrict -= OnLiftingRestrict;
+    	}
     	if (!InstanceService<FloatMessageService>.IsNull() && mItemUserComp!="")
     	{
     		InstanceService<FloatMessageService>.Instance.UnRegisterFloatMessage(mItemUserComp);
