@@ -61,17 +61,16 @@ public class FxModelComponent : AdvanceComponent {
 	protected override void OnConstructor () {
 		mMeshPrefabs = new List<MeshRenderer>();
 
-		// Only direct children are collected; a child without a MeshRenderer adds a null entry
-		// that later loops would hit.
+		// Only direct children are collected; a child without a MeshRenderer is skipped.
 		if (transform.childCount > 0) {
 			for (int i = 0; i < transform.childCount; i++) {
 				MeshRenderer obj = transform.GetChild(i).GetComponent<MeshRenderer>();
-				mMeshPrefabs.Add(obj);
+				if (obj != null) mMeshPrefabs.Add(obj);
 			}
 		}
 		else {
 			MeshRenderer obj = GetComponent<MeshRenderer>();
-			mMeshPrefabs.Add(obj);
+			if (obj != null) mMeshPrefabs.Add(obj);
 		}
 
 		mAnimation = GetComponent<Animation>();
