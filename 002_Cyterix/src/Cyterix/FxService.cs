@@ -133,6 +133,9 @@ namespace Cyterix
             // Rotation, scale and position are reset in the parent's local space, so a reused
             // effect does not keep values from its last run.
             go.transform.localEulerAngles = Vector3.zero;
+            // The direction is taken in the parent's space, as the position below is, so the
+            // default forward keeps the parent's facing.
+            go.transform.localRotation = Quaternion.LookRotation( moveDirection );
             go.transform.localScale = Vector3.one;
             // The effect starts ahead of pos along its direction by the component's offset; with
             // direction (0,0,1) and offset 2 it sits 2 units further forward.
@@ -184,9 +187,9 @@ namespace Cyterix
         public void StartFx( GameObject obj )
         {
             // TrimStart removes any run of the characters F, x and _, not just the exact prefix
-            // "Fx_", so a name such as "xFire" also loses its leading x.
+            // "Fx_", so it is only used when the exact name is not a key.
             char[] arr = { 'F', 'x', '_' };
-            var name = obj.name.TrimStart( arr );
+            var name = this.mFx != null && this.mFx.ContainsKey( obj.name ) ? obj.name : obj.name.TrimStart( arr );
             this.StartFx( name );
         }
 
@@ -202,7 +205,7 @@ namespace Cyterix
         public void StopFx( GameObject obj )
         {
             char[] arr = { 'F', 'x', '_' };
-            var name = obj.name.TrimStart( arr );
+            var name = this.mFx != null && this.mFx.ContainsKey( obj.name ) ? obj.name : obj.name.TrimStart( arr );
             this.StopFx( name );
         }
         public void DestroyFx( string fxName )
@@ -220,7 +223,7 @@ namespace Cyterix
                 return;
 
             char[] arr = { 'F', 'x', '_' };
-            var name = obj.name.TrimStart( arr );
+            var name = this.mFx != null && this.mFx.ContainsKey( obj.name ) ? obj.name : obj.name.TrimStart( arr );
             this.DestroyFx( name );
         }
 
@@ -236,7 +239,7 @@ namespace Cyterix
         public void QuickStopFx( GameObject obj )
         {
             char[] arr = { 'F', 'x', '_' };
-            var name = obj.name.TrimStart( arr );
+            var name = this.mFx != null && this.mFx.ContainsKey( obj.name ) ? obj.name : obj.name.TrimStart( arr );
             this.QuickStopFx( name );
         }
 
