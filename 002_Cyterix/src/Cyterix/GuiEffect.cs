@@ -84,6 +84,8 @@ namespace Cyterix
                         {
                             anim.Obj = mActiveUI;
                             var props = (List<EffectProperty>)anim.UserData;
+                            if (props == null)
+                                continue;
                             foreach (var p in props)
                             {
                                 if (p.Value == null)
