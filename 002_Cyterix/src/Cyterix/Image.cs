@@ -1058,19 +1058,19 @@ namespace Cyterix
             switch (AnimMode)
             {
                 case GUIQuadObj.FrameMode.ForwardOneShot:
-                    // These guards test the start and end frames kept from the previous run, not
-                    // StartVal/EndVal, so a new run is checked against the old range.
-                    if (mStartFrame > mEndFrame)
+                    // These guards test the new StartVal/EndVal. Every mode needs StartVal <= EndVal;
+                    // the backward modes begin at EndVal and step down to StartVal.
+                    if (StartVal > EndVal)
                         return false;
                     mFrameDir = 1;
                     break;
                 case GUIQuadObj.FrameMode.ForwardLoop:
-                    if (mStartFrame > mEndFrame)
+                    if (StartVal > EndVal)
                         return false;
                     mFrameDir = 1;
                     break;
                 case GUIQuadObj.FrameMode.BackwardOneShot:
-                    if (mStartFrame < mEndFrame)
+                    if (StartVal > EndVal)
                     {
                         Debug.Log("return false");
                         return false;
@@ -1078,12 +1078,12 @@ namespace Cyterix
                     mFrameDir = -1;
                     break;
                 case GUIQuadObj.FrameMode.BackwardLoop:
-                    if (mStartFrame < mEndFrame)
+                    if (StartVal > EndVal)
                         return false;
                     mFrameDir = -1;
                     break;
                 case GUIQuadObj.FrameMode.Bounce:
-                    if (mStartFrame > mEndFrame)
+                    if (StartVal > EndVal)
                         return false;
                     mFrameDir = 1;
                     break;
