@@ -55,7 +55,7 @@ namespace Cyterix
         {
             BaseUI widget = LoadLayout(filename, parent, rootName, true, true, layer);
             // Yields each frame until the root widget reports that it has been initialised.
-            while (!widget.IsInited)
+            while (widget != null && !widget.IsInited)
             {
                 yield return false;
             }
@@ -108,6 +108,10 @@ namespace Cyterix
             isSuccess = false;
 
             SecurityParser xmlParser = LoadLayoutToXml(filename);
+            if (xmlParser == null)
+            {
+                return null;
+            }
 
             BaseUI ret = null;
 
@@ -551,9 +555,15 @@ namespace Cyterix
                 StartParseLayoutWidget(filename2);
                 // The nested layout is loaded without depth sorting and takes the placeholder's
                 // name as its rootName.
-                ret = LoadLayout(filename2, parent, name, false, useComponent, guiLayer, out isSuccess);
-                EndParseLayoutWidget(filename2);
-                ClearTempTransform();
+                try
+                {
+                    ret = LoadLayout(filename2, parent, name, false, useComponent, guiLayer, out isSuccess);
+                }
+                finally
+                {
+                    EndParseLayoutWidget(filename2);
+                    ClearTempTransform();
+                }
 
                 // A nested load that reports success with no widget, such as an event-only layout,
                 // is not treated as an error.
@@ -674,9 +684,15 @@ namespace Cyterix
                 SetTempTransform(xml);
                 StartParseLayoutWidget(filename);
                 // Effect layouts are loaded under ui, with neither sorting nor component use.
-                ui = LoadLayout(filename, ui, name, false, false, guiLayer);
-                EndParseLayoutWidget(filename);
-                ClearTempTransform();
+                try
+                {
+                    ui = LoadLayout(filename, ui, name, false, false, guiLayer);
+                }
+                finally
+                {
+                    EndParseLayoutWidget(filename);
+                    ClearTempTransform();
+                }
             }
             else
             {
