@@ -526,6 +526,15 @@ namespace Cyterix
                         InstanceService<InputService>.Instance._OnAfterMouseBegan += OnAfterMouseBegan;
                         InstanceService<InputService>.Instance.OnMouseMoved += OnMouseMoved;
                         InstanceService<InputService>.Instance.OnMouseEnded += OnMouseEnded;
+
+                        // The list already exists, so its control area panel is created here.
+                        if (mControlAreaPanel == null && mPanelCount > 0)
+                        {
+                            mControlAreaPanel = (Panel)InstanceService<GuiService>.Instance.CreateWidget(typeof(Panel), name + "_ControlArea", this);
+                            mControlAreaPanel.IsVisible = false;
+                            mControlArea = ControlArea == CyterixUtils.DefaultRect ? mDisplayArea : ControlArea;
+                            InstanceService<GuiService>.Instance.SortUiDepth();
+                        }
                     }
 
                 }
@@ -1678,8 +1687,9 @@ namespace Cyterix
             // 是否开启可移动区域
             if (mListTouchControl != TouchControl.None)
             {
-                // The control area panel is created only when a touch mode was set before parsing
-                // ended. The drag handlers use it without a null check.
+                // The control area panel is created here when a touch mode was set before parsing
+                // ended, and otherwise by the ListTouchControl setter. The drag handlers use it
+                // without a null check.
                 BaseUI controlArea = InstanceService<GuiService>.Instance.CreateWidget(typeof(Panel), name + "_ControlArea", this);
                 mControlAreaPanel = (Panel)controlArea;
                 mControlAreaPanel.IsVisible = false;
@@ -1880,7 +1890,7 @@ namespace Cyterix
                             // seen so far plus the gap.
                             if ( panel.Size.x + panelPoint.x > mDisplayArea.xMax )
                             {
-				            	panelPoint.x = 0;
+				            	panelPoint.x = mDisplayArea.x;
 				            	panelPoint.y = panelPoint.y + ( sizeValue + mPanelGap.y );
                             }
                             // 纵向按钮超出边界隐藏按钮
@@ -1903,7 +1913,7 @@ namespace Cyterix
                         case Mode.Vertical:
                             if ( panel.Size.y + panelPoint.y > mDisplayArea.yMax )
                             {
-					            panelPoint.y = 0;
+					            panelPoint.y = mDisplayArea.y;
 					            panelPoint.x = panelPoint.x + ( sizeValue + mPanelGap.x );
                             }
                             if ( panelPoint.x + panel.Size.x > mDisplayArea.xMax ) // 横向按钮超出边界隐藏按钮
@@ -2109,13 +2119,13 @@ namespace Cyterix
             if ( userDataList == null )
                 return;
 
-            // The collection is inserted before the tail padding. For filtering it is also cast to
-            // ArrayList, so callers with an active filter must pass an ArrayList.
+            // The collection is inserted before the tail padding. For filtering it is also copied
+            // into an ArrayList.
             mItemDataList.InsertRange( ( mItemDataList.Count - mRearBlankItemCount ), userDataList );
             // 过滤条件存在
             if ( CanFilter )
             {
-                ArrayList tempList = ( ArrayList ) userDataList;
+                ArrayList tempList = new ArrayList( userDataList );
                 for ( int i = 0; i < userDataList.Count; i++ )
                 {
                     if ( Filter( tempList[i] ) )
@@ -2463,6 +2473,9 @@ namespace Cyterix
                         break;
                     case Mode.Vertical:
                         divisorValue = (int)DisplayItemCount.x;
+                        break;
+                    case Mode.Custom:
+                        divisorValue = mSlideNum;
                         break;
                 }
 
@@ -3257,9 +3270,9 @@ namespace Cyterix
             Button focus = null;
             for (int i = 0; i < mPanelCount; i++)
             {
-                // Focus is matched by Equals against the data at CurrentItemIndex + i. This
-                // ignores the smooth-mode buffer offset that GetPanelItemIndex applies.
-                itemIndex = CurrentItemIndex + i;
+                // Focus is matched by Equals against the data that GetPanelItemIndex maps to
+                // panel i, including the smooth-mode buffer offset.
+                itemIndex = GetPanelItemIndex( i );
                 panel = GetPanel(i);
                 if ( panel != null )
                 {
@@ -3269,7 +3282,7 @@ namespace Cyterix
                 {
                     focus.IsFocus = false;
 
-                    if (itemIndex <= ( ViewedItemCount - 1 ) && ItemDataList[itemIndex] != null && ItemDataList[itemIndex].Equals(mFocusData))
+                    if (itemIndex >= 0 && itemIndex <= ( ViewedItemCount - 1 ) && ItemDataList[itemIndex] != null && ItemDataList[itemIndex].Equals(mFocusData))
                     {
                         focus.IsFocus = true;
                     }
