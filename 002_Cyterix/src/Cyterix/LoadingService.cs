@@ -591,7 +591,7 @@ namespace Cyterix
 						}
 						// Picks within [start, start + count - 1], the same range the animation
 						// would cycle through.
-						int randomFrame = CyterixUtils.Random(mFrameCounts[i][0], mFrameCounts[i][1]-1);
+						int randomFrame = CyterixUtils.Random(mFrameCounts[i][0], mFrameCounts[i][0] + mFrameCounts[i][1] - 1);
 
 						if (mLoadingDecorTextures == null
 							|| mLoadingDecorTextures.Length <= randomFrame)
