@@ -43,9 +43,9 @@ namespace Cyterix
 
 		public bool _IsUseDefaultCursor = InstanceService<SingletonService>.Instance._IsUseMouse;
 
-		private bool[] mIsMouseDown = new bool[2];
-		private bool[] mIsMouseUp = new bool[2];
-		private MouseState[] mMouseState = new MouseState[2];
+		private bool[] mIsMouseDown = new bool[3];
+		private bool[] mIsMouseUp = new bool[3];
+		private MouseState[] mMouseState = new MouseState[3];
 
 		protected override void OnInit()
 		{
