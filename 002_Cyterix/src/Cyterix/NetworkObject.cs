@@ -108,7 +108,7 @@ namespace Cyterix
             {
                 // The SFSObject is checked first, so the JsonData branch is used only by wrappers
                 // built from JsonData.
-                JsonData value = mJoObject[key];
+                JsonData value = ( ( IDictionary )mJoObject ).Contains( key ) ? mJoObject[key] : null;
                 if ( value == null )
                 {
                     return null;
@@ -130,7 +130,7 @@ namespace Cyterix
             }
             else if ( mJoObject != null )
             {
-                JsonData value = mJoObject[key];
+                JsonData value = ( ( IDictionary )mJoObject ).Contains( key ) ? mJoObject[key] : null;
                 if ( value == null )
                 {
                     return null;
