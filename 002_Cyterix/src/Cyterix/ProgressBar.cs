@@ -462,8 +462,8 @@ namespace Cyterix
 						// Keeps the filled part at the far end. Example: a width of 50 out of 200
 						// gives an opposite offset of 150.
 						temp.x = BarSize.x - barSize.x;
-						mBarImage.AnimOppositePos = temp;
 					}
+					mBarImage.AnimOppositePos = temp;
 
 					// Must come after the size update, because RefreshSpot places the spot from
 					// mBarImage.Size.
@@ -477,8 +477,8 @@ namespace Cyterix
 					if (mIsReverse)//逆进度条，从下到上变化
 					{
 						temp.y = BarSize.y - barSize.y;
-						mBarImage.AnimOppositePos = temp;
 					}
+					mBarImage.AnimOppositePos = temp;
 
 					RefreshSpot();
 				}
@@ -757,6 +757,9 @@ namespace Cyterix
 		/// </summary>
 		protected override void OnSizeChanged()
 		{
+			mBgImage.Size = Size + mBgSizeOffset;
+			mFrameImage.Size = Size + mFrameSizeOffset;
+
 			if (IsAutoSetBarSize)
 			{
 				if (null != mBarImage && null != mBgImage)
@@ -769,11 +772,11 @@ namespace Cyterix
 				if (null != mBarImage)
 				{
 					mBarImage.Size = mBarSize;
+					float percent = mPercent;
+					mPercent = -1.0f;
+					this.Percent = percent;
 				}
 			}
-
-			mBgImage.Size = Size;
-			mFrameImage.Size = Size + mFrameSizeOffset;
 		}
 	}
 }
