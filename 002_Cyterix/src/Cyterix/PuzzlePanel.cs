@@ -34,6 +34,7 @@ namespace Cyterix
 		private string mShaderName = "Default";
 		private int mTransparentLayer;
 		private Vector2 mSizeOffset;
+		private bool mIsThreeLaidOut = false;
 
 		protected override void OnConstructor()
 		{
@@ -932,7 +933,14 @@ namespace Cyterix
 		}
 		protected override void OnSizeChanged ()
 		{
-			RefreshImagePos();
+			if(PuzzlePanelType == PuzzlePanelChangeTpye.ThreePuzzles)
+			{
+				RefreshThreeImagePos();
+			}
+			else
+			{
+				RefreshImagePos();
+			}
 		}
 
 		/// <summary>
@@ -958,7 +966,10 @@ namespace Cyterix
 			pos.y = 0;
 			mImageList[2].Pos = pos;
 			// 3
-			pos.y  = mImageList[3].Size.x;
+			// The first layout swaps tile 3's sides; a later one, after a size change, reads the
+			// edge thickness from the swapped height.
+			pos.y  = mIsThreeLaidOut ? mImageList[3].Size.y : mImageList[3].Size.x;
+			mIsThreeLaidOut = true;
 			pos.x = Size.y - mImageList[0].Size.y - mImageList[6].Size.y;
 			mImageList[3].Size = pos;
 			// Shifts the unrotated rectangle by half the difference between its sides. With size
