@@ -21,9 +21,9 @@ namespace Cyterix
             {
                 if (mRepetCount != value)
                 {
-                    // Only items from the old count upward are loaded, so going from 3 to 5 loads
+                    // Only items beyond those already loaded are loaded, so going from 3 to 5 loads
                     // items _3 and _4. Lowering the count loads nothing.
-                    int startIdx = mRepetCount;
+                    int startIdx = mRepetitiveList.Count;
 
                     mRepetCount = value;
                     StartRepetLayout(startIdx);
