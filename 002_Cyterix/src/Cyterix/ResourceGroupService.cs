@@ -692,9 +692,10 @@ namespace Cyterix
 
         private void OnLoadAssetBundleComplete(CyterixNetwork.WebData webData)
         {
-            // Cleared first so that StartNextQueue can start the next download.
-            mIsLoadingAssetBundles = false;
             string file = (string)webData.userData;
+            // Cleared first, for the queue head only, so that StartNextQueue can start the next download.
+            if (mLoadedAssetBundleCount < mAssetBundleLoadingQueue.Count && mAssetBundleLoadingQueue[mLoadedAssetBundleCount].file == file)
+                mIsLoadingAssetBundles = false;
             Dictionary<string, ResourceGroupService.AssetBundleStatus> map = GetAssetBundles(webData.assetBundleType);
             if (map == null || !map.ContainsKey(file))
             {
@@ -756,7 +757,9 @@ namespace Cyterix
             }
             else
             {
-                mIsLoadingAssetBundles = false;
+                // Cleared for the queue head only, as on completion.
+                if (mLoadedAssetBundleCount < mAssetBundleLoadingQueue.Count && mAssetBundleLoadingQueue[mLoadedAssetBundleCount].file == file)
+                    mIsLoadingAssetBundles = false;
                 if (mLoadingAssetBundles.Contains(file))
                 {
                     mLoadingAssetBundles.Remove(file);
@@ -798,7 +801,7 @@ namespace Cyterix
             string path = GetDataPath(true, false) + fileName;
 
             //create file
-            FileStream fs = new FileStream(path, FileMode.OpenOrCreate);
+            FileStream fs = new FileStream(path, FileMode.Create);
             fs.Write(assetBundleStatus.webData.bytes, 0, assetBundleStatus.webData.bytes.Length);
             fs.Close();
 
@@ -836,8 +839,7 @@ namespace Cyterix
     	}
 
         /// <summary>
-        /// Waits until ParseConfig sets the flag; a custom callback must set it through other means
-        /// or this coroutine never ends.
+        /// Waits until ParseConfig sets the flag, unless a custom callback is given.
         /// </summary>
         public IEnumerator LoadConfig(string file, string version = "", CyterixNetwork.LoadDataCompleteCallbackFunPtr callback = null, CyterixNetwork.LoadDataFailedCallbackFunPtr failed_callback = null)
         {
@@ -854,7 +856,7 @@ namespace Cyterix
                 net.Version = version;
                 mIsLoadConfigComplete = false;
                 yield return StartCoroutine(net.SendData());
-                while (!mIsLoadConfigComplete)
+                while (!mIsLoadConfigComplete && callback == null)
                     yield return false;
             }
         }
@@ -1192,6 +1194,18 @@ namespace Cyterix
             }
         }
 
+        private bool IsQueuedInBatch(string file)
+        {
+            if (!mIsLoadingAssetBundles)
+                return false;
+            for (int i = mLoadedAssetBundleCount; i < mAssetBundleLoadingQueue.Count; i++)
+            {
+                if (mAssetBundleLoadingQueue[i].file == file)
+                    return true;
+            }
+            return false;
+        }
+
         /// <summary>
         /// 现有资源的 version 是否全部为目标 version
         /// </summary>
@@ -1266,12 +1280,12 @@ namespace Cyterix
 
                     if (status != null)
                     {
-                        // A declared file whose status exists is waited on until loaded; this
-                        // relies on the batch queue or another loader finishing it.
-                        while (!status.IsLoaded)
+                        // A declared file whose status exists is waited on while the running batch
+                        // still has it queued; otherwise it is loaded here.
+                        while (!status.IsLoaded && IsQueuedInBatch(file))
                             yield return false;
                     }
-                    else
+                    if (status == null || !status.IsLoaded)
                     {
                         if (!string.IsNullOrEmpty(assetBundleType))
                         {
@@ -1338,14 +1352,14 @@ namespace Cyterix
                 }
                 // Bundle files are named after the asset with ".unity3d" appended.
                 yield return StartCoroutine(LoadAssetBundle(assetBundleType, group, string.Format("{0}.unity3d", file), version));
+                res = LoadResource(group, file, assetBundleType, false);
             }
 
             if (callback != null)
             {
                 if (file.LastIndexOf("/") > 0)
                     file = file.Substring(file.LastIndexOf("/") + 1);
-                // The callback receives the result of the first lookup, which is null whenever the
-                // bundle had to be downloaded; it must load the asset again itself.
+                // The callback receives the asset, looked up again after any download.
                 callback(res, group, file);
             }
         }
