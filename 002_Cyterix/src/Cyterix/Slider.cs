@@ -769,11 +769,11 @@ namespace Cyterix
         /// </summary>
         protected override void OnSizeChanged()
         {
-            if (IsInited)
-                InitUI();
-
             FigureMaxLimit();
             FigureMinLimit();
+
+            if (IsInited)
+                InitUI();
         }
 
         protected override void OnPositionChanged()
@@ -1003,35 +1003,39 @@ namespace Cyterix
                 // the thumb is then removed so the cursor holds the thumb by its centre.
                 pos.x = pos.x / GuiService.ScreenProportion.x - ThumbSize.x / 2;
                 pos.x -= mMinLimit;
+                if (SliderOpposite == true)
+                    pos.x = (mMaxLimit - mMinLimit) - pos.x;
                 // Offsets outside the limits select the minimum or maximum value outright.
-                if (pos.x < mMinLimit)
+                if (pos.x < 0f)
                 {
                     sliderPos = mMinSliderValue;
                 }
-                else if (pos.x > mMaxLimit)
+                else if (pos.x > mMaxLimit - mMinLimit)
                 {
                     sliderPos = mMaxSliderValue;
                 }
                 else
                 {
-                    sliderPos = (pos.x / (mMaxLimit - mMinLimit)) * (MaxSliderValue - MinSliderValue);
+                    sliderPos = MinSliderValue + (pos.x / (mMaxLimit - mMinLimit)) * (MaxSliderValue - MinSliderValue);
                 }
             }
             else if (SliderMode == Mode.vertical)
             {
                 pos.y = pos.y / GuiService.ScreenProportion.y - ThumbSize.y / 2;
                 pos.y -= mMinLimit;
-                if ( pos.y < mMinLimit)
+                if (SliderOpposite == false)
+                    pos.y = (mMaxLimit - mMinLimit) - pos.y;
+                if ( pos.y < 0f)
                 {
                     sliderPos = mMinSliderValue;
                 }
-                else if(pos.y > mMaxLimit)
+                else if(pos.y > mMaxLimit - mMinLimit)
                 {
                     sliderPos = mMaxSliderValue;
                 }
                 else
                 { 
-                    sliderPos = (pos.y / (mMaxLimit - mMinLimit)) * (MaxSliderValue - MinSliderValue);
+                    sliderPos = MinSliderValue + (pos.y / (mMaxLimit - mMinLimit)) * (MaxSliderValue - MinSliderValue);
                 }
             }
             SetThumbPos(sliderPos - CurrentSliderValue);
