@@ -39,12 +39,12 @@ namespace Cyterix
 			GUIQuadMgr gUIQuadMgr = go.GetComponent(typeof(GUIQuadMgr)) as GUIQuadMgr;
 			// The mask flag has to be set before InitQuadMgr so the manager is built with a second
 			// UV set.
-			if(maskName != "")
+			if(maskName != null && maskName != "")
 			{
 				gUIQuadMgr.IsHasUV1 = true;
 			}
 			gUIQuadMgr.InitQuadMgr();
-			if(maskName != "")
+			if(maskName != null && maskName != "")
 			{
 				// A mask swaps the shader to GUIManager/Mask and binds the mask to _MaskTex;
 				// without a mask the prefab's own shader stays.
@@ -254,6 +254,7 @@ namespace Cyterix
 			// Track ids are list indexes, so once the list is cleared any id held from before
 			// points at nothing or at a new track.
 			mTracks.Clear();
+			mTrackIdList.Clear();
 			mBackgroundMusic = null;
 			mOneShotSound = null;
 		}
