@@ -292,7 +292,7 @@ namespace Cyterix
         {
             if (destTex == null)
             {
-                destTex = new UnityEngine.Texture2D(srcTex.width, srcTex.height);
+                destTex = new UnityEngine.Texture2D(srcTex.width, srcTex.height, UnityEngine.TextureFormat.ARGB32, false);
             }
             UnityEngine.Texture2D result = (UnityEngine.Texture2D)destTex;
             if (result.format != UnityEngine.TextureFormat.ARGB32 && result.format != UnityEngine.TextureFormat.RGB24 && result.format != UnityEngine.TextureFormat.Alpha8)
