@@ -7,7 +7,7 @@ public class CyterixPhysics
     public static CyterixSTL.List<Collider> OverlapAABBShapes(Vector3 center, Vector3 extents, int layerMask)
     {
         CyterixSTL.List<Collider> colliders = new CyterixSTL.List<Collider>();
-        float maxRadius = Mathf.Max(extents.x, extents.y);
+        float maxRadius = extents.magnitude;
         maxRadius = Mathf.Max(maxRadius, extents.z);
         // The sphere query only narrows the candidates; the per-axis test below decides which ones
         // are returned.
@@ -17,9 +17,9 @@ public class CyterixPhysics
             float xxe = extents.x + collider.bounds.extents.x;
             float yye = extents.y + collider.bounds.extents.y;
             float zze = extents.z + collider.bounds.extents.z;
-            float dx = center.x - (collider.transform.position.x + collider.bounds.center.x);
-            float dy = center.y - (collider.transform.position.y + collider.bounds.center.y);
-            float dz = center.z - (collider.transform.position.z + collider.bounds.center.z);
+            float dx = center.x - collider.bounds.center.x;
+            float dy = center.y - collider.bounds.center.y;
+            float dz = center.z - collider.bounds.center.z;
             // A collider is kept when, on every axis, the centre gap is no more than the summed
             // half-sizes. Boxes touching at a face count as overlapping, e.g. half-sizes 1 and 2
             // keep a gap of up to 3.
