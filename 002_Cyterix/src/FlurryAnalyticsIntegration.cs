@@ -45,9 +45,9 @@ public class FlurryAnalyticsIntegration : IAnalyticsIntegration
 		
 		if (JavaObject != null)
 		{
-			// Only the first element is read, and it must be an AnalyticsToolLogLevel. A non-null
-			// array must not be empty. A null array or element gives level 0.
-			int logLevel = (settingDatas != null && settingDatas[0] != null) ? (int)((AnalyticsToolLogLevel)settingDatas[0]) : 0;
+			// Only the first element is read, and it must be an AnalyticsToolLogLevel. A null or
+			// empty array, or a null element, gives level 0.
+			int logLevel = (settingDatas != null && settingDatas.Length > 0 && settingDatas[0] != null) ? (int)((AnalyticsToolLogLevel)settingDatas[0]) : 0;
 			
 			// 初始化 Android Flurry
 			JavaObject.Call(mF_AnalyticsInit, new object[] { analyticsToolKeyId, logLevel });
@@ -69,10 +69,10 @@ public class FlurryAnalyticsIntegration : IAnalyticsIntegration
 		{
 			Dictionary<string, object> argsDic = null;
 			
-			// A non-empty array is required, and its first element must be null or a
+			// A non-null array is required, and its first element, if any, must be null or a
 			// Dictionary<string, object>. For non-transaction events a null dictionary reaches
 			// Java as a null map.
-			if (sendDatas[0] != null)
+			if (sendDatas.Length > 0 && sendDatas[0] != null)
 			{
 				argsDic = (Dictionary<string, object>)sendDatas[0];
 			}
