@@ -87,7 +87,10 @@ public class MobileSdkPlugin
 
                 // The native side is told only when the value changes, so setting the same type
                 // again makes no Java call.
-                JavaObject.Call(mF_SetSocialType, (int)mSocialType);
+                if (JavaObject != null)
+                {
+                    JavaObject.Call(mF_SetSocialType, (int)mSocialType);
+                }
             }
         }
     }
