@@ -113,7 +113,7 @@ public class UnityAnalyticsIntegration : IAnalyticsIntegration
 				try{
 					// Accepts numbers or numeric strings, so 0.99 or "0.99" both give 0.99m. Other
 					// values are logged and the call returns false.
-					price = System.Convert.ToDecimal(transactionDataDic["price"]);
+					price = System.Convert.ToDecimal(transactionDataDic["price"], System.Globalization.CultureInfo.InvariantCulture);
 				}
 				catch(System.Exception e)
 				{
