@@ -98,6 +98,9 @@ namespace Cyterix
 
 		private void OnLiftingRestrict (string restrict_property, object restrict_value) {
 
+			if (restrict_property != mRestrictProperty) {
+				return;
+			}
 			if (restrict_value == null) {
 				return;
 			}
