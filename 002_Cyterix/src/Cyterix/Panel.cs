@@ -115,6 +115,12 @@ namespace Cyterix
 
 		}
 
+		protected override void OnCompDestroy () {
+			if (!InstanceService<GuiService>.IsNull ())
+				InstanceService<GuiService>.Instance.OnLiftingRestrict -= OnLiftingRestrict;
+			base.OnCompDestroy ();
+		}
+
 
 	}
 }
