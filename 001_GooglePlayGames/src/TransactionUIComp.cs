@@ -256,9 +256,14 @@ class TransactionUIComp : AdvanceComponent
             mUi.PlayEffectAnimation(GuiState.TransactionAutoRefreshShow);
             int leftTime; string deadline;
             mPlayerStoreRow.GetShopStore().getNextRefreshTime(out leftTime,out deadline);
-            // deadline is expected as "HH:MM" or longer. Fewer than two parts would throw on
-            // strs[1].
+            // deadline is expected as "HH:MM" or longer. A store with no refresh time gives an
+            // empty deadline, and no time is shown.
             string[] strs = deadline.Split(':');
+            if (strs.Length < 2)
+            {
+                mRefreshTime_Text.Text = string.Empty;
+                return;
+            }
             // leftTime 0 and non-zero pick different message texts, and both get the same hour and
             // minute values.
             if (leftTime == 0)
