@@ -311,6 +311,10 @@ namespace Game.Tests
 				Assert.InRange(ap.RemainTime, period - 20, period - 10);
 				run.Until(() => false, 60);
 				Assert.Equal(16, ap.Value);
+				// The countdown as many periods overdue as there is room below the max (the game asleep that long): one point more is due than fits, and the points stop at the max.
+				ap.SetRemainTime(-(ap.MaxValue - 16) * period);
+				Assert.True(run.Until(() => ap.Value != 16, 5), run.Log);
+				Assert.Equal(ap.MaxValue, ap.Value);
 			}
 		}
 
