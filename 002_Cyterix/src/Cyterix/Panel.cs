@@ -98,6 +98,9 @@ namespace Cyterix
 
 		private void OnLiftingRestrict (string restrict_property, object restrict_value) {
 
+			if (restrict_property != mRestrictProperty) {
+				return;
+			}
 			if (restrict_value == null) {
 				return;
 			}
@@ -110,6 +113,12 @@ namespace Cyterix
 				IsVisible = tmp_property_value <= (float)restrict_value;
 			}
 
+		}
+
+		protected override void OnCompDestroy () {
+			if (!InstanceService<GuiService>.IsNull ())
+				InstanceService<GuiService>.Instance.OnLiftingRestrict -= OnLiftingRestrict;
+			base.OnCompDestroy ();
 		}
 
 
