@@ -117,7 +117,7 @@ public class BuyCoinUIComp:CyterixComponent
     /// </summary>
     void OnBuyAllClick(Button btn)
     {
-        BuyCoinInformation[] aniation = new BuyCoinInformation[10];
+        BuyCoinInformation[] infos = new BuyCoinInformation[10];
         for(int idx = 0; idx < 10; ++ idx)
         {
             BuyCoinInformation info = new BuyCoinInformation();
@@ -132,11 +132,11 @@ public class BuyCoinUIComp:CyterixComponent
             }
             info.GetCoinCount = rand;
             info.DoubleRate = idx + 1;
-            aniation[idx] = info;
+            infos[idx] = info;
         }
 
         
-        PlayBuyCoinAinmationAndShowHistory(aniation);
+        PlayBuyCoinAinmationAndShowHistory(infos);
         
         // The comparison is strict: a player exactly at the configured level counts as not
         // reaching it.
@@ -213,9 +213,9 @@ public class BuyCoinUIComp:CyterixComponent
                 info1.GetCoinCount = lastBuiedShopItem.GetCount();
                 info1.UseGemCount = lastBuiedShopItem.currency_value;
 
-                BuyCoinInformation[] aniation = new BuyCoinInformation[1];
-                aniation[0] = info1;
-                PlayBuyCoinAinmationAndShowHistory(aniation);
+                BuyCoinInformation[] infos = new BuyCoinInformation[1];
+                infos[0] = info1;
+                PlayBuyCoinAinmationAndShowHistory(infos);
             }
         }
     }

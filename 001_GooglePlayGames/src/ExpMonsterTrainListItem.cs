@@ -174,8 +174,8 @@ public class ExpMonsterTrainListItem : IMonsterTrainListItem
         }
         UIPlayFinishComp uiPlayFinish = mLevelUpUIStack.GetUI();
         monsterUIUseExpEffectData.SetEffectUI(listItem, uiPlayFinish);
-        BaseUI mperUI = uiPlayFinish.GetComponent<BaseUI>();
-        mperUI.PlayEffectAnimation(GuiState.Normal);
+        BaseUI playFinishUI = uiPlayFinish.GetComponent<BaseUI>();
+        playFinishUI.PlayEffectAnimation(GuiState.Normal);
         UpdateMonsterLevelUpEvent(monsterUIUseExpEffectData);
     }
     /// <summary>

@@ -304,9 +304,9 @@ public class MarqueeComp : AdvanceComponent
     /// <param name="data">具体数据（内容）</param>
     public void Add(MarqueeType type, string data)
     {
-        MarqueeData mdata = new MarqueeData(type,data);
+        MarqueeData marqueeData = new MarqueeData(type,data);
 
-        mDriverList.Add(mdata);
+        mDriverList.Add(marqueeData);
     }
 
     /// <summary>

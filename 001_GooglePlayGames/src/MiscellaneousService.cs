@@ -26,8 +26,8 @@ public class MiscellaneousService : Singleton<MiscellaneousService>
 
             if (null != row)
             {
-                miscellaneous.row mrow = (miscellaneous.row)row;
-                return (T)CyterixConvert.ToProperty(typeof(T), mrow.my_value);
+                miscellaneous.row miscRow = (miscellaneous.row)row;
+                return (T)CyterixConvert.ToProperty(typeof(T), miscRow.my_value);
             }
             else { CyterixDebug.Log(CyterixDebug.Type.Miscellaneous, CyterixDebug.Level.Fail, "MiscellaneousService::GetValue() can not get " + config.ToString() + " row"); }
         }

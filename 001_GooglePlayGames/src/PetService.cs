@@ -447,20 +447,20 @@ public class PetService : InstanceService<PetService>
                 mReinforceLevelMap = new CyterixSTL.Dictionary<ReinforceType, CyterixSTL.Dictionary<int, reinforce_level.row>>();
                 TableService.Table table = TableService.Instance.GetTable(typeof(reinforce_level));
                 var rows = table.GetAllTableRow();
-                foreach (reinforce_level.row itor in rows)
+                foreach (reinforce_level.row row in rows)
                 {
                     // The first row per (type, level) wins; later duplicates are dropped.
-                    if (!mReinforceLevelMap.ContainsKey(itor.type))
+                    if (!mReinforceLevelMap.ContainsKey(row.type))
                     {
                         var subMap = new CyterixSTL.Dictionary<int, reinforce_level.row>();
-                        subMap.Add(itor.level, itor);
-                        mReinforceLevelMap.Add(itor.type, subMap);
+                        subMap.Add(row.level, row);
+                        mReinforceLevelMap.Add(row.type, subMap);
                     }
                     else
                     {
-                        var subMap = mReinforceLevelMap[itor.type];
-                        if (!subMap.ContainsKey(itor.level))
-                            subMap.Add(itor.level, itor);
+                        var subMap = mReinforceLevelMap[row.type];
+                        if (!subMap.ContainsKey(row.level))
+                            subMap.Add(row.level, row);
                     }
                 }
             }

@@ -1178,8 +1178,8 @@ public class PlayerFriendService : InstanceService<PlayerFriendService>
         info.ultra_skill_level = response.ultra_skill_level;
         info.player_items = response.player_items;
 
-        player_pet_team.row[] prow = response.playerPetTeamRows;
-        player_pet.row[] pProw = response.playerPetRows;
+        player_pet_team.row[] teamRows = response.playerPetTeamRows;
+        player_pet.row[] petRows = response.playerPetRows;
 
         // Login time, gift, level and leader pet only come with the extended reply that search
         // requests ask for.
@@ -1191,9 +1191,9 @@ public class PlayerFriendService : InstanceService<PlayerFriendService>
             info.is_invited_or_be_invited_or_friend = response.is_invited_or_be_invited_or_friend;
             info.player_level = response.player_level;
             ArenaService.Instance.UpdatePlayerLevel(response.player_account_id, response.player_level);
-            if (pProw != null)
+            if (petRows != null)
             {
-                foreach (player_pet.row row in pProw)
+                foreach (player_pet.row row in petRows)
                 {
                     # region 主角寵物
                     if (row.id == response.main_pet_id)
@@ -1207,11 +1207,11 @@ public class PlayerFriendService : InstanceService<PlayerFriendService>
         }
 
         CyterixSTL.Dictionary<int, PetData> petDatas = new CyterixSTL.Dictionary<int, PetData>();
-        if (pProw != null)
+        if (petRows != null)
         {
-            for (int i = 0; i < pProw.Length; i++)
+            for (int i = 0; i < petRows.Length; i++)
             {
-                PetData data = new PetData(pProw[i], PetAscription.other);
+                PetData data = new PetData(petRows[i], PetAscription.other);
                 // Pet ids must be unique in the reply; a duplicate makes Add throw.
                 petDatas.Add(data.PlayerPetRow.id, data);
             }
@@ -1220,22 +1220,22 @@ public class PlayerFriendService : InstanceService<PlayerFriendService>
         // Each team has six slots; slots whose pet id is not among the returned pets stay null.
         info.playerPetTeams = new PetData[PlayerPetService.Instance.TotalTeamCount, 6];
 
-        if (prow != null)
+        if (teamRows != null)
         {
             for (int petTeamIndex = 0; petTeamIndex < PlayerPetService.Instance.TotalTeamCount; petTeamIndex++)
             {
                 //隊伍規格表。id為1~3
-                for (int idx = 0; idx < prow.Length; idx++)
+                for (int idx = 0; idx < teamRows.Length; idx++)
                 {
                     // Team ids start at 1, so index 0 holds team 1. Rows with the same team id
                     // overwrite each other in order.
-                    if (petTeamIndex + 1 == prow[idx].team_id)
+                    if (petTeamIndex + 1 == teamRows[idx].team_id)
                     {
                         for (int petIndex = 0; petIndex < 6; petIndex++)
                         {
                             PetData petData = null;
                             // GetPetIDList must return at least six ids for every team row.
-                            petDatas.TryGetValue(prow[idx].GetPetIDList()[petIndex], out petData);
+                            petDatas.TryGetValue(teamRows[idx].GetPetIDList()[petIndex], out petData);
 
                             info.playerPetTeams[petTeamIndex, petIndex] = petData;
                         }

@@ -146,8 +146,8 @@ public class TargetCameraService : InstanceService<TargetCameraService>
 			
 			// Centres the scaled UI area on the screen; e.g. UI width 960 scaled to 1024 on a 1136
 			// screen gives a shift of 56.
-			float xShif=(Screen.width - InstanceService<SingletonService>.Instance.UIResolution.x * GuiService.ScreenProportion.x) / 2f;
-			viewPortRect.x += xShif;			
+			float xShift=(Screen.width - InstanceService<SingletonService>.Instance.UIResolution.x * GuiService.ScreenProportion.x) / 2f;
+			viewPortRect.x += xShift;			
 			float yShif=(Screen.height - GuiService.ScreenProportion.y * InstanceService<SingletonService>.Instance.UIResolution.y) / 2f;
 			viewPortRect.y += yShif;
 			

@@ -504,7 +504,7 @@ public class VipService : InstanceService<VipService>
 	vip.row GetVipRow (VipType type)
 	{
 		CyterixSTL.Dictionary<int, vip.row> vipDictionary = null;
-		int refVale1 = 0;
+		int refValue1 = 0;
 		
 		switch (type) {
 		case VipType.ActionPoint:
@@ -512,14 +512,14 @@ public class VipService : InstanceService<VipService>
 				mApVipDictionary = new CyterixSTL.Dictionary<int, vip.row> ();
 			}
 			vipDictionary = mApVipDictionary;
-			refVale1 = 1;
+			refValue1 = 1;
 			break;
 		case VipType.ArenaTicket:
 			if (null == mAtVipDictionary) {
 				mAtVipDictionary = new CyterixSTL.Dictionary<int, vip.row> ();
 			}
 			vipDictionary = mAtVipDictionary;
-			refVale1 = 1;
+			refValue1 = 1;
 			break;
 		case VipType.EliteTrial:
 			if (null == mEliteVipDictionary) {
@@ -529,7 +529,7 @@ public class VipService : InstanceService<VipService>
 			// Elite purchases are keyed by the next purchase number: a mission with
 			// vip_elite_count 2 looks up the row whose ref_value1 is 3, so each extra attempt can
 			// have its own price and level.
-			refVale1 = InstanceService<StageService>.Instance.CurrentPlayerMission.vip_elite_count + 1;
+			refValue1 = InstanceService<StageService>.Instance.CurrentPlayerMission.vip_elite_count + 1;
 			break;
 		case VipType.BuyCoin:
 			if (null == mBuyCoinVipDictionary) {
@@ -543,8 +543,8 @@ public class VipService : InstanceService<VipService>
 				List<int> items = playerShopstore.GetSaleOutItems ();
 				// Coin purchases are keyed by sold-out items plus one: with 4 items sold out in
 				// shop store 6, the row with ref_value1 5 is used. If that store is missing,
-				// refVale1 stays 0 and only a row keyed 0 would match.
-				refVale1 = items.Count + 1;
+				// refValue1 stays 0 and only a row keyed 0 would match.
+				refValue1 = items.Count + 1;
 			}
 			
 			break;
@@ -553,7 +553,7 @@ public class VipService : InstanceService<VipService>
 				mPetExpansionDictionary = new CyterixSTL.Dictionary<int, vip.row> ();
 			}
 			vipDictionary = mPetExpansionDictionary;
-			refVale1 = 1;
+			refValue1 = 1;
 			break;
 		}
 		
@@ -574,8 +574,8 @@ public class VipService : InstanceService<VipService>
 		
 		// Running past the last configured ref_value1 finds no key and yields null rather than the
 		// last row.
-		if (vipDictionary.ContainsKey (refVale1)) {
-			return vipDictionary [refVale1];
+		if (vipDictionary.ContainsKey (refValue1)) {
+			return vipDictionary [refValue1];
 		}
 		
 		return null;

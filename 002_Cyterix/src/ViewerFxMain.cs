@@ -133,9 +133,9 @@ using Cyterix;
 			// mFx is set only by the Action menu. Each press doubles the scale, for example 1 to 2
 			// to 4.
 			if (Input.GetKeyDown (KeyCode.Space) && mFx != null) {
-				Vector3 posi = mFx.transform.localScale;
-				posi *= 2;
-				mFx.transform.localScale = posi;
+				Vector3 scale = mFx.transform.localScale;
+				scale *= 2;
+				mFx.transform.localScale = scale;
 			}
         }
 

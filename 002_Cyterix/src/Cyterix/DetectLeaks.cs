@@ -27,10 +27,10 @@ namespace Cyterix
                 }
 
                 // The list is untyped, so it is copied into a typed array of matching length.
-                UnityEngine.Object[] listu = new UnityEngine.Object[list.Count];
+                UnityEngine.Object[] array = new UnityEngine.Object[list.Count];
 
-                list.CopyTo(listu);
-                return listu;
+                list.CopyTo(array);
+                return array;
             }
         }
 

@@ -8,6 +8,6 @@ namespace Cyterix
 		/// <summary>
 		/// Returns one dictionary of string pairs per formatted element.
 		/// </summary>
-		List<Dictionary<string, string>> DoFormating (string vhod);
+		List<Dictionary<string, string>> DoFormating (string text);
 	}
 }
