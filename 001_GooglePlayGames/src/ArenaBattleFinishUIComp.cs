@@ -176,7 +176,7 @@ public class ArenaBattleFinishUIComp : AdvanceComponent
         mArenaCoin = (EditText)mUI.GetChild("ArenaCoin_Image/Coin_Text");
 
         mCloseButton = (Button)mUI.GetChild("Close_Button");
-        mCloseButton.OnMouseClick = OnCloseBttonClick;
+        mCloseButton.OnMouseClick = OnCloseButtonClick;
         mUI.OnPlayAnimationFinish = OnPlayAnimationFinish;
     }
 
@@ -251,7 +251,7 @@ public class ArenaBattleFinishUIComp : AdvanceComponent
 
     }
 
-    private void OnCloseBttonClick(Button button)
+    private void OnCloseButtonClick(Button button)
     {
         InstanceService<GameAudioService>.Instance.SetBackGroundMusicLoop(true);
         ChangeScene();

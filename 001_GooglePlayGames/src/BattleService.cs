@@ -2135,10 +2135,10 @@ public class BattleService : InstanceService<BattleService>
 		switch ( data.attribute )
 		{
 		case lucky_soul.LuckySoulAttribute.recovery_hp_rate:
-			ChagnePetPetPropertyImmediately ( BattleSide.Self , PetPropertyType.hp , data.value , true );
+			ChangePetPetPropertyImmediately ( BattleSide.Self , PetPropertyType.hp , data.value , true );
 			break;
 		case lucky_soul.LuckySoulAttribute.recovery_rp_rate:
-			ChagnePetPetPropertyImmediately ( BattleSide.Self , PetPropertyType.rp , data.value , true );
+			ChangePetPetPropertyImmediately ( BattleSide.Self , PetPropertyType.rp , data.value , true );
 			break;
 		case lucky_soul.LuckySoulAttribute.increase_improve_rate:
 			if ( OnLuckySoulTriggerImproveRateHandle != null )
@@ -2170,7 +2170,7 @@ public class BattleService : InstanceService<BattleService>
 	/// <param name='seatIdx'>
 	/// 位子索引
 	/// </param>
-	private void ChagnePetPetPropertyImmediately ( BattleSide side , PetPropertyType type , int value , bool isRate , int seatIdx = -1 )
+	private void ChangePetPetPropertyImmediately ( BattleSide side , PetPropertyType type , int value , bool isRate , int seatIdx = -1 )
 	{
 		// A positive seatIdx changes one pet. Otherwise every living pet on the side is changed.
 		if ( seatIdx > 0 )

@@ -136,7 +136,7 @@ public class BuyCoinUIComp:CyterixComponent
         }
 
         
-        PlayBuyCoinAinmationAndShowHistory(infos);
+        PlayBuyCoinAnimationAndShowHistory(infos);
         
         // The comparison is strict: a player exactly at the configured level counts as not
         // reaching it.
@@ -215,7 +215,7 @@ public class BuyCoinUIComp:CyterixComponent
 
                 BuyCoinInformation[] infos = new BuyCoinInformation[1];
                 infos[0] = info1;
-                PlayBuyCoinAinmationAndShowHistory(infos);
+                PlayBuyCoinAnimationAndShowHistory(infos);
             }
         }
     }
@@ -269,7 +269,7 @@ public class BuyCoinUIComp:CyterixComponent
     /// The effect UI is created once and then reused. Each call replaces the finish callback, so
     /// only the latest batch is inserted.
     /// </summary>
-    void PlayBuyCoinAinmationAndShowHistory(BuyCoinInformation[] buyCoinInformations)
+    void PlayBuyCoinAnimationAndShowHistory(BuyCoinInformation[] buyCoinInformations)
     {
         if(mBuyCoinEffectUIComp == null)
         {

@@ -97,11 +97,11 @@ public class DailyRewardService : InstanceService<DailyRewardService>
 		}
 		else
 		{
-			InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(response.error_code), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, OnMessageBoxOkButtonCilck);
+			InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(response.error_code), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, OnMessageBoxOkButtonClick);
 		}
 	}
 
-	void OnMessageBoxOkButtonCilck(object userData)
+	void OnMessageBoxOkButtonClick(object userData)
 	{
 		OnCloseDailyRewardPanel();
 	}

@@ -20,7 +20,7 @@ public class InGameMenuUIComp : CyterixComponent
         closeButton.OnMouseClick = OnCloseClick;
 
         Button signInButton = (Button)mBaseUI.GetChild("Bg_Image/SignIn_Button");
-        signInButton.OnMouseClick = OnSighInButtonClick;
+        signInButton.OnMouseClick = OnSignInButtonClick;
 
         Button systemButton = (Button)mBaseUI.GetChild("Bg_Image/System_Button");
         systemButton.OnMouseClick = OnSystemButtonClick;
@@ -32,7 +32,7 @@ public class InGameMenuUIComp : CyterixComponent
         redemptionCodeButton.OnMouseClick = OnRedemptionCodeButtonClick;
     }
     //簽到按鈕
-    private void OnSighInButtonClick(Button button)
+    private void OnSignInButtonClick(Button button)
     {
         // The menu hides after opening daily sign-in, but opening system settings leaves it
         // visible.

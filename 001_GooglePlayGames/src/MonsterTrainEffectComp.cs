@@ -47,7 +47,7 @@ public class MonsterTrainEffectComp : CyterixComponent
 
 		// The background and image states are set before the textures are assigned and before the
 		// panel's effect plays.
-		SetBackgeound(type);
+		SetBackground(type);
 		SetImageTexturePack(type);
 
 		switch(type)
@@ -69,7 +69,7 @@ public class MonsterTrainEffectComp : CyterixComponent
 		mUI.PlayEffectAnimation(GuiState.NONE_MAX);
 	}
 
-	private void SetBackgeound(MonsterTrainUIComp.TrainType type)
+	private void SetBackground(MonsterTrainUIComp.TrainType type)
 	{
 		switch (type)
 		{

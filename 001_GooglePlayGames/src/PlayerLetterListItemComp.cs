@@ -67,7 +67,7 @@ public class PlayerLetterListItemComp : CyterixComponent
 
             string itemName = string.Empty;
             // The reward is looked up only for letters that carry one; itemName stays empty
-            // otherwise, which makes GetLetttleKeynote return an empty string.
+            // otherwise, which makes GetLetterKeynote return an empty string.
             if (playLetter.reward_type != (int)ItemType.none)
             {
                 rewardItem = InstanceService<RewardService>.Instance.GetRewardInfo((ItemType)mPlayerLetterRow.reward_type, mPlayerLetterRow.reward_id);
@@ -125,32 +125,32 @@ public class PlayerLetterListItemComp : CyterixComponent
                 case (player_letter.row.LetterType.system):
                     mFromNameText.Text = NameConvention.GetMessageStr(257);
                     mLetterTitleText.Text = playLetter._title;
-                    mLetterKeynoteText.Text = GetLetttleKeynote(itemName, playLetter.reward_count, rewardItem);
+                    mLetterKeynoteText.Text = GetLetterKeynote(itemName, playLetter.reward_count, rewardItem);
                     break;
                 case (player_letter.row.LetterType.arena_rank):
                     mFromNameText.Text = NameConvention.GetMessageStr(551);
                     mLetterTitleText.Text = NameConvention.GetMessageStr(559);
-                    mLetterKeynoteText.Text = GetLetttleKeynote(itemName, playLetter.reward_count, rewardItem);
+                    mLetterKeynoteText.Text = GetLetterKeynote(itemName, playLetter.reward_count, rewardItem);
                     break;
                 case (player_letter.row.LetterType.login_reward):
                     mFromNameText.Text = NameConvention.GetMessageStr(221);
                     mLetterTitleText.Text = NameConvention.GetMessageStr(50201);
-                    mLetterKeynoteText.Text = GetLetttleKeynote(itemName, playLetter.reward_count, rewardItem);
+                    mLetterKeynoteText.Text = GetLetterKeynote(itemName, playLetter.reward_count, rewardItem);
                     break;
                 case (player_letter.row.LetterType.friend_gift):
                     mFromNameText.Text = playLetter._nickname;
                     mLetterTitleText.Text = NameConvention.GetMessageStr(262, false, playLetter._nickname);
-                    mLetterKeynoteText.Text = GetLetttleKeynote(itemName, playLetter.reward_count, rewardItem);
+                    mLetterKeynoteText.Text = GetLetterKeynote(itemName, playLetter.reward_count, rewardItem);
                     break;
                 case (player_letter.row.LetterType.resource_full):
                     mFromNameText.Text = NameConvention.GetMessageStr(257);
                     mLetterTitleText.Text = NameConvention.GetMessageStr(261, false, playLetter._nickname);
-                    mLetterKeynoteText.Text = GetLetttleKeynote(itemName, playLetter.reward_count, rewardItem);
+                    mLetterKeynoteText.Text = GetLetterKeynote(itemName, playLetter.reward_count, rewardItem);
                     break;
                 case (player_letter.row.LetterType.invite_gift):
                     mFromNameText.Text = NameConvention.GetMessageStr(257);
                     mLetterTitleText.Text = NameConvention.GetMessageStr(265, false, playLetter._nickname);
-                    mLetterKeynoteText.Text = GetLetttleKeynote(itemName, playLetter.reward_count, rewardItem);
+                    mLetterKeynoteText.Text = GetLetterKeynote(itemName, playLetter.reward_count, rewardItem);
                     break;
                 case (player_letter.row.LetterType.star_reward):
                     TableService.Table t_mission = InstanceService<TableService>.Instance.GetTable(typeof(mission));
@@ -164,22 +164,22 @@ public class PlayerLetterListItemComp : CyterixComponent
                     }
                     mFromNameText.Text = NameConvention.GetMessageStr(257);
                     mLetterTitleText.Text = string.Format( Singleton<TextService>.Instance.GetText(TextConfig.GetStarRewardLetterTitle),mission_text);
-                    mLetterKeynoteText.Text = string.Format( Singleton<TextService>.Instance.GetText(TextConfig.GetStarRewardLetterInfo),mission_text, GetLetttleKeynote(itemName, playLetter.reward_count, rewardItem));
+                    mLetterKeynoteText.Text = string.Format( Singleton<TextService>.Instance.GetText(TextConfig.GetStarRewardLetterInfo),mission_text, GetLetterKeynote(itemName, playLetter.reward_count, rewardItem));
                     break;
                 case (player_letter.row.LetterType.serial_code_reward):
                     mFromNameText.Text = NameConvention.GetMessageStr(257);
                     mLetterTitleText.Text = playLetter.content;
-                    mLetterKeynoteText.Text = GetLetttleKeynote(itemName, playLetter.reward_count, rewardItem);
+                    mLetterKeynoteText.Text = GetLetterKeynote(itemName, playLetter.reward_count, rewardItem);
                     break;
                 case (player_letter.row.LetterType.static_system):
                     mFromNameText.Text = NameConvention.GetMessageStr(257);
                     mLetterTitleText.Text = NameConvention.GetMessageStr(CyterixConvert.ToInt(playLetter.content));
-                    mLetterKeynoteText.Text = GetLetttleKeynote(itemName, playLetter.reward_count, rewardItem);
+                    mLetterKeynoteText.Text = GetLetterKeynote(itemName, playLetter.reward_count, rewardItem);
                     break;
                 case (player_letter.row.LetterType.invited_battle_reward):
                     mFromNameText.Text = NameConvention.GetMessageStr(257);
                     mLetterTitleText.Text = NameConvention.GetMessageStr(256);
-                    mLetterKeynoteText.Text = GetLetttleKeynote(itemName, playLetter.reward_count, rewardItem);
+                    mLetterKeynoteText.Text = GetLetterKeynote(itemName, playLetter.reward_count, rewardItem);
                     break;
             }
 
@@ -355,7 +355,7 @@ public class PlayerLetterListItemComp : CyterixComponent
     /// <summary>
     /// Returns an empty string when the reward did not resolve or has no name.
     /// </summary>
-    private string GetLetttleKeynote(string itemName, int rewardCount, IItem rewardItem)
+    private string GetLetterKeynote(string itemName, int rewardCount, IItem rewardItem)
     {
         if (rewardItem == null || string.IsNullOrEmpty(itemName))
         {

@@ -70,7 +70,7 @@ public class WorldMapUIComp : CyterixComponent
         mUIList.Add(button);
 
         button = (Button)mUI.GetChild("Mail_Button");
-        button.OnMouseClick = OnMailboxButtonlick;
+        button.OnMouseClick = OnMailboxButtonClick;
         mUIList.Add(button);
         mNewLetterCountText = (EditText)button.GetChild("Count_Text");
 
@@ -196,7 +196,7 @@ public class WorldMapUIComp : CyterixComponent
     #endregion
 
     #region Mailbox
-    void OnMailboxButtonlick(Button button)
+    void OnMailboxButtonClick(Button button)
     {
         MailboxAction();
     }

@@ -1808,7 +1808,7 @@ namespace Cyterix
 
                 // The slider range depends on the current item count, so it is recomputed here and
                 // after every list change.
-                CaculateSliderMaxValue();
+                CalculateSliderMaxValue();
             }
             else
             {
@@ -1943,7 +1943,7 @@ namespace Cyterix
                     if ( panel.IsVisible )
                     {
                         // Records how many panels fit, counting up to the last visible one.
-                        // CaculateSliderMaxValue uses this count instead of the grid size.
+                        // CalculateSliderMaxValue uses this count instead of the grid size.
                         mAutoPanelCount = i + 1;
                     }
                 }
@@ -2035,7 +2035,7 @@ namespace Cyterix
 
             // 一进入就更新滑块按钮状态
             MoveButtonEnable();
-            CaculateSliderMaxValue();
+            CalculateSliderMaxValue();
 
             if ( mPageText != null )
                 mPageText.Text = GetPageDefaultStyle();
@@ -2073,7 +2073,7 @@ namespace Cyterix
             // 一进入就更新滑块按钮状态
             MoveButtonEnable();
             RefreshItemState();
-            CaculateSliderMaxValue();
+            CalculateSliderMaxValue();
             // 事件传入的 index 是逻辑检测的，而这里只需要显示的数据
             if ( mCurrentItemIndex >= index )
             {
@@ -2143,7 +2143,7 @@ namespace Cyterix
             // 一进入就更新滑块按钮状态
             MoveButtonEnable();
             RefreshItemState();
-            CaculateSliderMaxValue();
+            CalculateSliderMaxValue();
 
             if ( mPageText != null )
                 mPageText.Text = GetPageDefaultStyle();
@@ -2186,7 +2186,7 @@ namespace Cyterix
                         // 一进入就更新滑块按钮状态
                         MoveButtonEnable();
                         RefreshItemState();
-                        CaculateSliderMaxValue();
+                        CalculateSliderMaxValue();
                         mLastItem = null;
 
                         return true;
@@ -2204,7 +2204,7 @@ namespace Cyterix
                     // 一进入就更新滑块按钮状态
                     MoveButtonEnable();
                     RefreshItemState();
-                    CaculateSliderMaxValue();
+                    CalculateSliderMaxValue();
                     mLastItem = null;
 
                     return true;
@@ -2456,7 +2456,7 @@ namespace Cyterix
         /// <summary>
         /// 计算滑块的最大值
         /// </summary>
-        void CaculateSliderMaxValue()
+        void CalculateSliderMaxValue()
         {
             if (mIsOneByOne)
             {
@@ -3188,7 +3188,7 @@ namespace Cyterix
                 mPageText.Text = GetPageDefaultStyle();
 
             // 设置滑块
-            CaculateSliderMaxValue();
+            CalculateSliderMaxValue();
             // 一进入就更新滑块按钮状态
 		    MoveButtonEnable();
 		    mLastItem = null;
