@@ -225,7 +225,7 @@ public class PlayerLevelUpUIComp : CyterixComponent
         TableService.Table tActiveFunctionTable = InstanceService<TableService>.Instance.GetTable(typeof(active_function));
         // tips : 玩家升等會增加 新的功能
 
-        // setp1 : Get Current Function Name
+        // step 1 : Get Current Function Name
 
         List<TableService.TableRow> tFunctionList = tActiveFunctionTable.GetCategory(InstanceService<PlayerDataService>.Instance.SelfPlayerData.PlayerLevel);
 
