@@ -83,47 +83,47 @@ public class SortButtonComp : CyterixComponent
         {
             case "Sort1_Button":
                 ListBoxSort(SortType.Rank);
-                mSortEdtiText.TextId = 375;
+                mSortEdtiText.TextId = TextConfig.SortRank;
                 break;
             case "Sort2_Button":
                 ListBoxSort(SortType.Hp);
-                mSortEdtiText.TextId = 370;
+                mSortEdtiText.TextId = TextConfig.SortHp;
                 break;
             case "Sort3_Button":
                 ListBoxSort(SortType.Star);
-                mSortEdtiText.TextId = 376;
+                mSortEdtiText.TextId = TextConfig.SortStar;
                 break;
             case "Sort4_Button":
                 ListBoxSort(SortType.Atk);
-                mSortEdtiText.TextId = 371;
+                mSortEdtiText.TextId = TextConfig.SortAtk;
                 break;
             case "Sort5_Button":
                 ListBoxSort(SortType.Lv);
-                mSortEdtiText.TextId = 369;
+                mSortEdtiText.TextId = TextConfig.SortLevel;
                 break;
             case "Sort6_Button":
                 ListBoxSort(SortType.Matk);
-                mSortEdtiText.TextId = 374;
+                mSortEdtiText.TextId = TextConfig.SortMatk;
                 break;
             case "Sort7_Button":
                 ListBoxSort(SortType.Element);
-                mSortEdtiText.TextId = 367;
+                mSortEdtiText.TextId = TextConfig.SortElement;
                 break;
             case "Sort8_Button":
                 ListBoxSort(SortType.Def);
-                mSortEdtiText.TextId = 372;
+                mSortEdtiText.TextId = TextConfig.SortDef;
                 break;
             case "Sort9_Button":
                 ListBoxSort(SortType.Race);
-                mSortEdtiText.TextId = 368;
+                mSortEdtiText.TextId = TextConfig.SortRace;
                 break;
             case "Sort10_Button":
                 ListBoxSort(SortType.Speed);
-                mSortEdtiText.TextId = 373;
+                mSortEdtiText.TextId = TextConfig.SortSpd;
                 break;
             case "Sort11_Button":
                 ListBoxSort(SortType.GetTime);
-                mSortEdtiText.TextId = 377;
+                mSortEdtiText.TextId = TextConfig.SortTime;
                 break;
         }
         mUI.IsVisible = false;
@@ -155,37 +155,37 @@ public class SortButtonComp : CyterixComponent
         switch (petSortType)
         {
             case SortType.GetTime:
-                mSortEdtiText.TextId = 377;
+                mSortEdtiText.TextId = TextConfig.SortTime;
                 break;
             case SortType.Atk:
-                mSortEdtiText.TextId = 371;
+                mSortEdtiText.TextId = TextConfig.SortAtk;
                 break;
             case SortType.Def:
-                mSortEdtiText.TextId = 372;
+                mSortEdtiText.TextId = TextConfig.SortDef;
                 break;
             case SortType.Element:
-                mSortEdtiText.TextId = 367;
+                mSortEdtiText.TextId = TextConfig.SortElement;
                 break;
             case SortType.Hp:
-                mSortEdtiText.TextId = 370;
+                mSortEdtiText.TextId = TextConfig.SortHp;
                 break;
             case SortType.Lv:
-                mSortEdtiText.TextId = 369;
+                mSortEdtiText.TextId = TextConfig.SortLevel;
                 break;
             case SortType.Matk:
-                mSortEdtiText.TextId = 374;
+                mSortEdtiText.TextId = TextConfig.SortMatk;
                 break;
             case SortType.Race:
-                mSortEdtiText.TextId = 368;
+                mSortEdtiText.TextId = TextConfig.SortRace;
                 break;
             case SortType.Rank:
-                mSortEdtiText.TextId = 375;
+                mSortEdtiText.TextId = TextConfig.SortRank;
                 break;
             case SortType.Speed:
-                mSortEdtiText.TextId = 373;
+                mSortEdtiText.TextId = TextConfig.SortSpd;
                 break;
             case SortType.Star:
-                mSortEdtiText.TextId = 376;
+                mSortEdtiText.TextId = TextConfig.SortStar;
                 break;
         }
     }

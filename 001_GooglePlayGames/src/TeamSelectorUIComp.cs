@@ -1196,47 +1196,47 @@ public class TeamSelectorUIComp : AdvanceComponent
         {
             case "Sort1_Button":
                 mMonsterList.Sort(RankComparer.Instance);
-                mSortEdtiText.TextId = 375;
+                mSortEdtiText.TextId = TextConfig.SortRank;
                 break;
             case "Sort2_Button":
                 mMonsterList.Sort(HPComparer.Instance);
-                mSortEdtiText.TextId = 370;
+                mSortEdtiText.TextId = TextConfig.SortHp;
                 break;
             case "Sort3_Button":
                 mMonsterList.Sort(StarComparer.Instance);
-                mSortEdtiText.TextId = 376;
+                mSortEdtiText.TextId = TextConfig.SortStar;
                 break;
             case "Sort4_Button":
                 mMonsterList.Sort(AtkComparer.Instance);
-                mSortEdtiText.TextId = 371;
+                mSortEdtiText.TextId = TextConfig.SortAtk;
                 break;
             case "Sort5_Button":
                 mMonsterList.Sort(LevelComparer.Instance);
-                mSortEdtiText.TextId = 369;
+                mSortEdtiText.TextId = TextConfig.SortLevel;
                 break;
             case "Sort6_Button":
                 mMonsterList.Sort(MatkComparer.Instance);
-                mSortEdtiText.TextId = 374;
+                mSortEdtiText.TextId = TextConfig.SortMatk;
                 break;
             case "Sort7_Button":
                 mMonsterList.Sort(ElementComparer.Instance);
-                mSortEdtiText.TextId = 367;
+                mSortEdtiText.TextId = TextConfig.SortElement;
                 break;
             case "Sort8_Button":
                 mMonsterList.Sort(DefComparer.Instance);
-                mSortEdtiText.TextId = 372;
+                mSortEdtiText.TextId = TextConfig.SortDef;
                 break;
             case "Sort9_Button":
                 mMonsterList.Sort(RaceComparer.Instance);
-                mSortEdtiText.TextId = 368;
+                mSortEdtiText.TextId = TextConfig.SortRace;
                 break;
             case "Sort10_Button":
                 mMonsterList.Sort(SpdComparer.Instance);
-                mSortEdtiText.TextId = 373;
+                mSortEdtiText.TextId = TextConfig.SortSpd;
                 break;
             case "Sort11_Button":
                 mMonsterList.Sort(TimeComparer.Instance);
-                mSortEdtiText.TextId = 377;
+                mSortEdtiText.TextId = TextConfig.SortTime;
                 break;
             default:
                 break;
