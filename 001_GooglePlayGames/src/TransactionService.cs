@@ -245,7 +245,7 @@ public class TransactionService : InstanceService<TransactionService>
             if(monthly_card_last_days >= buy_monthly_card_limit_count)
             {
                 string showMsg = CyterixConvert.StringFormat(
-                    Singleton<TextService>.Instance.GetText(50701),
+                    Singleton<TextService>.Instance.GetText(TextConfig.CanNotBuyMonthCard),
                     buy_monthly_card_limit_count);
                 GameMessageBox.Instance.Show(showMsg,
                     GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
@@ -343,7 +343,7 @@ public class TransactionService : InstanceService<TransactionService>
             // can open it.
             if(shop_store_row == null || shop_store_row.probability > 0)
             {
-                GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(50559),
+                GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(TextConfig.CloseShopStore),
                    GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, OnCloseStore,
                     null, shopStoreType);
                 return;
@@ -361,7 +361,7 @@ public class TransactionService : InstanceService<TransactionService>
 
             if(code > 0)
             {
-                GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(50559),
+                GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(TextConfig.CloseShopStore),
                    GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, OnCloseStore,
                     null, shopStoreType);
                 // The store is marked inactive locally so update ticks and later checks skip it.
@@ -399,7 +399,7 @@ public class TransactionService : InstanceService<TransactionService>
 
         if (code > 0)
         {
-            GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(50559),
+            GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(TextConfig.CloseShopStore),
                GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, OnCloseStore,
                 null, shopStoreType);
             player_shop_store_row.active = 0;
@@ -411,29 +411,29 @@ public class TransactionService : InstanceService<TransactionService>
 
         if(resourceType == ResourceType.gem)
         {
-            content = string.Format(Singleton<TextService>.Instance.GetText(50551),
-                shopStoreRow.r_currency_value, Singleton<TextService>.Instance.GetText(14001));
+            content = string.Format(Singleton<TextService>.Instance.GetText(TextConfig.RefreshItemStoreManuallyQuestion),
+                shopStoreRow.r_currency_value, Singleton<TextService>.Instance.GetText(TextConfig.Gem));
             
         }
         else if (resourceType == ResourceType.coin)
         {
-            content = string.Format(Singleton<TextService>.Instance.GetText(50551),
-                shopStoreRow.r_currency_value, Singleton<TextService>.Instance.GetText(14002));
+            content = string.Format(Singleton<TextService>.Instance.GetText(TextConfig.RefreshItemStoreManuallyQuestion),
+                shopStoreRow.r_currency_value, Singleton<TextService>.Instance.GetText(TextConfig.InGameCoin));
         }        
         else if (resourceType == ResourceType.gashapon_ticket)
         {
-            content = string.Format(Singleton<TextService>.Instance.GetText(50551),
-                shopStoreRow.r_currency_value, Singleton<TextService>.Instance.GetText(14008));
+            content = string.Format(Singleton<TextService>.Instance.GetText(TextConfig.RefreshItemStoreManuallyQuestion),
+                shopStoreRow.r_currency_value, Singleton<TextService>.Instance.GetText(TextConfig.GashaponTicket));
         } 
         else if (resourceType == ResourceType.arena_coin)
         {
-            content = string.Format(Singleton<TextService>.Instance.GetText(50551),
-                shopStoreRow.r_currency_value, Singleton<TextService>.Instance.GetText(14003));
+            content = string.Format(Singleton<TextService>.Instance.GetText(TextConfig.RefreshItemStoreManuallyQuestion),
+                shopStoreRow.r_currency_value, Singleton<TextService>.Instance.GetText(TextConfig.ArenaCoin));
         }
         else
         {
-            content = string.Format(Singleton<TextService>.Instance.GetText(50551),
-                shopStoreRow.r_currency_value, Singleton<TextService>.Instance.GetText(14005));
+            content = string.Format(Singleton<TextService>.Instance.GetText(TextConfig.RefreshItemStoreManuallyQuestion),
+                shopStoreRow.r_currency_value, Singleton<TextService>.Instance.GetText(TextConfig.FriendPoint));
         }                  
 
         GameMessageBox.Instance.Show(content,
@@ -455,24 +455,24 @@ public class TransactionService : InstanceService<TransactionService>
             switch (type)
             {
                 case ResourceType.gem:
-                    GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(50552),
+                    GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(TextConfig.GemNotEnoughAndGoGemStore),
                         GameMessageBox.Type.ok_cancel, GameMessageBox.SkinType.warning, OnBuyGem);
                     break;
                 case ResourceType.coin:
-                    GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(50553),
+                    GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(TextConfig.CoinNotEnough),
                         GameMessageBox.Type.ok_cancel, GameMessageBox.SkinType.warning, OnBuyCoin,
                         null, ActiveFuctionType.buycoin);
                     break;
                 case ResourceType.gashapon_ticket:
-                    GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(50554),
+                    GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(TextConfig.ResourceNotEnough),
                         GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
                     break;
                 case ResourceType.friend_point:
-                    GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(50554),
+                    GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(TextConfig.ResourceNotEnough),
                         GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
                     break;
                 case ResourceType.arena_coin:
-                    GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(50554),
+                    GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(TextConfig.ResourceNotEnough),
                         GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
                     break;
             }
@@ -547,11 +547,11 @@ public class TransactionService : InstanceService<TransactionService>
 
                     break;
                 case ErrorType.GemNotEnoughError:
-                    GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(50552),
+                    GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(TextConfig.GemNotEnoughAndGoGemStore),
                         GameMessageBox.Type.ok_cancel, GameMessageBox.SkinType.warning, OnBuyGem);
                     break;
                 case ErrorType.CoinNotEnoughError:
-                    GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(50553),
+                    GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(TextConfig.CoinNotEnough),
                         GameMessageBox.Type.ok_cancel, GameMessageBox.SkinType.warning, OnBuyCoin,
                         null, ActiveFuctionType.buycoin);
                     break;
@@ -563,7 +563,7 @@ public class TransactionService : InstanceService<TransactionService>
                 case ErrorType.NotFindShopStore:
                 case ErrorType.LevelNotEnoughToOpenLimitStore:
                 case ErrorType.ShopStoreNotActive:
-                    GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(50559),
+                    GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(TextConfig.CloseShopStore),
                         GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, OnCloseStore,
                         null, shopStoreType);
                     player_shop_store.row container = GetPlayerShopStore(response.shop_store_id);
@@ -608,7 +608,7 @@ public class TransactionService : InstanceService<TransactionService>
 
         if (code > 0)
         {
-            GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(50559),
+            GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(TextConfig.CloseShopStore),
                GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, OnCloseStore,
                 null, shopStoreType);
 
@@ -620,7 +620,7 @@ public class TransactionService : InstanceService<TransactionService>
         }        
         else if (player_shop_store_row.IsLoad() == 0)
         {
-            GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(50555),
+            GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(TextConfig.GetOutOfStoreAndRefreshStoreItem),
                 GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, OnCloseStore,
                  null, shopStoreType);
 
@@ -638,7 +638,7 @@ public class TransactionService : InstanceService<TransactionService>
         else if (player_shop_store_row.GetSaleOutItems().Contains(store_item_id))
         {
             CyterixDebug.Log(CyterixDebug.Type.Network, CyterixDebug.Level.Warn, "TransactionService : BuyStoreItem => Already buyed!");
-            GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(50560),
+            GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(TextConfig.ShopItemSoldOut),
                 GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
             return;
         }
@@ -647,7 +647,7 @@ public class TransactionService : InstanceService<TransactionService>
         if (!player_shop_store_row.HasThisShopItem(store_item_id))
         {
             //Link:client_server_dirt_data
-            GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(50560),
+            GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(TextConfig.ShopItemSoldOut),
                 GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
             return;
         }
@@ -682,16 +682,16 @@ public class TransactionService : InstanceService<TransactionService>
             switch (type)
             {
                 case ResourceType.gem:
-                    GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(50552),
+                    GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(TextConfig.GemNotEnoughAndGoGemStore),
                         GameMessageBox.Type.ok_cancel, GameMessageBox.SkinType.warning, OnBuyGem);
                     break;
                 case ResourceType.coin:
-                    GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(50553),
+                    GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(TextConfig.CoinNotEnough),
                         GameMessageBox.Type.ok_cancel, GameMessageBox.SkinType.warning, OnBuyCoin,
                         null, ActiveFuctionType.buycoin);
                     break;
                 default:
-                    GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(50554),
+                    GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(TextConfig.ResourceNotEnough),
                         GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
                     break;
             }
@@ -815,7 +815,7 @@ public class TransactionService : InstanceService<TransactionService>
                     // for errors.
                     return;
                 case ErrorType.ReachShopStoreRefreshTime:
-                    GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(50555),
+                    GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(TextConfig.GetOutOfStoreAndRefreshStoreItem),
                    GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, OnCloseStore,
                     null, shopStoreType);
                     player_shop_store.row container = GetPlayerShopStore(response.shop_store_id);
@@ -825,7 +825,7 @@ public class TransactionService : InstanceService<TransactionService>
                     break;
                 case ErrorType.NotFindShopStore:
                 case ErrorType.ShopStoreNotActive:
-                    GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(50559),
+                    GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(TextConfig.CloseShopStore),
                         GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, OnCloseStore,
                         null, shopStoreType);
                     player_shop_store.row container1 = GetPlayerShopStore(response.shop_store_id);
@@ -835,16 +835,16 @@ public class TransactionService : InstanceService<TransactionService>
                     }                                        
                     break;
                 case ErrorType.GemNotEnoughError:
-                    GameMessageBox.Instance.Show(NameConvention.GetMessageStr(50552, false),
+                    GameMessageBox.Instance.Show(NameConvention.GetMessageStr(TextConfig.GemNotEnoughAndGoGemStore, false),
                         GameMessageBox.Type.ok_cancel, GameMessageBox.SkinType.warning, OnBuyGem);
                     break;
                 case ErrorType.CoinNotEnoughError:
-                    GameMessageBox.Instance.Show(NameConvention.GetMessageStr(50553, false),
+                    GameMessageBox.Instance.Show(NameConvention.GetMessageStr(TextConfig.CoinNotEnough, false),
                         GameMessageBox.Type.ok_cancel, GameMessageBox.SkinType.warning, OnBuyCoin,
                         null, ActiveFuctionType.buycoin);
                     break;
                 case ErrorType.ResourceNotEnough:
-                    GameMessageBox.Instance.Show(NameConvention.GetMessageStr(50554, false),
+                    GameMessageBox.Instance.Show(NameConvention.GetMessageStr(TextConfig.ResourceNotEnough, false),
                         GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
                     break;
                 case ErrorType.ResourceUpdateFailed:
@@ -853,7 +853,7 @@ public class TransactionService : InstanceService<TransactionService>
                     break;
                 case ErrorType.ShopItemSoldOut:
                 case ErrorType.ItemIsNotExist:
-                    GameMessageBox.Instance.Show(NameConvention.GetMessageStr(50560, false),
+                    GameMessageBox.Instance.Show(NameConvention.GetMessageStr(TextConfig.ShopItemSoldOut, false),
                         GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, OnCloseStore,
                         null, shopStoreType);
                     break;
@@ -1251,7 +1251,7 @@ public class TransactionService : InstanceService<TransactionService>
         }
         else
         {
-            GameMessageBox.Instance.Show(NameConvention.GetMessageStr(50101, false, PlayerDataService.Instance.GetOpenFunctionLevel(csTypeEvent))
+            GameMessageBox.Instance.Show(NameConvention.GetMessageStr(TextConfig.FunctionIsNotOpen, false, PlayerDataService.Instance.GetOpenFunctionLevel(csTypeEvent))
                 , GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
         }
 
@@ -1281,10 +1281,10 @@ public class TransactionService : InstanceService<TransactionService>
             switch (mOpenLimitStoreList[CyterixConvert.ZERO])
             {
                 case shop_store.ShopStoreType.LimitA:
-                    showStr = Singleton<TextService>.Instance.GetText(50557);
+                    showStr = Singleton<TextService>.Instance.GetText(TextConfig.OpenLimitShopStoreA);
                     break;
                 case shop_store.ShopStoreType.LimitB:
-                    showStr = Singleton<TextService>.Instance.GetText(50558);
+                    showStr = Singleton<TextService>.Instance.GetText(TextConfig.OpenLimitShopStoreB);
                     break;
             }
 

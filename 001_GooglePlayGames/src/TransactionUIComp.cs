@@ -138,7 +138,7 @@ class TransactionUIComp : AdvanceComponent
         else
         {
             mItemName_Text.IsVisible = false;
-            mSuccess_Text.Text = NameConvention.GetMessageStr(498);
+            mSuccess_Text.Text = NameConvention.GetMessageStr(TextConfig.RefreshSuccess);
             int r_currency_type = InstanceService<TransactionService>.Instance.GetShopStoreRow(mPlayerStoreRow.shop_store_id).r_currency_type;
             mItemIcon_Image.TextureName = NameConvention.GetCommonIconTextureName(((ResourceType)r_currency_type).ToString());
             mRefreshResult.PlayEffectAnimation(GuiState.TransactionRefreshShow);
@@ -192,7 +192,7 @@ class TransactionUIComp : AdvanceComponent
 		var item=InstanceService<RewardService>.Instance.GetRewardInfo(row.item_type,row.ref_id);
 		mItemName_Text.IsVisible = true;
         mItemName_Text.Text = item.Text;
-        mSuccess_Text.Text = NameConvention.GetMessageStr(497);
+        mSuccess_Text.Text = NameConvention.GetMessageStr(TextConfig.BuyItemSuccess);
 		// Pets get a generated image and the buy-success animation. Other items use their icon and
 		// reuse the refresh animation, which still ends in OnAnimationFinish with the purchase
 		// branch.
@@ -246,13 +246,13 @@ class TransactionUIComp : AdvanceComponent
         if (shop_store_id == 4|| shop_store_id == 5)
         {
             mUi.PlayEffectAnimation(GuiState.TransactionArenaRefreshShow);
-            mNextRefreshTime_Text.Text = NameConvention.GetMessageStr(489);
+            mNextRefreshTime_Text.Text = NameConvention.GetMessageStr(TextConfig.BusinessmanOutTime);
             mIsReloadCountdown = true;
         }
         else
         {
             mIsReloadCountdown = false;
-            mNextRefreshTime_Text.Text = NameConvention.GetMessageStr(486);
+            mNextRefreshTime_Text.Text = NameConvention.GetMessageStr(TextConfig.NextRefreshTime);
             mUi.PlayEffectAnimation(GuiState.TransactionAutoRefreshShow);
             int leftTime; string deadline;
             mPlayerStoreRow.GetShopStore().getNextRefreshTime(out leftTime,out deadline);
@@ -268,11 +268,11 @@ class TransactionUIComp : AdvanceComponent
             // minute values.
             if (leftTime == 0)
             {
-                mRefreshTime_Text.Text = NameConvention.GetMessageStr(487, false, new object[] { strs[0], strs[1] });
+                mRefreshTime_Text.Text = NameConvention.GetMessageStr(TextConfig.StoreRefreshTimeToday, false, new object[] { strs[0], strs[1] });
             }
             else
             {
-                mRefreshTime_Text.Text = NameConvention.GetMessageStr(488, false, new object[] { strs[0], strs[1] });
+                mRefreshTime_Text.Text = NameConvention.GetMessageStr(TextConfig.StoreRefreshTimeTomorrow, false, new object[] { strs[0], strs[1] });
             }
         }
 	}
@@ -292,19 +292,19 @@ class TransactionUIComp : AdvanceComponent
 		switch(shop_store_id)
 		{
 			case 1:
-                mDialogue_Text.Text = NameConvention.GetMessageStr(490);
+                mDialogue_Text.Text = NameConvention.GetMessageStr(TextConfig.StoreNpcDialogue_Normal);
 				break;
 			case 2:
-				mDialogue_Text.Text = NameConvention.GetMessageStr(491);
+				mDialogue_Text.Text = NameConvention.GetMessageStr(TextConfig.StoreNpcDialogue_Arena);
 				break;
             case 3:
-                mDialogue_Text.Text = NameConvention.GetMessageStr(496);
+                mDialogue_Text.Text = NameConvention.GetMessageStr(TextConfig.StoreANpcDialogue_Tower);
                 break;
 			case 4:
-				mDialogue_Text.Text = NameConvention.GetMessageStr(492);
+				mDialogue_Text.Text = NameConvention.GetMessageStr(TextConfig.StoreANpcDialogue_LimitA);
 				break;
 			case 5:
-				mDialogue_Text.Text = NameConvention.GetMessageStr(493);
+				mDialogue_Text.Text = NameConvention.GetMessageStr(TextConfig.StoreANpcDialogue_LimitB);
 				break;
 		}
 	}
