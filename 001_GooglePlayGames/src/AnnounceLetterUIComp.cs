@@ -64,7 +64,7 @@ public class AnnounceLetterUIComp : CyterixComponent
             if (letter_id == player_letter_rows[i].id)
             {
                 mTitleText.Text = player_letter_rows[i]._title;
-                mFromText.Text = NameConvention.GetMessageStr(252, false, player_letter_rows[i]._name);
+                mFromText.Text = NameConvention.GetMessageStr(TextConfig.From, false, player_letter_rows[i]._name);
                 // An empty or null body is written as an empty string, so the previous
                 // announcement's text never lingers.
                 if (!string.IsNullOrEmpty(player_letter_rows[i]._content))

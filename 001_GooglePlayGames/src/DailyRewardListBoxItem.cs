@@ -111,7 +111,7 @@ public class DailyRewardListBoxItem : CyterixComponent
             mDayValueEditText.Text = (mListBoxItem.Index + 1).ToString();
 
             mVipImage.IsVisible = InstanceService<GameSettingComp>.Instance._IsVIP && rewardListItem.DailyRewardRow.vip_level > 0;
-            mVipEditText.Text = NameConvention.GetMessageStr(223, false, rewardListItem.DailyRewardRow.vip_level, rewardListItem.DailyRewardRow.vip_value_count_multiple);
+            mVipEditText.Text = NameConvention.GetMessageStr(TextConfig.VipX, false, rewardListItem.DailyRewardRow.vip_level, rewardListItem.DailyRewardRow.vip_value_count_multiple);
 
             // Days with index below the claimed count are already collected.
             int daliyRewardCount = PlayerDataService.Instance.SelfPlayerData.PlayerMisc.get_daily_reward_count;

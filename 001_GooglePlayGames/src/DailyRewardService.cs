@@ -71,7 +71,7 @@ public class DailyRewardService : InstanceService<DailyRewardService>
 			{
                 // item and DailyRewardItem come from the same lookup; only DailyRewardItem is
                 // checked for null.
-                mContent = NameConvention.GetMessageStr(50251, false,
+                mContent = NameConvention.GetMessageStr(TextConfig.GetRewardMessage1, false,
 					item.Text,
 					info.count);
 			}

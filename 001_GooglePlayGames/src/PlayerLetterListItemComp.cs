@@ -123,33 +123,33 @@ public class PlayerLetterListItemComp : CyterixComponent
                     }
                     break;
                 case (player_letter.row.LetterType.system):
-                    mFromNameText.Text = NameConvention.GetMessageStr(257);
+                    mFromNameText.Text = NameConvention.GetMessageStr(TextConfig.System);
                     mLetterTitleText.Text = playLetter._title;
                     mLetterKeynoteText.Text = GetLetterKeynote(itemName, playLetter.reward_count, rewardItem);
                     break;
                 case (player_letter.row.LetterType.arena_rank):
-                    mFromNameText.Text = NameConvention.GetMessageStr(551);
-                    mLetterTitleText.Text = NameConvention.GetMessageStr(559);
+                    mFromNameText.Text = NameConvention.GetMessageStr(TextConfig.Arena);
+                    mLetterTitleText.Text = NameConvention.GetMessageStr(TextConfig.ArenaRankRewardInfo);
                     mLetterKeynoteText.Text = GetLetterKeynote(itemName, playLetter.reward_count, rewardItem);
                     break;
                 case (player_letter.row.LetterType.login_reward):
-                    mFromNameText.Text = NameConvention.GetMessageStr(221);
+                    mFromNameText.Text = NameConvention.GetMessageStr(TextConfig.LoginReward);
                     mLetterTitleText.Text = NameConvention.GetMessageStr(50201);
                     mLetterKeynoteText.Text = GetLetterKeynote(itemName, playLetter.reward_count, rewardItem);
                     break;
                 case (player_letter.row.LetterType.friend_gift):
                     mFromNameText.Text = playLetter._nickname;
-                    mLetterTitleText.Text = NameConvention.GetMessageStr(262, false, playLetter._nickname);
+                    mLetterTitleText.Text = NameConvention.GetMessageStr(TextConfig.GiftFromFriendInfo, false, playLetter._nickname);
                     mLetterKeynoteText.Text = GetLetterKeynote(itemName, playLetter.reward_count, rewardItem);
                     break;
                 case (player_letter.row.LetterType.resource_full):
-                    mFromNameText.Text = NameConvention.GetMessageStr(257);
-                    mLetterTitleText.Text = NameConvention.GetMessageStr(261, false, playLetter._nickname);
+                    mFromNameText.Text = NameConvention.GetMessageStr(TextConfig.System);
+                    mLetterTitleText.Text = NameConvention.GetMessageStr(TextConfig.BackPackIsFull, false, playLetter._nickname);
                     mLetterKeynoteText.Text = GetLetterKeynote(itemName, playLetter.reward_count, rewardItem);
                     break;
                 case (player_letter.row.LetterType.invite_gift):
-                    mFromNameText.Text = NameConvention.GetMessageStr(257);
-                    mLetterTitleText.Text = NameConvention.GetMessageStr(265, false, playLetter._nickname);
+                    mFromNameText.Text = NameConvention.GetMessageStr(TextConfig.System);
+                    mLetterTitleText.Text = NameConvention.GetMessageStr(TextConfig.InviteGife, false, playLetter._nickname);
                     mLetterKeynoteText.Text = GetLetterKeynote(itemName, playLetter.reward_count, rewardItem);
                     break;
                 case (player_letter.row.LetterType.star_reward):
@@ -162,23 +162,23 @@ public class PlayerLetterListItemComp : CyterixComponent
                     {
                         mission_text = Singleton<TextService>.Instance.GetText(missionInfo.text_id);
                     }
-                    mFromNameText.Text = NameConvention.GetMessageStr(257);
+                    mFromNameText.Text = NameConvention.GetMessageStr(TextConfig.System);
                     mLetterTitleText.Text = string.Format( Singleton<TextService>.Instance.GetText(TextConfig.GetStarRewardLetterTitle),mission_text);
                     mLetterKeynoteText.Text = string.Format( Singleton<TextService>.Instance.GetText(TextConfig.GetStarRewardLetterInfo),mission_text, GetLetterKeynote(itemName, playLetter.reward_count, rewardItem));
                     break;
                 case (player_letter.row.LetterType.serial_code_reward):
-                    mFromNameText.Text = NameConvention.GetMessageStr(257);
+                    mFromNameText.Text = NameConvention.GetMessageStr(TextConfig.System);
                     mLetterTitleText.Text = playLetter.content;
                     mLetterKeynoteText.Text = GetLetterKeynote(itemName, playLetter.reward_count, rewardItem);
                     break;
                 case (player_letter.row.LetterType.static_system):
-                    mFromNameText.Text = NameConvention.GetMessageStr(257);
+                    mFromNameText.Text = NameConvention.GetMessageStr(TextConfig.System);
                     mLetterTitleText.Text = NameConvention.GetMessageStr(CyterixConvert.ToInt(playLetter.content));
                     mLetterKeynoteText.Text = GetLetterKeynote(itemName, playLetter.reward_count, rewardItem);
                     break;
                 case (player_letter.row.LetterType.invited_battle_reward):
-                    mFromNameText.Text = NameConvention.GetMessageStr(257);
-                    mLetterTitleText.Text = NameConvention.GetMessageStr(256);
+                    mFromNameText.Text = NameConvention.GetMessageStr(TextConfig.System);
+                    mLetterTitleText.Text = NameConvention.GetMessageStr(TextConfig.AdventureAssistanceRewardInfo);
                     mLetterKeynoteText.Text = GetLetterKeynote(itemName, playLetter.reward_count, rewardItem);
                     break;
             }
@@ -289,7 +289,7 @@ public class PlayerLetterListItemComp : CyterixComponent
                     // target resource is already at its limit.
                     if (mPlayerLetterRow.reward_type == (int)ItemType.pet && InstanceService<PlayerPetService>.Instance.IsPlayerPetLimit())
                     {
-                        InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50201), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
+                        InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.PetBackpackSpaceNotEnough), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
                         return;
                     }
 
@@ -306,7 +306,7 @@ public class PlayerLetterListItemComp : CyterixComponent
                         case ItemType.pet:
                             if (InstanceService<PlayerPetService>.Instance.IsPlayerPetLimit())
                             {
-                                InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50201),
+                                InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.PetBackpackSpaceNotEnough),
                                     GameMessageBox.Type.ok);
                                 return;
                             }
@@ -342,12 +342,12 @@ public class PlayerLetterListItemComp : CyterixComponent
         // number.
         if (last_ts <= 1)
         {
-            mLatterLastTimeText.Text = NameConvention.GetMessageStr(254);
+            mLatterLastTimeText.Text = NameConvention.GetMessageStr(TextConfig.LastOneDay);
             mLatterLastTimeText.PlayEffectAnimation(GuiState.Up);
         }
         else
         {
-            mLatterLastTimeText.Text = NameConvention.GetMessageStr(253, false, last_ts.ToString());
+            mLatterLastTimeText.Text = NameConvention.GetMessageStr(TextConfig.SeveralDays, false, last_ts.ToString());
             mLatterLastTimeText.PlayEffectAnimation(GuiState.Down);
         }
     }
@@ -364,6 +364,6 @@ public class PlayerLetterListItemComp : CyterixComponent
 
         string value = NameConvention.GetResourceValue((int)rewardItem.Type, rewardItem.ID, rewardCount);
 
-        return NameConvention.GetMessageStr(258, false, itemName, value);
+        return NameConvention.GetMessageStr(TextConfig.RewardInfo, false, itemName, value);
     }
 }

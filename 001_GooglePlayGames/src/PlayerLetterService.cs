@@ -338,7 +338,7 @@ public class PlayerLetterService : InstanceService<PlayerLetterService>
                 switch (response.error_code)
                 {
                     case 60032:
-                        InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50201), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
+                        InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.PetBackpackSpaceNotEnough), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
                         break;
                     default:
                         InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(response.error_code, true), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
@@ -445,7 +445,7 @@ public class PlayerLetterService : InstanceService<PlayerLetterService>
                 switch (response.error_code)
                 {
                     case 60032:
-                        InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50201), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
+                        InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.PetBackpackSpaceNotEnough), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
                         break;
                     case 60042:
                         InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(response.error_code, true), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
@@ -483,7 +483,7 @@ public class PlayerLetterService : InstanceService<PlayerLetterService>
                 string receiveStr = string.Empty;
                 if (mIsGetAllReward)
                 {
-                    receiveStr = NameConvention.GetMessageStr(50255, false, name, rewardInfo.count);
+                    receiveStr = NameConvention.GetMessageStr(TextConfig.GetRewardMessage5, false, name, rewardInfo.count);
                 }
                 else
                 {
@@ -494,20 +494,20 @@ public class PlayerLetterService : InstanceService<PlayerLetterService>
                             {
                                 int getPointPerBattle = Singleton<MiscellaneousService>.Instance.GetValue<int>(MiscellaneousConfig.Friend_Point_Get_After_Battle);
                                 int battleCount = rewardInfo.count / getPointPerBattle;
-                                receiveStr = NameConvention.GetMessageStr(50252, false, battleCount, name, rewardInfo.count);
+                                receiveStr = NameConvention.GetMessageStr(TextConfig.GetRewardMessage2, false, battleCount, name, rewardInfo.count);
                             }
                             if (receiveStr.Length == 0)
                             {
                                 string reward_count = NameConvention.GetResourceValue((int)rewardInfo.type, rewardInfo.ref_id, rewardInfo.count);
-                                receiveStr = NameConvention.GetMessageStr(50254, false, name, reward_count);
+                                receiveStr = NameConvention.GetMessageStr(TextConfig.GetRewardMessage4, false, name, reward_count);
                             }
                             break;
                         case player_letter.row.LetterType.arena_rank:
-                            receiveStr = NameConvention.GetMessageStr(50253, false, mPlayerLetterRow.content, name, rewardInfo.count);
+                            receiveStr = NameConvention.GetMessageStr(TextConfig.GetRewardMessage3, false, mPlayerLetterRow.content, name, rewardInfo.count);
                             break;
                         default:
                             string resource_count = NameConvention.GetResourceValue((int)rewardInfo.type, rewardInfo.ref_id, rewardInfo.count);
-                            receiveStr = NameConvention.GetMessageStr(50254, false, name, resource_count);
+                            receiveStr = NameConvention.GetMessageStr(TextConfig.GetRewardMessage4, false, name, resource_count);
                             break;
                     }
                 }
