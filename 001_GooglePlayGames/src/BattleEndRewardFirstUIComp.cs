@@ -676,7 +676,7 @@ public class BattleEndRewardFirstUIComp : AdvanceComponent
     // screen, the confirm path only after the invite call returns.
     if (mFriendInfo != null && mFriendInfo.is_stranger)
     {
-      string msg = NameConvention.GetMessageStr(50458, false, new object[] { mFriendInfo.nickname });      
+      string msg = NameConvention.GetMessageStr(TextConfig.SendFriendRequestToPlayer, false, new object[] { mFriendInfo.nickname });      
       InstanceService<GameMessageBox>.Instance.Show(msg, GameMessageBox.Type.ok_cancel, GameMessageBox.SkinType.none,
         OnConfirmSendFirendInvite, OnCancelSendFirendInvite);
       return;

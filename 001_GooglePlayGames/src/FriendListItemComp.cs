@@ -112,7 +112,7 @@ public class FriendListItemComp : CyterixComponent
     {
         // The account id is passed as the message box payload and comes back unboxed in
         // OnDeleteFriend, so nothing is deleted unless OK is chosen.
-        InstanceService<GameMessageBox>.Instance.Show(Singleton<TextService>.Instance.GetText(50401), GameMessageBox.Type.ok_cancel, GameMessageBox.SkinType.none, OnDeleteFriend, null, mFriendBasicInfo.account_id);
+        InstanceService<GameMessageBox>.Instance.Show(Singleton<TextService>.Instance.GetText(TextConfig.ReallyWantToDeleteFriendQuestion), GameMessageBox.Type.ok_cancel, GameMessageBox.SkinType.none, OnDeleteFriend, null, mFriendBasicInfo.account_id);
     }
 
     private void OnDeleteFriend(object data)

@@ -83,7 +83,7 @@ public class InviteCodeService : InstanceService< InviteCodeService >
 		        // On success the reward dialog, the stored inputted code and the local resource
 		        // count all come from this response, not from the client.
 		        var rewardItem = RewardService.Instance.GetRewardInfo( ItemType.resource, (int)obj.type );
-		        var text = NameConvention.GetMessageStr( 50411, false, obj.count, rewardItem.Text );
+		        var text = NameConvention.GetMessageStr( TextConfig.SuccessInputInviteCode, false, obj.count, rewardItem.Text );
 
 		        ReceiveRewardWindowComp.Instance().ShowRewardData( rewardItem, text, GuiState.zoom_in_small_to_normal_enable, null );
 
@@ -145,7 +145,7 @@ public class InviteCodeService : InstanceService< InviteCodeService >
                 // Rewards whose row type is invalid are recorded as claimed but show no message.
                 if(row.type != ItemType.invalid)
                 {
-                    var text = NameConvention.GetMessageStr( 50410, false, row.value_count, item.Text );
+                    var text = NameConvention.GetMessageStr( TextConfig.SuccessGetInviteReward, false, row.value_count, item.Text );
                     GameMessageBox.Instance.Show( text, GameMessageBox.Type.ok);
                 }
 
@@ -201,7 +201,7 @@ public class InviteCodeService : InstanceService< InviteCodeService >
   {
         if(PlayerDataService.Instance.SelfPlayerData.CurrentPlayerData.invite_code.Equals(playerInviteCode))
         {
-            GameMessageBox.Instance.Show( NameConvention.GetMessageStr( 50409, false ), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning );
+            GameMessageBox.Instance.Show( NameConvention.GetMessageStr( TextConfig.InviteCodeIsSelf, false ), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning );
         }
         else
         {
@@ -245,7 +245,7 @@ public class InviteCodeService : InstanceService< InviteCodeService >
         // This code gets a fixed message (50408) instead of the text for its own code.
         case 60010:
             {
-                GameMessageBox.Instance.Show( NameConvention.GetMessageStr( 50408, false ), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning );
+                GameMessageBox.Instance.Show( NameConvention.GetMessageStr( TextConfig.InviteCodeHasNoPlayer, false ), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning );
             }
             break;
         default:

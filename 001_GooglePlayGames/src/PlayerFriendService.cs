@@ -499,7 +499,7 @@ public class PlayerFriendService : InstanceService<PlayerFriendService>
                 {
                     mAddPoint = Singleton<MiscellaneousService>.Instance.GetValue<int>(MiscellaneousConfig.Friend_Gift_Action_Point_Count);
                 }
-                string message = NameConvention.GetMessageStr(50402, false, mAddPoint, reward.Text);
+                string message = NameConvention.GetMessageStr(TextConfig.SuccessSendGiftToFriend, false, mAddPoint, reward.Text);
                 ReceiveRewardWindowComp.Instance().ShowRewardData(reward, message, Cyterix.GuiState.back);
                 SendGiftFromClient(response.friend_account_id);
 
@@ -598,7 +598,7 @@ public class PlayerFriendService : InstanceService<PlayerFriendService>
                     {
                         // This code has its own text and returns early, so the generic message
                         // below is not shown as well.
-                        GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(50412), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
+                        GameMessageBox.Instance.Show(Singleton<TextService>.Instance.GetText(TextConfig.ReachDeleteFriendCountToday), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
                         return;
                     }
                 }
@@ -704,7 +704,7 @@ public class PlayerFriendService : InstanceService<PlayerFriendService>
         {
             if (response.error_code.Equals("0"))
             {
-                GameMessageBox.Instance.Show(NameConvention.GetMessageStr(50403, false), GameMessageBox.Type.ok);
+                GameMessageBox.Instance.Show(NameConvention.GetMessageStr(TextConfig.SuccessAcceptToFriend, false), GameMessageBox.Type.ok);
 
                 mTotalInviterCount = response.total_inviter_count;
                 mTotalFriendCount = response.total_friend_count;
@@ -739,10 +739,10 @@ public class PlayerFriendService : InstanceService<PlayerFriendService>
                         GameMessageBox.Instance.Show(NameConvention.GetMessageStr(recData[0], true), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
                         return;
                     case ErrorType.selfFriendCountReachMax:
-                        GameMessageBox.Instance.Show(NameConvention.GetMessageStr(50404, false), GameMessageBox.Type.ok);
+                        GameMessageBox.Instance.Show(NameConvention.GetMessageStr(TextConfig.SelfFriendCountReachMax, false), GameMessageBox.Type.ok);
                         return;
                     case ErrorType.inviterFriendCountReachMax:
-                        GameMessageBox.Instance.Show(NameConvention.GetMessageStr(50405, false), GameMessageBox.Type.ok);
+                        GameMessageBox.Instance.Show(NameConvention.GetMessageStr(TextConfig.InviterFriendCountReachMax, false), GameMessageBox.Type.ok);
                         return;
                     // When the server no longer has the invitation or the inviter, the entry is
                     // still moved to friends locally, with battle and gift both disabled.
@@ -875,7 +875,7 @@ public class PlayerFriendService : InstanceService<PlayerFriendService>
         // 將假使用者切除以免玩家誤加
         if (CheckIsFakePlayer(invitePlayerId))
         {
-            GameMessageBox.Instance.Show(NameConvention.GetMessageStr(50406, false), GameMessageBox.Type.ok, OnInviteAsFriendOKButtonClicked);
+            GameMessageBox.Instance.Show(NameConvention.GetMessageStr(TextConfig.OtherPlayerInvitersCountReachMax, false), GameMessageBox.Type.ok, OnInviteAsFriendOKButtonClicked);
             return;
         }
         if (!InstanceService<INetworkService>.IsNull())
@@ -910,19 +910,19 @@ public class PlayerFriendService : InstanceService<PlayerFriendService>
                         break;
                     }
                 }
-                GameMessageBox.Instance.Show(NameConvention.GetMessageStr(50407, false), GameMessageBox.Type.ok, OnInviteAsFriendOKButtonClicked);
+                GameMessageBox.Instance.Show(NameConvention.GetMessageStr(TextConfig.SuccessSendFriendInvite, false), GameMessageBox.Type.ok, OnInviteAsFriendOKButtonClicked);
             }
             else if (response.error_code == 50404)
             {
-                GameMessageBox.Instance.Show(NameConvention.GetMessageStr(50404, false), GameMessageBox.Type.ok, OnInviteAsFriendOKButtonClicked);
+                GameMessageBox.Instance.Show(NameConvention.GetMessageStr(TextConfig.SelfFriendCountReachMax, false), GameMessageBox.Type.ok, OnInviteAsFriendOKButtonClicked);
             }
             else if (response.error_code == 50405)
             {
-                GameMessageBox.Instance.Show(NameConvention.GetMessageStr(50405, false), GameMessageBox.Type.ok, OnInviteAsFriendOKButtonClicked);
+                GameMessageBox.Instance.Show(NameConvention.GetMessageStr(TextConfig.InviterFriendCountReachMax, false), GameMessageBox.Type.ok, OnInviteAsFriendOKButtonClicked);
             }
             else if (response.error_code == 50406)
             {
-                GameMessageBox.Instance.Show(NameConvention.GetMessageStr(50406, false), GameMessageBox.Type.ok, OnInviteAsFriendOKButtonClicked);
+                GameMessageBox.Instance.Show(NameConvention.GetMessageStr(TextConfig.OtherPlayerInvitersCountReachMax, false), GameMessageBox.Type.ok, OnInviteAsFriendOKButtonClicked);
             }
             else
             {
