@@ -71,7 +71,7 @@ public class AdventurePreparationUIComp : CyterixComponent
         tmpBtn.OnMouseClick = OnTeamListBoxNextButtonClick;
         mTeamTitleText = team.GetChild("AdventurePreparationUI_ListSlider_page/teamText") as EditText;
 
-        mTeamTitleText.Text = NameConvention.GetMessageStr(365, false, 1);
+        mTeamTitleText.Text = NameConvention.GetMessageStr(TextConfig.TeamNum, false, 1);
         mFriendList_Listbox = mUI.GetChild("FriendList_Listbox").GetComponent<ListBox>();
         mNoneBattleFriend_Image = mFriendList_Listbox.GetChild("NoneBattleFriend_Image") as Image;
         mReturn_Button = mUI.GetChild("Frame_Panel/Return_Button") as Button;
@@ -123,11 +123,11 @@ public class AdventurePreparationUIComp : CyterixComponent
         // title.
         if (mCurrentTeamIndex + 1 == 7)
         {
-            mTeamTitleText.Text = NameConvention.GetMessageStr(366, false);
+            mTeamTitleText.Text = NameConvention.GetMessageStr(TextConfig.ArenaTeam, false);
         }
         else
         {
-            mTeamTitleText.Text = NameConvention.GetMessageStr(365, false, mCurrentTeamIndex + 1);
+            mTeamTitleText.Text = NameConvention.GetMessageStr(TextConfig.TeamNum, false, mCurrentTeamIndex + 1);
         }
     }
 
@@ -141,11 +141,11 @@ public class AdventurePreparationUIComp : CyterixComponent
         mCurrentTeamIndex = mTeamList_Listbox.CurrentItemIndex;
         if (mCurrentTeamIndex + 1 == 7)
         {
-            mTeamTitleText.Text = NameConvention.GetMessageStr(366, false);
+            mTeamTitleText.Text = NameConvention.GetMessageStr(TextConfig.ArenaTeam, false);
         }
         else
         {
-            mTeamTitleText.Text = NameConvention.GetMessageStr(365, false, mCurrentTeamIndex + 1);
+            mTeamTitleText.Text = NameConvention.GetMessageStr(TextConfig.TeamNum, false, mCurrentTeamIndex + 1);
         }
     }
 
@@ -167,7 +167,7 @@ public class AdventurePreparationUIComp : CyterixComponent
         if (team[1] == null && team[2] == null && team[3] == null)
         {
             InstanceService<GameMessageBox>.Instance.Show(
-                NameConvention.GetMessageStr(50457, false),
+                NameConvention.GetMessageStr(TextConfig.PartyFrontCanNotNull, false),
                 GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
 
             return;

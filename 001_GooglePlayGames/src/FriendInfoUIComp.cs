@@ -130,11 +130,11 @@ public class FriendInfoUIComp : CyterixComponent
         // 365 with its 1-based number, e.g. index 2 shows team 3.
         if (mCurrentTeamIndex + 1 == 7)
         {
-            mTeamTitleText.Text = NameConvention.GetMessageStr(366);
+            mTeamTitleText.Text = NameConvention.GetMessageStr(TextConfig.ArenaTeam);
         }
         else
         {
-            mTeamTitleText.Text = NameConvention.GetMessageStr(365, false, mCurrentTeamIndex + 1);
+            mTeamTitleText.Text = NameConvention.GetMessageStr(TextConfig.TeamNum, false, mCurrentTeamIndex + 1);
         }
     }
 
@@ -151,11 +151,11 @@ public class FriendInfoUIComp : CyterixComponent
 
         if (mCurrentTeamIndex + 1 == 7)
         {
-            mTeamTitleText.Text = NameConvention.GetMessageStr(366);
+            mTeamTitleText.Text = NameConvention.GetMessageStr(TextConfig.ArenaTeam);
         }
         else
         {
-            mTeamTitleText.Text = NameConvention.GetMessageStr(365, false, mCurrentTeamIndex + 1);
+            mTeamTitleText.Text = NameConvention.GetMessageStr(TextConfig.TeamNum, false, mCurrentTeamIndex + 1);
         }
     }
 
@@ -195,7 +195,7 @@ public class FriendInfoUIComp : CyterixComponent
 
         // A fresh profile always starts on the first team, matching mCurrentTeamIndex being reset
         // below.
-        mTeamTitleText.Text = NameConvention.GetMessageStr(365, false, 1);
+        mTeamTitleText.Text = NameConvention.GetMessageStr(TextConfig.TeamNum, false, 1);
 
         mPlayerNameText.Text = mBasicInfo.nickname;
         mVipLevelText.Text = mBasicInfo.vip_level.ToString();

@@ -77,7 +77,7 @@ public class PlayerTeamListUIComp : CyterixComponent
     void RefreshData(int team_id)
     {
         this.mTeamMemberComp.RefreshData(team_id);
-        this.mTeamTitleText.Text = NameConvention.GetMessageStr(365, false, team_id);
+        this.mTeamTitleText.Text = NameConvention.GetMessageStr(TextConfig.TeamNum, false, team_id);
         if(this.OnChangeTeam != null)
         {
             this.OnChangeTeam(team_id);

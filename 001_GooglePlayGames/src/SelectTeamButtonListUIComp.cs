@@ -37,7 +37,7 @@ public class SelectTeamButtonListUIComp : CyterixComponent
         	for(int i = 0;i < mTeamCount;i++)
         	{        		
         		mTeamButtonsArr[i] = (Button)(mTeamButtonContentUI.GetChild(NameConvention.GetTeamListButtonName(i+1)));
-				((EditText)mTeamButtonsArr[i].GetChild("Button_Text")).Text =  CyterixConvert.StringFormat(Singleton<TextService>.Instance.GetText(365),i+1);
+				((EditText)mTeamButtonsArr[i].GetChild("Button_Text")).Text =  CyterixConvert.StringFormat(Singleton<TextService>.Instance.GetText(TextConfig.TeamNum),i+1);
 				mTeamButtonsArr[i].OnMouseRelease = OnTeamListButtonRelease;										
         	}
         	// Team 1 starts as the highlighted button.
