@@ -63,7 +63,7 @@ public class item_fighting : Cyterix.TableService.Table {
                 }
 			}
 
-            var message = Cyterix.Singleton<Cyterix.TextService>.Instance.GetText(332);
+            var message = Cyterix.Singleton<Cyterix.TextService>.Instance.GetText(TextConfig.ItemInfoTip);
 			return string.Format(message, 
                 count < 0 ? "?" : count.ToString(), 
                 mInfo

@@ -63,7 +63,7 @@ public class item_tame : Table
 			string originalcomment = Singleton<TextService>.Instance.GetText(comment);
 			// Tame kind is "All", one specific race, one specific element or "None", see
 			// GetTameKind.
-			string valueStr = NameConvention.GetMessageStr(30009, false, GetTameKind(), tameprobability);
+			string valueStr = NameConvention.GetMessageStr(TextConfig.TameItem_Element, false, GetTameKind(), tameprobability);
 
 			switch(showtype)
 			{
@@ -109,7 +109,7 @@ public class item_tame : Table
 				}
 			}
 
-           return string.Format(Singleton<TextService>.Instance.GetText(332), count < 0 ? "?" : count.ToString(), mInfo);
+           return string.Format(Singleton<TextService>.Instance.GetText(TextConfig.ItemInfoTip), count < 0 ? "?" : count.ToString(), mInfo);
         }
 		int IItem.ID
 		{
@@ -220,22 +220,22 @@ public class item_tame : Table
 				if( string.IsNullOrEmpty( mSpecificElement ))
 				{
 					if( fire == 1 )
-						mSpecificElement	= Singleton<TextService>.Instance.GetText( 742 );
+						mSpecificElement	= Singleton<TextService>.Instance.GetText( TextConfig.ElementName_Fire );
 	
 					else if( water == 1 )
-						mSpecificElement	= Singleton<TextService>.Instance.GetText( 746 );
+						mSpecificElement	= Singleton<TextService>.Instance.GetText( TextConfig.ElementName_Water );
 	
 					else if( earth == 1 )
-						mSpecificElement	= Singleton<TextService>.Instance.GetText( 744 );
+						mSpecificElement	= Singleton<TextService>.Instance.GetText( TextConfig.ElementName_Earth );
 	
 					else if( lightning == 1 )
-						mSpecificElement	= Singleton<TextService>.Instance.GetText( 745 );
+						mSpecificElement	= Singleton<TextService>.Instance.GetText( TextConfig.ElementName_Lightning );
 	
 					else if( dark == 1 )
-						mSpecificElement	= Singleton<TextService>.Instance.GetText( 741 );
+						mSpecificElement	= Singleton<TextService>.Instance.GetText( TextConfig.ElementName_Dark );
 	
 					else if( wood == 1 )
-						mSpecificElement	= Singleton<TextService>.Instance.GetText( 743 );
+						mSpecificElement	= Singleton<TextService>.Instance.GetText( TextConfig.ElementName_Wood );
 				}
 				return mSpecificElement;
 			}
@@ -251,22 +251,22 @@ public class item_tame : Table
 				if( string.IsNullOrEmpty( mSpecificRace ) )
 				{
 					if( walkingdead == 1 )
-						mSpecificRace		= Singleton<TextService>.Instance.GetText( 747 );
+						mSpecificRace		= Singleton<TextService>.Instance.GetText( TextConfig.RaceName_WalkingDead );
 	
 					else if( fairy == 1 )
-						mSpecificRace		= Singleton<TextService>.Instance.GetText( 748 );
+						mSpecificRace		= Singleton<TextService>.Instance.GetText( TextConfig.RaceName_Fairy );
 	
 					else if( ghost == 1 )
-						mSpecificRace		= Singleton<TextService>.Instance.GetText( 749 );
+						mSpecificRace		= Singleton<TextService>.Instance.GetText( TextConfig.RaceName_Ghost );
 	
 					else if( artifact == 1 )
-						mSpecificRace		= Singleton<TextService>.Instance.GetText( 750 );
+						mSpecificRace		= Singleton<TextService>.Instance.GetText( TextConfig.RaceName_Artifact );
 	
 					else if( beast == 1 )
-						mSpecificRace		= Singleton<TextService>.Instance.GetText( 751 );
+						mSpecificRace		= Singleton<TextService>.Instance.GetText( TextConfig.RaceName_Beast );
 	
 					else if( demon == 1 )
-						mSpecificRace		= Singleton<TextService>.Instance.GetText( 752 );
+						mSpecificRace		= Singleton<TextService>.Instance.GetText( TextConfig.RaceName_Demon );
 				}
 				return mSpecificRace;
 			}

@@ -105,7 +105,7 @@ public class item_train : Table
 					mInfo += "…";
 				}
 			}
-            return string.Format(Singleton<TextService>.Instance.GetText(332), count < 0 ? "?" : count.ToString(), mInfo);
+            return string.Format(Singleton<TextService>.Instance.GetText(TextConfig.ItemInfoTip), count < 0 ? "?" : count.ToString(), mInfo);
 		}
 		int IItem.SellType 
 		{ 

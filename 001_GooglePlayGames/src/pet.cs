@@ -93,10 +93,10 @@ public class pet : Table
 			if (string.IsNullOrEmpty(mInfo))
 			{
 				// e  g :　[ 無屬性 : 亡靈族 ]
-				string e = Singleton<TextService>.Instance.GetText( 741 + (int)element );
-				string r = Singleton<TextService>.Instance.GetText( 747 + (int)race - 1 );
+				string e = Singleton<TextService>.Instance.GetText( stringKey.SYS_enemy_ElementType_1 + (int)element );
+				string r = Singleton<TextService>.Instance.GetText( stringKey.SYS_enemy_SquadType_1 + (int)race - 1 );
 
-				mInfo = string.Format( Singleton<TextService>.Instance.GetText( 331 ), e, r, Grade );
+				mInfo = string.Format( Singleton<TextService>.Instance.GetText( stringKey.SYS_PetGradeDescriptionFormat ), e, r, Grade );
 			}
 			return mInfo;
         }
