@@ -519,7 +519,7 @@ public class NameConvention
     {
         if (isErrorCode)
         {
-            string error = Singleton<TextService>.Instance.GetText(60001);
+            string error = Singleton<TextService>.Instance.GetText(TextConfig.Err);
             if (string.IsNullOrEmpty(error))
             {
                 error = "Error: {0}";
@@ -614,70 +614,70 @@ public class NameConvention
                     hasBuffType = true;
                     break;
                 case ItemAffectType.atk:
-                    name = name + GetAffectName(value, 713);   // 物功
+                    name = name + GetAffectName(value, TextConfig.ElementName_ATK);   // 物功
                     break;
                 case ItemAffectType.exp:
-                    name = name + GetAffectName(value, 711);   // 經驗值
+                    name = name + GetAffectName(value, TextConfig.ElementName_EXP);   // 經驗值
                     break;
                 case ItemAffectType.def:
-                    name = name + GetAffectName(value, 715);   // 物防
+                    name = name + GetAffectName(value, TextConfig.ElementName_DEF);   // 物防
                     break;
                 case ItemAffectType.matk:
-                    name = name + GetAffectName(value, 714);   // 魔功
+                    name = name + GetAffectName(value, TextConfig.ElementName_MATK);   // 魔功
                     break;
                 case ItemAffectType.max_hp:
-                    name = name + GetAffectName(value, 30001);   // 體力
+                    name = name + GetAffectName(value, TextConfig.EquipItem_ElementName_HpMax);   // 體力
                     break;
                 case ItemAffectType.speed:
-                    name = name + GetAffectName(value, 716);   // 速度
+                    name = name + GetAffectName(value, TextConfig.ElementName_SPD);   // 速度
                     break;
                 case ItemAffectType.critical_strike_chance:
-                    name = name + GetAffectName(value, 30002, "%");   // 爆擊  
+                    name = name + GetAffectName(value, TextConfig.EquipItem_ElementName_Critical, "%");   // 爆擊  
                     break;
                 case ItemAffectType.atk_hit:
-                    name = name + GetAffectName(value, 30003, "%");   // 命中
+                    name = name + GetAffectName(value, TextConfig.EquipItem_ElementName_Hit, "%");   // 命中
                     break;
                 case ItemAffectType.cure:
-                    name = name + GetAffectName(value, 30005, "%");   // 回復
+                    name = name + GetAffectName(value, TextConfig.EquipItem_ElementName_Cure, "%");   // 回復
                     break;
                 case ItemAffectType.anger:
-                    name = name + GetAffectName(value, 30004);   // 狂暴
+                    name = name + GetAffectName(value, TextConfig.EquipItem_ElementName_ANGER);   // 狂暴
                     break;
                 case ItemAffectType.matk_fire:
-                    name = name + GetItemAffectElementName(value, 30007, Element.Fire);   // 火魔功
+                    name = name + GetItemAffectElementName(value, TextConfig.EquipItem_ElementName_ExtraElementHurt, Element.Fire);   // 火魔功
                     break;
                 case ItemAffectType.matk_dark:
-                    name = name + GetItemAffectElementName(value, 30007, Element.Dark);   // 暗魔功
+                    name = name + GetItemAffectElementName(value, TextConfig.EquipItem_ElementName_ExtraElementHurt, Element.Dark);   // 暗魔功
                     break;
                 case ItemAffectType.matk_earth:
-                    name = name + GetItemAffectElementName(value, 30007, Element.Earth);   // 土魔功
+                    name = name + GetItemAffectElementName(value, TextConfig.EquipItem_ElementName_ExtraElementHurt, Element.Earth);   // 土魔功
                     break;
                 case ItemAffectType.matk_forzen:
-                    name = name + GetItemAffectElementName(value, 30007, Element.Water);   // 冰魔功
+                    name = name + GetItemAffectElementName(value, TextConfig.EquipItem_ElementName_ExtraElementHurt, Element.Water);   // 冰魔功
                     break;
                 case ItemAffectType.matk_forrest:
-                    name = name + GetItemAffectElementName(value, 30007, Element.Wood);   // 森魔功
+                    name = name + GetItemAffectElementName(value, TextConfig.EquipItem_ElementName_ExtraElementHurt, Element.Wood);   // 森魔功
                     break;
                 case ItemAffectType.matk_thounder:
-                    name = name + GetItemAffectElementName(value, 30007, Element.Lightning);   // 雷魔功
+                    name = name + GetItemAffectElementName(value, TextConfig.EquipItem_ElementName_ExtraElementHurt, Element.Lightning);   // 雷魔功
                     break;
                 case ItemAffectType.mdef_fire:
-                    name = name + GetItemAffectElementName(value, 30006, Element.Fire);   // 火魔防
+                    name = name + GetItemAffectElementName(value, TextConfig.EquipItem_ElementName_ReduceElementHurt, Element.Fire);   // 火魔防
                     break;
                 case ItemAffectType.mdef_dark:
-                    name = name + GetItemAffectElementName(value, 30006, Element.Dark);   // 暗魔防
+                    name = name + GetItemAffectElementName(value, TextConfig.EquipItem_ElementName_ReduceElementHurt, Element.Dark);   // 暗魔防
                     break;
                 case ItemAffectType.mdef_earth:
-                    name = name + GetItemAffectElementName(value, 30006, Element.Earth);   // 土魔防
+                    name = name + GetItemAffectElementName(value, TextConfig.EquipItem_ElementName_ReduceElementHurt, Element.Earth);   // 土魔防
                     break;
                 case ItemAffectType.mdef_forzen:
-                    name = name + GetItemAffectElementName(value, 30006, Element.Water);   // 冰魔防
+                    name = name + GetItemAffectElementName(value, TextConfig.EquipItem_ElementName_ReduceElementHurt, Element.Water);   // 冰魔防
                     break;
                 case ItemAffectType.mdef_forrest:
-                    name = name + GetItemAffectElementName(value, 30006, Element.Wood);   // 森魔防
+                    name = name + GetItemAffectElementName(value, TextConfig.EquipItem_ElementName_ReduceElementHurt, Element.Wood);   // 森魔防
                     break;
                 case ItemAffectType.mdef_thounder:
-                    name = name + GetItemAffectElementName(value, 30006, Element.Lightning);   // 雷魔防
+                    name = name + GetItemAffectElementName(value, TextConfig.EquipItem_ElementName_ReduceElementHurt, Element.Lightning);   // 雷魔防
                     break;
                 default:
                     break;
@@ -711,7 +711,7 @@ public class NameConvention
     {
         // The text id for an element's name is its enum value plus 741. Text 30007 or 30006 takes
         // the value as {0} and the element name as {1}.
-        return GetMessageStr(textConfig, false, affectValue, Singleton<TextService>.Instance.GetText((int)element + 741));
+        return GetMessageStr(textConfig, false, affectValue, Singleton<TextService>.Instance.GetText((int)element + stringKey.SYS_enemy_ElementType_1));
     }
 
     /// <summary>
@@ -747,35 +747,35 @@ public class NameConvention
             {
                 if (buffRow.exclusive_type == buff.ExclusiveType.Element)
                 {
-                    limit = Singleton<TextService>.Instance.GetText(741 + buffRow.exclusive_value);
+                    limit = Singleton<TextService>.Instance.GetText(stringKey.SYS_enemy_ElementType_1 + buffRow.exclusive_value);
                 }
                 else if (buffRow.exclusive_type == buff.ExclusiveType.Race)
                 {
-                    limit = Singleton<TextService>.Instance.GetText(747 + buffRow.exclusive_value - 1);
+                    limit = Singleton<TextService>.Instance.GetText(stringKey.SYS_enemy_SquadType_1 + buffRow.exclusive_value - 1);
                 }
             }
 
             switch (buffRow.buff_type)
             {
                 case buff.Type.Atk:
-                    src = GetAffectName(buffRow.buff_value, 713, "%");   // 物功
+                    src = GetAffectName(buffRow.buff_value, TextConfig.ElementName_ATK, "%");   // 物功
                     break;
                 case buff.Type.Def:
-                    src = GetAffectName(buffRow.buff_value, 715, "%");   // 物防
+                    src = GetAffectName(buffRow.buff_value, TextConfig.ElementName_DEF, "%");   // 物防
                     break;
                 case buff.Type.Spd:
-                    src = GetAffectName(buffRow.buff_value, 716, "%");   // 速度
+                    src = GetAffectName(buffRow.buff_value, TextConfig.ElementName_SPD, "%");   // 速度
                     break;
                 case buff.Type.MAtk:
-                    src = GetAffectName(buffRow.buff_value, 714);   // 魔功
+                    src = GetAffectName(buffRow.buff_value, TextConfig.ElementName_MATK);   // 魔功
                     break;
                 case buff.Type.Hp:
-                    src = GetAffectName(buffRow.buff_value, 30001);   // 體力
+                    src = GetAffectName(buffRow.buff_value, TextConfig.EquipItem_ElementName_HpMax);   // 體力
                     break;
                 case buff.Type.BuffMiss:
                     // BuffMiss formats text 30008 with the limit found so far in this loop, so it
                     // is empty if no earlier or current buff set one.
-                    src = CyterixConvert.StringFormat(Singleton<TextService>.Instance.GetText(30008), limit);    
+                    src = CyterixConvert.StringFormat(Singleton<TextService>.Instance.GetText(TextConfig.EquipItem_ElementName_BuffMiss), limit);    
                     break;
             }
 
@@ -894,12 +894,12 @@ public class NameConvention
         // a negative one when the last login's date is after the server date, goes to text 405
         // with the day count as its argument.
         if (diff.Days == 0)
-        { return NameConvention.GetMessageStr(404, false); }
+        { return NameConvention.GetMessageStr(TextConfig.Today, false); }
 
         if (diff.Days > 99)
-        { return NameConvention.GetMessageStr(406, false); }
+        { return NameConvention.GetMessageStr(TextConfig.ThreeMonth, false); }
 
-        return NameConvention.GetMessageStr(405, false, diff.Days);
+        return NameConvention.GetMessageStr(TextConfig.DayBefore, false, diff.Days);
     }
 }
 
