@@ -358,14 +358,14 @@ public class StrengthenAndBreakSelectUIComp : CyterixComponent
                 SetReinforceUi(true);
                 SetExceedUi(false);
 
-                title = Singleton<TextService>.Instance.GetText(902);
+                title = Singleton<TextService>.Instance.GetText(TextConfig.ReinforceSelectTitle);
                 break;
             case PetTrainAction.exceed:
                 mUi.PlayEffectAnimation(GuiState.Show2);
                 SetReinforceUi(false);
                 SetExceedUi(true);
 
-                title = Singleton<TextService>.Instance.GetText(903);
+                title = Singleton<TextService>.Instance.GetText(TextConfig.ExceedSelectTitle);
                 break;
         }
 
@@ -736,19 +736,19 @@ public class StrengthenAndBreakSelectUIComp : CyterixComponent
         switch (mCurrentReinforceType)
         {
             case ReinforceType.hp:
-                element = 712;
+                element = TextConfig.ElementName_HP;
                 break;
             case ReinforceType.atk:
-                element = 713;
+                element = TextConfig.ElementName_ATK;
                 break;
             case ReinforceType.matk:
-                element = 714;
+                element = TextConfig.ElementName_MATK;
                 break;
             case ReinforceType.def:
-                element = 715;
+                element = TextConfig.ElementName_DEF;
                 break;
             case ReinforceType.spd:
-                element = 716;
+                element = TextConfig.ElementName_SPD;
                 break;
             default:
                 return mCurrentReinforceType.ToString();
