@@ -66,7 +66,7 @@ class AreaSelectUIComp : CyterixComponent
         mGateEffectPanel.OnPlayAnimationFinish = OnGateEffectFinish;
         mGateEffectImage = (Image)mGateEffectPanel.GetChild("wroldball01");
 
-        mSelectPlaceText = NameConvention.GetMessageStr(451);
+        mSelectPlaceText = NameConvention.GetMessageStr(TextConfig.SelectArea);
         SetTitle(mSelectPlaceText);
         
 

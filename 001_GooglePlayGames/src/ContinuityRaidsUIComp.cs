@@ -210,7 +210,7 @@ class ContinuityRaidsUIComp : CyterixComponent
             string[] remainingTime = mRemainingNumber_Text.Text.Split('/');
             if(missionRow.limit_type != MissionLimitType.No_Limit && CyterixConvert.ToInt(remainingTime[0]) < mCurrentRaidsNum)
             {
-                string text = NameConvention.GetMessageStr(50455);
+                string text = NameConvention.GetMessageStr(TextConfig.ReachedMaximumNumberOfChallenge);
                 InstanceService<GameMessageBox>.Instance.Show(text, GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
                 return;
             }
@@ -218,7 +218,7 @@ class ContinuityRaidsUIComp : CyterixComponent
             int raidsTicket = (int)InstanceService<PlayerDataService>.Instance.GetSelfResource(ResourceType.raids_ticket);
             if (raidsTicket < mCurrentRaidsNum)
             {
-                string text = NameConvention.GetMessageStr(50453);
+                string text = NameConvention.GetMessageStr(TextConfig.RaidsTicketNotEnough);
                 InstanceService<GameMessageBox>.Instance.Show(text, GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
                 return;
             }
@@ -227,8 +227,8 @@ class ContinuityRaidsUIComp : CyterixComponent
             int currentActionPoint = (int)InstanceService<PlayerDataService>.Instance.GetSelfResource(ResourceType.action_point);
             if (currentActionPoint < apMaxValue)
             {
-                string notice = NameConvention.GetMessageStr(50454);
-                string text = NameConvention.GetMessageStr(50454);
+                string notice = NameConvention.GetMessageStr(TextConfig.ActionPointNotEnough);
+                string text = NameConvention.GetMessageStr(TextConfig.ActionPointNotEnough);
                 InstanceService<GameMessageBox>.Instance.Show(text, GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
                 return;
             }

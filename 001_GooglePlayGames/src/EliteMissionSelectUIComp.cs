@@ -111,7 +111,7 @@ class EliteMissionSelectUIComp : CyterixComponent
     {
         if (isVisible)
         {
-            AdventureUIComp.Instance.SetTitleText(Singleton<TextService>.Instance.GetText(452));
+            AdventureUIComp.Instance.SetTitleText(Singleton<TextService>.Instance.GetText(TextConfig.EliteArea));
         }
     }
 

@@ -214,14 +214,14 @@ internal class MissionContentUIComp : CyterixComponent
             {
                 if (mChallengeNumber < 1)
                 {
-                    InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50455), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
+                    InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.ReachedMaximumNumberOfChallenge), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
                     return;
                 }
             }
             int ticket = (int)InstanceService<PlayerDataService>.Instance.GetSelfResource(ResourceType.raids_ticket);
             if (ticket < 1)
             {
-                InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50453), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
+                InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.RaidsTicketNotEnough), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
                 return;
             }
 
@@ -229,7 +229,7 @@ internal class MissionContentUIComp : CyterixComponent
             if (ap < mission.action_point)
             {
                 // On cancel-or-confirm the box offers buying action points through BuyAPConfirm.
-                InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50454), GameMessageBox.Type.ok_cancel, GameMessageBox.SkinType.warning, InstanceService<VipService>.Instance.BuyAPConfirm);
+                InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.ActionPointNotEnough), GameMessageBox.Type.ok_cancel, GameMessageBox.SkinType.warning, InstanceService<VipService>.Instance.BuyAPConfirm);
                 return;
             }
 
@@ -257,7 +257,7 @@ internal class MissionContentUIComp : CyterixComponent
         int ap = (int)InstanceService<PlayerDataService>.Instance.GetSelfResource(ResourceType.action_point);
         if (ap < mission.action_point)
         {
-            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50454), GameMessageBox.Type.ok_cancel, GameMessageBox.SkinType.warning, InstanceService<VipService>.Instance.BuyAPConfirm);
+            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.ActionPointNotEnough), GameMessageBox.Type.ok_cancel, GameMessageBox.SkinType.warning, InstanceService<VipService>.Instance.BuyAPConfirm);
             return;
         }
 
@@ -265,7 +265,7 @@ internal class MissionContentUIComp : CyterixComponent
         // count above zero.
         if (mChallengeNumber < 1 && mChallengeNumber_UI.IsVisible)
         {
-            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50455), GameMessageBox.Type.ok);
+            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.ReachedMaximumNumberOfChallenge), GameMessageBox.Type.ok);
             return;
         }
 

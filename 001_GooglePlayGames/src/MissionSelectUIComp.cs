@@ -120,7 +120,7 @@ class MissionSelectUIComp : CyterixComponent
         // -2 selects event missions for the chosen area instead of a place's missions.
         if (place_id == -2)
         {
-            AdventureUIComp.Instance.SetTitleText(NameConvention.GetMessageStr(464));
+            AdventureUIComp.Instance.SetTitleText(NameConvention.GetMessageStr(TextConfig.EventMission));
             mission_dict = InstanceService<StageService>.Instance.GetEventMissions(InstanceService<StageService>.Instance.SelectedAreaId);
         }
         else
@@ -180,7 +180,7 @@ class MissionSelectUIComp : CyterixComponent
         if (player_mission_row == null)
         {
             InstanceService<GameMessageBox>.Instance.Show(
-                    NameConvention.GetMessageStr(50460),
+                    NameConvention.GetMessageStr(TextConfig.MissionExpired),
                     GameMessageBox.Type.ok, GameMessageBox.SkinType.warning,
                     (object BoxClick) =>
                     {

@@ -552,7 +552,7 @@ public class StageService : InstanceService<StageService>
         {
             if (!mMissionDictionary.ContainsKey(place_id) || mMissionDictionary[place_id].Count == 0)
             {
-                GameMessageBox.Instance.Show(NameConvention.GetMessageStr(50464, false));
+                GameMessageBox.Instance.Show(NameConvention.GetMessageStr(TextConfig.NoneMissionInPlace, false));
                 return;
             }
             // A positive ActiveAdsPlaceId goes to the area screen for the elite id and to the
@@ -618,7 +618,7 @@ public class StageService : InstanceService<StageService>
                 }
                 else
                 {
-                    GameMessageBox.Instance.Show(NameConvention.GetMessageStr(50464, false));
+                    GameMessageBox.Instance.Show(NameConvention.GetMessageStr(TextConfig.NoneMissionInPlace, false));
                 }
                 
                 // An empty list also drops the place's new-mission count, and the map is redrawn
@@ -684,7 +684,7 @@ public class StageService : InstanceService<StageService>
             mSelectedPlaceId = StageService.EventMissionPlaceId;
             if (!HasEventMission(area_id))
             {
-                GameMessageBox.Instance.Show(NameConvention.GetMessageStr(50465, false));
+                GameMessageBox.Instance.Show(NameConvention.GetMessageStr(TextConfig.NoneEventMissionInArea, false));
                 return;
             }
             if (OnGetEventMission != null)
@@ -720,7 +720,7 @@ public class StageService : InstanceService<StageService>
         var playerMissions = response.playerMissions;
         if (playerMissions == null || playerMissions.Length == 0)
         {
-            GameMessageBox.Instance.Show(NameConvention.GetMessageStr(50464, false));
+            GameMessageBox.Instance.Show(NameConvention.GetMessageStr(TextConfig.NoneMissionInPlace, false));
         }
         else
         {
