@@ -176,7 +176,7 @@ class GashaponAreaListItemComp : CyterixComponent
         int hour = allMin / 60;
         if (second > 0) minute++;
         minute = ( minute == 60 ) ? minute - 1 : minute;
-        mFreeGashaponCountdownNum.Text = string.Format(Singleton<TextService>.Instance.GetText(526), hour.ToString("00"), minute.ToString("00"));
+        mFreeGashaponCountdownNum.Text = string.Format(Singleton<TextService>.Instance.GetText(TextConfig.FreeGashaponCountdown), hour.ToString("00"), minute.ToString("00"));
     }
 
     void OnGashaponAdvertisementButtonClick(Button button)

@@ -192,7 +192,7 @@ internal class PlayerGashaponService : InstanceService<PlayerGashaponService>
         // shop UI through OnReloadGashaponStore.
         if (this.mIsLoad == 0)
         {
-            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50555), GameMessageBox.Type.ok, GameMessageBox.SkinType.none, new GameMessageBox.OnGameMessageBoxButtonClickFunPtr(this.OnReloadGashaponStore), (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)null);
+            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.GetOutOfStoreAndRefreshStoreItem), GameMessageBox.Type.ok, GameMessageBox.SkinType.none, new GameMessageBox.OnGameMessageBoxButtonClickFunPtr(this.OnReloadGashaponStore), (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)null);
         }
         else
         {
@@ -231,22 +231,22 @@ internal class PlayerGashaponService : InstanceService<PlayerGashaponService>
                     switch (resourceType)
                     {
                         case ResourceType.gem:
-                            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50552), GameMessageBox.Type.ok_cancel, GameMessageBox.SkinType.warning, new GameMessageBox.OnGameMessageBoxButtonClickFunPtr(this.OnBuyGem), (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)null);
+                            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.GemNotEnoughAndGoGemStore), GameMessageBox.Type.ok_cancel, GameMessageBox.SkinType.warning, new GameMessageBox.OnGameMessageBoxButtonClickFunPtr(this.OnBuyGem), (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)null);
                             break;
                         case ResourceType.coin:
-                            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50553), GameMessageBox.Type.ok_cancel, GameMessageBox.SkinType.warning, new GameMessageBox.OnGameMessageBoxButtonClickFunPtr(this.OnBuyCoin), (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)ActiveFuctionType.buycoin);
+                            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.CoinNotEnough), GameMessageBox.Type.ok_cancel, GameMessageBox.SkinType.warning, new GameMessageBox.OnGameMessageBoxButtonClickFunPtr(this.OnBuyCoin), (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)ActiveFuctionType.buycoin);
                             break;
                         case ResourceType.gashapon_ticket:
-                            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50554), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)null);
+                            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.ResourceNotEnough), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)null);
                             break;
                         case ResourceType.friend_point:
-                            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50554), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)null);
+                            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.ResourceNotEnough), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)null);
                             break;
                         case ResourceType.normal_free_gashapon:
-                            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50604), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)null);
+                            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.FreeGashaponRunOutFormClient), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)null);
                             break;
                         case ResourceType.advance_free_gashapon:
-                            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50604), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)null);
+                            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.FreeGashaponRunOutFormClient), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)null);
                             break;
                     }
                     return;
@@ -260,31 +260,31 @@ internal class PlayerGashaponService : InstanceService<PlayerGashaponService>
                 GameUIEvent.OnBuyGashaponClick(gashapon_store_id);
             string message = string.Empty;
             if (resourceType == ResourceType.gem)
-                message = NameConvention.GetMessageStr(50601, false, new object[3]
+                message = NameConvention.GetMessageStr(TextConfig.ConsumeResourceToBuyGashapon, false, new object[3]
         {
           (object) gashaponRow.currency_value,
-          (object) NameConvention.GetMessageStr(14001),
+          (object) NameConvention.GetMessageStr(TextConfig.Gem),
           (object) gashaponRow._total_count
         });
             else if (resourceType == ResourceType.coin)
-                message = NameConvention.GetMessageStr(50601, false, new object[3]
+                message = NameConvention.GetMessageStr(TextConfig.ConsumeResourceToBuyGashapon, false, new object[3]
         {
           (object) gashaponRow.currency_value,
-          (object) NameConvention.GetMessageStr(14002),
+          (object) NameConvention.GetMessageStr(TextConfig.InGameCoin),
           (object) gashaponRow._total_count
         });
             else if (resourceType == ResourceType.gashapon_ticket)
-                message = NameConvention.GetMessageStr(50601, false, new object[3]
+                message = NameConvention.GetMessageStr(TextConfig.ConsumeResourceToBuyGashapon, false, new object[3]
         {
           (object) gashaponRow.currency_value,
-          (object) NameConvention.GetMessageStr(14008),
+          (object) NameConvention.GetMessageStr(TextConfig.GashaponTicket),
           (object) gashaponRow._total_count
         });
             else if (resourceType == ResourceType.friend_point)
-                message = NameConvention.GetMessageStr(50601, false, new object[3]
+                message = NameConvention.GetMessageStr(TextConfig.ConsumeResourceToBuyGashapon, false, new object[3]
         {
           (object) gashaponRow.currency_value,
-          (object) NameConvention.GetMessageStr(14005),
+          (object) NameConvention.GetMessageStr(TextConfig.FriendPoint),
           (object) gashaponRow._total_count
         });
             else
@@ -493,7 +493,7 @@ internal class PlayerGashaponService : InstanceService<PlayerGashaponService>
         if (userData != null && InstanceService<PlayerDataService>.Instance.CanOpenFunction(key))
             MenuMainUIComp.Instance.RecordSubPageVisible(MenuMainUIComp.SubPageType.BuyCoinVisible, true, false);
         else
-            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50101, false, new object[1] { InstanceService<PlayerDataService>.Instance.GetOpenFunctionLevel(key)}), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)null);
+            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.FunctionIsNotOpen, false, new object[1] { InstanceService<PlayerDataService>.Instance.GetOpenFunctionLevel(key)}), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)null);
     }
 
     /// <summary>
