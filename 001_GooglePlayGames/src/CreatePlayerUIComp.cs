@@ -167,7 +167,7 @@ internal class CreatePlayerUIComp : AdvanceComponent
         if (System.Text.Encoding.Default.GetBytes(mInputName_Text.Text).Length > mMaxNameLength
             || System.Text.Encoding.Default.GetBytes(mInputName_Text.Text).Length < mMinNameLength)
         {
-            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50004),
+            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.NameWordNumLimt),
                 GameMessageBox.Type.ok, OnClearName);
             return;
         }
@@ -175,14 +175,14 @@ internal class CreatePlayerUIComp : AdvanceComponent
         // Any change made by the filter means the name holds filtered text, so it is refused.
         if (Singleton<TextService>.Instance.FilterText(mInputName_Text.Text) != mInputName_Text.Text)
         {
-            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50006),
+            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.NameContainBadWord),
                 GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, OnClearName);
             return;
         }
 
         if (!Singleton<TextService>.Instance.IsMatchRegex(mInputName_Text.Text, "CharacterNameBlock"))
         {
-            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50005),
+            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.NameSpecialWordLimt),
                 GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, OnClearName);
             return;
         }
@@ -221,7 +221,7 @@ internal class CreatePlayerUIComp : AdvanceComponent
     private void OnCreateSucceed()
     {
         Singleton<DebugService>.Instance.LogToServer(string.Format("CreatePlayerSteps:{0}", CreatePlayerSteps.create_player_success));
-        InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50007)
+        InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.CreatePlayerSucceed)
             , GameMessageBox.Type.ok, OnCreateSucceedMessageCheck);
     }
 

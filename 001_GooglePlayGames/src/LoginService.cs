@@ -1069,7 +1069,7 @@ public class LoginService : InstanceService<LoginService>
             // SelectedGameSV must be set here, because its option id builds the storage key.
             Cyterix.Singleton<OptionService>.Instance.SetOption(SelectedGameSV.GetSVIdForOption() + typeof(LoginType).ToString(), mBindType);
             Cyterix.InstanceService<GameMessageBox>.Instance.Show(
-                Cyterix.Singleton<TextService>.Instance.GetText(50152),
+                Cyterix.Singleton<TextService>.Instance.GetText(TextConfig.AccountBindGooglePlusSuccess),
                 GameMessageBox.Type.ok,
                 GameMessageBox.SkinType.warning,
                 OnReloginClick);
@@ -1079,7 +1079,7 @@ public class LoginService : InstanceService<LoginService>
             // The account already exists, so the Google sign-in used for binding is signed out.
             Cyterix.InstanceService<GooglePlayGameUnityService>.Instance.Logout();
             Cyterix.InstanceService<GameMessageBox>.Instance.Show(
-                Cyterix.Singleton<TextService>.Instance.GetText(50154),
+                Cyterix.Singleton<TextService>.Instance.GetText(TextConfig.AccountBindFailedDuplicateData),
                 GameMessageBox.Type.cancel,
                 GameMessageBox.SkinType.warning);
         }

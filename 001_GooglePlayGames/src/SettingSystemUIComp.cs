@@ -168,7 +168,7 @@ public class SettingSystemUIComp : CyterixComponent
 				if(InstanceService<GooglePlayGameUnityService>.Instance.IsUserAuthenticated)
 				{
 					// Already bound: show a message instead of starting the flow again.
-					InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50152), GameMessageBox.Type.ok ,GameMessageBox.SkinType.none);
+					InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.AccountBindGooglePlusSuccess), GameMessageBox.Type.ok ,GameMessageBox.SkinType.none);
 				}else{													
 					OnLaunchGooglePlusBinding(null);
 				}
@@ -196,7 +196,7 @@ public class SettingSystemUIComp : CyterixComponent
 			else
 			{
 				InstanceService<GameMessageBox>.Instance.Hide(GameMessage.Waiting);
-				InstanceService<GameMessageBox>.Instance.Show ( Singleton<TextService>.Instance.GetText(50153) ,GameMessageBox.Type.ok , GameMessageBox.SkinType.warning ) ;
+				InstanceService<GameMessageBox>.Instance.Show ( Singleton<TextService>.Instance.GetText(TextConfig.AccountLoginFailedCantLoginGooglePlus) ,GameMessageBox.Type.ok , GameMessageBox.SkinType.warning ) ;
 			}
 					
 		}
@@ -216,7 +216,7 @@ public class SettingSystemUIComp : CyterixComponent
 			else
 			{
 				InstanceService<GameMessageBox>.Instance.Hide(GameMessage.Waiting);
-				InstanceService<GameMessageBox>.Instance.Show ( Singleton<TextService>.Instance.GetText(50153) ,GameMessageBox.Type.ok , GameMessageBox.SkinType.warning ) ;				
+				InstanceService<GameMessageBox>.Instance.Show ( Singleton<TextService>.Instance.GetText(TextConfig.AccountLoginFailedCantLoginGooglePlus) ,GameMessageBox.Type.ok , GameMessageBox.SkinType.warning ) ;				
 			}
 		}
 		#endregion
