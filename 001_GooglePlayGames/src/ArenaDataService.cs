@@ -210,9 +210,9 @@ public class ArenaDataService : Cyterix.InstanceService<ArenaDataService>
 
 		rank_reward.row prevrow = null;
 
-		string textfor_value = Cyterix.Singleton<Cyterix.TextService>.Instance.GetText(580);
-		string textfor_range = Cyterix.Singleton<Cyterix.TextService>.Instance.GetText(581);
-		string textfor_per_range = Cyterix.Singleton<Cyterix.TextService>.Instance.GetText(582);
+		string textfor_value = Cyterix.Singleton<Cyterix.TextService>.Instance.GetText(TextConfig.ArenaRankRewardFirst);
+		string textfor_range = Cyterix.Singleton<Cyterix.TextService>.Instance.GetText(TextConfig.ArenaRankRewardSecond);
+		string textfor_per_range = Cyterix.Singleton<Cyterix.TextService>.Instance.GetText(TextConfig.ArenaRankRewardOther);
 
 		for (int i = 0; i < rowcount; ++i)
 		{

@@ -671,7 +671,7 @@ public class ArenaService : InstanceService<ArenaService>
             int cnt = System.Linq.Enumerable.Count(dic.Values, petData => petData != null);
             if (cnt < 6)
             {
-                GameMessageBox.Instance.Show(TextService.Instance.GetText(50653), GameMessageBox.Type.ok_cancel,
+                GameMessageBox.Instance.Show(TextService.Instance.GetText(TextConfig.TeamMemberAreLess), GameMessageBox.Type.ok_cancel,
                  delegate(object a)
                  {
                      SendBattleRequest(team_id, opponent);

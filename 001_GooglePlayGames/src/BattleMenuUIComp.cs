@@ -122,7 +122,7 @@ public class BattleMenuUIComp : Cyterix.CyterixComponent
 	/// </summary>
 	private void OnGiveUpBattleMouseClick(Cyterix.Button button)
 	{
-		string massage = NameConvention.GetMessageStr(50856);
+		string massage = NameConvention.GetMessageStr(TextConfig.AskGiveUpBattle);
 		InstanceService<GameMessageBox>.Instance.Show(massage,
 						GameMessageBox.Type.ok_cancel,
 						GameMessageBox.SkinType.warning,

@@ -128,11 +128,11 @@ public class DepositUIComp : CyterixComponent
         // Any non-success result, including an error code, shows the failure message.
         if (response.result_type == TransactionResultType.success)
         {
-            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50702), GameMessageBox.Type.ok, GameMessageBox.SkinType.none, OnTransactionSuccess, null, response.item_id);
+            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.DepositSuccess), GameMessageBox.Type.ok, GameMessageBox.SkinType.none, OnTransactionSuccess, null, response.item_id);
         }
         else
         {
-            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50703), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
+            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.DepositFail), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
         }
     }
 
