@@ -262,7 +262,7 @@ public class MonsterTrainUIComp : CyterixComponent
             switch(mCurrentTrainType)
             {
                 case TrainType.Exp:
-                    mItemExplanation_Text.Text = NameConvention.GetMessageStr(917, false, item.Text);
+                    mItemExplanation_Text.Text = NameConvention.GetMessageStr(TextConfig.PressCanKeepUsing, false, item.Text);
                     break;
                 case TrainType.Equipment:
                     mItemExplanation_Text.Text = string.Empty;

@@ -193,7 +193,7 @@ public class NormalityUIComp : AdvanceComponent
         {
             // Message 50101 is formatted with the level at which the function unlocks. Its OK
             // button sends the player back to the menu scene through the menu controller.
-            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50101, false, new object[]
+            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.FunctionIsNotOpen, false, new object[]
             {
                 InstanceService<PlayerDataService>.Instance.GetOpenFunctionLevel((ActiveFuctionType)button.CustomValue)
             }), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, (MenuMainUIComp.Instance != null) ? new GameMessageBox.OnGameMessageBoxButtonClickFunPtr(MenuMainUIComp.Instance.OnBackToMenu) : null, null);

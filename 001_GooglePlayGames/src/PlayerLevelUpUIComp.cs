@@ -247,7 +247,7 @@ public class PlayerLevelUpUIComp : CyterixComponent
 
             if (InstanceService<PlayerDataService>.Instance.CanOpenFunction(tRow))
             {
-                mUnlockFunctionStrings.Add(NameConvention.GetMessageStr(312, false, Singleton<TextService>.Instance.GetText(tRow.text)));
+                mUnlockFunctionStrings.Add(NameConvention.GetMessageStr(TextConfig.FunctionOpen, false, Singleton<TextService>.Instance.GetText(tRow.text)));
             }
         }
     }

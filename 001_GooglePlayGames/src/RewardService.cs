@@ -389,7 +389,7 @@ public class RewardService : InstanceService<RewardService>
 		if (mShowPetReachMax)
 		{
 			mShowPetReachMax = false;
-			InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50201), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, callBack);
+			InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.PetBackpackSpaceNotEnough), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, callBack);
 		}
 		else if (ResourceReachMaxAndSendLetterString.Length > 0)
 		{

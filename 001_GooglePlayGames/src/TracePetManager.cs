@@ -336,7 +336,7 @@ public class TracePetManager : Cyterix.AdvanceComponent
         ChangeState(TraceGameState.Pause);
 
         // OK skips straight to the end of the game; cancel resumes from the saved state.
-        Cyterix.InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(50459), GameMessageBox.Type.ok_cancel, GameMessageBox.SkinType.warning, OnSkipGameEvent, OnResumeGameEvent);
+        Cyterix.InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.TracePetSkipString), GameMessageBox.Type.ok_cancel, GameMessageBox.SkinType.warning, OnSkipGameEvent, OnResumeGameEvent);
 
         if (OnGamePause != null)
             OnGamePause();
