@@ -375,7 +375,7 @@ namespace Game.Tests
 				close.OnMouseClick(close);
 				Assert.False(StageService.Instance.IsRaids);
 				GameRun.Press("MissionContentUI_Panel/Frame_Panel/RaidsLeftUpBg/Raids_Button");
-				Assert.Equal(NameConvention.GetMessageStr(50453), ((EditText)GuiService.Instance.GetWidget("GameMessageBox/GameMessageBoxSkin").GetChild("Message_Text")).Text);
+				Assert.Equal(NameConvention.GetMessageStr(TextConfig.RaidsTicketNotEnough), ((EditText)GuiService.Instance.GetWidget("GameMessageBox/GameMessageBoxSkin").GetChild("Message_Text")).Text);
 				Assert.Single(run.Server.BattleLog.FindAll(c => c == "Raids"));
 			}
 		}

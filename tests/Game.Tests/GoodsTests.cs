@@ -320,7 +320,7 @@ namespace Game.Tests
 				InstanceService<PlayerDataService>.Instance.SetSelfResource(ResourceType.coin, 49);
 				ChooseStock(run, 1);
 				GameRun.Press("TransactionPurchase_Panel/Purchase/Purchase_Button");
-				Assert.Equal(Singleton<TextService>.Instance.GetText(50553), ShownMessage());
+				Assert.Equal(Singleton<TextService>.Instance.GetText(TextConfig.CoinNotEnough), ShownMessage());
 				Assert.Equal(49, Resource(ResourceType.coin));
 				run.Until(() => false, 20);
 				Assert.False(run.Logged("EVENT_BUY_STORE_ITEM"), run.Log);

@@ -108,7 +108,7 @@ namespace Game.Tests
 				Assert.True(run.Until(() => InstanceService<GuiService>.Instance.GetWidget("CreatePlayerUI") != null, 300), run.Log);
 				GameRun.CreatePlayer("");
 				Assert.True(run.Until(() => MessageBoxText() != null, 30), run.Log);
-				Assert.Equal(NameConvention.GetMessageStr(50004), MessageBoxText());
+				Assert.Equal(NameConvention.GetMessageStr(TextConfig.NameWordNumLimt), MessageBoxText());
 				// The name block list (Config/CharacterNameBlock_en) allows letters, digits and '_' only.
 				GameRun.Press("GameMessageBox/GameMessageBoxSkin/Ok_Button");
 				// Typed into the name box: a click on it, then the keys.
@@ -117,7 +117,7 @@ namespace Game.Tests
 				Host.Type("Bad name!");
 				run.Until(() => false, 5);
 				GameRun.Press("CreatePlayerUI/PlayerName_Panel/OK_Button");
-				Assert.True(run.Until(() => MessageBoxText() == NameConvention.GetMessageStr(50005), 30), MessageBoxText() + "\n" + run.Log);
+				Assert.True(run.Until(() => MessageBoxText() == NameConvention.GetMessageStr(TextConfig.NameSpecialWordLimt), 30), MessageBoxText() + "\n" + run.Log);
 				Assert.False(run.Logged("PlayerDataService/CreatePlayerData"), run.Log);
 				Assert.Equal("CreatePlayerData", Application.loadedLevelName);
 			}

@@ -71,7 +71,7 @@ namespace Game.Tests
 				Button button = RowButton(run, 0);
 				int gems = Gems();
 				button.OnMouseClick(button);
-				Assert.True(run.Until(() => ShownMessage() == Singleton<TextService>.Instance.GetText(50703), 300), run.Log);
+				Assert.True(run.Until(() => ShownMessage() == Singleton<TextService>.Instance.GetText(TextConfig.DepositFail), 300), run.Log);
 				Assert.Single(run.Server.IssuedOrders);
 				Assert.True(run.Logged("order " + run.Server.IssuedOrders[0] + " for iap 1 (google)"), run.Log);
 				Assert.Contains(AndroidJavaObject.CallLog, c => c.Contains(".buyItem(") && c.Contains(run.Server.IssuedOrders[0]) && c.Contains(IapRow(1).android_product_id));
@@ -95,7 +95,7 @@ namespace Game.Tests
 				{
 					Button button = RowButton(run, 0);
 					button.OnMouseClick(button);
-					Assert.True(run.Until(() => ShownMessage() == Singleton<TextService>.Instance.GetText(50702), 300), run.Log);
+					Assert.True(run.Until(() => ShownMessage() == Singleton<TextService>.Instance.GetText(TextConfig.DepositSuccess), 300), run.Log);
 				}
 				finally
 				{
@@ -119,7 +119,7 @@ namespace Game.Tests
 				Button first = RowButton(run, 0), second = RowButton(run, 1);
 				first.OnMouseClick(first);
 				second.OnMouseClick(second);
-				Assert.True(run.Until(() => ShownMessage() == Singleton<TextService>.Instance.GetText(50703), 300), run.Log);
+				Assert.True(run.Until(() => ShownMessage() == Singleton<TextService>.Instance.GetText(TextConfig.DepositFail), 300), run.Log);
 				run.Until(() => false, 20);
 				Assert.Single(run.Server.IssuedOrders);
 
@@ -205,7 +205,7 @@ namespace Game.Tests
 					MenuMainUIComp.Instance.ChangePage(MenuMainUIComp.PageType.SystemSettingUIVisible);
 					Assert.True(run.Until(() => Object.FindObjectOfType<SettingSystemUIComp>() != null, 100), run.Log);
 					GameRun.Press("SystemSettingUI_Panel/Google_Bind_Button");
-					Assert.True(run.Until(() => ShownMessage() == Singleton<TextService>.Instance.GetText(50153), 300), run.Log);
+					Assert.True(run.Until(() => ShownMessage() == Singleton<TextService>.Instance.GetText(TextConfig.AccountLoginFailedCantLoginGooglePlus), 300), run.Log);
 					Assert.True(InstanceService<GooglePlayGameUnityService>.Instance.IsUserAuthenticated);
 					Assert.False(run.Logged("GameServer: bind"), run.Log);
 				}

@@ -193,7 +193,7 @@ namespace Game.Tests
 				GameRun.Press("MissionContentUI_Panel/Frame_Panel/EnterMission_Button");
 				run.Until(() => false, 10);
 				Assert.True(InstanceService<GameMessageBox>.Instance.IsVisible, run.Log);
-				Assert.Equal(NameConvention.GetMessageStr(50454), ((EditText)InstanceService<GuiService>.Instance.GetWidget("GameMessageBox").GetChild("GameMessageBoxSkin/Message_Text")).Text);
+				Assert.Equal(NameConvention.GetMessageStr(TextConfig.ActionPointNotEnough), ((EditText)InstanceService<GuiService>.Instance.GetWidget("GameMessageBox").GetChild("GameMessageBoxSkin/Message_Text")).Text);
 				Assert.Equal(MenuMainUIComp.SubPageType.MissionContentUIVisible, Menu.CurrentSubPage);
 				Assert.False(run.Logged("EVENT_START_MISSION"));
 			}
@@ -233,7 +233,7 @@ namespace Game.Tests
 				GameRun.Press("MissionContentUI_Panel/Frame_Panel/EnterMission_Button");
 				run.Until(() => false, 10);
 				Assert.True(InstanceService<GameMessageBox>.Instance.IsVisible, run.Log);
-				Assert.Equal(NameConvention.GetMessageStr(50455), ((EditText)InstanceService<GuiService>.Instance.GetWidget("GameMessageBox").GetChild("GameMessageBoxSkin/Message_Text")).Text);
+				Assert.Equal(NameConvention.GetMessageStr(TextConfig.ReachedMaximumNumberOfChallenge), ((EditText)InstanceService<GuiService>.Instance.GetWidget("GameMessageBox").GetChild("GameMessageBoxSkin/Message_Text")).Text);
 				Assert.False(run.Logged("EVENT_START_MISSION"));
 
 				// A try bought from the page: its last box, closed by a click over the mission's reward buttons, leaves the page working.

@@ -83,13 +83,13 @@ namespace Game.Tests
 			using (GameRun run = Start())
 			{
 				Accept(run, Scout);
-				Assert.True(run.Until(() => Says(Singleton<TextService>.Instance.GetText(50405)), 300), run.Log);
+				Assert.True(run.Until(() => Says(Singleton<TextService>.Instance.GetText(TextConfig.InviterFriendCountReachMax)), 300), run.Log);
 				Assert.Empty(Friends.FriendBasicInfos);
 				Assert.Contains(Friends.InviterBasicInfos, i => i.account_id == Scout);
 
 				InstanceService<GameMessageBox>.Instance.Hide();
 				Friends.InviteToBecomeFriend(Scout);
-				Assert.True(run.Until(() => Says(Singleton<TextService>.Instance.GetText(50405)), 300), run.Log);
+				Assert.True(run.Until(() => Says(Singleton<TextService>.Instance.GetText(TextConfig.InviterFriendCountReachMax)), 300), run.Log);
 				Assert.Equal(0, Friends.TotalFriendCount);
 			}
 		}
@@ -238,7 +238,7 @@ namespace Game.Tests
 			{
 				// The player's own invite code is "your own code", and nothing is sent.
 				InstanceService<InviteCodeService>.Instance.SearchPlayerByInviteCode(Self.CurrentPlayerData.invite_code);
-				Assert.True(run.Until(() => Says(Singleton<TextService>.Instance.GetText(50409)), 60), run.Log);
+				Assert.True(run.Until(() => Says(Singleton<TextService>.Instance.GetText(TextConfig.InviteCodeIsSelf)), 60), run.Log);
 				InstanceService<GameMessageBox>.Instance.Hide();
 				// The change-name page's OK with no name typed: the length message, nothing sent.
 				MenuMainUIComp.Instance.RecordSubPageVisible(MenuMainUIComp.SubPageType.ChangePlayerNameVisible, true);
@@ -273,7 +273,7 @@ namespace Game.Tests
 				Assert.Equal(Rival, found.account_id);
 
 				Friends.InviteToBecomeFriend(Rival);
-				Assert.True(run.Until(() => Says(Singleton<TextService>.Instance.GetText(50407)), 300), run.Log);
+				Assert.True(run.Until(() => Says(Singleton<TextService>.Instance.GetText(TextConfig.SuccessSendFriendInvite)), 300), run.Log);
 				InstanceService<GameMessageBox>.Instance.Hide();
 
 				Accept(run, Rival);
@@ -358,7 +358,7 @@ namespace Game.Tests
 				int second = PlayerDataService.Instance.AccountId;
 				string secondAccount = SavedAccount(), secondCode = Self.CurrentPlayerData.invite_code;
 				Friends.InviteToBecomeFriend(first);
-				Assert.True(run.Until(() => Says(Singleton<TextService>.Instance.GetText(50407)), 300), run.Log);
+				Assert.True(run.Until(() => Says(Singleton<TextService>.Instance.GetText(TextConfig.SuccessSendFriendInvite)), 300), run.Log);
 
 				// The first accepts, deletes the second, and invites it.
 				LoginAs(run, firstAccount);
@@ -367,7 +367,7 @@ namespace Game.Tests
 				Friends.DeleteFriend(second);
 				Assert.True(run.Until(() => Friends.TotalFriendCount == 0, 300), run.Log);
 				Friends.InviteToBecomeFriend(second);
-				Assert.True(run.Until(() => Says(Singleton<TextService>.Instance.GetText(50407)), 300), run.Log);
+				Assert.True(run.Until(() => Says(Singleton<TextService>.Instance.GetText(TextConfig.SuccessSendFriendInvite)), 300), run.Log);
 
 				// The second no longer lists the first as a friend, and rejects its invite.
 				LoginAs(run, secondAccount);
