@@ -68,16 +68,16 @@ internal class PlayerGashaponService : InstanceService<PlayerGashaponService>
         // never received.
         if (InstanceService<SmartFoxService>.IsNull())
             return;
-        InstanceService<SmartFoxService>.Instance.RegisterMessageHandler((MessageType)CyterixConvert.ConvertCustomEnum<MessageType>(CustomMessageType.EVENT_LOAD_GASHAPON_STORE), new SmartFoxService.OnReceiveFunPtr(this.OnLoadGashaponStores));
-        InstanceService<SmartFoxService>.Instance.RegisterMessageHandler((MessageType)CyterixConvert.ConvertCustomEnum<MessageType>(CustomMessageType.EVENT_BUY_GASHAPON), new SmartFoxService.OnReceiveFunPtr(this.OnBuyGashaponResponse));
+        InstanceService<SmartFoxService>.Instance.RegisterMessageHandler(CyterixConvert.ConvertCustomEnum<MessageType>(CustomMessageType.EVENT_LOAD_GASHAPON_STORE), new SmartFoxService.OnReceiveFunPtr(this.OnLoadGashaponStores));
+        InstanceService<SmartFoxService>.Instance.RegisterMessageHandler(CyterixConvert.ConvertCustomEnum<MessageType>(CustomMessageType.EVENT_BUY_GASHAPON), new SmartFoxService.OnReceiveFunPtr(this.OnBuyGashaponResponse));
     }
 
     protected override void OnCompDestroy()
     {
         if (InstanceService<SmartFoxService>.IsNull())
             return;
-        InstanceService<SmartFoxService>.Instance.UnRegisterMessageHandler((MessageType)CyterixConvert.ConvertCustomEnum<MessageType>(CustomMessageType.EVENT_LOAD_GASHAPON_STORE), new SmartFoxService.OnReceiveFunPtr(this.OnLoadGashaponStores));
-        InstanceService<SmartFoxService>.Instance.UnRegisterMessageHandler((MessageType)CyterixConvert.ConvertCustomEnum<MessageType>(CustomMessageType.EVENT_BUY_GASHAPON), new SmartFoxService.OnReceiveFunPtr(this.OnBuyGashaponResponse));
+        InstanceService<SmartFoxService>.Instance.UnRegisterMessageHandler(CyterixConvert.ConvertCustomEnum<MessageType>(CustomMessageType.EVENT_LOAD_GASHAPON_STORE), new SmartFoxService.OnReceiveFunPtr(this.OnLoadGashaponStores));
+        InstanceService<SmartFoxService>.Instance.UnRegisterMessageHandler(CyterixConvert.ConvertCustomEnum<MessageType>(CustomMessageType.EVENT_BUY_GASHAPON), new SmartFoxService.OnReceiveFunPtr(this.OnBuyGashaponResponse));
     }
 
     public TableService.Table GetGashaponStoreTable()
@@ -87,7 +87,7 @@ internal class PlayerGashaponService : InstanceService<PlayerGashaponService>
 
     public gashapon_store.row GetGashaponStoreRow(int gashapon_store_id)
     {
-        return (gashapon_store.row)this.mGashaponStoreTable.Find((object)gashapon_store_id);
+        return (gashapon_store.row)this.mGashaponStoreTable.Find(gashapon_store_id);
     }
 
     /// <summary>
@@ -99,7 +99,7 @@ internal class PlayerGashaponService : InstanceService<PlayerGashaponService>
         gashapon_store.row gashaponStoreRow = this.GetGashaponStoreRow(gashapon_store_id);
         if (gashaponStoreRow != null)
             return gashaponStoreRow.GetGashapon(idx);
-        return (gashapon.row)null;
+        return null;
     }
 
     /// <summary>
@@ -123,7 +123,7 @@ internal class PlayerGashaponService : InstanceService<PlayerGashaponService>
       this.mIsLoad = 1;
       LoadGashaponStoreRequest gashaponStoreRequest = new LoadGashaponStoreRequest();
       gashaponStoreRequest.IsWaitForResponse = true;
-        NetworkService.Instance.SendServerMessage((CyterixMessageObject)gashaponStoreRequest, true, false);
+        NetworkService.Instance.SendServerMessage(gashaponStoreRequest, true, false);
     }
 
     /// <summary>
@@ -148,20 +148,20 @@ internal class PlayerGashaponService : InstanceService<PlayerGashaponService>
                 {
                     if (storeResponse.gashapon_rows[index] == null)
                     {
-                        CyterixDebug.Log(CyterixDebug.Type.client_feedback, CyterixDebug.Level.error, (object)"PlayerGashponService : OnLoadGashaponStores => Service Return A Null GashponRow !!!!", (string)null);
+                        CyterixDebug.Log(CyterixDebug.Type.client_feedback, CyterixDebug.Level.error, "PlayerGashponService : OnLoadGashaponStores => Service Return A Null GashponRow !!!!", null);
                     }
                     else
                     {
-                        this.mGashaponTable.Add((TableService.TableRow)storeResponse.gashapon_rows[index], -1);
+                        this.mGashaponTable.Add(storeResponse.gashapon_rows[index], -1);
                     }
                 }
                 for (int index = 0; index < storeResponse.gashapon_store_rows.Length; ++index)
                 {
-                    storeResponse.gashapon_store_rows[index].gashapon_row0 = (gashapon.row)this.mGashaponTable.Find((object)storeResponse.gashapon_store_rows[index].gashapon0);
-                    storeResponse.gashapon_store_rows[index].gashapon_row1 = (gashapon.row)this.mGashaponTable.Find((object)storeResponse.gashapon_store_rows[index].gashapon1);
-                    storeResponse.gashapon_store_rows[index].gashapon_row2 = (gashapon.row)this.mGashaponTable.Find((object)storeResponse.gashapon_store_rows[index].gashapon2);
-                    storeResponse.gashapon_store_rows[index].gashapon_row3 = (gashapon.row)this.mGashaponTable.Find((object)storeResponse.gashapon_store_rows[index].gashapon3);
-                    this.mGashaponStoreTable.Add((TableService.TableRow)storeResponse.gashapon_store_rows[index], -1);
+                    storeResponse.gashapon_store_rows[index].gashapon_row0 = (gashapon.row)this.mGashaponTable.Find(storeResponse.gashapon_store_rows[index].gashapon0);
+                    storeResponse.gashapon_store_rows[index].gashapon_row1 = (gashapon.row)this.mGashaponTable.Find(storeResponse.gashapon_store_rows[index].gashapon1);
+                    storeResponse.gashapon_store_rows[index].gashapon_row2 = (gashapon.row)this.mGashaponTable.Find(storeResponse.gashapon_store_rows[index].gashapon2);
+                    storeResponse.gashapon_store_rows[index].gashapon_row3 = (gashapon.row)this.mGashaponTable.Find(storeResponse.gashapon_store_rows[index].gashapon3);
+                    this.mGashaponStoreTable.Add(storeResponse.gashapon_store_rows[index], -1);
                 }
                 // The server's countdowns are in seconds, and OnUpdate subtracts real delta time
                 // from them.
@@ -175,7 +175,7 @@ internal class PlayerGashaponService : InstanceService<PlayerGashaponService>
                     this.OnUpdateGashaponAreaList();
             }
             else
-                InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr((int)storeResponse.error_code, true), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
+                InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(storeResponse.error_code, true), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
         }
         this.mIsLoad = 2;
     }
@@ -192,7 +192,7 @@ internal class PlayerGashaponService : InstanceService<PlayerGashaponService>
         // shop UI through OnReloadGashaponStore.
         if (this.mIsLoad == 0)
         {
-            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.GetOutOfStoreAndRefreshStoreItem), GameMessageBox.Type.ok, GameMessageBox.SkinType.none, new GameMessageBox.OnGameMessageBoxButtonClickFunPtr(this.OnReloadGashaponStore), (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)null);
+            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.GetOutOfStoreAndRefreshStoreItem), GameMessageBox.Type.ok, GameMessageBox.SkinType.none, new GameMessageBox.OnGameMessageBoxButtonClickFunPtr(this.OnReloadGashaponStore), null, null);
         }
         else
         {
@@ -207,9 +207,9 @@ internal class PlayerGashaponService : InstanceService<PlayerGashaponService>
                 obj.gashapon_store_id = gashapon_store_id;
                 if (isFree)
                 {
-                    if (gashaponRow.priority_type == 12 && (double)this.mNormalFreeRestoreTimeCountdown > 0.0)
+                    if (gashaponRow.priority_type == 12 && this.mNormalFreeRestoreTimeCountdown > 0.0)
                     {
-                        InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(60096, true), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)null);
+                        InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(60096, true), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, null, null, null);
                         return;
                     }
                     resourceType = (ResourceType)gashaponRow.priority_type;
@@ -223,7 +223,7 @@ internal class PlayerGashaponService : InstanceService<PlayerGashaponService>
                 }
                 if (resourceType != ResourceType.gem && resourceType != ResourceType.coin && (resourceType != ResourceType.friend_point && resourceType != ResourceType.gashapon_ticket) && (resourceType != ResourceType.normal_free_gashapon && resourceType != ResourceType.advance_free_gashapon))
                 {
-                    CyterixDebug.Log(CyterixDebug.Type.client_feedback, CyterixDebug.Level.error, (object)("PlayerGashponService : BuyGashapon => Resource Not Correct! , Resource type = " + (object)resourceType + ", gashapon_id = " + gashaponRow.id), (string)null);
+                    CyterixDebug.Log(CyterixDebug.Type.client_feedback, CyterixDebug.Level.error, "PlayerGashponService : BuyGashapon => Resource Not Correct! , Resource type = " + resourceType + ", gashapon_id = " + gashaponRow.id, null);
                     return;
                 }
                 if (!InstanceService<PlayerDataService>.Instance.IsHaveEnoughResource(resourceType, num))
@@ -231,22 +231,22 @@ internal class PlayerGashaponService : InstanceService<PlayerGashaponService>
                     switch (resourceType)
                     {
                         case ResourceType.gem:
-                            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.GemNotEnoughAndGoGemStore), GameMessageBox.Type.ok_cancel, GameMessageBox.SkinType.warning, new GameMessageBox.OnGameMessageBoxButtonClickFunPtr(this.OnBuyGem), (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)null);
+                            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.GemNotEnoughAndGoGemStore), GameMessageBox.Type.ok_cancel, GameMessageBox.SkinType.warning, new GameMessageBox.OnGameMessageBoxButtonClickFunPtr(this.OnBuyGem), null, null);
                             break;
                         case ResourceType.coin:
-                            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.CoinNotEnough), GameMessageBox.Type.ok_cancel, GameMessageBox.SkinType.warning, new GameMessageBox.OnGameMessageBoxButtonClickFunPtr(this.OnBuyCoin), (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)ActiveFuctionType.buycoin);
+                            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.CoinNotEnough), GameMessageBox.Type.ok_cancel, GameMessageBox.SkinType.warning, new GameMessageBox.OnGameMessageBoxButtonClickFunPtr(this.OnBuyCoin), null, ActiveFuctionType.buycoin);
                             break;
                         case ResourceType.gashapon_ticket:
-                            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.ResourceNotEnough), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)null);
+                            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.ResourceNotEnough), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, null, null, null);
                             break;
                         case ResourceType.friend_point:
-                            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.ResourceNotEnough), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)null);
+                            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.ResourceNotEnough), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, null, null, null);
                             break;
                         case ResourceType.normal_free_gashapon:
-                            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.FreeGashaponRunOutFormClient), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)null);
+                            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.FreeGashaponRunOutFormClient), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, null, null, null);
                             break;
                         case ResourceType.advance_free_gashapon:
-                            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.FreeGashaponRunOutFormClient), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)null);
+                            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.FreeGashaponRunOutFormClient), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, null, null, null);
                             break;
                     }
                     return;
@@ -262,41 +262,41 @@ internal class PlayerGashaponService : InstanceService<PlayerGashaponService>
             if (resourceType == ResourceType.gem)
                 message = NameConvention.GetMessageStr(TextConfig.ConsumeResourceToBuyGashapon, false, new object[3]
         {
-          (object) gashaponRow.currency_value,
-          (object) NameConvention.GetMessageStr(TextConfig.Gem),
-          (object) gashaponRow._total_count
+          gashaponRow.currency_value,
+          NameConvention.GetMessageStr(TextConfig.Gem),
+          gashaponRow._total_count
         });
             else if (resourceType == ResourceType.coin)
                 message = NameConvention.GetMessageStr(TextConfig.ConsumeResourceToBuyGashapon, false, new object[3]
         {
-          (object) gashaponRow.currency_value,
-          (object) NameConvention.GetMessageStr(TextConfig.InGameCoin),
-          (object) gashaponRow._total_count
+          gashaponRow.currency_value,
+          NameConvention.GetMessageStr(TextConfig.InGameCoin),
+          gashaponRow._total_count
         });
             else if (resourceType == ResourceType.gashapon_ticket)
                 message = NameConvention.GetMessageStr(TextConfig.ConsumeResourceToBuyGashapon, false, new object[3]
         {
-          (object) gashaponRow.currency_value,
-          (object) NameConvention.GetMessageStr(TextConfig.GashaponTicket),
-          (object) gashaponRow._total_count
+          gashaponRow.currency_value,
+          NameConvention.GetMessageStr(TextConfig.GashaponTicket),
+          gashaponRow._total_count
         });
             else if (resourceType == ResourceType.friend_point)
                 message = NameConvention.GetMessageStr(TextConfig.ConsumeResourceToBuyGashapon, false, new object[3]
         {
-          (object) gashaponRow.currency_value,
-          (object) NameConvention.GetMessageStr(TextConfig.FriendPoint),
-          (object) gashaponRow._total_count
+          gashaponRow.currency_value,
+          NameConvention.GetMessageStr(TextConfig.FriendPoint),
+          gashaponRow._total_count
         });
             else
             {
-                this.GoBuyGashapon((object)obj);
+                this.GoBuyGashapon(obj);
                 return;
             }
 
             // The dialog's sort order is lowered while it is shown. Both the OK path
             // (GoBuyGashapon) and the cancel lambda restore it.
             InstanceService<GameMessageBox>.Instance.ChangeSortingOrder(false);
-            InstanceService<GameMessageBox>.Instance.Show(message, GameMessageBox.Type.ok_cancel, GameMessageBox.SkinType.none, new GameMessageBox.OnGameMessageBoxButtonClickFunPtr(this.GoBuyGashapon), (GameMessageBox.OnGameMessageBoxButtonClickFunPtr) (a => InstanceService<GameMessageBox>.Instance.ChangeSortingOrder(true)), (object)obj);
+            InstanceService<GameMessageBox>.Instance.Show(message, GameMessageBox.Type.ok_cancel, GameMessageBox.SkinType.none, new GameMessageBox.OnGameMessageBoxButtonClickFunPtr(this.GoBuyGashapon), a => InstanceService<GameMessageBox>.Instance.ChangeSortingOrder(true), obj);
         }
     }
 
@@ -322,7 +322,7 @@ internal class PlayerGashaponService : InstanceService<PlayerGashaponService>
                 // service is missing, nothing is sent and no response is expected.
                 this.mIsWaitBuyGashaponResponse = true;
                 // The third argument is true only while the tutorial is running.
-                NetworkService.Instance.SendServerMessage((CyterixMessageObject)buyGashaponRequest, true, !InstanceService<TeachService>.IsNull() && InstanceService<TeachService>.Instance.IsTeaching());
+                NetworkService.Instance.SendServerMessage(buyGashaponRequest, true, !InstanceService<TeachService>.IsNull() && InstanceService<TeachService>.Instance.IsTeaching());
             }
             if (GameUIEvent.OnBuyGashaponConfirm == null)
                 return;
@@ -337,7 +337,7 @@ internal class PlayerGashaponService : InstanceService<PlayerGashaponService>
         // Restarting by name keeps at most one response handler running. A newer response replaces
         // one that is still waiting.
         this.StopCoroutine("BuyGashaponResponse");
-        this.StartCoroutine("BuyGashaponResponse", (object)mo);
+        this.StartCoroutine("BuyGashaponResponse", mo);
     }
 
     /// <summary>
@@ -350,16 +350,16 @@ internal class PlayerGashaponService : InstanceService<PlayerGashaponService>
     private IEnumerator BuyGashaponResponse(CyterixMessageObject mo)
     {
         while (!NetworkService.Instance.AllMessageRecive)
-            yield return (object)false;
+            yield return false;
         this.mIsWaitBuyGashaponResponse = false;
         NetworkService.Instance.CanMainMsgProcess = true;
         while (!NetworkService.Instance.CanStartProcessMsg)
-            yield return (object)false;
+            yield return false;
         InstanceService<GameMessageBox>.Instance.Hide(GameMessage.Waiting);
         BuyGashaponResponse response = (BuyGashaponResponse)mo;
         if (response != null)
         {
-            CyterixDebug.Log(CyterixDebug.Type.client_feedback, CyterixDebug.Level.info, (object)("PlayerGashponService : BuyGashaponResponse => error_code = " + (object)response.error_code + " freetype = " + (object)response.free_gashapon_type), (string)null);
+            CyterixDebug.Log(CyterixDebug.Type.client_feedback, CyterixDebug.Level.info, "PlayerGashponService : BuyGashaponResponse => error_code = " + response.error_code + " freetype = " + response.free_gashapon_type, null);
             if (response.error_code == 0)
             {
                 GashaponMainUIComp.Instance.ResultList = response.reward_infos;
@@ -383,13 +383,13 @@ internal class PlayerGashaponService : InstanceService<PlayerGashaponService>
                         if (row.priority_type == 12)
                         {
                             if (this.CanDoFreeGashapon(response.free_gashapon_type))
-                                this.mNormalFreeRestoreTimeCountdown = InstanceService<ResourceService>.Instance.GetResource((int)response.free_gashapon_type).restore_time * 60;
+                                this.mNormalFreeRestoreTimeCountdown = InstanceService<ResourceService>.Instance.GetResource(response.free_gashapon_type).restore_time * 60;
                             if (this.OnUpdateUIFreeRT != null)
                                 this.OnUpdateUIFreeRT(ResourceType.normal_free_gashapon);
                         }
                         else if (row.priority_type == 13 && this.CanDoFreeGashapon(response.free_gashapon_type))
                         {
-                            this.mAdvanceFreeRestoreTimeCountdown = (float)(InstanceService<ResourceService>.Instance.GetResource((int)row.priority_type).restore_time * 60);
+                            this.mAdvanceFreeRestoreTimeCountdown = InstanceService<ResourceService>.Instance.GetResource(row.priority_type).restore_time * 60;
                             if (this.OnUpdateUIFreeRT != null)
                                 this.OnUpdateUIFreeRT(ResourceType.advance_free_gashapon);
                         }
@@ -405,15 +405,15 @@ internal class PlayerGashaponService : InstanceService<PlayerGashaponService>
                 InstanceService<StageService>.Instance.TriggerNewMissions(response.missionsTriggered, null);
             }
             else if (response.error_code == 60057)
-                InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr((int)response.error_code, true), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, new GameMessageBox.OnGameMessageBoxButtonClickFunPtr(this.OnReloadGashaponStore), (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)null);
+                InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(response.error_code, true), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, new GameMessageBox.OnGameMessageBoxButtonClickFunPtr(this.OnReloadGashaponStore), null, null);
             else if (response.error_code == 60052 || response.error_code == 60053 || response.error_code == 60054 || (response.error_code == 60055 || response.error_code == 60056))
-                InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr((int)response.error_code, true), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, new GameMessageBox.OnGameMessageBoxButtonClickFunPtr(this.OnReloadGashaponStore), (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)null);
+                InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(response.error_code, true), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, new GameMessageBox.OnGameMessageBoxButtonClickFunPtr(this.OnReloadGashaponStore), null, null);
             else if (response.error_code == 60096 || response.error_code == 60095)
             {
-                InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(70004, false, new object[1] { response.error_code }), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, new GameMessageBox.OnGameMessageBoxButtonClickFunPtr(this.OnReloadGashaponStore), (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)null);
+                InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(70004, false, new object[1] { response.error_code }), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, new GameMessageBox.OnGameMessageBoxButtonClickFunPtr(this.OnReloadGashaponStore), null, null);
             }
             else
-                InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr((int)response.error_code, true), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)null);
+                InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(response.error_code, true), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, null, null, null);
             // Refund path. It mirrors the deduction in GoBuyGashapon and picks the free or paid
             // branch with the free_gashapon_type carried by the response.
             if (response.error_code > 0)
@@ -448,11 +448,11 @@ internal class PlayerGashaponService : InstanceService<PlayerGashaponService>
                     wait = true;
                     pet.row petRow = InstanceService<PetService>.Instance.GetPetTableRow(rewardInfo.ref_id);
                     string fileName = NameConvention.GetPetFileName(petRow.model_id);
-                    Singleton<GameResourceGroupService>.Instance.LoadResourceFromUrl("", ResourceGroupService.ResourceGroup.CardAsset, fileName, new ResourceGroupService.OnLoadResourceFromUrlFunPtr((asset, group, name) => wait = false), (string)null);
+                    Singleton<GameResourceGroupService>.Instance.LoadResourceFromUrl("", ResourceGroupService.ResourceGroup.CardAsset, fileName, new ResourceGroupService.OnLoadResourceFromUrlFunPtr((asset, group, name) => wait = false), null);
                 }
                 // wait is set only for pets, so other reward types pass through without yielding.
                 while (wait)
-                    yield return (object)false;
+                    yield return false;
                 ++i;
             }
             if (length == 1)
@@ -462,10 +462,10 @@ internal class PlayerGashaponService : InstanceService<PlayerGashaponService>
                 if (!string.IsNullOrEmpty(fileName))
                 {
                     wait = true;
-                    Singleton<GameResourceGroupService>.Instance.LoadResourceFromUrl(AssetBundleType.none, ResourceGroupService.ResourceGroup.Fx_Card_Reward, fileName, new ResourceGroupService.OnLoadResourceFromUrlFunPtr((asset, group, name) => wait = false), (string)null);
+                    Singleton<GameResourceGroupService>.Instance.LoadResourceFromUrl(AssetBundleType.none, ResourceGroupService.ResourceGroup.Fx_Card_Reward, fileName, new ResourceGroupService.OnLoadResourceFromUrlFunPtr((asset, group, name) => wait = false), null);
                 }
                 while (wait)
-                    yield return (object)false;
+                    yield return false;
             }
             InstanceService<GameMessageBox>.Instance.Hide(GameMessage.Waiting);
         }
@@ -493,7 +493,7 @@ internal class PlayerGashaponService : InstanceService<PlayerGashaponService>
         if (userData != null && InstanceService<PlayerDataService>.Instance.CanOpenFunction(key))
             MenuMainUIComp.Instance.RecordSubPageVisible(MenuMainUIComp.SubPageType.BuyCoinVisible, true, false);
         else
-            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.FunctionIsNotOpen, false, new object[1] { InstanceService<PlayerDataService>.Instance.GetOpenFunctionLevel(key)}), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (GameMessageBox.OnGameMessageBoxButtonClickFunPtr)null, (object)null);
+            InstanceService<GameMessageBox>.Instance.Show(NameConvention.GetMessageStr(TextConfig.FunctionIsNotOpen, false, new object[1] { InstanceService<PlayerDataService>.Instance.GetOpenFunctionLevel(key)}), GameMessageBox.Type.ok, GameMessageBox.SkinType.warning, null, null, null);
     }
 
     /// <summary>
@@ -508,9 +508,9 @@ internal class PlayerGashaponService : InstanceService<PlayerGashaponService>
             return false;
         if (freeGashaponType == 12 && !InstanceService<PlayerDataService>.Instance.IsFreeNormalGashaponEnable || freeGashaponType == 13 && !InstanceService<PlayerDataService>.Instance.IsFreeAdvanceGashaponEnable)
             return false;
-        if (freeGashaponType == 12 && (double)this.mNextResetNormalFreeCountdown > 0.0)
+        if (freeGashaponType == 12 && this.mNextResetNormalFreeCountdown > 0.0)
         {
-            if ((double)this.mNormalFreeRestoreTimeCountdown > 0.0)
+            if (this.mNormalFreeRestoreTimeCountdown > 0.0)
                 return false;
             // num is 1 when the remaining normal free count is below 1, meaning no free draw is
             // left.
@@ -518,7 +518,7 @@ internal class PlayerGashaponService : InstanceService<PlayerGashaponService>
             if (num != 0)
                 return false;
         }
-        if (freeGashaponType == 13 && (double)this.mAdvanceFreeRestoreTimeCountdown > 0.0)
+        if (freeGashaponType == 13 && this.mAdvanceFreeRestoreTimeCountdown > 0.0)
             return false;
         return true;
     }
@@ -528,17 +528,17 @@ internal class PlayerGashaponService : InstanceService<PlayerGashaponService>
     /// </summary>
     protected override void OnUpdate(float dt)
     {
-        if ((double)this.mNextResetNormalFreeCountdown > 0.0)
+        if (this.mNextResetNormalFreeCountdown > 0.0)
         {
             this.mNextResetNormalFreeCountdown -= InstanceService<SingletonService>.Instance.RealDeltaTime;
-            if ((double)this.mNextResetNormalFreeCountdown <= 0.0)
+            if (this.mNextResetNormalFreeCountdown <= 0.0)
             {
                 // A daily reset refills normal free draws to max_count and restarts an
                 // 86400-second (24-hour) cycle. It also clears any pending restore, because the
                 // refill supersedes it.
                 InstanceService<PlayerDataService>.Instance.SetSelfResource(ResourceType.normal_free_gashapon, InstanceService<ResourceService>.Instance.GetResource(12).max_count);
                 this.mNextResetNormalFreeCountdown = 86400f;
-                if ((double)this.mNormalFreeRestoreTimeCountdown > 0.0)
+                if (this.mNormalFreeRestoreTimeCountdown > 0.0)
                 {
                     this.mNormalFreeRestoreTimeCountdown = 0.0f;
                     if (this.OnUpdateUIFreeRT != null)
@@ -546,20 +546,20 @@ internal class PlayerGashaponService : InstanceService<PlayerGashaponService>
                 }
             }
         }
-        if ((double)this.mNormalFreeRestoreTimeCountdown > 0.0)
+        if (this.mNormalFreeRestoreTimeCountdown > 0.0)
         {
             this.mNormalFreeRestoreTimeCountdown -= InstanceService<SingletonService>.Instance.RealDeltaTime;
-            if ((double)this.mNormalFreeRestoreTimeCountdown <= 0.0)
+            if (this.mNormalFreeRestoreTimeCountdown <= 0.0)
             {
                 this.mNormalFreeRestoreTimeCountdown = 0.0f;
                 if (this.OnUpdateUIFreeRT != null)
                     this.OnUpdateUIFreeRT(ResourceType.normal_free_gashapon);
             }
         }
-        if ((double)this.mAdvanceFreeRestoreTimeCountdown > 0.0)
+        if (this.mAdvanceFreeRestoreTimeCountdown > 0.0)
         {
             this.mAdvanceFreeRestoreTimeCountdown -= InstanceService<SingletonService>.Instance.RealDeltaTime;
-            if ((double)this.mAdvanceFreeRestoreTimeCountdown <= 0.0)
+            if (this.mAdvanceFreeRestoreTimeCountdown <= 0.0)
             {
                 this.mAdvanceFreeRestoreTimeCountdown = 0.0f;
                 // An advance free draw restores fully to max_count when its timer expires. The
@@ -574,7 +574,7 @@ internal class PlayerGashaponService : InstanceService<PlayerGashaponService>
         if (this.mIsLoad < 2)
             return;
         this.mReLoadCountdown -= InstanceService<SingletonService>.Instance.RealDeltaTime;
-        if ((double)this.mReLoadCountdown > 0.0)
+        if (this.mReLoadCountdown > 0.0)
             return;
         this.mIsLoad = 0;
     }
