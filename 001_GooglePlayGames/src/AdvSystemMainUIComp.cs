@@ -136,7 +136,7 @@ public class AdvSystemMainUIComp : AdvanceComponent
 
         private void OnPlayAnimationFinish(GuiState state)
         {
-            CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, (object)("AdvSystemMainUIComp => OnPlayAnimationFinish : state = " + state), null, true, false);
+            CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, "AdvSystemMainUIComp => OnPlayAnimationFinish : state = " + state, null, true, false);
             switch (state)
             {
                 // Intro states 0 to 2 match the seat index passed to PlayEffectAnimation in
@@ -196,7 +196,7 @@ public class AdvSystemMainUIComp : AdvanceComponent
             foreach (int phiz in Enum.GetValues(typeof(AdvSystemMainUIComp.CharacterPhiz)))
             {
                 ui = mUI.GetChild(((CharacterPhiz)phiz).ToString());
-                if ((UnityEngine.Object)ui != (UnityEngine.Object)null)
+                if (ui != null)
                     mPhizList.Add((CharacterPhiz)phiz, ui, -1);
             }
         }
@@ -219,9 +219,9 @@ public class AdvSystemMainUIComp : AdvanceComponent
         /// </summary>
         public void SetData(int phizIndex, float delay = 0.0f, Cyterix.BaseUI local = null)
         {
-            if ((UnityEngine.Object)local != (UnityEngine.Object)null)
+            if (local != null)
                 mLocal = local;
-            if ((UnityEngine.Object)mLocal == (UnityEngine.Object)null)
+            if (mLocal == null)
                 return;
             mUI.Pos = mLocal.Pos;
             mShowType = (CharacterPhiz)phizIndex;
@@ -522,14 +522,14 @@ public class AdvSystemMainUIComp : AdvanceComponent
                 this.mOptionTexts = new EditText[3];
                 for (int index = 0; index < this.mOptionBtns.Length; ++index)
                 {
-                    this.mOptionBtns[index] = (Button)this.mOptionsPanel.GetChild("Option_" + (object)index);
+                    this.mOptionBtns[index] = (Button)this.mOptionsPanel.GetChild("Option_" + index);
                     this.mOptionBtns[index].OnMouseClick += new Button.OnButtonEventFunPtr(this.OnOptionsClick);
-                    this.mOptionTexts[index] = (EditText)this.mOptionBtns[index].GetChild("Option_text_" + (object)index);
+                    this.mOptionTexts[index] = (EditText)this.mOptionBtns[index].GetChild("Option_text_" + index);
                 }
                 this.mPhizDatas = new AdvSystemMainUIComp.PhizData[3];
                 for (int index = 0; index < this.mPhizDatas.Length; ++index)
                 {
-                    BaseUI ui = Cyterix.InstanceService<Cyterix.LayoutService>.Instance.LoadLayout("AdvSystemPhiz", null, "phiz_" + (object)index, GuiLayer.Effect);
+                    BaseUI ui = Cyterix.InstanceService<Cyterix.LayoutService>.Instance.LoadLayout("AdvSystemPhiz", null, "phiz_" + index, GuiLayer.Effect);
                     this.mPhizDatas[index] = new AdvSystemMainUIComp.PhizData(ui);
                 }
                 break;
@@ -610,7 +610,7 @@ public class AdvSystemMainUIComp : AdvanceComponent
     /// </summary>
     private void ChangeState(AdvSystemMainUIComp.AdvSystemState nextState, string type = "", string value = "")
     {
-        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, (object)("AdvSystemMainUIComp => ChangeState : mState = " + (object)this.mState + "  Next State = " + (object)nextState + " type = " + type + " value = " + value), null, true, false);
+        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, "AdvSystemMainUIComp => ChangeState : mState = " + this.mState + "  Next State = " + nextState + " type = " + type + " value = " + value, null, true, false);
         this.mState = nextState;
         switch (nextState)
         {
@@ -725,7 +725,7 @@ public class AdvSystemMainUIComp : AdvanceComponent
 
     private void Ready()
     {
-        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, (object)("AdvSystemMainUIComp => Ready : mIsAutoPlay = " + (object)this.mIsAutoPlay), null, true, false);
+        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, "AdvSystemMainUIComp => Ready : mIsAutoPlay = " + this.mIsAutoPlay, null, true, false);
         // Without auto play, the story waits in Ready until PlayStory is called.
         if (!this.mIsAutoPlay)
             return;
@@ -773,18 +773,18 @@ public class AdvSystemMainUIComp : AdvanceComponent
             }
             if (!Cyterix.InstanceService<AdvSystemService>.IsNull())
             {
-                Cyterix.InstanceService<AdvSystemService>.Instance.PlayTransitions(AdvTransitionsType.HideBlackFade, (AdvSystemTransitionsUIComp.OnTransitionsFinishFunPtr)null);
-                Cyterix.InstanceService<AdvSystemService>.Instance.PlayTransitions(AdvTransitionsType.HideChangeSceneEffect, (AdvSystemTransitionsUIComp.OnTransitionsFinishFunPtr)null);
+                Cyterix.InstanceService<AdvSystemService>.Instance.PlayTransitions(AdvTransitionsType.HideBlackFade, null);
+                Cyterix.InstanceService<AdvSystemService>.Instance.PlayTransitions(AdvTransitionsType.HideChangeSceneEffect, null);
             }
             this.SetVisible(true);
             if (this.mAdvSystem != null)
             {
-                this.mAdvSystem.OnSetup((AdvSystemTransitionsUIComp.OnTransitionsFinishFunPtr)(() =>
+                this.mAdvSystem.OnSetup(() =>
                 {
                     this.mAllSetupAllreadyFinish = true;
                     this.mIsChangeSceneEffectShow = false;
-                    this.WaitSetupCharacterFinish((AdvSystemMainUIComp.CharacterData)null);
-                }));
+                    this.WaitSetupCharacterFinish(null);
+                });
             }
         }
         else
@@ -794,13 +794,13 @@ public class AdvSystemMainUIComp : AdvanceComponent
             // forward instead.
             if (this.mCharacterSettingCount != 0)
                 return;
-            this.WaitSetupCharacterFinish((AdvSystemMainUIComp.CharacterData)null);
+            this.WaitSetupCharacterFinish(null);
         }
     }
 
     private void PlayExtra(string type, string value)
     {
-        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, (object)("AdvSystemMainUIComp => PlayExtra : type = " + type + " value = " + value), null, true, false);
+        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, "AdvSystemMainUIComp => PlayExtra : type = " + type + " value = " + value, null, true, false);
         if (type == "LoadACG" && !string.IsNullOrEmpty(value))
         {
             string[] acgArray = value.Split(';');
@@ -895,7 +895,7 @@ public class AdvSystemMainUIComp : AdvanceComponent
 
     private void TransitionsBeforPlay()
     {
-        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, (object)("AdvSystemMainUIComp => TransitionsBeforPlay : mNowRow.transitions = " + mNowRow.transitions), null, true, false);
+        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, "AdvSystemMainUIComp => TransitionsBeforPlay : mNowRow.transitions = " + mNowRow.transitions, null, true, false);
         switch (mNowRow.transitions)
         {
             case "HideBlackFade":
@@ -931,7 +931,7 @@ public class AdvSystemMainUIComp : AdvanceComponent
 
     private void Play()
     {
-        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, (object)("AdvSystemMainUIComp => Play : mNowRow.music = " + mNowRow.music + " mNowRow.se = " + mNowRow.se), null, true, false);
+        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, "AdvSystemMainUIComp => Play : mNowRow.music = " + mNowRow.music + " mNowRow.se = " + mNowRow.se, null, true, false);
         if (!string.IsNullOrEmpty(mNowRow.music))
         {
             PlayBackgroundMusic(mNowRow.music);
@@ -1043,7 +1043,7 @@ public class AdvSystemMainUIComp : AdvanceComponent
 
     private void Next()
     {
-        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, (object)("AdvSystemMainUIComp => Next : mAdvType = " + mAdvType + " mAdvStoryMapRowList Count = " + mAdvStoryMapRowList.Count), null, true, false);
+        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, "AdvSystemMainUIComp => Next : mAdvType = " + mAdvType + " mAdvStoryMapRowList Count = " + mAdvStoryMapRowList.Count, null, true, false);
         if (mAdvType == AdvType.none)
         {
             mNextImg.IsVisible = false;
@@ -1070,16 +1070,16 @@ public class AdvSystemMainUIComp : AdvanceComponent
         {
             // Reports the mission and current row to listeners before skipping, using 0 for either
             // one when it is missing.
-            GameUIEvent.OnSkipAdv(Cyterix.InstanceService<StageService>.Instance.CurrentPlayerMission == null ? 0 : (int)Cyterix.InstanceService<StageService>.Instance.CurrentPlayerMission.mission_id, this.mNowRow == null ? 0 : this.mNowRow.id);
+            GameUIEvent.OnSkipAdv(Cyterix.InstanceService<StageService>.Instance.CurrentPlayerMission == null ? 0 : Cyterix.InstanceService<StageService>.Instance.CurrentPlayerMission.mission_id, this.mNowRow == null ? 0 : this.mNowRow.id);
         }
-        if ((UnityEngine.Object)this.mNowPlayExtra != (UnityEngine.Object)null)
+        if (this.mNowPlayExtra != null)
         {
             this.mNowPlayExtra.IsVisible = false;
             this.mNowPlayExtra.OnPlayAnimationFinish -= new BaseUI.OnPlayAnimationFinishFunPtr(this.OnPlayACGOver);
             this.mNowPlayExtra.OnPlayAnimationFinish -= new BaseUI.OnPlayAnimationFinishFunPtr(this.OnPlayCGOver);
             this.mCgData.Reset();
         }
-        if ((UnityEngine.Object)this.mOptionsPanel != (UnityEngine.Object)null)
+        if (this.mOptionsPanel != null)
             this.mOptionsPanel.IsVisible = false;
         this.mSoundEffectData.StopSoundEffect();
         this.mCgSoundEffectData.StopSoundEffect();
@@ -1097,7 +1097,7 @@ public class AdvSystemMainUIComp : AdvanceComponent
 
     private void AfterEnd()
     {
-        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, (object)"AdvSystemMainUIComp => AfterEnd : Launch AdvStroyPlayOver Callback", null, true, false);
+        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, "AdvSystemMainUIComp => AfterEnd : Launch AdvStroyPlayOver Callback", null, true, false);
         if (InstanceService<TeachService>.IsNull() || !InstanceService<TeachService>.Instance.IsTeaching())
             Cyterix.InstanceService<Cyterix.AudioService>.Instance.BackgroundMusicStop(0f);
         Cyterix.InstanceService<AdvSystemService>.Instance.AdvStoryPlayOver();
@@ -1105,39 +1105,39 @@ public class AdvSystemMainUIComp : AdvanceComponent
 
     private void OnPlayACGOver(GuiState guiState)
     {
-        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, (object)"AdvSystemMainUIComp => OnPlayACGOver", null, true, false);
+        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, "AdvSystemMainUIComp => OnPlayACGOver", null, true, false);
         ChangeState(AdvSystemState.TransitionsBeforPlay);
     }
 
     private void OnPlayCGOver(GuiState guiState)
     {
-        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, (object)("AdvSystemMainUIComp => OnPlayCGOver : guiState = " + guiState + " mCgData.Start = " + mCgData.Start + "  mCgData.Loop = " + mCgData.Loop + "  mCgData.End = " + mCgData.End), null, true, false);
+        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, "AdvSystemMainUIComp => OnPlayCGOver : guiState = " + guiState + " mCgData.Start = " + mCgData.Start + "  mCgData.Loop = " + mCgData.Loop + "  mCgData.End = " + mCgData.End, null, true, false);
         // Start leads into Loop. Loop does not repeat from here. Only the end of End moves the row
         // forward.
         if (guiState == mCgData.Start)
         {
-            CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, (object)"AdvSystemMainUIComp => OnPlayCGOver : Start CG is Play Finish", null, true, false);
+            CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, "AdvSystemMainUIComp => OnPlayCGOver : Start CG is Play Finish", null, true, false);
             if (mNowPlayExtra != null && mCgData.Loop != EditorGuiState.None)
             {
                 PlayCGAction(mCgData.Loop, mCgData.LoopSE);
             }
             else
             {
-                CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, (object)"AdvSystemMainUIComp => OnPlayCGOver : Have No Loop CG", null, true, false);
+                CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, "AdvSystemMainUIComp => OnPlayCGOver : Have No Loop CG", null, true, false);
             }
         }
         else if (guiState == mCgData.Loop)
         {
-            CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, (object)"AdvSystemMainUIComp => OnPlayCGOver : Loop CG is Play Finish", null, true, false);
+            CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, "AdvSystemMainUIComp => OnPlayCGOver : Loop CG is Play Finish", null, true, false);
         }
         else if (guiState == mCgData.End)
         {
-            CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, (object)"AdvSystemMainUIComp => OnPlayCGOver : End CG is Play Finish", null, true, false);
+            CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, "AdvSystemMainUIComp => OnPlayCGOver : End CG is Play Finish", null, true, false);
             ChangeState(AdvSystemState.TransitionsBeforNext);
         }
         else
         {
-            CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, (object)("AdvSystemMainUIComp => OnPlayCGOver : Other State = " + guiState), null, true, false);
+            CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, "AdvSystemMainUIComp => OnPlayCGOver : Other State = " + guiState, null, true, false);
         }
     }
 
@@ -1246,7 +1246,7 @@ public class AdvSystemMainUIComp : AdvanceComponent
         }
         else
         {
-            CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, (object)("AdvSystemMainUIComp => SetCharacterImage : characterInfoStr = " + characterInfoStr), null, true, false);
+            CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, "AdvSystemMainUIComp => SetCharacterImage : characterInfoStr = " + characterInfoStr, null, true, false);
             string[] strArray = characterInfoStr.Split(';');
             string[] infoArray = strArray.Length > 1 && IsBoy
                 ? strArray[1].Split(',')
@@ -1340,8 +1340,8 @@ public class AdvSystemMainUIComp : AdvanceComponent
 
     private void SetDialog(adv_story_map.row storyRow)
     {
-        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, (object)("AdvSystemMainUIComp => SetDialog : dialog_main = " + storyRow.dialog_main), null, true, false);
-        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, (object)("AdvSystemMainUIComp => SetDialog : dialog_sub = " + storyRow.dialog_sub), null, true, false);
+        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, "AdvSystemMainUIComp => SetDialog : dialog_main = " + storyRow.dialog_main, null, true, false);
+        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, "AdvSystemMainUIComp => SetDialog : dialog_sub = " + storyRow.dialog_sub, null, true, false);
         if (!string.IsNullOrEmpty(storyRow.speaker))
         {
             mSpeaker.IsVisible = true;
@@ -1352,7 +1352,7 @@ public class AdvSystemMainUIComp : AdvanceComponent
                 // When the speaker is "-", the previous name is kept.
                 mSpeaker.Text = string.Format(strArray.Length > 1 && IsBoy ? strArray[1] : strArray[0], mPlayerName);
             }
-            CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, (object)("AdvSystemMainUIComp => SetDialog : Speaker = " + mSpeaker.Text), null, true, false);
+            CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, "AdvSystemMainUIComp => SetDialog : Speaker = " + mSpeaker.Text, null, true, false);
         }
         else
         {
@@ -1374,8 +1374,8 @@ public class AdvSystemMainUIComp : AdvanceComponent
             mSpeaker.Text = string.Empty;
             mDialogText.Text = string.Empty;
         }
-        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, (object)("AdvSystemMainUIComp => SetOption : dialog_main = " + storyRow.dialog_main), null, true, false);
-        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, (object)("AdvSystemMainUIComp => SetOption : dialog_sub = " + storyRow.dialog_sub), null, true, false);
+        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, "AdvSystemMainUIComp => SetOption : dialog_main = " + storyRow.dialog_main, null, true, false);
+        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, "AdvSystemMainUIComp => SetOption : dialog_sub = " + storyRow.dialog_sub, null, true, false);
         // Choices are separated by "@@", and empty entries are dropped. Only the first three are
         // shown, and any extra buttons are hidden.
         mOptionStrArray = (!string.IsNullOrEmpty(storyRow.dialog_sub) && IsBoy
@@ -1501,7 +1501,7 @@ public class AdvSystemMainUIComp : AdvanceComponent
 
     private void OnBackgroundAnimFinish(GuiState state)
     {
-        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, (object)("AdvSystemMainUIComp => OnBackgroundAnimFinish : state = " + state), null, true, false);
+        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, "AdvSystemMainUIComp => OnBackgroundAnimFinish : state = " + state, null, true, false);
         switch (state)
         {
             case EditorGuiState.LayoutIntroBegin:
@@ -1519,7 +1519,7 @@ public class AdvSystemMainUIComp : AdvanceComponent
     /// </summary>
     public void LoadStory(int groupid, bool isAutoPlay = false)
     {
-        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, (object)("AdvSystemMainUIComp => LoadStory : groupid = " + (object)groupid + "  isAutoPlay = " + (object)isAutoPlay), null, true, false);
+        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, "AdvSystemMainUIComp => LoadStory : groupid = " + groupid + "  isAutoPlay = " + isAutoPlay, null, true, false);
         mStoryGroupId = groupid;
         mIsAutoPlay = isAutoPlay;
         StartCoroutine(StartLoadStory());
@@ -1536,7 +1536,7 @@ public class AdvSystemMainUIComp : AdvanceComponent
 
     public void PlayStory()
     {
-        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, (object)("AdvSystemMainUIComp => PlayStory : mState = " + mState), null, true, false);
+        CyterixDebug.Log(CyterixDebug.Type.STL, CyterixDebug.Level.Info, "AdvSystemMainUIComp => PlayStory : mState = " + mState, null, true, false);
         if (mState == AdvSystemState.Ready)
         {
             ChangeState(AdvSystemState.Setup);
