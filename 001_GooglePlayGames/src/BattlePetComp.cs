@@ -277,7 +277,7 @@ public class BattlePetComp : Cyterix.AdvanceComponent
     {
         get
         {
-            return (float)EnergyValue / (float)MaxEnergyValue;
+            return (float)EnergyValue / MaxEnergyValue;
         }
     }
     public bool IsBoss
@@ -1055,7 +1055,7 @@ public class BattlePetComp : Cyterix.AdvanceComponent
                 return new AtkData();
             }
 
-            if ((int)mAttackSkill.skill_row.atk_type == (int)skill.SkillATKType.normal)
+            if (mAttackSkill.skill_row.atk_type == (int)skill.SkillATKType.normal)
             {
                 return GetDamage(enemyPetComp);
             }
@@ -1221,7 +1221,7 @@ public class BattlePetComp : Cyterix.AdvanceComponent
 
         // The crit chance is out of 255: skill crit + BOU * level / COR + CrtBonus% of the pet's
         // crit chance, truncated to an integer.
-        var probability = (int)(CRT1 + (float)BOU * (int)SAL / COR + COE);
+        var probability = (int)(CRT1 + (float)BOU * SAL / COR + COE);
 
         var rand = CyterixUtils.Random(1, 255);
         return rand <= probability;
@@ -1247,7 +1247,7 @@ public class BattlePetComp : Cyterix.AdvanceComponent
 
         // The hit chance is out of 255, so a probability of 255 or more always hits. Note that PPB
         // and PPC are read but never used.
-        var probability = (int)(HIT1 + (float)BOU * (int)SAL / COR + COHE);
+        var probability = (int)(HIT1 + (float)BOU * SAL / COR + COHE);
 
         var rand = CyterixUtils.Random(1, 255);
         return (rand > probability);
@@ -2365,7 +2365,7 @@ public class BattlePetComp : Cyterix.AdvanceComponent
         float totleValue = 0;
         foreach (BaseBattleBuff battleBuff in mBattleBuffList.BuffList.Values)
         {
-            int sign = (int)System.Math.Sign(battleBuff.BuffRow.buff_value);
+            int sign = System.Math.Sign(battleBuff.BuffRow.buff_value);
             bool isAdd = false;
             foreach (BaseBattleBuff seatBuff in mBattleSeat.BattleBuffList.BuffList.Values)
             {
@@ -2375,7 +2375,7 @@ public class BattlePetComp : Cyterix.AdvanceComponent
                 // scratch space and is cleared at the end of each call.
                 if (battleBuff.BuffTriggerType == seatBuff.BuffTriggerType && battleBuff.GetType() == seatBuff.GetType())
                 {
-                    if (sign == (int)System.Math.Sign(seatBuff.BuffRow.buff_value))
+                    if (sign == System.Math.Sign(seatBuff.BuffRow.buff_value))
                     {
                         totleValue += battleBuff.GetCompareMaxHp(seatBuff);
                         mProcessedBattleBuffInSeatList.Add(seatBuff);
@@ -2411,13 +2411,13 @@ public class BattlePetComp : Cyterix.AdvanceComponent
         float totleValue = 0;
         foreach (BaseBattleBuff battleBuff in mBattleBuffList.BuffList.Values)
         {
-            int sign = (int)System.Math.Sign(battleBuff.BuffRow.buff_value);
+            int sign = System.Math.Sign(battleBuff.BuffRow.buff_value);
             bool isAdd = false;
             foreach (BaseBattleBuff seatBuff in mBattleSeat.BattleBuffList.BuffList.Values)
             {
                 if (battleBuff.BuffTriggerType == seatBuff.BuffTriggerType && battleBuff.GetType() == seatBuff.GetType())
                 {
-                    if (sign == (int)System.Math.Sign(seatBuff.BuffRow.buff_value))
+                    if (sign == System.Math.Sign(seatBuff.BuffRow.buff_value))
                     {
                         totleValue += battleBuff.GetCompareAtk(seatBuff);
                         mProcessedBattleBuffInSeatList.Add(seatBuff);
@@ -2466,13 +2466,13 @@ public class BattlePetComp : Cyterix.AdvanceComponent
         float totleValue = 0;
         foreach (BaseBattleBuff battleBuff in mBattleBuffList.BuffList.Values)
         {
-            int sign = (int)System.Math.Sign(battleBuff.BuffRow.buff_value);
+            int sign = System.Math.Sign(battleBuff.BuffRow.buff_value);
             bool isAdd = false;
             foreach (BaseBattleBuff seatBuff in mBattleSeat.BattleBuffList.BuffList.Values)
             {
                 if (battleBuff.BuffTriggerType == seatBuff.BuffTriggerType && battleBuff.GetType() == seatBuff.GetType())
                 {
-                    if (sign == (int)System.Math.Sign(seatBuff.BuffRow.buff_value))
+                    if (sign == System.Math.Sign(seatBuff.BuffRow.buff_value))
                     {
                         totleValue += battleBuff.GetCompareDef(seatBuff);
                         mProcessedBattleBuffInSeatList.Add(seatBuff);
@@ -2520,13 +2520,13 @@ public class BattlePetComp : Cyterix.AdvanceComponent
         float totleValue = 0;
         foreach (BaseBattleBuff battleBuff in mBattleBuffList.BuffList.Values)
         {
-            int sign = (int)System.Math.Sign(battleBuff.BuffRow.buff_value);
+            int sign = System.Math.Sign(battleBuff.BuffRow.buff_value);
             bool isAdd = false;
             foreach (BaseBattleBuff seatBuff in mBattleSeat.BattleBuffList.BuffList.Values)
             {
                 if (battleBuff.BuffTriggerType == seatBuff.BuffTriggerType && battleBuff.GetType() == seatBuff.GetType())
                 {
-                    if (sign == (int)System.Math.Sign(seatBuff.BuffRow.buff_value))
+                    if (sign == System.Math.Sign(seatBuff.BuffRow.buff_value))
                     {
                         totleValue += battleBuff.GetCompareSpd(seatBuff);
                         mProcessedBattleBuffInSeatList.Add(seatBuff);
@@ -2572,13 +2572,13 @@ public class BattlePetComp : Cyterix.AdvanceComponent
         float totleValue = 0;
         foreach (BaseBattleBuff battleBuff in mBattleBuffList.BuffList.Values)
         {
-            int sign = (int)System.Math.Sign(battleBuff.BuffRow.buff_value);
+            int sign = System.Math.Sign(battleBuff.BuffRow.buff_value);
             bool isAdd = false;
             foreach (BaseBattleBuff seatBuff in mBattleSeat.BattleBuffList.BuffList.Values)
             {
                 if (battleBuff.BuffTriggerType == seatBuff.BuffTriggerType && battleBuff.GetType() == seatBuff.GetType())
                 {
-                    if (sign == (int)System.Math.Sign(seatBuff.BuffRow.buff_value))
+                    if (sign == System.Math.Sign(seatBuff.BuffRow.buff_value))
                     {
                         totleValue += battleBuff.GetCompareMag(seatBuff);
                         mProcessedBattleBuffInSeatList.Add(seatBuff);
@@ -2678,7 +2678,7 @@ public class BattlePetComp : Cyterix.AdvanceComponent
             var DEC2 = mParas.RecoveryRandomPara[1];
             // REC1 is scaled by the hit count, and the result is then multiplied by buff_value% .
             // For example, a heal of 200 with a buff_value of 30 gives 60.
-            int recoveryValue = (int)Mathf.Ceil((1 + (float)MATK2 / INT) * (REC1 + (float)CUR2 * LV / CUR3) * FIX * ((float)CyterixUtils.Random(DEC1, DEC2) / 100f));
+            int recoveryValue = (int)Mathf.Ceil((1 + (float)MATK2 / INT) * (REC1 + (float)CUR2 * LV / CUR3) * FIX * (CyterixUtils.Random(DEC1, DEC2) / 100f));
             recoveryValue = recoveryValue * (buff_row.buff_value + +(buffBonus == null ? 0 : buffBonus.power)) / 100;
 
             #endregion
@@ -2776,7 +2776,7 @@ public class BattlePetComp : Cyterix.AdvanceComponent
     private BattlePetComp[] GetCoopSkillTarget(skill.row coopSkill)
     {
         BattlePetComp[] enemyPetComps;
-        if ((int)coopSkill.atk_type == (int)skill.SkillATKType.normal)
+        if (coopSkill.atk_type == (int)skill.SkillATKType.normal)
         {
             CyterixSTL.List<BattlePetComp> enemyPetList = Cyterix.InstanceService<BattleService>.Instance.OpponentBattlePetList;
             BattlePetComp enemy = null;
