@@ -159,7 +159,7 @@ public class TeamSelectorUIComp : AdvanceComponent
         mLockButton = (Button)mIinformationUI.GetChild("Data_Panel/AdditionalFunctionBg/Lock_Btn");
         mLockButton.OnMouseClick = OnLockButtonClick;
 
-        ListBox box = (ListBox)mIinformationUI.GetChild("TeamBg_Image/MonsterGrid_Listbox").GetComponent<ListBox>();
+        ListBox box = mIinformationUI.GetChild("TeamBg_Image/MonsterGrid_Listbox").GetComponent<ListBox>();
         mListBoxDragController = box.GetComponent<ListBoxDragController>();
         mListBoxDragController.SetListBox(box);
         mListBoxDragController.OnItemDraged = OnTeamMemberDraged;
@@ -649,8 +649,8 @@ public class TeamSelectorUIComp : AdvanceComponent
         mChangeLockAllPetButton.OnMouseRelease = OnLockPetBtnRelease;
         BaseUI topPanel = mMonsterListPanel.GetChild("Top_Panel");
         mPetCountImage = (Image)topPanel.GetChild("ForceBg2_Image");
-		mPetCountEditText = (EditText)((BaseUI)mPetCountImage).GetChild("PetCount_EditText");
-		mPetMaxCountEditText = (EditText)((BaseUI)mPetCountImage).GetChild("PetMaxCount_EditText");
+		mPetCountEditText = (EditText)mPetCountImage.GetChild("PetCount_EditText");
+		mPetMaxCountEditText = (EditText)mPetCountImage.GetChild("PetMaxCount_EditText");
         Button btn = (Button)mMonsterListPanel.GetChild("PetExpansion_Button");
         if (btn != null)
         {
@@ -824,7 +824,7 @@ public class TeamSelectorUIComp : AdvanceComponent
         // A team change away from the arena team is refused while it has no members.
         if (mIsShowArenaTeam && mNowShowTeam == mTeamCount && CheckArenaTeamMemberEmpty())
         {
-            string text = Cyterix.Singleton<TextService>.Instance.GetText((int)TextForMatType.DriectText_ArenaTeamNumberShort);
+            string text = Cyterix.Singleton<TextService>.Instance.GetText(TextForMatType.DriectText_ArenaTeamNumberShort);
             Cyterix.InstanceService<GameMessageBox>.Instance.Show(text, GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
             return;
         }
@@ -848,7 +848,7 @@ public class TeamSelectorUIComp : AdvanceComponent
         }
         if (mIsShowArenaTeam && mNowShowTeam == mTeamCount && CheckArenaTeamMemberEmpty())
         {
-            string text = Cyterix.Singleton<TextService>.Instance.GetText((int)TextForMatType.DriectText_ArenaTeamNumberShort);
+            string text = Cyterix.Singleton<TextService>.Instance.GetText(TextForMatType.DriectText_ArenaTeamNumberShort);
             Cyterix.InstanceService<GameMessageBox>.Instance.Show(text, GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
             return;
         }
@@ -936,7 +936,7 @@ public class TeamSelectorUIComp : AdvanceComponent
         // is refused.
         if (mIsShowArenaTeam && mNowShowTeam == mTeamCount && mListBoxDragController.GetUserDataCount() == mArenaMemberMinCount)
         {
-            string text = string.Format(Cyterix.Singleton<TextService>.Instance.GetText((int)TextForMatType.DriectText_ArenaTeamNumberShort), mArenaMemberMinCount);
+            string text = string.Format(Cyterix.Singleton<TextService>.Instance.GetText(TextForMatType.DriectText_ArenaTeamNumberShort), mArenaMemberMinCount);
             Cyterix.InstanceService<GameMessageBox>.Instance.Show(text, GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
             return;
         }
@@ -1138,7 +1138,7 @@ public class TeamSelectorUIComp : AdvanceComponent
         }
         if (mIsShowArenaTeam && mNowShowTeam == mTeamCount && CheckArenaTeamMemberEmpty())
         {
-            string text = Cyterix.Singleton<TextService>.Instance.GetText((int)TextForMatType.DriectText_ArenaTeamNumberShort);
+            string text = Cyterix.Singleton<TextService>.Instance.GetText(TextForMatType.DriectText_ArenaTeamNumberShort);
             Cyterix.InstanceService<GameMessageBox>.Instance.Show(text, GameMessageBox.Type.ok, GameMessageBox.SkinType.warning);
             return;
         }
@@ -1192,7 +1192,7 @@ public class TeamSelectorUIComp : AdvanceComponent
         btn.PlayEffectAnimation(GuiState.NormalState + 2);
         // Chooses the comparer by the button's object name. An unknown name leaves the order as it
         // is but still rebuilds the list.
-        switch (((Component)btn).gameObject.name)
+        switch (btn.gameObject.name)
         {
             case "Sort1_Button":
                 mMonsterList.Sort(RankComparer.Instance);
@@ -1267,16 +1267,16 @@ public class TeamSelectorUIComp : AdvanceComponent
             // is the arena team.
             if (teamNum >= 1 && teamNum <= mTeamCount - 1)
             {
-                mTeamBtnEditText.Text = string.Format(Cyterix.Singleton<TextService>.Instance.GetText((int)TextForMatType.PetTeamIndex), teamNum);
+                mTeamBtnEditText.Text = string.Format(Cyterix.Singleton<TextService>.Instance.GetText(TextForMatType.PetTeamIndex), teamNum);
             }
             else
             {
-                mTeamBtnEditText.Text = string.Format(Cyterix.Singleton<TextService>.Instance.GetText((int)TextForMatType.ArenaTeamIndex), teamNum);
+                mTeamBtnEditText.Text = string.Format(Cyterix.Singleton<TextService>.Instance.GetText(TextForMatType.ArenaTeamIndex), teamNum);
             }
         }
         else
         {
-            mTeamBtnEditText.Text = string.Format(Cyterix.Singleton<TextService>.Instance.GetText((int)TextForMatType.PetTeamIndex), teamNum);
+            mTeamBtnEditText.Text = string.Format(Cyterix.Singleton<TextService>.Instance.GetText(TextForMatType.PetTeamIndex), teamNum);
         }
         // Clears the flags of the old team's pets first. mMonsterList shares these objects, so
         // stale flags would show in the pet list.
