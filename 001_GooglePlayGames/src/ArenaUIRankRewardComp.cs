@@ -51,7 +51,7 @@ internal class ArenaUIRankRewardComp : CyterixComponent
             int strDay = CyterixConvert.ToInt(startConfigs[1]);
             // Day texts are consecutive enum values from TextForMat_573, so day 1 maps to 573 and
             // day 7 to 579, assuming days start at 1.
-            int strDayTextEnum = (int)TextForMatType.TextForMat_573 + strDay - 1;
+            int strDayTextEnum = TextForMatType.TextForMat_573 + strDay - 1;
             // When the flag is true, TextForMat_579 text is put before the day name.
             string strDayText = (isStrTodayOrTomorrow ? TextService.Instance.GetText(TextForMatType.TextForMat_579) + " " : string.Empty) +
                 TextService.Instance.GetText(strDayTextEnum);
@@ -69,7 +69,7 @@ internal class ArenaUIRankRewardComp : CyterixComponent
         {
             bool isEndTodayOrTomorrow = CyterixConvert.ToBool(endConfigs[0]);
             int endDay = CyterixConvert.ToInt(endConfigs[1]);
-            int endDayTextEnum = (int)TextForMatType.TextForMat_573 + endDay - 1;
+            int endDayTextEnum = TextForMatType.TextForMat_573 + endDay - 1;
             string endDayText = (isEndTodayOrTomorrow ? TextService.Instance.GetText(TextForMatType.TextForMat_579) + " " : string.Empty) +
                 TextService.Instance.GetText(endDayTextEnum);
 
@@ -85,7 +85,7 @@ internal class ArenaUIRankRewardComp : CyterixComponent
 
         stContentText += TextService.Instance.GetText(TextForMatType.TextForMat_572);
 
-        mContentText.Text = stContentText.ToString();
+        mContentText.Text = stContentText;
     }
 
     /// <summary>
