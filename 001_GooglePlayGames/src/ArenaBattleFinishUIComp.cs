@@ -199,7 +199,7 @@ public class ArenaBattleFinishUIComp : AdvanceComponent
 
         if (InstanceService<ArenaService>.Instance.IsWin)
         {
-            AssetBundleType battleAssetBundleType = CyterixConvert.ConvertCustomEnum<AssetBundleType>((CustomAssetBundleType)CustomAssetBundleType.Battle);
+            AssetBundleType battleAssetBundleType = CyterixConvert.ConvertCustomEnum<AssetBundleType>(CustomAssetBundleType.Battle);
 
             Singleton<GameResourceGroupService>.Instance.LoadResourceFromUrl(battleAssetBundleType, ResourceGroupService.ResourceGroup.Gui, "p_e_victory01", (res, group, file) =>
             {
@@ -214,7 +214,7 @@ public class ArenaBattleFinishUIComp : AdvanceComponent
         }
         else
         {
-            AssetBundleType battleAssetBundleType = CyterixConvert.ConvertCustomEnum<AssetBundleType>((CustomAssetBundleType)CustomAssetBundleType.Battle);
+            AssetBundleType battleAssetBundleType = CyterixConvert.ConvertCustomEnum<AssetBundleType>(CustomAssetBundleType.Battle);
             Singleton<GameResourceGroupService>.Instance.LoadResourceFromUrl(battleAssetBundleType, ResourceGroupService.ResourceGroup.Gui, "p_e_smoke_0", (res, group, file) =>
             {
                 GameObject fxPrefab = InstanceService<FxService>.Instance.CreateFx("p_e_smoke_0", "p_e_smoke_0", this.transform);
@@ -261,7 +261,7 @@ public class ArenaBattleFinishUIComp : AdvanceComponent
     {
         GameMessageBox.LayoutName = NameConvention.GetGameMessageBoxLayoutName(CustomSceneConfig.Arena);
         InstanceService<LoadingService>.Instance.Show(LoadingType.Screen);
-        InstanceService<SceneService>.Instance.ChangeScene(CyterixConvert.ConvertCustomEnum<SceneConfig>((CustomSceneConfig)CustomSceneConfig.Arena));
+        InstanceService<SceneService>.Instance.ChangeScene(CyterixConvert.ConvertCustomEnum<SceneConfig>(CustomSceneConfig.Arena));
     }
 
     /// <summary>

@@ -180,7 +180,7 @@ public class BarRunEffectComp : AdvanceComponent
         // Guards the division when the level row needs no exp.
         if (mMaxExp > 0)
         {
-            mExp_ProgressBar.Percent = (float)exp / (float)mMaxExp;
+            mExp_ProgressBar.Percent = exp / (float)mMaxExp;
         }
     }
 

@@ -469,7 +469,7 @@ public class BattleEndRewardFirstUIComp : AdvanceComponent
     {
       // Evaluation 1 to 3 picks the consecutive animation states starting at Press; this assumes
       // evaluation is at least 1 and that the GuiState values after Press are in order.
-      mRankLevelPanel.PlayEffectAnimation((GuiState)(GuiState.Press + (mMissionEndData.evaluation- 1)));
+      mRankLevelPanel.PlayEffectAnimation(GuiState.Press + (mMissionEndData.evaluation- 1));
       mIsPlayStarAnimation = true;      
       mStarTotalDelayTime = mStarStartDelayTime + mMissionEndData.evaluation * mStarDelayTime;      
     }
@@ -531,7 +531,7 @@ public class BattleEndRewardFirstUIComp : AdvanceComponent
         }
         else
         {
-          mTeamMemberExpProgressBars[i].Percent = (float)mBeforePetExp[i] / (float)mPetLevelRows[i].need_exp;
+          mTeamMemberExpProgressBars[i].Percent = mBeforePetExp[i] / (float)mPetLevelRows[i].need_exp;
         }
 
       }

@@ -150,7 +150,7 @@ public class BattleEndRewardSecondUIComp : AdvanceComponent
 
         mMaxExpValueEditText = (EditText)mPlayerImage.GetChild("ExpValue_EditText");
 
-        mPlayerImage.PlayEffectAnimation((GuiState)((int)GuiState.RedSquareIn + (int)InstanceService<PlayerDataService>.Instance.SelfPlayerData.Gender));
+        mPlayerImage.PlayEffectAnimation((GuiState)((int)GuiState.RedSquareIn + InstanceService<PlayerDataService>.Instance.SelfPlayerData.Gender));
 
         mCloseButton = (Button)mRootPanel.GetChild("Close_Button");
 

@@ -159,7 +159,7 @@ public class BattleMainUIComp : AdvanceComponent
         }
 
         
-        BaseUI pcBattleMembersUI = (BaseUI)mUI.GetChild("BattleMembers/BattleMember_Panel");
+        BaseUI pcBattleMembersUI = mUI.GetChild("BattleMembers/BattleMember_Panel");
         mListBoxDragController = pcBattleMembersUI.GetComponent<ListBoxDragController>();
 
         ListBox pcMemberListBox = pcBattleMembersUI.GetChild("BattleMember_Listbox").GetComponent<ListBox>();
@@ -650,7 +650,7 @@ public class BattleMainUIComp : AdvanceComponent
     private void PlayAccelerateBtnAction()
     {
         if (mAccelerateBtn.IsEnable)
-            mAccelerateBtn.PlayEffectAnimation(GuiState.SelfDefine2 + (int)InstanceService<BattleService>.Instance.AccelerateRateIndex);
+            mAccelerateBtn.PlayEffectAnimation(GuiState.SelfDefine2 + InstanceService<BattleService>.Instance.AccelerateRateIndex);
     }
 
     private void OnItemBtnClick(Button button)

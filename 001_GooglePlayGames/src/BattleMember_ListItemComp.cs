@@ -45,7 +45,7 @@ public class BattleMember_ListItemComp : AdvanceComponent
          mBuffList = new List<BaseBattleBuff>();
          mDebuffList = new List<BaseBattleBuff>();
 
-         var hp_progress_node = mUI.GetChild("HP_ProgressBar") as Cyterix.BaseUI;
+         var hp_progress_node = mUI.GetChild("HP_ProgressBar");
          if (hp_progress_node != null)
          {
              mHpProgressBar = hp_progress_node.GetComponent<DuoSmoothProgressBar>();
@@ -221,7 +221,7 @@ public class BattleMember_ListItemComp : AdvanceComponent
             {                
                 PetEventControl(false);                                
             }
-            mPetComp = (BattlePetComp)petComp;
+            mPetComp = petComp;
 
             PetEventControl(true);
 

@@ -169,7 +169,7 @@ public class PlayerInformationUIComp : CyterixComponent
         // "90".
         if(InstanceService<PlayerDataService>.Instance.SelfPlayerData.PlayerLevel < Singleton<MiscellaneousService>.Instance.GetValue<int>(MiscellaneousConfig.Max_Level))
         {
-            mExp_ProgressBar.Percent = (float)InstanceService<PlayerDataService>.Instance.SelfPlayerData.PlayerExp / (float)InstanceService<PlayerDataService>.Instance.SelfPlayerData.PlayerMaxExp;
+            mExp_ProgressBar.Percent = InstanceService<PlayerDataService>.Instance.SelfPlayerData.PlayerExp / (float)InstanceService<PlayerDataService>.Instance.SelfPlayerData.PlayerMaxExp;
             mIntervalMaxApInfor_Text.Text = (InstanceService<PlayerDataService>.Instance.SelfPlayerData.PlayerMaxExp - InstanceService<PlayerDataService>.Instance.SelfPlayerData.PlayerExp).ToString();
 
         }
