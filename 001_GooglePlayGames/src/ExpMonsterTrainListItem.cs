@@ -315,7 +315,7 @@ public class ExpMonsterTrainListItem : IMonsterTrainListItem
             // example 30 of 120 gives 0.25.
             if (maxExp > 0)
             {
-                listItem.ExpProgressBar.Percent = (float)nowHasExp / (float)maxExp;
+                listItem.ExpProgressBar.Percent = nowHasExp / (float)maxExp;
             }
         }
 

@@ -37,7 +37,7 @@ public class MonsterStrengthenListItemComp : CyterixComponent
         mUI = GetComponent<BaseUI>();
         if(mStrengthenUIComp == null)
         {
-            mStrengthenUIComp = (mListItem.ParentListBox as ListBox).GetComponentInParent<StrengthenUIComp>();
+            mStrengthenUIComp = mListItem.ParentListBox.GetComponentInParent<StrengthenUIComp>();
         }
 
         mLvText = mUI.GetChild("LvText") as EditText;
@@ -121,7 +121,7 @@ public class MonsterStrengthenListItemComp : CyterixComponent
 
         // Each reinforce type picks its own effect state after NONE_MAX; type value 1 maps to
         // NONE_MAX itself, so the enum order must match the UI's state list.
-        GuiState m_PlayStateNow = (GuiState)GuiState.NONE_MAX + (int)mType - 1;
+        GuiState m_PlayStateNow = GuiState.NONE_MAX + (int)mType - 1;
 
         mUI.PlayEffectAnimation(m_PlayStateNow);
     }

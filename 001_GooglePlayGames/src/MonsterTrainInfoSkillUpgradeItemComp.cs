@@ -159,7 +159,7 @@ public class MonsterTrainInfoSkillUpgradeItemComp : CyterixComponent
     {
         // GuiState has one animation per skill type laid out in order, and skill types start at 1,
         // so atk_skill (1) selects MenuMonsterTrainSkillUpgradeType1.
-        mUI.PlayEffectAnimation((GuiState)(GuiState.MenuMonsterTrainSkillUpgradeType1 + (int)mSkillType - 1));
+        mUI.PlayEffectAnimation(GuiState.MenuMonsterTrainSkillUpgradeType1 + (int)mSkillType - 1);
         SetUpgradeButton();
         SetPrice();
         SetSkillInfo();

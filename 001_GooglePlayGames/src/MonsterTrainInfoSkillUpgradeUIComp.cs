@@ -61,7 +61,7 @@ public class MonsterTrainInfoSkillUpgradeUIComp : AdvanceComponent
             item.OnMouseRelease += OnMouseReleaseAndExit;
         }
 
-        mSkillTipUIComp = ((BaseUI)mUI.GetChild("SkillInfo_Tip")).GetComponent<SkillTipUIComp>();
+        mSkillTipUIComp = mUI.GetChild("SkillInfo_Tip").GetComponent<SkillTipUIComp>();
 
         mUpdateInterval = new CountDownTimer();
         // Point text and countdown refresh every 0.5 s while visible, not every frame.

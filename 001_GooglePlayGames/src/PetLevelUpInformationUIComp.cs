@@ -120,7 +120,7 @@ public class PetLevelUpInformationUIComp : CyterixComponent
             int current_level = mPetData.PlayerPetRow.level;
             mLevelEditText.Text = current_level.ToString();
             // A MaxExp of zero would make this infinity or NaN.
-            mExpProgressBar.Percent = (float)mPetData.Exp / (float)mPetData.MaxExp;
+            mExpProgressBar.Percent = mPetData.Exp / (float)mPetData.MaxExp;
             mNeedExpEditText.Text = (mPetData.MaxExp - mPetData.Exp).ToString();
 			
 			// The current column shows only the bonus values. The new column adds the training
@@ -153,7 +153,7 @@ public class PetLevelUpInformationUIComp : CyterixComponent
                 mNeedExpEditText.Text = elements.need_exp.ToString();
                 // Width is the share of max_exp already filled. With max 200, need 50 and a base
                 // width of 100, the result is 75.
-                float LengthExp = ((float)elements.max_exp - (float)elements.need_exp) / elements.max_exp * mGetExpImageLength;
+                float LengthExp = (elements.max_exp - (float)elements.need_exp) / elements.max_exp * mGetExpImageLength;
                 Vector2 s = new Vector2(LengthExp, mGetExpValueImage.Size.y);
                 mGetExpValueImage.Size = s;
 

@@ -94,7 +94,7 @@ public class PetReinforceProgressBarComp : CyterixComponent
         {
             // Fill is the exp already toward the next level; with no next-level row the bar shows
             // full.
-            percent = (float)preExp / (float)levelRow.need_exp;
+            percent = preExp / (float)levelRow.need_exp;
         }
         else
         {
@@ -175,7 +175,7 @@ public class PetReinforceProgressBarComp : CyterixComponent
             {
                 // On the final level the fill stops at the real exp ratio; for example, 30 of 120
                 // exp stops at 0.25.
-                float nowPercent = (float)nowExp / (float)levelRow.need_exp;
+                float nowPercent = nowExp / (float)levelRow.need_exp;
                 if (percent >= nowPercent)
                 {
                     percent = nowPercent;
@@ -222,7 +222,7 @@ public class PetReinforceProgressBarComp : CyterixComponent
         reinforce_level.row levelRow = InstanceService<PetService>.Instance.GetReinforceLevelRow(mType, mPreLevel);
         if (levelRow != null)
         {
-            float endValue = (float)levelRow.value;
+            float endValue = levelRow.value;
             float addValue = (endValue - mNowPropertyValue) * (dt / mOneLevelShowTime);
             addValue = Mathf.Clamp(addValue, 1.0f, addValue);
 

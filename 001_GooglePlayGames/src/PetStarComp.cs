@@ -37,7 +37,7 @@ public class PetStarComp : CyterixComponent
 		
 		// Centres the pair around x = 0 in unscaled units; scale cancels out, so the result is
 		// minus half the sum of both widths.
-		Vector2 position = new Vector2(-1.0f * (totalWidth / (2.0f * scale)), (float)mBigStarImage.Pos.y);
+		Vector2 position = new Vector2(-1.0f * (totalWidth / (2.0f * scale)), mBigStarImage.Pos.y);
 		mBigStarImage.Pos = position;
 		position.x += mBigStarImage.Size.x;
 		position.y = mStarImage.Pos.y;

@@ -26,7 +26,7 @@ class SelectMainPet_ListItemComp : CyterixComponent
 
 		// Child lookups happen in OnConstructor because layouts load asynchronously, which makes
 		// Start unreliable for this.
-		mIconComp = ((BaseUI)mBaseUI.GetChild ( "Grid" )).GetComponent<PetIconComp> () ; 
+		mIconComp = mBaseUI.GetChild ( "Grid" ).GetComponent<PetIconComp> () ; 
 		// play load xml ui 的延遲問題不可用start
 
 		mListItem = GetComponent<ListItem> ();

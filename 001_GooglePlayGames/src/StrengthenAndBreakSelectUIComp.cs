@@ -515,7 +515,7 @@ public class StrengthenAndBreakSelectUIComp : CyterixComponent
 
         var currentTargetLevel = petData.PlayerPetRow.GetReinforceLevel(mCurrentReinforceType);
         var currentLevelRow = InstanceService<PetService>.Instance.GetReinforceLevelRow(mCurrentReinforceType, currentTargetLevel);
-        var oldValue = (null == currentLevelRow ? 0 : (int)currentLevelRow.value);
+        var oldValue = (null == currentLevelRow ? 0 : currentLevelRow.value);
 
         //強
         var nextLevelRow = InstanceService<PetService>.Instance.GetReinforceLevelRow(mCurrentReinforceType, levelOut[0]);
@@ -536,7 +536,7 @@ public class StrengthenAndBreakSelectUIComp : CyterixComponent
 
         var newLimit = InstanceService<PetService>.Instance.GetMaxLevelByStage(mCurrentReinforceType, levelStage);
 
-        var targetLevel = (null == nextLevelRow ? 0 : (int)nextLevelRow.level);
+        var targetLevel = (null == nextLevelRow ? 0 : nextLevelRow.level);
 
         // A value is tinted green only when it differs from the current one, so an unchanged level
         // or cap stays plain.
@@ -550,7 +550,7 @@ public class StrengthenAndBreakSelectUIComp : CyterixComponent
         var isMaxLevel = (null == nextLevelRow ? true : InstanceService<PetService>.Instance.IsMaxLevel(mCurrentReinforceType, levelStage, nextLevelRow.id));
 
         //等級
-        var newLevelValue = (null == nextLevelRow ? 0 : (int)nextLevelRow.value);
+        var newLevelValue = (null == nextLevelRow ? 0 : nextLevelRow.value);
 
         var oldPropertyValueTxt = string.Format(newLevelValue == oldValue ? "+{0}" : "<color=\"#8bfa73\">+{0}</color>", newLevelValue);
 
@@ -623,7 +623,7 @@ public class StrengthenAndBreakSelectUIComp : CyterixComponent
         }
         else
         {
-            progress = (float)expOut[0] / (float)nextLevelRow.need_exp;
+            progress = expOut[0] / (float)nextLevelRow.need_exp;
         }
 
         mExpBar.Percent = progress;

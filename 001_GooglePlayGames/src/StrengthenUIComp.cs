@@ -238,7 +238,7 @@ class StrengthenUIComp : CyterixComponent
     {
         // Stage is an offset from stage_0, so stage 3 plays stage_3; the reset button is enabled
         // only when at least one limit break exists.
-        mBreakResetBtn.PlayEffectAnimation((GuiState)(GuiState.stage_0 + stage));
+        mBreakResetBtn.PlayEffectAnimation(GuiState.stage_0 + stage);
         mBreakResetBtn.IsEnable = stage > 0;
     }
 

@@ -156,8 +156,8 @@ public class TracePetManager : Cyterix.AdvanceComponent
         {
             EvaluationData data;
             data = new EvaluationData();
-            data.hitCount = (int)evalutionRow.hit_count;
-            data.text = (int)evalutionRow.text;
+            data.hitCount = evalutionRow.hit_count;
+            data.text = evalutionRow.text;
             data.isUsed = false;
 
             mEvaluationData[evaluation_index] = data;

@@ -78,7 +78,7 @@ public class TracePetUIComp : Cyterix.AdvanceComponent
         mSkipButton = rootUI.GetChild("Skip_Button") as Cyterix.Button;
         mSkipButton.OnMouseClick += OnSkipButtonClick;
 
-        mFadeout_Panel = rootUI.GetChild("Fadeout_Image") as Cyterix.BaseUI;
+        mFadeout_Panel = rootUI.GetChild("Fadeout_Image");
         mFadeout_Panel.OnPlayAnimationFinish = OnGameEndFadeoutEnd;
 
         TracePetManager.Instance.OnPrepareTrace += OnPrepareTrace;
