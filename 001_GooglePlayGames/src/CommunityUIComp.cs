@@ -246,7 +246,7 @@ public class CommunityUIComp : CyterixComponent
         }
         // The screen animation state is the Special base plus the enum ordinal, e.g. search (2)
         // gives Special + 2, so reordering CommunityPageType changes which animation plays.
-        mUI.PlayEffectAnimation((GuiState)(GuiState.Special + (int)mType));
+        mUI.PlayEffectAnimation(GuiState.Special + (int)mType);
     }
 
     public void OnOpenFriendInfoUI(PlayerFriendService.playerFriendBasicInfo basicInfo)

@@ -39,7 +39,7 @@ public class FormationUIComp : CyterixComponent
         // Must exist before any BattleService event is subscribed below, since SetTriggers clears
         // it.
         mTriggerSeatIdxList = new CyterixSTL.ArrayList();
-        mUI = GetComponent<BaseUI>() as BaseUI;
+        mUI = GetComponent<BaseUI>();
 
         //光柱
         mLightPanel = mUI.GetChild("Light_Panel") as Panel;

@@ -27,8 +27,8 @@ class GashaponAreaListItemComp : CyterixComponent
 
     protected override void OnConstructor()
     {
-        BaseUI viewUI = GetComponent<BaseUI>() as BaseUI;
-        mListItem = GetComponent<ListItem>() as ListItem;
+        BaseUI viewUI = GetComponent<BaseUI>();
+        mListItem = GetComponent<ListItem>();
 
         mGashaponAdvertisement_Button = viewUI.GetChild("GashaponAdvertisement_Button") as Button;
         mGashaponAdvertisement_Button.OnMouseClick = OnGashaponAdvertisementButtonClick;

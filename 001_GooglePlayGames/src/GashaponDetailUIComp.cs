@@ -20,7 +20,7 @@ class GashaponDetailUIComp : CyterixComponent
 
     protected override void OnConstructor()
     {
-        BaseUI viewUI = GetComponent<BaseUI>() as BaseUI;
+        BaseUI viewUI = GetComponent<BaseUI>();
 
         mGashaponPetInfoList_Listbox = viewUI.GetChild("GashaponPetInfoList_Listbox") as ListBox;
         mTitleText = viewUI.GetChild("GashaponMainTitle_Image/Title_Text") as EditText;

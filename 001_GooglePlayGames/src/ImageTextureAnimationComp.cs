@@ -35,7 +35,7 @@ internal class ImageTextureAnimationComp : MonoBehaviour {
 
 		// CustomValue is the full cycle length in hundredths of a second; for example 200 over 4
 		// frames gives 2 / 4 = 0.5 s per frame.
-		if (mTimer > (float)mImage.CustomValue / 100 /(float)mImage.FrameMaxCount) {
+		if (mTimer > (float)mImage.CustomValue / 100 /mImage.FrameMaxCount) {
 			// The timer resets to zero, so leftover time is dropped rather than carried into the
 			// next frame.
 			mTimer = 0f;

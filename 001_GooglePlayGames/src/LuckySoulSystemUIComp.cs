@@ -245,7 +245,7 @@ public class LuckySoulSystemUIComp : Cyterix.AdvanceComponent
 
 		if (mLuckySoulData != null)
 		{
-			switch ((lucky_soul.LuckySoulAttribute)mLuckySoulData.attribute)
+			switch (mLuckySoulData.attribute)
 			{
 				case lucky_soul.LuckySoulAttribute.recovery_hp_rate:
 					mLuskySoulNumberEditText.Text = NameConvention.GetLuckySoulNumber(mLuckySoulData.value);

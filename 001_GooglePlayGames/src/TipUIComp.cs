@@ -35,8 +35,8 @@ class TipUIComp : CyterixComponent
 	/// </summary>
 	public void SetTip( Vector2 pos, MissionEnemyData.EnemyInfo enemyInfo )
 	{
-		var EnemySquadStr = Singleton< TextService >.Instance.GetText( (int) stringKey.SYS_enemy_SquadType_1 + (int) enemyInfo.race - 1 );
-		var EnemyElementStr = Singleton< TextService >.Instance.GetText( (int) stringKey.SYS_enemy_ElementType_1 + (int) enemyInfo.element );
+		var EnemySquadStr = Singleton< TextService >.Instance.GetText( stringKey.SYS_enemy_SquadType_1 + (int) enemyInfo.race - 1 );
+		var EnemyElementStr = Singleton< TextService >.Instance.GetText( stringKey.SYS_enemy_ElementType_1 + (int) enemyInfo.element );
 		var EnemyGradDescriptionStr = NameConvention.GetMessageStr( ( stringKey.SYS_PetGradeDescriptionFormat ), false, EnemyElementStr, EnemySquadStr, enemyInfo.grade );
 		var EnemyNameStr = enemyInfo.name;
 		UpdateTip( pos, EnemyNameStr, EnemyGradDescriptionStr );
