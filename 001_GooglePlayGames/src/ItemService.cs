@@ -13,10 +13,10 @@ public class ItemService : InstanceService< ItemService >
 
   protected override void OnConstructor()
   {
-        mItemTameTable = (TableService.Table)TableService.Instance.GetTable(typeof(item_tame));
-        mItemTrainTable = (TableService.Table)TableService.Instance.GetTable(typeof(item_train));
-        mItemEquipTable = (TableService.Table)TableService.Instance.GetTable(typeof(item_equip));
-        mItemLocationlTable  = (TableService.Table)TableService.Instance.GetTable(typeof(item_location));
+        mItemTameTable = TableService.Instance.GetTable(typeof(item_tame));
+        mItemTrainTable = TableService.Instance.GetTable(typeof(item_train));
+        mItemEquipTable = TableService.Instance.GetTable(typeof(item_equip));
+        mItemLocationlTable  = TableService.Instance.GetTable(typeof(item_location));
   }
 
   public item_tame.row GetmItemTameTableRow(int id)

@@ -167,7 +167,7 @@ public class MissionEnemyData
 			this.Enemys[m].level = list[m].Level;
 			// Reference comparison, so LastBoss is the exact boss object even when another entry
 			// shares its id.
-			if (petData != null && (object)list[m] == (object)petData)
+			if (petData != null && list[m] == petData)
 			{
 				this.LastBoss = this.Enemys[m];
 			}

@@ -59,7 +59,7 @@ public class OptionService : Cyterix.Singleton<OptionService> {
 				// A stored name that is no longer defined in the enum falls back to defaultValue.
 				if (Enum.IsDefined(typeof(T), enumString)) 
 				{
-					reslutValue = (T)(object)CyterixConvert.ToEnum(typeof(T),enumString);
+					reslutValue = (T)CyterixConvert.ToEnum(typeof(T),enumString);
 				}
 			}
 		}

@@ -165,7 +165,7 @@ public class PlayerData
         // at level 5.
         int currLevel = PlayerLevel;
         int currExp = PlayerExp + addExp;
-        int maxlevel = (int)(MiscellaneousService.Instance.GetValue<int>(MiscellaneousConfig.Max_Level));
+        int maxlevel = MiscellaneousService.Instance.GetValue<int>(MiscellaneousConfig.Max_Level);
 
         level.row levelRow = PlayerDataService.GetInstance().GetLevelData(currLevel);
 

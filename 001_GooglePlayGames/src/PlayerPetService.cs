@@ -1221,7 +1221,7 @@ public class PlayerPetService : InstanceService<PlayerPetService>
     {
         if (petData == null || skillRow == null)
             return 0;
-        int power = (int)petData.CalculateFinalSkiller(skillType, SkillShowType.power);
+        int power = petData.CalculateFinalSkiller(skillType, SkillShowType.power);
         // The power is taken by magnitude, so a negative power adds to force as well.
         return Math.Abs(power) * skillRow.count;
     }

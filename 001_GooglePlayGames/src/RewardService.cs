@@ -19,10 +19,10 @@ public class RewardService : InstanceService<RewardService>
 			switch(this.reward_type)
 			{
 			case ItemType.pet:
-				return this.GetPetData() as player_pet.row;
+				return this.GetPetData();
 				
 			case ItemType.resource:
-				return this.GetResourceData() as resource.row;
+				return this.GetResourceData();
 				
 			default:
 				return null;

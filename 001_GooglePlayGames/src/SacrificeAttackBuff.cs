@@ -9,7 +9,7 @@ public class SacrificeAttackBuff : BaseBattleBuff
 		// 25 / 10 gives 3. A buff value of 0 divides by zero.
 		if (mFromBattlePetComp == mBattlePetComp)
 		{
-			int val = Mathf.CeilToInt ((float)atkValue / (float)mBuffRow.buff_value);
+			int val = Mathf.CeilToInt (atkValue / (float)mBuffRow.buff_value);
 			ActivityValue = val;
 			mBattlePetComp.Hp += val;  
 		}

@@ -385,13 +385,13 @@ public class SkillService : Cyterix.InstanceService<SkillService>
 	private BattlePetComp GetRecoveryTarget(BattlePetComp[] targetPetCompList)
 	{
 		// HP割合が一番低い味方を求める
-		int ratio = (int)((1.0f - (float)targetPetCompList[0].Hp / (float)targetPetCompList[0].MaxHP)*100.0f);
+		int ratio = (int)((1.0f - targetPetCompList[0].Hp / (float)targetPetCompList[0].MaxHP)*100.0f);
 		// Ratio is the missing HP in whole percent, truncated; ties keep the earlier pet since
 		// only a strictly larger ratio replaces it. MaxHP of zero gives a float division by zero.
 		BattlePetComp targetPet = targetPetCompList[0];
 		for (int i = 1; i < targetPetCompList.Length; ++i)
 		{
-			int current_ratio = (int)((1.0f - (float)targetPetCompList[i].Hp / (float)targetPetCompList[i].MaxHP)*100.0f);
+			int current_ratio = (int)((1.0f - targetPetCompList[i].Hp / (float)targetPetCompList[i].MaxHP)*100.0f);
 			if (ratio < current_ratio)
 			{
 				targetPet = targetPetCompList[i];
