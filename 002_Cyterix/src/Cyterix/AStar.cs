@@ -48,7 +48,7 @@ namespace Cyterix
 					}
 				}
 			}
-			return ((double)totalCost/(double)count / 1.1);
+			return (totalCost/(double)count / 1.1);
 		}
 		
 		//computes path from startLoc to goalLoc using terrain costs
@@ -184,7 +184,7 @@ namespace Cyterix
             
             //returns costs of default terrain
             public static int[] getDefaultConstants(){
-                int[] costs = {1,5,10,15,100,NOTHING,(int) TERRAIN1,(int) TERRAIN1};
+                int[] costs = {1,5,10,15,100,NOTHING,TERRAIN1,TERRAIN1};
                 return costs;
             }
         }

@@ -204,7 +204,7 @@ namespace Cyterix
                         return;
                     }
                     // Add throws on a duplicate name in the inspector list.
-                    mAnimationSpeedDic.Add(_AnimationName[i], (float)_AnimationSpeed[i]);
+                    mAnimationSpeedDic.Add(_AnimationName[i], _AnimationSpeed[i]);
                     if (mCurAnimName == _AnimationName[i])
                     {
                         // A clip that is playing restarts as a loop at its new speed, whatever

@@ -798,7 +798,7 @@ namespace Cyterix
       ListItem[] items = mItemListBox.GetComponentsInChildren<ListItem>();
       foreach (ListItem item in items)
       {
-        ComboBoxOption comp = (ComboBoxOption)item.GetComponent<ComboBoxOption>();
+        ComboBoxOption comp = item.GetComponent<ComboBoxOption>();
         if (comp != null)
         {
           comp.OnOptionClick += OptionClick;
@@ -814,7 +814,7 @@ namespace Cyterix
                                                                                false,
                                                                                true,
                                                                                mSelectedItem.GuiLayer);
-      mSelectedComp = (ComBoxSelectedItem)selectedItem.gameObject.AddComponent<ComBoxSelectedItem>();
+      mSelectedComp = selectedItem.gameObject.AddComponent<ComBoxSelectedItem>();
       if (mSelectedItemUserComp != null)
       {
         Component comp = selectedItem.gameObject.AddComponent(GuiService.GetType(mSelectedItemUserComp));

@@ -79,7 +79,7 @@ namespace Cyterix
 			// Skipped when the service is gone or OnInit never ran.
 			if(!InstanceService<FxService>.IsNull() && mFxServiceKey != null){
 				for(int i = 0; i < mFxServiceKey.Length; ++i){
-					((FxService)InstanceService<FxService>.Instance).RemoveKey(mFxServiceKey[i]);
+					InstanceService<FxService>.Instance.RemoveKey(mFxServiceKey[i]);
 				}
 			}
 		}

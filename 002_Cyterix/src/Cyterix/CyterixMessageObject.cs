@@ -211,7 +211,7 @@ namespace Cyterix
 
         public void ParseFromNetworkObject(NetworkObject no)
         {
-            string guid = (string)no.GetString(GUID);
+            string guid = no.GetString(GUID);
             if (guid != null && guid != "")
             {
                 mGuid = guid;

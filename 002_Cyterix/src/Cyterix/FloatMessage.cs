@@ -156,7 +156,7 @@ public  class FloatMessage : BaseUI
         //创建数量为mMessageShowLine的Widget，放置到mFloatMessages中
         for (int i = 0; i < mMessageShowLine; i++)
         {
-            BaseUI child = InstanceService<GuiService>.Instance.CreateWidget(typeof(Panel), "Panel_" + i , this) as BaseUI;
+            BaseUI child = InstanceService<GuiService>.Instance.CreateWidget(typeof(Panel), "Panel_" + i , this);
             child.Size = mItemSize;
             InstanceService<LayoutService>.Instance.LoadLayout(nItemLayout, child);
             FloatMessageItem msg_item = child.gameObject.AddComponent<FloatMessageItem>();

@@ -308,7 +308,7 @@ namespace Cyterix
         // 索引事件 至 mCurrentItemIndex
         public OnIndexEventFunPtr OnIntoItemIndexEdge = null;
         // 至 mCurrentItemIndex 限制最大值为 MaxItemIndex
-        public int MaxItemIndex { get { return ( ( int ) ( System.Math.Ceiling( ( double ) ViewedItemCount / ( double ) mSlideNum ) - mAnchorCount ) ) * mSlideNum; } }
+        public int MaxItemIndex { get { return ( ( int ) ( System.Math.Ceiling( ViewedItemCount / ( double ) mSlideNum ) - mAnchorCount ) ) * mSlideNum; } }
         // 拖拽后滑动的距离的速率 至 mSlideForceRate
         float mSlideForceRateDescend = 6f;
         float mSlideForceRateMax = 10f;
@@ -2412,7 +2412,7 @@ namespace Cyterix
         public void SetCurrentSliderIndex() 
         { 
             // The slider position counts lines, so the item index is divided by mSlideNum.
-            mSlider.CurrentSliderValue = (int)(mCurrentItemIndex / mSlideNum); 
+            mSlider.CurrentSliderValue = mCurrentItemIndex / mSlideNum; 
         }
 
         /// <summary>
@@ -2504,7 +2504,7 @@ namespace Cyterix
             // difference, so a jump of the slider becomes one multi-step move. Example: mSlideNum
             // 2, mMoveStep 1, index 4 gives old step 2, and a value of 5 moves forward 3 steps.
             int newStep = ( int ) System.Math.Ceiling( value / mMoveStep );
-            int oldStep = ( int ) System.Math.Floor( ( double ) mCurrentItemIndex / ( double ) ( mSlideNum * mMoveStep ) );
+            int oldStep = ( int ) System.Math.Floor( mCurrentItemIndex / ( double ) ( mSlideNum * mMoveStep ) );
             int step = newStep - oldStep;
             if ( step > 0 )
             {
