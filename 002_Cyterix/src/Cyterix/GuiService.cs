@@ -537,8 +537,7 @@ namespace Cyterix
                     // even if it has no Widget, which yields null and ends the search.
                     if (Physics.Raycast(ray, out firstHit, 10000, mask))
                     {
-                        var widget = (Widget)firstHit.collider.gameObject.GetComponent(typeof(Widget));
-                        return widget;
+                        return (Widget)firstHit.collider.gameObject.GetComponent(typeof(Widget));
                     }
                 }
             }
@@ -581,7 +580,7 @@ namespace Cyterix
         {
             BaseUI widget;
             // Built with no parent, then registered under the given layer as a root UI.
-            widget = CreateWidget(tmpObj, name, (BaseUI) null);
+            widget = CreateWidget(tmpObj, name, null);
             this.SetGuiLayer(layer, widget);
             return widget;
         }
@@ -592,8 +591,7 @@ namespace Cyterix
             if (factory == null)
                 return null;
             GameObject widgetObj = factory.Create();
-            BaseUI widget = CreateWidget(widgetObj, name, parent);
-            return widget;
+            return CreateWidget(widgetObj, name, parent);
         }
 
         /// <summary>
@@ -890,8 +888,8 @@ namespace Cyterix
             Vector3 newPosition = ui.transform.localPosition;
             if(ui.transform.parent == null)
             {
-                parentPos.x = (float)(InstanceService<SingletonService>.Instance.UIResolution.x / 2.0f);
-                parentPos.y = (float)(InstanceService<SingletonService>.Instance.UIResolution.y / 2.0f);
+                parentPos.x = InstanceService<SingletonService>.Instance.UIResolution.x / 2.0f;
+                parentPos.y = InstanceService<SingletonService>.Instance.UIResolution.y / 2.0f;
               
                 newPosition.x = (screenPos.x - parentPos.x) * ScreenProportion.x;
                 newPosition.y = (parentPos.y - screenPos.y) * ScreenProportion.y;
@@ -902,8 +900,8 @@ namespace Cyterix
                 Widget mParent = ui.transform.parent.GetComponent(typeof(Widget)) as Widget;
                 if(mParent != null)
                 {
-                    parentPos.x = (float) (mParent.Size.x/ 2.0f);
-                    parentPos.y = (float) (mParent.Size.y /2.0f);
+                    parentPos.x = mParent.Size.x/ 2.0f;
+                    parentPos.y = mParent.Size.y /2.0f;
               
                     newPosition.x = (screenPos.x - parentPos.x);
                     newPosition.y = (parentPos.y - screenPos.y);
