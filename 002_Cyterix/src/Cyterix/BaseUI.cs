@@ -594,8 +594,7 @@ namespace Cyterix
         {
             get
             {
-                Vector2 pos = RealPos + Size / 2;
-                return pos;
+                return RealPos + Size / 2;
             }
         }
 
@@ -758,7 +757,7 @@ namespace Cyterix
                         // Only a transform animation on this element itself defers the hide;
                         // animations on other elements still count toward the finish total but do
                         // not block the immediate hide at the end.
-                        if (effect.ActiveUI == (this as BaseUI))
+                        if (effect.ActiveUI == this)
                             isPlayState = true;
                         // The callback is sent by method name to this gameObject with the state as
                         // its parameter, so renaming OnTransAnimateFinish breaks the finish path.

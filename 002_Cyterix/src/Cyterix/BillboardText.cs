@@ -780,8 +780,7 @@ namespace Cyterix
         {
             if (mTextMesh == null)
                 return "";
-            string resultText = FormatString(mTextMesh, Size, mAsiaGrammarMode, isFixSize);
-            return resultText;
+            return FormatString(mTextMesh, Size, mAsiaGrammarMode, isFixSize);
         }
         private string FormatString(TextMesh trgTextMesh, Vector2 size, bool isAsiaGrammarMode)
         {
@@ -907,7 +906,7 @@ namespace Cyterix
 
                     ascii = "" + splitString[i];
 
-                    trgTextMesh.text = trgTextMesh.text + ((string)((trgTextMesh.text.Length > 0) ? " " : "")) + ascii;
+                    trgTextMesh.text = trgTextMesh.text + ((trgTextMesh.text.Length > 0) ? " " : "") + ascii;
                 }
                 Renderer txtMeshRenderer = trgTextMesh.GetComponent<Renderer>();
                 textMesh = txtMeshRenderer.bounds.size;

@@ -329,7 +329,7 @@ namespace Cyterix
             {
                 return 0f;
             }
-            return (float)mTableLoadedCount / (float)mStaticTableCount;
+            return mTableLoadedCount / (float)mStaticTableCount;
         }
 
         public IEnumerator LoadTable(Type tableType, string source = null)
@@ -947,9 +947,7 @@ namespace Cyterix
             {
                 if (index >= 0 && index < Count)
                 {
-                    TableRow row = mTableRows[(mTableRows.SortedKey[index])];
-
-                    return row;
+                    return mTableRows[(mTableRows.SortedKey[index])];
                 }
                 return null;
             }
