@@ -39,8 +39,7 @@ namespace Cyterix
         {
             get
             {
-                Texture[] textures = UnityEngine.Object.FindObjectsOfType(typeof(Texture)) as Texture[];
-                return textures;
+                return UnityEngine.Object.FindObjectsOfType(typeof(Texture)) as Texture[];
             }
         }
 
@@ -52,8 +51,7 @@ namespace Cyterix
                 // Resources.FindObjectsOfTypeAll also returns inactive and non-scene objects.
                 // Audio and bundle counts therefore come from a wider search than the other
                 // counts.
-                AudioClip[] audios = Resources.FindObjectsOfTypeAll(typeof(AudioClip)) as AudioClip[];
-                return audios;
+                return Resources.FindObjectsOfTypeAll(typeof(AudioClip)) as AudioClip[];
             }
         }
 
@@ -62,8 +60,7 @@ namespace Cyterix
         {
             get
             {
-                Mesh[] meshs = UnityEngine.Object.FindObjectsOfType(typeof(Mesh)) as Mesh[];
-                return meshs;
+                return UnityEngine.Object.FindObjectsOfType(typeof(Mesh)) as Mesh[];
             }
         }
 
@@ -72,8 +69,7 @@ namespace Cyterix
         {
             get
             {
-                Material[] materials = UnityEngine.Object.FindObjectsOfType(typeof(Material)) as Material[];
-                return materials;
+                return UnityEngine.Object.FindObjectsOfType(typeof(Material)) as Material[];
             }
         }
 
@@ -82,8 +78,7 @@ namespace Cyterix
         {
             get
             {
-                GameObject[] gameObjects = UnityEngine.Object.FindObjectsOfType(typeof(GameObject)) as GameObject[];
-                return gameObjects;
+                return UnityEngine.Object.FindObjectsOfType(typeof(GameObject)) as GameObject[];
             }
         }
 
@@ -92,8 +87,7 @@ namespace Cyterix
         {
             get
             {
-                Component[] components = UnityEngine.Object.FindObjectsOfType(typeof(Component)) as Component[];
-                return components;
+                return UnityEngine.Object.FindObjectsOfType(typeof(Component)) as Component[];
             }
         }
 
@@ -102,8 +96,7 @@ namespace Cyterix
         {
             get
             {
-                AssetBundle[] assetbundles = Resources.FindObjectsOfTypeAll(typeof(AssetBundle)) as AssetBundle[];
-                return assetbundles;
+                return Resources.FindObjectsOfTypeAll(typeof(AssetBundle)) as AssetBundle[];
             }
         }
 
@@ -152,8 +145,7 @@ namespace Cyterix
         {
             get
             {
-                GameObject[] gameObjects = UnityEngine.Object.FindObjectsOfType(typeof(GameObject)) as GameObject[];
-                return gameObjects;
+                return UnityEngine.Object.FindObjectsOfType(typeof(GameObject)) as GameObject[];
             }
         }
 
