@@ -39,8 +39,7 @@ public class CyterixResources
     public static GameObject LoadGameObject(String path)
     {
         GameObject srcGo = (GameObject)UnityEngine.Resources.Load(path);
-        GameObject go = (GameObject)UnityEngine.Object.Instantiate(srcGo);
-        return go;
+        return (GameObject)UnityEngine.Object.Instantiate(srcGo);
     }
     public static void ReleaseUnusedMemory()
     {

@@ -1008,8 +1008,7 @@ namespace Cyterix
 
         private bool IsTableAsset(string file)
         {
-            bool is_table = Contains(file, mTableAssetFileNames);
-            return is_table;
+            return Contains(file, mTableAssetFileNames);
         }
 
         private void AddTableAssetFileName(string is_table, string file_name)
