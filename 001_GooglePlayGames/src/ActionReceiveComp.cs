@@ -120,9 +120,7 @@ public class ActionReceiveComp : CutsceneAction
             if (CurActionData != null)
             {
                 // 取得管理元件
-                ICutsceneActionData cutsceneActionData = CurActionData.CutsceneActionData;
-
-                return cutsceneActionData;
+                return CurActionData.CutsceneActionData;
             }
 
             return null;

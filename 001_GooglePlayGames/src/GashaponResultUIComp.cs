@@ -829,14 +829,11 @@ class GashaponResultUIComp : AdvanceComponent
             case ItemType.equip:
             case ItemType.tame:
             case ItemType.train:
-                IItem item = InstanceService<RewardService>.Instance.GetRewardInfo(info.type, info.ref_id);
-                return item;
+                return InstanceService<RewardService>.Instance.GetRewardInfo(info.type, info.ref_id);
             case ItemType.pet:
-                pet.row petRow = InstanceService<PetService>.Instance.GetPetTableRow(info.ref_id);
-                return petRow;
+                return InstanceService<PetService>.Instance.GetPetTableRow(info.ref_id);
             case ItemType.resource:
-                resource.row resourceRow = InstanceService<ResourceService>.Instance.GetResource(info.ref_id);
-                return resourceRow;
+                return InstanceService<ResourceService>.Instance.GetResource(info.ref_id);
         }
         return null;
     }

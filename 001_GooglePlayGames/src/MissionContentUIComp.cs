@@ -493,8 +493,7 @@ internal class MissionContentUIComp : CyterixComponent
 
     private IItem GetRewardTip(RewardInfo info)
     {
-        IItem item = InstanceService<RewardService>.Instance.GetRewardInfo(info.type, info.ref_id);   
-        return item;
+        return InstanceService<RewardService>.Instance.GetRewardInfo(info.type, info.ref_id);
     }
 
     private void OnEnemyOrRewardButtonReleaseOrExit(Button button)

@@ -56,8 +56,7 @@ public class NameConvention
     
     public static string GetFxPrefabName(FxPrefabSpecName specName)
     {
-        string retName = CyterixConvert.GetDescription(specName);
-        return retName;
+        return CyterixConvert.GetDescription(specName);
     }
 
     public enum AudioType
@@ -82,8 +81,7 @@ public class NameConvention
     
     public static string GetAudioPrefabName(AudioType specName)
     {
-        string retName = CyterixConvert.GetDescription(specName);
-        return retName;
+        return CyterixConvert.GetDescription(specName);
     }
 
     /// <summary>

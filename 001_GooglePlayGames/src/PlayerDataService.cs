@@ -642,8 +642,7 @@ public class PlayerDataService : InstanceService<PlayerDataService>
 
     public level.row GetLevelData(int playerDataLevel)
     {
-        level.row result = this.mLevelTable.Find(playerDataLevel) as level.row;
-        return result;
+        return this.mLevelTable.Find(playerDataLevel) as level.row;
     }
 
     public bool IsCheat()

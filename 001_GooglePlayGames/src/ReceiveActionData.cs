@@ -28,9 +28,7 @@ public class ReceiveActionData : Cyterix.CyterixComponent
             if (mActionData != null)
             {
                 // 取得管理原件
-                ICutsceneActionData cutsceneActionData = mActionData.CutsceneActionData;
-
-                return cutsceneActionData;
+                return mActionData.CutsceneActionData;
             }
             
             return null;

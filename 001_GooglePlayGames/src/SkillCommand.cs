@@ -143,8 +143,7 @@ public class SkillCommand
         }
 
         mTimer += dt * speed;
-        bool flag = UpdateSkill();
-        return flag;
+        return UpdateSkill();
     }
     /// <summary>
     /// 更新技能

@@ -112,8 +112,7 @@ public class resource : Table
         {
             var player = InstanceService<PlayerDataService>.Instance;
             // Shows the player's current amount of this resource. The count argument is not used.
-            var value = string.Format(TextService.Instance.GetText(TextConfig.ItemInfoTip), (int)player.GetSelfResource(my_type), null);
-            return value;
+            return string.Format(TextService.Instance.GetText(TextConfig.ItemInfoTip), (int)player.GetSelfResource(my_type), null);
         }
 
         int IItem.ID
