@@ -48,7 +48,7 @@ namespace UnityEngine
 		public static float FrameStep = 1f / 30f;
 
 		/// <summary>The GUI-space point (origin top left) of this frame's mouse press, null when there is none; GUI.Button reads it.</summary>
-		public static Vector2? GuiClick { get { return Input.sMouseDown[0] ? new Vector2(Input.sMousePosition.x, Screen.height - Input.sMousePosition.y) : (Vector2?)null; } }
+		public static Vector2? GuiClick { get { return Input.sMouseDown[0] ? new Vector2(Input.sMousePosition.x, Screen.height - Input.sMousePosition.y) : null; } }
 
 		/// <summary>Assets by Resources path ("prefab/GUIQuadMgr") that Resources.Load hands out before any file or placeholder.</summary>
 		public static readonly Dictionary<string, Object> Assets = new Dictionary<string, Object>();
