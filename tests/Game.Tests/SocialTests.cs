@@ -414,9 +414,9 @@ namespace Game.Tests
 				RankingService ranking = InstanceService<RankingService>.Instance;
 				bool done = false;
 				ranking.OnRankingListFinish = () => done = true;
-				ranking.AskRankingList((RankingType)0, 0, 9, true);
+				ranking.AskRankingList(RankingType.ByTotal, 0, 9, true);
 				Assert.True(run.Until(() => done, 300), run.Log);
-				Assert.Equal(3, ranking.GetSelfRank((RankingType)0));
+				Assert.Equal(3, ranking.GetSelfRank(RankingType.ByTotal));
 				Assert.Equal("Rival", ranking.Ranking[0, 0].game_id);
 				// The losses tab is in order of losses: Scout (5-15) before Rival (30-10).
 				done = false;
