@@ -50,13 +50,8 @@ public class UIStack
         CyterixDebug.Log(CyterixDebug.Type.scripts, CyterixDebug.Level.info,
             "UIStack" + " : " + "RecoverUI" + " => " + "comp name is " + comp.BaseUI.name);
         // An instance that finishes both show and hide is already in the pool and is added once.
-        for (int i = 0; i < mFreeUIList.Count; i++)
-        {
-            if (mFreeUIList[i] == comp)
-            {
-                return;
-            }
-        }
+        if (mFreeUIList.Contains(comp))
+            return;
         mFreeUIList.Add(comp);
     }
 }
