@@ -1257,18 +1257,18 @@ public class BattlePetComp : Cyterix.AdvanceComponent
     /// </summary>
     /// <param name="attackSkill">确定一个技能</param>
     ///  <param name="attackFrom">确定一个</param>
-    /// <returns>true命中false回避</returns>
+    /// <returns>true回避false命中</returns>
     private bool IsBuffMiss(skill.row attackSkill, BattlePetComp attackFrom)
     {
         if (attackFrom.IsAbsoluteHit())
         {
-            return true;
+            return false;
         }
         // The attacker's absolute hit is checked before the target's absolute dodge, so absolute
         // hit wins when both apply.
         if (IsAbsoluteDodge())
         {
-            return false;
+            return true;
         }
         var BOU = mParas.BuffHitPara[0];
         var BUI = mParas.BuffHitPara[1];
