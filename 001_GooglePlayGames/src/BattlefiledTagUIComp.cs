@@ -143,6 +143,7 @@ public class BattlefiledTagUIComp : CyterixComponent
                 if (mPetEffectComp != null)
                 {
                     mPetEffectComp.OnTriggerGuiEvent -= OnTriggerGuiEvent;
+                    mPetEffectComp.OnUIHit -= OnUIHit;
                 }
             }
 
@@ -191,6 +192,7 @@ public class BattlefiledTagUIComp : CyterixComponent
                 if (mPetEffectComp != null)
                 {
                     mPetEffectComp.OnTriggerGuiEvent += OnTriggerGuiEvent;
+                    mPetEffectComp.OnUIHit += OnUIHit;
                 }
 
                 // UI death and HP are taken from the fighter only at bind time. After that,
