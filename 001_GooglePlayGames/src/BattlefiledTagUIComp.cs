@@ -60,7 +60,7 @@ public class BattlefiledTagUIComp : CyterixComponent
         }
 
         /// <summary>
-        /// Clamped to 0..hp_bonus. With hp_bonus 500, setting 620 stores 500 and setting -40 stores
+        /// Clamped to 0..MaxHP. With MaxHP 500, setting 620 stores 500 and setting -40 stores
         /// 0, so the dead check in OnUIHit never sees a negative value.
         /// </summary>
         private int NowHpValue
@@ -68,9 +68,9 @@ public class BattlefiledTagUIComp : CyterixComponent
             get { return mNowHpValue; }
             set
             {
-                if (value > mPetComp.PetData.PlayerPetRow.hp_bonus)
+                if (value > mPetComp.MaxHP)
                 {
-                    mNowHpValue = mPetComp.PetData.PlayerPetRow.hp_bonus;
+                    mNowHpValue = mPetComp.MaxHP;
                 }
                 else if (value < 0)
                 {
