@@ -84,6 +84,7 @@ using UnityEngine;
                 if (item != null && (item.type == ItemEquipType.crystal || item.type == ItemEquipType.rare_crystal))
                 {
                     mItemLVEditText.IsVisible = true;
+                    mItemLVEditText.Text = mPlayerItemRow.level.ToString();
                 }
                 else
                 {

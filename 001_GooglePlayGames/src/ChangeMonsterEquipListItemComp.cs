@@ -128,6 +128,7 @@ public class ChangeMonsterEquipListItemComp: CyterixComponent
                 {
 
                     mItemLVEditText.IsVisible = true;
+                    mItemLVEditText.Text = playerItemRow.level.ToString();
                 }
             }
         }

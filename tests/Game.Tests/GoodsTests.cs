@@ -436,6 +436,22 @@ namespace Game.Tests
 				Assert.True(pet.SaveTrain());
 				Assert.True(run.Until(() => pet.PlayerPetRow.equipment1_id == 0, 300), run.Log);
 				Assert.Equal(1, claw.GetCount());
+
+				// The equip changer's row of a crystal shows its level (the pet's training page's first slot): the claw as a crystal at level 3.
+				GameRun.Press("MainFunctionUI_Panel/PetDevelop_Button");
+				Component petItem = null;
+				Assert.True(run.Until(() => (petItem = Array.Find(Comps("MonsterTrainListItemComp"), c => ((MonsterTrainListItemComp)c).MonsterData != null && ((MonsterTrainListItemComp)c).MonsterData.petData == pet)) != null, 300), run.Log);
+				Click(petItem.GetComponent<BaseUI>(), null);
+				Assert.True(run.Until(() => Comps("MonsterTrainInfoBasicTrainUIComp").Length > 0, 300), run.Log);
+				Click(Comps("MonsterTrainInfoBasicTrainUIComp")[0].GetComponent<BaseUI>(), "Equip_Panel/Equipment1_Button");
+				ListBox changer = null;
+				Component clawRow = null;
+				Assert.True(run.Until(() => (changer = (ListBox)InstanceService<GuiService>.Instance.GetWidget("ChangeMonsterEquipUI_Panel").GetChild("ItemList_ListBox")) != null
+					&& (clawRow = Array.Find(Comps("ChangeMonsterEquipListItemComp"), c => c.GetComponent<ListItem>().Index >= 0 && c.GetComponent<ListItem>().Index < changer.ItemCount && changer.GetItem(c.GetComponent<ListItem>().Index) == claw)) != null, 300), run.Log);
+				((item_equip.row)claw.Item).type = ItemEquipType.crystal;
+				claw.level = 3;
+				changer.UpdateAllItem();
+				Assert.Equal("3", ((EditText)clawRow.GetComponent<BaseUI>().GetChild("EquipLV_EditText")).Text);
 			}
 		}
 
@@ -543,6 +559,13 @@ namespace Game.Tests
 				ListBox items = (ListBox)InstanceService<GuiService>.Instance.GetWidget("BackpackUI_Panel").GetChild("ItemList_ListBox");
 				// The first load answered before the tab is pressed, as a player's press comes later.
 				Assert.True(run.Until(() => run.Logged("LoadPlayerItemResponse") && items.ItemCount > 0, 300), run.Log);
+				// The equip tab's row of a crystal shows its level: the claw as a crystal at level 3.
+				player_item.row claw = Item(ItemType.equip, 1);
+				((item_equip.row)claw.Item).type = ItemEquipType.crystal;
+				claw.level = 3;
+				items.UpdateAllItem();
+				Component clawItem = Array.Find(Comps("BackpackItemComp"), c => c.GetComponent<ListItem>().Index >= 0 && c.GetComponent<ListItem>().Index < items.ItemCount && items.GetItem(c.GetComponent<ListItem>().Index) == claw);
+				Assert.Equal("3", ((EditText)clawItem.GetComponent<BaseUI>().GetChild("EquipLV_EditText")).Text);
 				GameRun.Press("BackpackUI_Panel/Bottom_Image/Train_Btn");
 				Component bookItem = null;
 				Assert.True(run.Until(() => (bookItem = Array.Find(Comps("BackpackItemComp"), c => c.GetComponent<ListItem>().Index >= 0 && c.GetComponent<ListItem>().Index < items.ItemCount && items.GetItem(c.GetComponent<ListItem>().Index) == Item(ItemType.train, 2))) != null, 300), run.Log);
