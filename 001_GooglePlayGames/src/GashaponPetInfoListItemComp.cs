@@ -158,13 +158,15 @@ class GashaponPetInfoListItemComp : Cyterix.CyterixComponent
 
 
     /// <summary>
-    /// A skill id of 0 means no skill, and then the text is left unchanged. A recycled list item
-    /// can therefore keep showing a previous pet's skill text.
+    /// A skill id of 0 means no skill; that slot, like one whose id is not in the skill table, is
+    /// left empty, so a recycled list item does not keep a previous pet's skill.
     /// </summary>
     void SetDetailInfoWindow(PetData petData)
     {
         Cyterix.TableService.Table table = InstanceService<Cyterix.TableService>.Instance.GetTable(typeof(skill));
 
+        mDetailInfoAtkSkillNameEditText.Text = string.Empty;
+        mDetailInfoAtkSkillPowerEditText.Text = string.Empty;
         int atkSkillId = petData.PetRow.atk_skill_id;
         if (atkSkillId != 0)
         {
@@ -178,6 +180,9 @@ class GashaponPetInfoListItemComp : Cyterix.CyterixComponent
             }
         }
 
+        mDetailInfoMatkSkillNameEditText.Text = string.Empty;
+        mDetailInfoMatkSkillPowerEditText.Text = string.Empty;
+        mDetailInfoMatkSkillRaceBgImage.IsVisible = false;
         int magicSkillId = petData.PetRow.magic_skill_id;
         if (magicSkillId != 0)
         {
@@ -189,9 +194,11 @@ class GashaponPetInfoListItemComp : Cyterix.CyterixComponent
                 // The race border state is offset from PetInfoRace_0 by the element value. For
                 // example, element 2 plays PetInfoRace_0 + 2.
                 mDetailInfoMatkSkillRaceBgImage.PlayEffectAnimation(GuiState.PetInfoRace_0 + (int)skillRow.element);
+                mDetailInfoMatkSkillRaceBgImage.IsVisible = true;
             }
         }
 
+        mDetailInfoBuffSkillNameEditText.Text = string.Empty;
         int buffSkillId = petData.PetRow.buff_skill_id;
         if (buffSkillId != 0)
         {
@@ -202,6 +209,9 @@ class GashaponPetInfoListItemComp : Cyterix.CyterixComponent
             }
         }
 
+        mDetailInfoUltraSkillNameEditText.Text = string.Empty;
+        mDetailInfoUltraSkillPowerEditText.Text = string.Empty;
+        mDetailInfoUltraSkillRaceBgImage.IsVisible = false;
         int UltraSkillId = petData.PetRow.ultra_skill_id;
         if (UltraSkillId != 0)
         {
@@ -211,9 +221,12 @@ class GashaponPetInfoListItemComp : Cyterix.CyterixComponent
                 mDetailInfoUltraSkillNameEditText.Text = Singleton<TextService>.Instance.GetText(skillRow.text);
                 mDetailInfoUltraSkillPowerEditText.Text = Math.Abs(skillRow.atk_base).ToString();
                 mDetailInfoUltraSkillRaceBgImage.PlayEffectAnimation(GuiState.PetInfoRace_0 + (int)skillRow.element);
+                mDetailInfoUltraSkillRaceBgImage.IsVisible = true;
             }
         }
 
+        mDetailInfoCoopSkillNameEditText.Text = string.Empty;
+        mDetailInfoCoopSkillPowerEditText.Text = string.Empty;
         int coopSkillId = petData.PetRow.coop_skill_id;
         if (coopSkillId != 0)
         {

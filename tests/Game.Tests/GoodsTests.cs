@@ -206,8 +206,24 @@ namespace Game.Tests
 			using (GameRun run = Menu())
 			{
 				int pets = InstanceService<PlayerPetService>.Instance.PetDataList.Count;
+				// The store's pets page by page: the second, with no magic or coop skill and an ultra skill not in the table, shows those slots empty.
+				pet.row second = InstanceService<PetService>.Instance.GetPetTableRow(1002);
+				second.magic_skill_id = 0;
+				second.ultra_skill_id = 9999;
+				second.coop_skill_id = 0;
+				BaseUI store = OpenGashapon(run);
+				Click(store, "GashaponAdvertisement_Button");
+				ListBox infos = null;
+				Assert.True(run.Until(() => Shown("GashaponDetailUI_Panel") && (infos = (ListBox)InstanceService<GuiService>.Instance.GetWidget("GashaponDetailUI_Panel").GetChild("GashaponPetInfoList_Listbox")).ItemCount == 3, 300), run.Log);
+				infos.OnNextMouseDown(1);
+				run.Until(() => false, 2);
+				BaseUI skills = Array.Find(Comps("GashaponPetInfoListItemComp"), c => c.GetComponent<ListItem>().Index == 0).GetComponent<BaseUI>().GetChild("Skill_Panel");
+				Assert.Same(second, ((PetData)infos.GetItem(infos.CurrentItemIndex)).PetRow);
+				Assert.Equal("||||||False|False", string.Join("|", Array.ConvertAll(new[] { "Matk", "Ultra", "Coop" }, k => ((EditText)skills.GetChild(k + "Skill_Button/SkillName_Text")).Text + "|" + ((EditText)skills.GetChild(k + "Skill_Button/PowerValue_Text")).Text))
+					+ "|" + skills.GetChild("MatkSkill_Button/RaceBorder_Image").IsVisible + "|" + skills.GetChild("UltraSkill_Button/RaceBorder_Image").IsVisible);
+				GameRun.Press("GashaponMainUI_Panel/ResourceArea_Image/Return_Button");
 				// The second capsule of the store: the free advance draw goes without asking.
-				Click(OpenGashapon(run), "Goods2_Button");
+				Click(store, "Goods2_Button");
 				Assert.True(run.Until(() => InstanceService<PlayerPetService>.Instance.PetDataList.Count == pets + 1, 300), run.Log);
 				Assert.True(run.Logged("gashapon draw gives pet"), run.Log);
 				Assert.Equal(0, Resource(ResourceType.advance_free_gashapon));
