@@ -158,9 +158,6 @@ class TeamMember_ListItemComp : AdvanceComponent
             }
 
             Vector2 toVectorDis = mousePosNow - mMousePressPosition;
-            // The stored position moves with each move event, so only the distance since the last
-            // event counts, not the total distance since the press.
-            mMousePressPosition = mousePosNow;
             if (toVectorDis.sqrMagnitude > mMinStartDragSqr)
             {
                 mDragData.itemState = DragItemState.be_drag;

@@ -517,6 +517,20 @@ namespace Game.Tests
 
 				Click(detail, "BottomBg_Image/Close_Button");
 				Assert.True(run.Until(() => Shown("TeamSelector_Panel") && !Shown("DetailInformation2_Panel"), 30), run.Log);
+
+				// The main pet's place pressed and dragged slowly (2 px a move): 10 px from the press, its drag starts.
+				ListBox places = (ListBox)InstanceService<GuiService>.Instance.GetWidget("TeamSelector_Panel").GetChild("Information_Panel/TeamBg_Image/MonsterGrid_Listbox");
+				Component place = Array.Find(Comps("TeamMember_ListItemComp"), c => c.GetComponent<ListItem>().Index == 0);
+				DragData data = (DragData)places.GetItem(0);
+				System.Reflection.FieldInfo mouse = typeof(InputService).GetField("mMousePosition", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+				mouse.SetValue(InputService.Instance, new Vector2(700, 600));
+				place.GetComponent<Button>().OnMousePress(place.GetComponent<Button>());
+				for (int x = 702; x <= 710; x += 2)
+				{
+					mouse.SetValue(InputService.Instance, new Vector2(x, 600));
+					InputService.Instance.OnMouseMoved(0, new Vector2(x, 600));
+				}
+				Assert.Equal(DragItemState.be_drag, data.itemState);
 			}
 		}
 
