@@ -85,19 +85,15 @@ public class MainFunctionUIComp : CyterixComponent
             InstanceService<ActiveAdService>.Instance.OnActiveAdsActionLink -= OnActiveAdsActionLink;
         }
 
-        // Without the menu instance, the friend and level handlers below stay subscribed; only the
-        // gashapon and ad ones are removed first.
-        if (MenuMainUIComp.Instance == null)
-        {
-            return;
-        }
-
         if (!InstanceService<PlayerFriendService>.IsNull())
         {
             InstanceService<PlayerFriendService>.Instance.OnRefreshInviterCount -= OnRefreshInviterCount;
         }
 
-        MenuMainUIComp.Instance.OnRecordSubPage -= OnRecordSubPage;
+        if (MenuMainUIComp.Instance != null)
+        {
+            MenuMainUIComp.Instance.OnRecordSubPage -= OnRecordSubPage;
+        }
 
         if (!InstanceService<PlayerDataService>.IsNull())
         {

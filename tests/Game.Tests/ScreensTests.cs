@@ -142,6 +142,9 @@ namespace Game.Tests
 				Assert.True(run.Until(() => Application.loadedLevelName == "Battle", 300), run.Log);
 				Assert.True(run.Logged("GameServer: StageService/EVENT_START_MISSION"), run.Log);
 				Assert.Equal(10101, InstanceService<StageService>.Instance.CurrentPlayerMission.mission_id);
+				// The menu's bar went with its scene (after MenuMainUIComp), and its handlers on the services with it.
+				foreach (Delegate d in new Delegate[] { InstanceService<PlayerFriendService>.Instance.OnRefreshInviterCount, PlayerDataService.Instance.SelfPlayerData.OnPlayerLevelChange })
+					if (d != null) Assert.DoesNotContain(d.GetInvocationList(), h => h.Target is MainFunctionUIComp);
 			}
 		}
 
