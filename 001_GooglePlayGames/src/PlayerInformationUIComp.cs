@@ -84,11 +84,11 @@ public class PlayerInformationUIComp : CyterixComponent
 
         if (InstanceService<GameSettingComp>.Instance._IsVIP)
         {
-            mBaseUI.PlayEffectAnimation(GuiState.NoVIPVisible_Image);
+            mBaseUI.PlayEffectAnimation(GuiState.VIPVisible_Image);
         }
         else
         {
-            mBaseUI.PlayEffectAnimation(GuiState.VIPVisible_Image);
+            mBaseUI.PlayEffectAnimation(GuiState.NoVIPVisible_Image);
         }
 
         // These subscriptions live as long as the component. They are removed in OnCompDestroy,
