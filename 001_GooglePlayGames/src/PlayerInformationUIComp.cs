@@ -96,7 +96,10 @@ public class PlayerInformationUIComp : CyterixComponent
         InstanceService<PlayerDataService>.Instance.OnChangeMainPetNickName           += OnChangeMainPetNickName;
         InstanceService<PlayerDataService>.Instance.SelfPlayerData.OnPlayerExpChange  += OnPlayerExpChange;
         InstanceService<PlayerDataService>.Instance.SelfPlayerData.OnPlayerLevelChange += OnPlayerLevelChange;
-        InstanceService<PlayerPetService>.Instance.SelfMainPet.OnLevelChange += OnPlayerPetLevelUp;
+        if (InstanceService<PlayerPetService>.Instance.SelfMainPet != null)
+        {
+            InstanceService<PlayerPetService>.Instance.SelfMainPet.OnLevelChange += OnPlayerPetLevelUp;
+        }
     }
     
     protected override void OnInit()
@@ -116,7 +119,7 @@ public class PlayerInformationUIComp : CyterixComponent
             InstanceService<PlayerDataService>.Instance.SelfPlayerData.OnPlayerLevelChange -= OnPlayerLevelChange;
         }
 
-        if (!InstanceService<PlayerPetService>.IsNull())
+        if (!InstanceService<PlayerPetService>.IsNull() && InstanceService<PlayerPetService>.Instance.SelfMainPet != null)
         {
             InstanceService<PlayerPetService>.Instance.SelfMainPet.OnLevelChange -= OnPlayerPetLevelUp;
         }
@@ -235,7 +238,7 @@ public class PlayerInformationUIComp : CyterixComponent
     {
         // The name and pet are sent together here. The pet level handler is removed only when the
         // request call returns true.
-        if (InstanceService<PlayerDataService>.Instance.ChangePlayerInfoRequest(mPlayerName_Text.Text, mCurrentPetId))
+        if (InstanceService<PlayerDataService>.Instance.ChangePlayerInfoRequest(mPlayerName_Text.Text, mCurrentPetId) && InstanceService<PlayerPetService>.Instance.SelfMainPet != null)
         {
             InstanceService<PlayerPetService>.Instance.SelfMainPet.OnLevelChange -= OnPlayerPetLevelUp;
         }
@@ -280,7 +283,10 @@ public class PlayerInformationUIComp : CyterixComponent
     {
         // This adds the level handler again without removing it first. Each call here without a
         // matching removal adds one more subscription.
-        InstanceService<PlayerPetService>.Instance.SelfMainPet.OnLevelChange += OnPlayerPetLevelUp;
+        if (InstanceService<PlayerPetService>.Instance.SelfMainPet != null)
+        {
+            InstanceService<PlayerPetService>.Instance.SelfMainPet.OnLevelChange += OnPlayerPetLevelUp;
+        }
         SetMainPetInfo(InstanceService<PlayerPetService>.Instance.SelfMainPet);
         mPlayerName_Text.Text = InstanceService<PlayerDataService>.Instance.SelfName;
         mBaseUI.IsVisible = false;

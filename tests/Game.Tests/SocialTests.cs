@@ -500,8 +500,9 @@ namespace Game.Tests
 			using (GameRun run = Start())
 			{
 				// The player info's change name: a click outside the box, on the info's Close beneath, does nothing;
-				// the name typed and confirmed goes out with the info's Close.
+				// the name typed and confirmed goes out with the info's Close; here for a player without a main pet, which the code allows.
 				Assert.True(run.Until(() => Widget("WorldMapUI_Panel") != null && Widget("WorldMapUI_Panel").IsVisible, 300), run.Log);
+				InstanceService<PlayerDataService>.Instance.SelfPlayerData.MainPetId = 0;
 				GameRun.Press("WorldMapUI_Panel/PlayerInfo_Panel/PetIcon_Button");
 				run.Until(() => false, 10);
 				GameRun.Press("PlayerInformationUI_Panel/Bg_Image/ChangePlayerName_Button");
@@ -519,6 +520,7 @@ namespace Game.Tests
 				GameRun.Press("PlayerInformationUI_Panel/Bg_Image/Close_Button");
 				Assert.True(run.Until(() => InstanceService<PlayerDataService>.Instance.SelfName == "Newname", 300), run.Log);
 				Assert.True(run.Logged("now Newname"));
+				Assert.DoesNotContain("Exception", run.Log);
 
 				// The settings page's music button turns the music off.
 				MenuMainUIComp.Instance.ChangePage(MenuMainUIComp.PageType.SystemSettingUIVisible);
