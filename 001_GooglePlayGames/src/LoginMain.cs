@@ -413,10 +413,11 @@ public class LoginMain : InstanceService<LoginMain>
 
         switch (mLoadingState)
         {
-            // The joined server id is saved before leaving, so it is kept for the next start.
+            // The joined server id, if a server was selected, is saved before leaving, so it is kept
+            // for the next start.
             case LoadingState.none:
                 var lss = LoginService.Instance.SelectedGameSV;
-                OptionService.Instance.SetOption<int>("CurrentJoinedGameSVId", lss.id);
+                if (lss != null) OptionService.Instance.SetOption<int>("CurrentJoinedGameSVId", lss.id);
                 LoginService.Instance.isFirstLogin = false;
                 LoginService.Instance.IsRequestingDataToServer = false;
                 mIsLoading = false;

@@ -278,8 +278,12 @@ internal class LoginMainUIComp : CyterixComponent
 
     private void UpdateSelectedGameSVInfo()
     {
-        // Throws if FocusData is null, which happens when no server has state above 0.
+        // FocusData is null when no server has state above 0; the texts are then left as they are.
         InstanceService<LoginService>.Instance.SelectedGameSV = (game_world_data.row)mGameSVListBox.FocusData;
+        if (InstanceService<LoginService>.Instance.SelectedGameSV == null)
+        {
+            return;
+        }
         // The id is padded to two digits, e.g. 3 shows "03.".
         mSelectedGameSVIDText.Text = string.Format("{0}.", InstanceService<LoginService>.Instance.SelectedGameSV.id.ToString("00"));
         mSelectedGameSVNameText.Text = InstanceService<LoginService>.Instance.SelectedGameSV.title;

@@ -1487,8 +1487,8 @@ public class LoginService : InstanceService<LoginService>
 
     public void SetCurrentGameSVLoginType()
     {
-        // Only google_plus and machine are restored. Any other saved value becomes none.
-        LoginType preSavedValue = Cyterix.Singleton<OptionService>.Instance.GetOption(SelectedGameSV.GetSVIdForOption() + typeof(LoginType).ToString(), LoginType.none);
+        // Only google_plus and machine are restored. Any other saved value, or no selected server, becomes none.
+        LoginType preSavedValue = SelectedGameSV == null ? LoginType.none : Cyterix.Singleton<OptionService>.Instance.GetOption(SelectedGameSV.GetSVIdForOption() + typeof(LoginType).ToString(), LoginType.none);
         switch (preSavedValue)
         {
             case LoginType.google_plus:

@@ -18,8 +18,8 @@ namespace Game.Tests
 		readonly System.IO.TextWriter mConsole = Console.Out;
 		readonly string[][] mTitle;
 
-		/// <summary>Starts the server stand-in (unless withServer is false) and the Title scene.</summary>
-		public GameRun(bool withServer = true, string scene = "Title")
+		/// <summary>Starts the server stand-in (unless withServer is false; its data from dataDir if given) and the Title scene.</summary>
+		public GameRun(bool withServer = true, string scene = "Title", string dataDir = null)
 		{
 			Host.Reset();
 			// Debug.Log and the server's log lines are kept for the test to read.
@@ -28,7 +28,7 @@ namespace Game.Tests
 			mTitle = Program.Scenes["Title"];
 			if (withServer)
 			{
-				Server = new GameServer.Server();
+				Server = new GameServer.Server(dataDir);
 				int port = Server.Start(0);
 				// The scene's inspector, as the Player sets it, also points the client at this run's server.
 				List<string[]> title = new List<string[]>(mTitle);

@@ -1,3 +1,4 @@
+using System.IO;
 using Cyterix;
 using UnityEngine;
 using Xunit;
@@ -95,6 +96,51 @@ namespace Game.Tests
 				Assert.False(run.Logged("LoginToServer"), run.Log);
 				Assert.Equal("Login", Application.loadedLevelName);
 			}
+		}
+
+		// A copy of the server's data whose only game world server has state 0, the device listed as a developer's if asked.
+		static string MaintenanceData(bool developerDevice)
+		{
+			string source = Path.Combine(Path.GetDirectoryName(typeof(GameServer.Server).Assembly.Location), "GameServerData");
+			string data = Path.Combine(Path.GetTempPath(), "maintain-" + System.Guid.NewGuid().ToString("N"));
+			foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+			{
+				string copy = Path.Combine(data, Path.GetRelativePath(source, file));
+				Directory.CreateDirectory(Path.GetDirectoryName(copy));
+				File.Copy(file, copy);
+			}
+			File.WriteAllText(Path.Combine(data, "settings.json"), File.ReadAllText(Path.Combine(source, "settings.json")).Replace("\"state\": 1", "\"state\": 0"));
+			string config = Path.Combine(data, "www", "web", "dynamic_config.xml");
+			if (developerDevice) File.WriteAllText(config, File.ReadAllText(config).Replace("<GameVersion>", "<Devices><Device>" + MobileSdkPlugin.GetDeviceIdentifier() + "</Device></Devices><GameVersion>"));
+			return data;
+		}
+
+		[Fact]
+		public void WithEveryServerUnderMaintenanceTheLoginShowsTheMaintenanceMessage()
+		{
+			if (Fresh.Run()) return;
+			string data = MaintenanceData(false);
+			using (GameRun run = new GameRun(dataDir: data))
+			{
+				Assert.False(run.Login(), run.Log);
+				Assert.Equal("Sorry, the server is currently under maintenance. Please come back later.", MessageBoxText());
+				Assert.False(run.Logged("NullReferenceException"), run.Log);
+				Assert.Equal("Login", Application.loadedLevelName);
+			}
+			Directory.Delete(data, true);
+		}
+
+		[Fact]
+		public void WithEveryServerUnderMaintenanceADevelopersDeviceStillLogsIn()
+		{
+			if (Fresh.Run()) return;
+			string data = MaintenanceData(true);
+			using (GameRun run = new GameRun(dataDir: data))
+			{
+				Assert.True(run.Login(), run.Log);
+				Assert.Equal("CreatePlayerData", Application.loadedLevelName);
+			}
+			Directory.Delete(data, true);
 		}
 
 		[Fact]
