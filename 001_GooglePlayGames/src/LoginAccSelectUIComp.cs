@@ -48,9 +48,9 @@ public class LoginAccSelectUIComp : AdvanceComponent
         // preselected and the countdown is hidden.
         mIsbindLoginType = Singleton<OptionService>.Instance.GetOption<bool>("IsBindLoginWebType",false);
 
-        // The countdown starts at 0, so OnUpdate goes straight to ReadyToLogin on the first frame.
-        // mIsStartLogin makes that happen only once.
-        mCountDown = 0.0f;
+        // The countdown starts at 5 seconds and runs only with a remembered type; when it reaches 0
+        // OnUpdate goes to ReadyToLogin, and mIsStartLogin makes that happen only once.
+        mCountDown = 5.0f;
 
         if (!mIsbindLoginType)
         {
@@ -169,7 +169,7 @@ public class LoginAccSelectUIComp : AdvanceComponent
             return;
         }
         
-        // This guard keeps the immediate call from OnUpdate and a button press from starting two
+        // This guard keeps the countdown's call from OnUpdate and a button press from starting two
         // logins.
         if (!InstanceService<LoginService>.Instance.IsLogining && !InstanceService<LoginService>.Instance.IsLogin)
         {
