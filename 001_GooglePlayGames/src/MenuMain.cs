@@ -180,15 +180,15 @@ public class MenuMain : CyterixService
 	}
 	
 	/// <summary>
-	/// Used as its own transition callback: when a tutorial is pending it is re-entered after the
-	/// hide effect finishes.
+	/// A pending tutorial starts at once while the hide effect plays; the effect has no callback, so
+	/// this does not run again for it.
 	/// </summary>
 	private void OnTransitionsFinish()
 	{
 		// 播放隱藏新手引導UI遮罩特效
 		if(Singleton<MissionEventService>.Instance.IsHasPrepareMissionEvent(MissionEventType.Teach))
 		{
-			InstanceService<AdvSystemService>.Instance.PlayTransitions(AdvTransitionsType.HideChangeSceneEffect, OnTransitionsFinish);
+			InstanceService<AdvSystemService>.Instance.PlayTransitions(AdvTransitionsType.HideChangeSceneEffect, null);
 		}
 		
 		// 一開啟新手引導，就直接離開，會變到下一次OnMissionEventRun
