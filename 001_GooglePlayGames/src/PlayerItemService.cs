@@ -328,9 +328,8 @@ public class PlayerItemService : InstanceService<PlayerItemService>
 		{
 			return;
 		}
-		// Restarting the coroutine means a later response replaces one still waiting for
-		// AllMessageRecive, so only the newest response is applied.
-		StopCoroutine("LoadPlayerItemResponse");
+		// Each response gets its own coroutine, so one still waiting for AllMessageRecive is not
+		// dropped by a later response of another type.
 		StartCoroutine("LoadPlayerItemResponse", mo);
 	}
 	System.Collections.IEnumerator LoadPlayerItemResponse(CyterixMessageObject mo)
@@ -370,6 +369,11 @@ public class PlayerItemService : InstanceService<PlayerItemService>
         // it up.
         info.OnGetPlayerItem(list);
 		info.Is_Loading = false;
+		// The flag stays raised while a request of another type is still unanswered.
+		foreach (ItemLoadInfo other in mAlreadyLoadIndex.Values)
+		{
+			mWaitLoadPlayerItemResponse |= other.Is_Loading;
+		}
 
 		if (!info.IsWaiting())
 		{

@@ -583,6 +583,11 @@ namespace Game.Tests
 			if (Fresh.Run()) return;
 			using (GameRun run = Menu())
 			{
+				// Two kinds of items asked for before the first answer comes: each kind is answered.
+				bool equips = false, tames = false;
+				InstanceService<PlayerItemService>.Instance.GetPlayerItem(ItemType.equip, list => equips = true);
+				InstanceService<PlayerItemService>.Instance.GetPlayerItem(ItemType.tame, list => tames = true);
+				Assert.True(run.Until(() => equips && tames, 300), run.Log);
 				// Backpack, its training items, the exp book chosen and "use": the training page lists the pets for it.
 				GameRun.Press("MainFunctionUI_Panel/Backpack_Button");
 				Assert.True(run.Until(() => Comps("BackpackContentUIComp").Length > 0 && Comps("BackpackContentUIComp")[0].GetComponent<BaseUI>().IsVisible, 300), run.Log);
