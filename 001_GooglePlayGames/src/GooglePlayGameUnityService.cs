@@ -322,11 +322,10 @@ public class GooglePlayGameUnityService : InstanceService<GooglePlayGameUnitySer
         if (IsUserAuthenticated)
         {
 
-            // The cached value -1 counts as no score yet. Under larger-is-better any positive
-            // score passes; under smaller-is-better -1 is never greater, so nothing is posted
-            // until a score is cached. A score that is not better is dropped without calling back.
+            // The cached value -1 counts as no score yet, so under either order the first score
+            // is posted. A score that is not better is dropped without calling back.
             if (sequence == Sequence.larger_is_batter && CheckScore(gpgsid) < score
-                || sequence == Sequence.smaller_is_batter && CheckScore(gpgsid) > score
+                || sequence == Sequence.smaller_is_batter && (CheckScore(gpgsid) < 0 || CheckScore(gpgsid) > score)
                 || sequence == Sequence.not_care)
             {
                 Social.ReportScore

@@ -207,6 +207,10 @@ namespace Game.Tests
 					GameRun.Press("SystemSettingUI_Panel/Google_Bind_Button");
 					Assert.True(run.Until(() => ShownMessage() == Singleton<TextService>.Instance.GetText(TextConfig.AccountLoginFailedCantLoginGooglePlus), 300), run.Log);
 					Assert.True(InstanceService<GooglePlayGameUnityService>.Instance.IsUserAuthenticated);
+					// A first score on a smaller-is-better board (none cached yet) is posted.
+					bool posted = false;
+					InstanceService<GooglePlayGameUnityService>.Instance.PostScoreToLeaderboard("board-1", 90, Sequence.smaller_is_batter, ok => posted = ok);
+					Assert.True(posted);
 					Assert.False(run.Logged("GameServer: bind"), run.Log);
 				}
 			}
