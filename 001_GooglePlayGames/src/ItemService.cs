@@ -29,9 +29,9 @@ public class ItemService : InstanceService< ItemService >
       return (item_train.row)mItemTrainTable.Find(id);
   }
 
-  public item_train.row GetmItemEquipTableRow(int id)
+  public item_equip.row GetmItemEquipTableRow(int id)
   {
-      return (item_train.row)mItemEquipTable.Find(id);
+      return (item_equip.row)mItemEquipTable.Find(id);
   }
 
   /// <summary>

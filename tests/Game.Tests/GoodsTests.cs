@@ -444,6 +444,7 @@ namespace Game.Tests
 				// A new account's Iron Claw on the main pet's first slot, then taken off, each saved as the training page does.
 				PetData pet = MainPet();
 				player_item.row claw = Item(ItemType.equip, 1);
+				Assert.Equal(claw.item_id, InstanceService<ItemService>.Instance.GetmItemEquipTableRow(claw.item_id).id);
 				pet.EquipItem(claw, 0);
 				Assert.True(pet.SaveTrain());
 				Assert.True(run.Until(() => pet.PlayerPetRow.equipment1_id == claw.id, 300), run.Log);
