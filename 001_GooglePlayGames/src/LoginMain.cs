@@ -77,6 +77,7 @@ public class LoginMain : InstanceService<LoginMain>
         ResourceGroupService.Instance.OnLoadAssetBundleFailedCallback += OnLoadAssetBundleFailed;
         ResourceGroupService.Instance.OnLoadConfigsFailedCallback += OnLoadConfigsFailed;
         ResourceGroupService.Instance.OnLoadGameWorldDataComplete += OnLoadGameWorldDataComplete;
+        TableService.Instance.OnLoadTableTimeOutEvent += OnLoadTableTimeOutEvent;
 
         // 註冊封包監聽
         if (!SmartFoxService.IsNull())
@@ -127,6 +128,11 @@ public class LoginMain : InstanceService<LoginMain>
             ResourceGroupService.Instance.OnLoadAssetBundleFailedCallback -= OnLoadAssetBundleFailed;
             ResourceGroupService.Instance.OnLoadConfigsFailedCallback -= OnLoadConfigsFailed;
             ResourceGroupService.Instance.OnLoadGameWorldDataComplete -= OnLoadGameWorldDataComplete;
+        }
+
+        if (!TableService.IsNull())
+        {
+            TableService.Instance.OnLoadTableTimeOutEvent -= OnLoadTableTimeOutEvent;
         }
     }
 

@@ -144,6 +144,25 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AStaticTableThatDoesNotLoadEndsTheLoginsLoadingWithTheConnectionMessage()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = new GameRun())
+			{
+				// A static table read from a file that is not there never loads; its wait times out after a second.
+				SFSConfig.TIME_OUT = 1f;
+				Assert.True(run.Until(() => Application.loadedLevelName == "Login" && InstanceService<TableService>.Instance.GetTable(typeof(lucky_soul)) != null, 600), run.Log);
+				InstanceService<TableService>.Instance.GetTable(typeof(lucky_soul)).TableSource = "no_such_table";
+				Assert.False(run.Login(), run.Log);
+				Assert.True(run.Logged("wait for loading in table<lucky_soul> has been time out"), run.Log);
+				// The loading screen closes and stays closed under the message.
+				Assert.Equal(InstanceService<LoginService>.Instance.ConnectionFailedTxt, MessageBoxText());
+				run.Until(() => false, 10);
+				Assert.False(InstanceService<LoadingService>.Instance.IsShow);
+			}
+		}
+
+		[Fact]
 		public void EmptyOrBlockedNameIsRefusedByTheCreateScreen()
 		{
 			if (Fresh.Run()) return;

@@ -299,11 +299,20 @@ namespace Cyterix
                     else
                     {
                         yield return StartCoroutine(ToLoadStaticTable(table));
+                        // A table that timed out or lost login is never counted: the loading ends
+                        // here and tells OnLoadTableTimeOutEvent.
+                        if (!table.IsLoaded)
+                        {
+                            if (OnLoadTableTimeOutEvent != null)
+                            {
+                                OnLoadTableTimeOutEvent();
+                            }
+                            yield break;
+                        }
                     }
                 }
             }
-            // A table that timed out or lost login is never counted, so this loop waits until
-            // mTableLoadedCount catches up and can spin on every frame.
+            // Every table above is counted by now, so this loop does not wait.
             while (mTableLoadedCount < mStaticTableCount)
             {
                 yield return false;
