@@ -21,5 +21,21 @@ namespace Game.Tests
 				Assert.Equal(atk2 + atk2 * 5 / 100, pet.Atk);
 			}
 		}
+
+		[Fact]
+		public void ARowRemovedByItsIndexLeavesTheTableAndItsCategory()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = GoodsTests.AtLogin(typeof(grade)))
+			{
+				// The grade rows are kept in categories by stats_type (HP: rows 1, 2 and 3).
+				Cyterix.TableService.Table grades = Cyterix.InstanceService<Cyterix.TableService>.Instance.GetTable(typeof(grade));
+				int count = grades.Count;
+				grades.RemoveRow(0);
+				Assert.Equal(count - 1, grades.Count);
+				Assert.Null(grades.Find(1));
+				Assert.Equal(2, grades.GetCategory(StatsType.HP).Count);
+			}
+		}
 	}
 }

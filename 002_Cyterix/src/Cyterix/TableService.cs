@@ -1674,7 +1674,7 @@ namespace Cyterix
                 if (index >= 0 && index < Count)
                 {
                     TableRow row = mTableRows[(mTableRows.SortedKey[index])];
-                    mTableRows.Remove(row);
+                    mTableRows.Remove(row.GetKey());
                     OnCategoriesTableChanged(MessageType.TABLE_DELETE, row);
                 }
             }
