@@ -116,7 +116,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void WithEveryServerUnderMaintenanceTheLoginShowsTheMaintenanceMessage()
+		public void WithEveryServerUnderMaintenanceTheLoginShowsTheMaintenanceMessageButADevelopersDeviceLogsIn()
 		{
 			if (Fresh.Run()) return;
 			string data = MaintenanceData(false);
@@ -128,13 +128,9 @@ namespace Game.Tests
 				Assert.Equal("Login", Application.loadedLevelName);
 			}
 			Directory.Delete(data, true);
-		}
 
-		[Fact]
-		public void WithEveryServerUnderMaintenanceADevelopersDeviceStillLogsIn()
-		{
-			if (Fresh.Run()) return;
-			string data = MaintenanceData(true);
+			// A developer's device still logs in.
+			data = MaintenanceData(true);
 			using (GameRun run = new GameRun(dataDir: data))
 			{
 				Assert.True(run.Login(), run.Log);
