@@ -94,12 +94,8 @@ public class SkillInfoItemComp : CyterixComponent
     /// <param name="button">The button.</param>
     private void OnIntroSkillPress(Button button)
     {
-        // The entry at index 1 never reports a press, though its release is still reported.
-        if (mListItem.Index != 1)
-        {
-            mSkillPower.DragState = DragItemState.press;
-            mListItem.ItemExecute(mSkillPower);
-        }
+        mSkillPower.DragState = DragItemState.press;
+        mListItem.ItemExecute(mSkillPower);
     }
 
     /// <summary>

@@ -515,6 +515,16 @@ namespace Game.Tests
 				Assert.Equal(main.PlayerPetRow.level.ToString(), ((EditText)detail.GetChild("Information_Panel/Data_Panel/DataContent_Panel/Exp_ProgressBar/LV_Value_EditText")).Text);
 				// Its five skills: attack, magic, buff, ultra and coop.
 				Assert.Equal(5, ((ListBox)detail.GetChild("PetInfo_ListBox")).ItemCount);
+				// A skill entry pressed shows its tip and released hides it: the attack's (the first) and the magic's (the second).
+				foreach (PetData.PetSkillType type in new[] { PetData.PetSkillType.atk_skill, PetData.PetSkillType.magic_skill })
+				{
+					Button entry = Array.Find(Comps("SkillInfoItemComp"), c => c.GetComponent<ListItem>().Index == (type == PetData.PetSkillType.atk_skill ? 0 : 1)).GetComponent<Button>();
+					entry.OnMousePress(entry);
+					Assert.True(detail.GetChild("SkillInfo_Tip").IsVisible, type.ToString());
+					Assert.Equal(main.GetSkillInfo(type), ((EditText)detail.GetChild("SkillInfo_Tip/TipContent_EditText")).Text);
+					entry.OnMouseRelease(entry);
+					Assert.False(detail.GetChild("SkillInfo_Tip").IsVisible);
+				}
 
 				Click(detail, "BottomBg_Image/Close_Button");
 				Assert.True(run.Until(() => Shown("TeamSelector_Panel") && !Shown("DetailInformation2_Panel"), 30), run.Log);
