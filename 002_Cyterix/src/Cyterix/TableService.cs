@@ -1364,9 +1364,9 @@ namespace Cyterix
                         if (fi == null)
                         {
                             CyterixDebug.Log(CyterixDebug.Type.Network, CyterixDebug.Level.Error,"can not find field in table row at Refresh field named: " + refreshLog.RefreshColumName);
-                            // A missing column stops marking and returns before sending, which
-                            // leaves mIsRefreshing set and blocks later refreshes.
-                            return;
+                            // A missing column stops marking; the request still goes out, and its
+                            // answer ends the refresh so the queued ones follow.
+                            break;
                         }
 
                         fieldValue = fi.GetValue(row);
