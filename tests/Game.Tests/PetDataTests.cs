@@ -35,6 +35,19 @@ namespace Game.Tests
 				Assert.Equal(count - 1, grades.Count);
 				Assert.Null(grades.Find(1));
 				Assert.Equal(2, grades.GetCategory(StatsType.HP).Count);
+
+				// Logged in, a refresh of one row by its key drops it when the server no longer has it,
+				// also after a refresh by a column the row type does not have.
+				Assert.True(run.LoginToMenu(), run.Log);
+				Cyterix.TableService.Table items = Cyterix.InstanceService<Cyterix.TableService>.Instance.GetTable(typeof(player_item));
+				int itemCount = items.Count;
+				player_item.row gone = new player_item.row();
+				gone.id = 999;
+				items.Add(gone);
+				items.Refresh("no_such_column", 1);
+				items.Refresh("", 999);
+				Assert.True(run.Until(() => items.Find(999) == null, 300), run.Log);
+				Assert.Equal(itemCount, items.Count);
 			}
 		}
 	}

@@ -1380,7 +1380,7 @@ namespace Cyterix
                 {
                     foreach (TableRow row in mTableRows.Values)
                     {
-                        if (refreshLog.RefreshColumValue == null || row.GetKey() == refreshLog.RefreshColumValue)
+                        if (refreshLog.RefreshColumValue == null || row.GetKey().Equals(refreshLog.RefreshColumValue))
                         {
                             mRefreshMap.Add(row.GetKey(), row);
                         }
