@@ -35,6 +35,10 @@ namespace Game.Tests
 				Assert.Equal(count - 1, grades.Count);
 				Assert.Null(grades.Find(1));
 				Assert.Equal(2, grades.GetCategory(StatsType.HP).Count);
+				// Loaded again, the table and its categories hold the file's rows once each.
+				grades.Load();
+				Assert.Equal(count, grades.Count);
+				Assert.Equal(3, grades.GetCategory(StatsType.HP).Count);
 
 				// Logged in, a refresh of one row by its key drops it when the server no longer has it,
 				// also after a refresh by a column the row type does not have.

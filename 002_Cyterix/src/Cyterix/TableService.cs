@@ -1114,6 +1114,7 @@ namespace Cyterix
                 if (mIsAutoClear)
                 {
                     mTableRows.Clear();
+                    OnCategoriesTableChanged(MessageType.TABLE_CLEAR, null);
                 }
                 foreach (TableRow row in tableRowList)
                 {
