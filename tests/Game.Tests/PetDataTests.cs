@@ -54,5 +54,20 @@ namespace Game.Tests
 				Assert.Equal(itemCount, items.Count);
 			}
 		}
+
+		[Fact]
+		public void AStoryTableSelectedFromTheServerUnderItsSourceNameGetsItsReply()
+		{
+			if (Fresh.Run()) return;
+			using (GameRun run = new GameRun())
+			{
+				Assert.True(run.Login(), run.Log);
+				// Read from the server (as a build without _IsUseTableAssets registers it), selected as a mission's resources are.
+				Cyterix.TableService.Table stories = Cyterix.InstanceService<Cyterix.TableService>.Instance.GetTable(typeof(adv_story_map));
+				stories.TableAssetType = Cyterix.TableService.Table.AssetType.NetworkObject;
+				Cyterix.InstanceService<Cyterix.TableService>.Instance.StartCoroutine(stories.WaitSelectLoad("group_id = 1"));
+				Assert.True(run.Until(() => stories.IsLoaded, 300), run.Log);
+			}
+		}
 	}
 }

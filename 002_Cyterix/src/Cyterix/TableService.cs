@@ -1741,6 +1741,7 @@ namespace Cyterix
                 else
                 {
                     request.table_name = TableSource;
+                    request.table_class = Name;
                 }
                 request.query_string = queryString;
                 mSmartFoxService.SendServerMessage(request);
