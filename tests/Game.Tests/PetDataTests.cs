@@ -65,8 +65,12 @@ namespace Game.Tests
 				// Read from the server (as a build without _IsUseTableAssets registers it), selected as a mission's resources are.
 				Cyterix.TableService.Table stories = Cyterix.InstanceService<Cyterix.TableService>.Instance.GetTable(typeof(adv_story_map));
 				stories.TableAssetType = Cyterix.TableService.Table.AssetType.NetworkObject;
+				int completes = 0;
+				stories.OnSelectComplete = rows => completes++;
 				Cyterix.InstanceService<Cyterix.TableService>.Instance.StartCoroutine(stories.WaitSelectLoad("group_id = 1"));
 				Assert.True(run.Until(() => stories.IsLoaded, 300), run.Log);
+				run.Until(() => false, 10);
+				Assert.Equal(1, completes);
 			}
 		}
 	}

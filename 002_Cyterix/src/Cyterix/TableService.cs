@@ -1035,10 +1035,6 @@ namespace Cyterix
 
                     yield return mTableService.StartCoroutine(WaitForSelect(query));
                     LoadFinish(SelectRows);
-                    if (OnSelectComplete != null)
-                    {
-                        OnSelectComplete(SelectRows);
-                    }
                 }
             }
 
